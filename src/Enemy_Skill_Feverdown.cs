@@ -1,0 +1,48 @@
+using UnityEngine;
+using System.Collections;
+
+public class Enemy_Skill_Feverdown : EnemyActionBase
+{
+	private const float _FLYING_TIME = 1.0f;		// 飛跔時間
+	private const float _FLYING_HEIGHT = 2.0f;		// 飛跔距離
+
+	protected override IEnumerator _Action()
+	{
+		Vector3	StartPos = _enemy._3dpos;
+		Vector3	EndPos = _craneSelecter.crane_neck_pos;
+		GameObject effect = _effectManager.play( CommonDefine.Effect.Ef_Bullet01, StartPos, true );
+		Transform effectTrnas = effect.transform;
+		Sound.Instance.playSe( eSe.b_se19 );
+		float restTime = _FLYING_TIME;
+		while( restTime > 0.0f )
+		{
+			yield return null;
+
+			if ( _is_paused )
+				continue;
+
+			float t = restTime / _FLYING_TIME;
+			effectTrnas.position = Vector3.Lerp( EndPos, StartPos, t ) + ( _FLYING_HEIGHT * Mathf.Sin( t * Mathf.PI ) * Vector3.up );
+			restTime -= Time.deltaTime;
+		}
+		effect.SetActive( false );
+		if ( !_craneSelecter._craneSkill.IsShield( 100000 ) )
+		{
+			// 攻撃
+			_effectManager.play( CommonDefine.Effect.Ef_Eattack01, EndPos, true );
+			Sound.Instance.playSe( eSe.b_se20 );
+			// The fever damage is applied only when no shield blocks it.
+			_craneSelecter.FeverDamage( _actionData.value_1 );
+		}
+		else
+		{
+			_craneSelecter._controllCrane._crane.ShieldAction( true );
+		}
+		// グループバトルの場合
+		if ( GroupBattleDataManager.instance != null )
+		{
+			// The group battle report is sent even when the shield blocked the effect.
+			GroupBattleDataManager.instance.setAIFeverDamage( _actionData.value_1 );
+		}
+	}
+}

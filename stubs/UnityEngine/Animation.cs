@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Animation (Unity engine).
+namespace UnityEngine
+{
+    public class Animation : Behaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Collider (Unity engine).
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+    }
+}

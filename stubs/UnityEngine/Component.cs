@@ -1,0 +1,117 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (Unity engine): a part of a
+// GameObject; behaviours are enabled or not; MonoBehaviours get Unity's messages from the
+// PlayerLoop, run coroutines and Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject gameObject_;
+        public GameObject gameObject { get { return gameObject_; } }
+        public Transform transform { get { return gameObject_ != null ? gameObject_.transform : this as Transform; } }
+        public override string name { get { return gameObject_ != null ? gameObject_.name : base.name; } set { if (gameObject_ != null) gameObject_.name = value; else base.name = value; } }
+        public string tag { get { return gameObject_.tag; } set { gameObject_.tag = value; } }
+        public bool CompareTag(string t) { return gameObject_.tag == t; }
+
+        public T GetComponent<T>() { return gameObject_.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return gameObject_.GetComponent(type); }
+        public Component GetComponent(string type) { return gameObject_.GetComponent(type); }
+        public T[] GetComponents<T>() { return gameObject_.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return gameObject_.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return gameObject_.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject_.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return gameObject_.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return gameObject_.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject_.GetComponentsInChildren<T>(includeInactive); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObject_.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return gameObject_.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return gameObject_.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { gameObject_.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { gameObject_.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject_.SendMessage(methodName, value, options); }
+        public void SendMessage(string methodName, SendMessageOptions options) { gameObject_.SendMessage(methodName, options); }
+        public void BroadcastMessage(string methodName) { gameObject_.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object value) { gameObject_.BroadcastMessage(methodName, value); }
+        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { gameObject_.BroadcastMessage(methodName, value, options); }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject_.SendMessageUpwards(methodName, value, options); }
+
+        // The old shortcut properties: the component of that kind on the object.
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            if (this is Transform) { gameObject_.DestroyNow(); return; }
+            PlayerLoop.Removed(this, gameObject_.activeInHierarchy);
+            destroyed = true;
+            gameObject_.components.Remove(this);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        bool enabled_ = true;
+        public bool enabled
+        {
+            get { return enabled_; }
+            set
+            {
+                if (enabled_ == value) return;
+                enabled_ = value;
+                if (this is MonoBehaviour mb) PlayerLoop.EnabledChanged(mb, value);
+            }
+        }
+        public bool isActiveAndEnabled { get { return enabled_ && gameObject != null && gameObject.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, started;
+        internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal readonly List<PlayerLoop.Invocation> invocations = new List<PlayerLoop.Invocation>();
+
+        public bool useGUILayout { get; set; }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            var c = new Coroutine(this, routine);
+            coroutines.Add(c);
+            c.Step();
+            return c;
+        }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var m = PlayerLoop.FindMethod(GetType(), methodName);
+            var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            var c = StartCoroutine(e);
+            c.methodName = methodName;
+            return c;
+        }
+        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
+        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToArray()) if (c.Is(routine)) c.Stop(); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
+        public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
+        public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
+
+        public void Invoke(string methodName, float time) { invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, -1f)); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, repeatRate)); }
+        public void CancelInvoke() { invocations.Clear(); }
+        public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.method == methodName); }
+        public bool IsInvoking() { return invocations.Count > 0; }
+        public bool IsInvoking(string methodName) { return invocations.Exists(i => i.method == methodName); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.ParticleSystem (Unity engine).
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+    }
+}

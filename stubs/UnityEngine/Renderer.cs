@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Renderer (Unity engine).
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+    }
+}

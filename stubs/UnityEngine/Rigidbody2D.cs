@@ -5,6 +5,7 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         internal Vector2 force;
+        float angle;
         public Vector2 velocity { get; set; }
         /// <summary>Degrees per second about z.</summary>
         public float angularVelocity { get; set; }
@@ -12,7 +13,8 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public bool isKinematic { get; set; }
         public bool fixedAngle { get; set; }
-        public float rotation { get { return transform.eulerAngles.z; } }
+        /// <summary>Degrees about z, not wrapped (it runs on past 360 as the body turns).</summary>
+        public float rotation { get { angle += Mathf.DeltaAngle(angle, transform.eulerAngles.z); return angle; } }
 
         public Rigidbody2D() { Physics2D.Register(this); }
 

@@ -11,6 +11,7 @@ using System.Text;
 /// NetworkSignature.createRequestSig による signature (鍵 = appver + unixtime + アクセストークン).
 /// 答えはJSONオブジェクト: "error_code" (負ならエラー、無ければ0) と各テーブル. ヘッダー unixtime は
 /// サーバー時刻、signature は本文の createResponseSig (同じ appver とトークン、サーバーの unixtime).
+/// 合わない署名は -8, JSONオブジェクトでない答えは -1, 答えが無ければ -1000000.
 /// それ以外のURL (バージョン・ストア・公式サイトのJSON, リソースのダウンロード): GET, 答えはそのまま.
 /// </summary>
 public class WWWManager : MonoBehaviour {
@@ -185,11 +186,13 @@ public class WWWManager : MonoBehaviour {
 	}
 
 	private void readApiResponse() {
-		JsonDic dic = new JsonDic(response_);
-		if (dic.jsonObj.Count == 0 && !string.IsNullOrEmpty(www_.error)) {
-			error_ = ERROR_NO_RESPONSE;
+		// JSONオブジェクトでなければ、通信できなかったか不明なエラー
+		IDictionary obj = NewJSON.JsonDecode(response_) as IDictionary;
+		if (obj == null) {
+			error_ = string.IsNullOrEmpty(www_.error) ? (int)CommonDefine.Error_Code.E_Etc : ERROR_NO_RESPONSE;
 			return;
 		}
+		JsonDic dic = new JsonDic(obj);
 
 		string unixtime = header("unixtime");
 		int time;
@@ -204,9 +207,6 @@ public class WWWManager : MonoBehaviour {
 		}
 
 		error_ = dic.isExistKey("error_code") ? dic.getInt("error_code") : 0;
-		if (dic.jsonObj.Count == 0) {
-			error_ = (int)CommonDefine.Error_Code.E_Etc;
-		}
 		if (error_ == (int)CommonDefine.Error_Code.E_Access_Data_Version) {
 			is_resource_update = true;
 		}

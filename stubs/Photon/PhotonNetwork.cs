@@ -157,7 +157,7 @@ public static class PhotonNetwork
         {
             if (answers.Count > 0) answers.Dequeue()();
             if (room == null || Time.time < nextSerialize) return;
-            nextSerialize = Time.time + 1f / sendRateOnSerialize;
+            nextSerialize = Mathf.Max(nextSerialize + 1f / sendRateOnSerialize, Time.time);
             views.RemoveAll(v => !v);
             foreach (var v in views.ToArray()) if (v.isMine) Serialize(v);
         }

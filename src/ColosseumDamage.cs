@@ -163,7 +163,7 @@ public class ColosseumDamage {
 
 		// スキル感電
 		float shockVal = 1f;
-		foreach(CraneSkillDeffence csd in crane._skillDeffence){
+		foreach(CraneController.CraneSkillDeffence csd in crane._skillDeffence){
 			// 最高倍率を検索
 			if(csd._deffence > shockVal){
 				// 属性整合

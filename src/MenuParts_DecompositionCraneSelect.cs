@@ -124,7 +124,7 @@ public class MenuParts_DecompositionCraneSelect : MenuParts_CraneSelect
 
     protected override void MyOnClick(GameObject arg)
     {
-        foreach (CraneIconPartsNotScroll craneIcon in craneIcons_)
+        foreach (MenuParts_IconCrane craneIcon in craneIcons_)
         {
             // Cranes that are a target, in use or locked cannot be picked; the click only plays a
             // reject sound and leaves the selection and totals untouched.

@@ -197,6 +197,14 @@ namespace UnityEngine
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+
+        // The old shortcut properties: the component of that kind on the object.
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        /// <summary>Poses the object as the clip at that time: the clips have no curves here, so nothing moves.</summary>
+        public void SampleAnimation(AnimationClip clip, float time) { }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

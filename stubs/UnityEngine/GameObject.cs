@@ -79,6 +79,18 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Adds the component class of that name (as Unity's old AddComponent(string)); null if there is none.</summary>
+        public Component AddComponent(string className)
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var t = a.GetType(className, false);
+                if (t != null && typeof(Component).IsAssignableFrom(t)) return AddComponent(t);
+            }
+            Debug.LogError("AddComponent: no component class named " + className);
+            return null;
+        }
+
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type)
         {

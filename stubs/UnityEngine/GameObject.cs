@@ -79,6 +79,18 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Adds the component class of that name (as Unity's old AddComponent(string)); null if there is none.</summary>
+        public Component AddComponent(string className)
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var t = a.GetType(className, false);
+                if (t != null && typeof(Component).IsAssignableFrom(t)) return AddComponent(t);
+            }
+            Debug.LogError("AddComponent: no component class named " + className);
+            return null;
+        }
+
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type)
         {
@@ -197,6 +209,14 @@ namespace UnityEngine
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+
+        // The old shortcut properties: the component of that kind on the object.
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        /// <summary>Poses the object as the clip at that time: the clips have no curves here, so nothing moves.</summary>
+        public void SampleAnimation(AnimationClip clip, float time) { }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

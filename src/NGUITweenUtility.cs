@@ -34,8 +34,9 @@ public static class NGUITweenUtility
 		foreach (UITweener tween in tweens)
 		{
 			if (!match(tween, name)) continue;
-			tween.ResetToBeginning();
+			// Forward first: the beginning that ResetToBeginning goes to depends on the direction.
 			tween.PlayForward();
+			tween.ResetToBeginning();
 		}
 	}
 

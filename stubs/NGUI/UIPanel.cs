@@ -25,6 +25,9 @@ public class UIPanel : UIRect
     /// <summary>The clip region (center x, y, width, height) with the offset added.</summary>
     public Vector4 finalClipRegion { get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); } }
 
+    public float width { get { return GetViewSize().x; } }
+    public float height { get { return GetViewSize().y; } }
+
     public Vector2 GetViewSize()
     {
         if (mClipping != Clipping.None) return new Vector2(mClipRange.z, mClipRange.w);

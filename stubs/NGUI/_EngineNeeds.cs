@@ -16,9 +16,8 @@ namespace UnityEngine
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
     }
     public class Texture : Object { public virtual int width { get; set; } public virtual int height { get; set; } }
-    public class Texture2D : Texture { }
-    public class Material : Object { public Texture mainTexture { get; set; } public Shader shader { get; set; } }
-    public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+    public class Material : Object { public Texture mainTexture { get; set; } }
+    public class Shader : Object { }
     public class Font : Object { }
     public class Sprite : Object { }
 }

@@ -43,24 +43,32 @@ public class UICamera : MonoBehaviour
         if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
     }
 
-    /// <summary>The console's touch (a stand-in API): presses and releases go as one finger's tap.
-    /// An inactive object gets nothing, as nothing inactive can be touched.</summary>
+    /// <summary>Whether touches reach the game; the start points it at the game's own input switch.</summary>
+    public static System.Func<bool> inputEnabled = () => true;
+
+    /// <summary>The console's touch (a stand-in API): a press, then its release and click, as one
+    /// finger's tap. An inactive object, or one whose collider is off, gets nothing.</summary>
     public static void Tap(GameObject go)
     {
-        if (go == null || !go.activeInHierarchy) return;
-        var cam = list.Count > 0 ? list[0] : null;
-        var touch = new MouseOrTouch { current = go, pressed = go, pressTime = RealTime.time, clickTime = RealTime.time };
-        current = cam;
-        currentTouch = touch;
+        Press(go, true);
+        Press(go, false);
+    }
+
+    /// <summary>One half of a tap: OnPress(true), or OnPress(false) then OnClick.</summary>
+    public static void Press(GameObject go, bool pressed)
+    {
+        if (go == null || !go.activeInHierarchy || !inputEnabled()) return;
+        var col = go.GetComponent<Collider>();
+        if (col != null && !col.enabled) return;
+        current = list.Count > 0 ? list[0] : null;
+        currentTouch = new MouseOrTouch { current = go, pressed = go, pressTime = RealTime.time, clickTime = RealTime.time };
         currentTouchID = 0;
         hoveredObject = go;
         try
         {
-            if (onPress != null) onPress(go, true);
-            Notify(go, "OnPress", true);
-            selectedObject = go;
-            if (onPress != null) onPress(go, false);
-            Notify(go, "OnPress", false);
+            if (onPress != null) onPress(go, pressed);
+            Notify(go, "OnPress", pressed);
+            if (pressed) { selectedObject = go; return; }
             if (onClick != null) onClick(go);
             Notify(go, "OnClick", null);
         }

@@ -96,7 +96,7 @@ public class BatlleUnitEnchanceData
         // Matches on element, race or size, whichever fields are set. An entry with all three set
         // to None never applies.
         return  (this.elm  != CommonDefine.Element.Element_None   && this.elm  == elm)  ||
-                (this.race != CommonDefine.Race_Type.Race_None     && this.race == race) ||
+                (this.race != CommonDefine.Race_Type.Race_Type_None    && this.race == race) ||
                 (this.size != CommonDefine.Unit_Size.Unit_Size_None && this.size == size);
     }
 }

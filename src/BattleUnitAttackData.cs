@@ -23,11 +23,11 @@ public class BattleUnitAttackData {
 	//攻撃力
 	public int _attack {get;set;}
 	//攻撃の色
-	public Element _element = Element.NONE;
+	public Element _element = Element.Element_None;
 	//攻撃の種族
-	public Race_Type _tribal = Race_Type.NONE;
+	public Race_Type _tribal = Race_Type.Race_Type_None;
 	//攻撃の大きさ
-	public Unit_Size _size = Unit_Size.NONE;
+	public Unit_Size _size = Unit_Size.Unit_Size_None;
 	//クリティカル効果(コンボ補正による固定烙印は除く)
 	public List<Effect> _effect = new List<Effect>();
 	
@@ -38,7 +38,7 @@ public class BattleUnitAttackData {
 	
 	//特定属性を倒した時に強化される
 	public float _kill_value = 1.0f;
-	public Element _kill_element = Element.NONE;
+	public Element _kill_element = Element.Element_None;
 	public Race_Type _kill_tribal;
 	
 	//敵を倒した時に得られる力(Catで使用)
@@ -93,7 +93,7 @@ public class BattleUnitAttackData {
 	public static float GetCompatibility(Element unitElm, Element enemyElm){
 		// NONE on either side means no element matchup, so the multiplier is neutral and the table
 		// is never indexed with -1.
-		if(unitElm == Element.NONE || enemyElm == Element.NONE){return 1.0f;}
+		if(unitElm == Element.Element_None || enemyElm == Element.Element_None){return 1.0f;}
 		
 		// Rows are the attacker's element and columns the enemy's, both shifted down by one
 		// because NONE is excluded; e.g. element 2 against element 3 reads row 1, column 2, which

@@ -82,7 +82,7 @@ public class BattleUnitSkillBase : MonoBehaviour {
                 _data.tribal_,
                 _data.size_,
                 // 炎属性なら相手方にアタックすると炎のアウトなので、ここで属性を指定する
-                CommonDefine.Effect.BulletFire + (int)data.elementId_ - 1,
+                CommonDefine.Effect.Ef_Fire + (int)data.elementId_ - 1,
                 false
             );
         // The attack data keeps its own copy of the remaining turns, so it is set again after each

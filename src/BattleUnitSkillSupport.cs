@@ -12,8 +12,8 @@ public class Battleunitskill_Supportelement : BattleUnitSkillBase
 	
 	protected override void _Initialize()
 	{
-		_followEffect = (CommonDefine.Effect)(CommonDefine.Effect.Ef_TamaFollowFire + (int)_data.elementId_ - 1);
-		_skillAttack._effect[0] = (CommonDefine.Effect)((int)_data.elementId_ - 1 + CommonDefine.Effect.Ef_ColorFire);
+		_followEffect = (CommonDefine.Effect)(CommonDefine.Effect.Ef_Mskill_Afire + (int)_data.elementId_ - 1);
+		_skillAttack._effect[0] = (CommonDefine.Effect)((int)_data.elementId_ - 1 + CommonDefine.Effect.Ef_Fire);
 		_attack = new BatlleUnitEnchanceData();
 		_attack.attack = _skilldata.value_1;
 		// A turn of -1 marks the buff as not tied to a turn count here; expiry is driven by
@@ -26,11 +26,11 @@ public class Battleunitskill_Supportelement : BattleUnitSkillBase
 		// icon is chosen, and with neither the icon keeps its default.
 		if(_attack.elm != Element.Element_None)
 		{
-			_icon = (UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.Skill_EleIcon_Fire + (int)_attack.elm - 1);
+			_icon = (UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_element_l_fire + (int)_attack.elm - 1);
 		}
 		else if(_attack.race != Race_Type.Race_Type_None)
 		{
-			_icon = (UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.Skill_TypeIcon_Warrior + (int)_attack.race - 1);
+			_icon = (UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_tribe01 + (int)_attack.race - 1);
 		}
 		// A non-negative turn count at initialization registers the buff at once; since _Execute
 		// adds it again, the same entry can be in the list twice.

@@ -19,13 +19,13 @@ public class Battleunitskill_Hpreferenceattack : BattleUnitSkillBase
 	{
 		// Overwritten on execute; zero until then.
 		_skillAttack._damage_value = 0;
-		_followEffect = (CommonDefine.Effect)( (int)CommonDefine.Effect.Ef_Mskill11_Fire + (int)( _data.elementId_ ) - 1 );
+		_followEffect = (CommonDefine.Effect)( (int)CommonDefine.Effect.Ef_Mskill_Afire + (int)( _data.elementId_ ) - 1 );
 		int en = _skilldata.element_1;
 		if ( en != 0 )
 		{
 			_skillAttack._element = (CommonDefine.Element)en;
-			_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Skill11_Fire );
-			_followEffect = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Mskill11_Fire );
+			_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Firebig );
+			_followEffect = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Mskill_Afire );
 
 		}
 	}

@@ -18,14 +18,14 @@ public class Battleunitskill_Penetration : BattleUnitSkillBase
 	protected override void _Initialize()
 	{
 		_skillAttack._damage_value *= _skilldata.value_1;
-		_followEffect = (CommonDefine.Effect)((int)CommonDefine.Effect.Ef_Mskill11_Fire + (int)(_data.elementId_) - 1);
+		_followEffect = (CommonDefine.Effect)((int)CommonDefine.Effect.Ef_Mskill_Afire + (int)(_data.elementId_) - 1);
 
 		int en = _skilldata.element_1;
 		if( en != 0 )
 		{
 			_skillAttack._element = (CommonDefine.Element)en;
-			_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Skill11_Fire );
-			_followEffect = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Mskill11_Fire );
+			_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Firebig );
+			_followEffect = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Mskill_Afire );
 		}
 
 		// Added after any element override, so the splinter effect is always appended after the

@@ -46,8 +46,8 @@ public class Battleunitskill_Powerupelement : BattleUnitSkillBase
 		}
 
 		// Element ids start at 1, hence the minus one before adding the effect offset.
-		_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( (int)en - 1 + (int)CommonDefine.Effect.Ef_Skill11_Fire  );
-		_followEffect = (CommonDefine.Effect)( (int)en - 1 + (int)CommonDefine.Effect.Ef_Mskill11_Fire );
+		_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( (int)en - 1 + (int)CommonDefine.Effect.Ef_Firebig  );
+		_followEffect = (CommonDefine.Effect)( (int)en - 1 + (int)CommonDefine.Effect.Ef_Mskill_Afire );
 
 		_skillAttack._kill_tribal = (CommonDefine.Race_Type)_skilldata.race_1;
 	}

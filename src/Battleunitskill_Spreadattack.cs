@@ -18,17 +18,17 @@ public class Battleunitskill_Spreadattack : BattleUnitSkillBase
 	protected override void	_Initialize()
 	{
 		_skillAttack._damage_value *= _skilldata.value_1;
-		_followEffect = (CommonDefine.Effect)( (int)CommonDefine.Effect.Ef_Mskill11_Fire + (int)( _data.elementId_ ) - 1 );
+		_followEffect = (CommonDefine.Effect)( (int)CommonDefine.Effect.Ef_Mskill_Afire + (int)( _data.elementId_ ) - 1 );
 		// The skill effect comes from a separate range, offset by the unit's element.
-		_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( (int)_data.elementId_ - 1 + (int)CommonDefine.Effect.Ef_Skill_B01_Fire );
+		_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( (int)_data.elementId_ - 1 + (int)CommonDefine.Effect.Ef_Fireall );
 
 		int en = _skilldata.element_1;
 		if ( en != 0 )
 		{
 			// A non-zero element_1 replaces both the element and the effects.
-			_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Skill_B01_Fire );
+			_skillAttack._effect[ 0 ] = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Fireall );
 			_skillAttack._element = (CommonDefine.Element)en;
-			_followEffect = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Mskill11_Fire );
+			_followEffect = (CommonDefine.Effect)( en - 1 + (int)CommonDefine.Effect.Ef_Mskill_Afire );
 		}
 
 		_skillAttack._spread = true;

@@ -727,7 +727,7 @@ public class EnemyMonstor : MonoBehaviour
             // Popup colors follow element order starting from element 1. An element of NONE uses
             // the crane damage color instead.
             PopUpCountColor.eColor col = (PopUpCountColor.eColor)((int)dm.element - 1);
-            if (dm.element == CommonDefine.Element.ELEMENT_NONE)
+            if (dm.element == CommonDefine.Element.Element_None)
             {
                 col = PopUpCountColor.eColor.PopUpColor_DamageCrane;
             }
@@ -813,7 +813,7 @@ public class EnemyMonstor : MonoBehaviour
                     }
                     sound_inst.playSe(se_index, false,1.0f);
 
-                    _manager._effects.play((CommonDefine.Effect)((int)CommonDefine.Effect.Ef_EnemyDamage_0 + (element - 1)), disp_pos,true);
+                    _manager._effects.play((CommonDefine.Effect)((int)CommonDefine.Effect.Ef_Fire + (element - 1)), disp_pos,true);
                 }
             }
         }
@@ -1388,7 +1388,7 @@ public class EnemyMonstor : MonoBehaviour
         // and element 3 to two entries later.
         if(_absorb_turn <= 0 || _absorb_elm != absorb_elm)
         {
-            _skill_icon.SetIcon(turn_to_disp,Vector3.zero,(UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_absorb_earth + (absorb_elm - 1)), true, false);
+            _skill_icon.SetIcon(turn_to_disp,Vector3.zero,(UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_element_d_fire + (absorb_elm - 1)), true, false);
         }
         else
         {

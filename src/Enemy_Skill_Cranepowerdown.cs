@@ -5,7 +5,7 @@ public class Enemy_Skill_Cranepowerdown : EnemyActionBase
 {
 	private const float _FLYING_TIME = 1.0f;		// 飛跔時間
 	private const float _FLYING_HEIGHT = 2.0f;		// 飛跔距離
-	public const UIBattleSkillIconManager.eSkillIcon ICON = UIBattleSkillIconManager.eSkillIcon.CRANE_POWER_DOWN;
+	public const UIBattleSkillIconManager.eSkillIcon ICON = UIBattleSkillIconManager.eSkillIcon.Skill_CraneIcon04;
 
 	protected override IEnumerator _Action()
 	{

@@ -5,7 +5,7 @@ public class Enemy_Skill_Craneweightdown : EnemyActionBase
 {
 	private const float _FLYING_TIME = 1.0f;		// 飛跔時間
 	private const float _FLYING_HEIGHT = 2.0f;		// 飛跔距離
-	public const UIBattleSkillIconManager.eSkillIcon ICON = UIBattleSkillIconManager.eSkillIcon.CRANE_WEIGHT_DOWN;
+	public const UIBattleSkillIconManager.eSkillIcon ICON = UIBattleSkillIconManager.eSkillIcon.Skill_CraneIcon05;
 
 	protected override IEnumerator _Action()
 	{

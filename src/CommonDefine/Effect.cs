@@ -41,6 +41,13 @@ namespace CommonDefine
 		Ef_Poison			= 24,
 		Ef_Haole01			= 25,
 		Ef_Splinter01		= 26,
+
+		// 回復：属性別（火,草,水,光,闇の順）
+		Ef_KaifukuFire		= 27,
+		Ef_KaifukuGrass		= 28,
+		Ef_KaifukuWater		= 29,
+		Ef_KaifukuLight		= 30,
+		Ef_KaifukuDark		= 31,
 		
 		// 敵弾
 		Ef_Bullet01			= 101,
@@ -54,6 +61,7 @@ namespace CommonDefine
 		Ef_Eplaydestruct_D	= 109,
 		Ef_Guard01			= 110,
 		Ef_Guard02			= 111,
+		Ef_DMG2				= 112,	// コロシアム：相手ユニットからのダメージ
 
 		// バーストショット
 		Ef_Burst01			= 201,

@@ -928,8 +928,8 @@ public class CraneController : MonoBehaviour {
 			eSe boom_se = eSe.b_se17;
 			if ( damage.elem != CommonDefine.Element.Element_None )
 			{
-				// Element sounds start after b_se17_fire, offset by the element value plus one.
-				boom_se = (eSe)(eSe.b_se17_fire + (int)damage.elem + 1);
+				// Element hit sounds run in element order from b_se11, as for enemy damage.
+				boom_se = (eSe)(eSe.b_se11 + (int)damage.elem - 1);
 			}
 			if ( Sound.Instance.isPlayingSe( boom_se ) )
 			{

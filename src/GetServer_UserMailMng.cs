@@ -62,8 +62,8 @@ public class GetServer_UserMailMng : MonoBehaviour {
 		for ( int i=0; i < userMails_.Length; ++i ) {	
 			// Opened mails whose present has not been received still count as new, as well as
 			// unopened ones.
-			if ( userMails_[i].mail_status == (int)CommonDefine.Mail_Status.NEW 
-			    || userMails_[i].mail_status == (int)CommonDefine.Mail_Status.OPEN_NON_PRESENT 	) {
+			if ( userMails_[i].mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Read 
+			    || userMails_[i].mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve 	) {
 				new_mail_num++;
 			}
 		}
@@ -86,7 +86,7 @@ public class GetServer_UserMailMng : MonoBehaviour {
 
 		System.Collections.Generic.List<Param.UserMail> presentMails = new System.Collections.Generic.List<Param.UserMail>();
 		foreach( Param.UserMail mailParam in userMails_ ){
-			if( mailParam.mail_type == (int)CommonDefine.MailType.USER_REWARD ){
+			if( mailParam.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Present ){
 				presentMails.Add( mailParam );
 			}
 		}

@@ -223,7 +223,7 @@ public class GroupBattleDataManager : MonoBehaviour {
 		// The three checks are independent. If several hold in the same frame, several result
 		// coroutines start.
 		if( chk_traffic.hp_real <= 0 ) {
-			_this_side._traffic.state = (int)GroupBattleTraffic.eState.Finishing;
+			_this_side._traffic.state = (int)GroupBattleTraffic.eState.is_lose;
 			_isFinished = true;
 			Part_Battle.instance._colosseupTime._stop = true;
 			StartCoroutine( Part_Battle.instance.GroupBattleResult( false ) );
@@ -240,7 +240,7 @@ public class GroupBattleDataManager : MonoBehaviour {
 
 		if( chk_traffic.enemy.curr_hp <= 0 ) {
 			_this_side._traffic.enemy.curr_hp = 0;
-			_this_side._traffic.state = (int)GroupBattleTraffic.eState.Finished;
+			_this_side._traffic.state = (int)GroupBattleTraffic.eState.finished;
 			_isFinished = true;
 
 			Part_Battle.instance._colosseupTime._stop = true;

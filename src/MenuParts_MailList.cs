@@ -60,7 +60,7 @@ public class MenuParts_MailList : MenuPartsBase
 		// The row prefab must contain every child path looked up here. FindChild returns null for
 		// a missing path, and the chained call then throws.
 		returnMailTipData.objLockIcon_ = tipTransform.FindChild("Background/Line_02/Icon_Lock").gameObject;
-		if (mail.mail_status == (int)CommonDefine.MailStatus.Lock) {
+		if (mail.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_Protect) {
 			returnMailTipData.objLockIcon_.SetActive(true);
 		} else {
 			returnMailTipData.objLockIcon_.SetActive(false);
@@ -69,7 +69,7 @@ public class MenuParts_MailList : MenuPartsBase
 		returnMailTipData.mail = mail;
 		
 		UISprite imageIcon = tipTransform.FindChild("Background/Line_02/Icon").GetComponent<UISprite>();
-		if(mail.mail_type == (int)CommonDefine.MailType.Incentiveless) {
+		if(mail.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Message) {
 			imageIcon.gameObject.SetActive(false);
 			returnMailTipData.labelSubTitle_ =  tipTransform.FindChild("Background/Line_02/Label_NoItem").GetComponent<UILabel>();
 			returnMailTipData.labelSubTitle_.gameObject.SetActive(true);
@@ -123,8 +123,8 @@ public class MenuParts_MailList : MenuPartsBase
 
 		// Mail that is already read starts with every UIButton on the row disabled. Lock state
 		// does not affect this.
-		if (true == (mail.mail_status != (int)CommonDefine.MailStatus.BeforeReadingUnAttach
-		            && mail.mail_status != (int)CommonDefine.MailStatus.BeforeReadingAttach)) {
+		if (true == (mail.mail_status != (int)CommonDefine.Mail_Status.Mail_Status_No_Read
+		            && mail.mail_status != (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve)) {
 			for(int i = 0; i < returnMailTipData.uiButtons_.Length; i++) {
 				returnMailTipData.uiButtons_[i].SetState(UIButtonColor.State.Disabled, true);
 			}
@@ -473,14 +473,14 @@ public class MenuParts_MailList : MenuPartsBase
 	{
 		List<MailData> sortedUserMailData = new List<MailData>();
 		for (int i = 0; i < userMailData_.Count; i ++) {
-			if (userMailData_ [i].mail.mail_status == (int)CommonDefine.MailStatus.BeforeReadingUnAttach
-			    || userMailData_ [i].mail.mail_status == (int)CommonDefine.MailStatus.BeforeReadingAttach) {
+			if (userMailData_ [i].mail.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Read
+			    || userMailData_ [i].mail.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve) {
 				sortedUserMailData.Add(userMailData_ [i]);
 			}
 		}
 		for (int i = 0; i < userMailData_.Count; i ++) {
-			if (userMailData_ [i].mail.mail_status != (int)CommonDefine.MailStatus.BeforeReadingUnAttach
-			    && userMailData_ [i].mail.mail_status != (int)CommonDefine.MailStatus.BeforeReadingAttach) {
+			if (userMailData_ [i].mail.mail_status != (int)CommonDefine.Mail_Status.Mail_Status_No_Read
+			    && userMailData_ [i].mail.mail_status != (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve) {
 				sortedUserMailData.Add(userMailData_ [i]);
 			}
 		}

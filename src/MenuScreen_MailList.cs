@@ -308,7 +308,7 @@ public class MenuScreen_MailList : MenuScreenBase
             // Input is blocked while the request runs so the mail cannot be claimed twice.
             Input.enable = false;
             menuManager_.EnableLoadingIcon(true);
-            yield return StartCoroutine(NetworkUtility.UpdateMailList(choiceMailData_.id, (int)CommonDefine.Mail_Status.Mail_Status_Get_Presentbox));
+            yield return StartCoroutine(NetworkUtility.UpdateMailList(choiceMailData_.id, (int)CommonDefine.Mail_Status.Mail_Status_Recieve));
             menuManager_.EnableLoadingIcon(false);
             Input.enable = true;
             // On a negative error code the window is closed and the method returns before any
@@ -400,7 +400,7 @@ public class MenuScreen_MailList : MenuScreenBase
 
         // Only an unread notice is sent to the server. A notice that is already read just closes,
         // and no reload is requested.
-        if (choiceMailData_.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_Unread)
+        if (choiceMailData_.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Read)
         {
             Input.enable = false;
             menuManager_.EnableLoadingIcon(true);
@@ -681,7 +681,7 @@ public class MenuScreen_MailList : MenuScreenBase
 			menuManager_.EnableLoadingIcon(true);
 			// -1 is sent in place of a single mail id for the all-receive request. It runs only
 			// when no limit would be passed.
-			yield return StartCoroutine(NetworkUtility.UpdateMailList(-1, (int)CommonDefine.Mail_Status.Mail_Status_Get_Presentbox));
+			yield return StartCoroutine(NetworkUtility.UpdateMailList(-1, (int)CommonDefine.Mail_Status.Mail_Status_Recieve));
 			menuManager_.EnableLoadingIcon(false);
 			Input.enable = true;
 			// On a negative error code the method stops before the completion popup opens, so the

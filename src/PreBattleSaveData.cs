@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Values kept across the battle scene; scene starts in SETTING.
+/// Values kept across the battle scene; scene starts in NULL.
 /// </summary>
 public class PreBattleSaveData
 {
@@ -14,7 +14,7 @@ public class PreBattleSaveData
 	public string		scenario_after		= string.Empty;	/* バトル後のシナリオ (^◎^) */
 	
 	
-	public Part_Battle.eState scene		= Part_Battle.eState.SETTING;	/* 現在どのフェーズにいます？的なアレ (^á^) */
+	public Part_Battle.eState scene		= Part_Battle.eState.NULL;	/* 現在どのフェーズにいます？的なアレ (^á^) */
 	
 	/// <summary>
 	/// Defaults to 1, unlike the other counters, which start at 0.

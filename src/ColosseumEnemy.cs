@@ -621,13 +621,9 @@ public class ColosseumEnemy : MonoBehaviour
 		Param_m_unit_skill skill = MasterData.getUnitSkillData(m_skill_id);
 		switch (skill.skill_type)
 		{
-			case (int)SkillType.None:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_None:
 				break;
-			case (int)SkillType.COMBO:
-				break;
-			case (int)SkillType.FEVER:
-				break;
-			case (int)SkillType.POWER_ATTRIBUTE:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Supportelement:
 				#region CPUBattleSkill
 				BatlleUnitEnchanceData pup = new BatlleUnitEnchanceData();
 
@@ -639,69 +635,35 @@ public class ColosseumEnemy : MonoBehaviour
 				BatlleUnitEnchanceData._dummyList.Add(pup);
 				#endregion
 				break;
-			case (int)SkillType.RECOVER_CRANE:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Heal:
 				_craneCtrl.Heal((int)skill.value_1, true);
 				break;
-			case (int)SkillType.DEF_ATTRIBUTE:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Defenseup:
 				CraneController.CraneSkillDeffence eve = new CraneController.CraneSkillDeffence();
 				eve._deffence = skill.value_1;
 				eve._elment = (CommonDefine.Element)skill.element_1;
 				eve._turn = (int)skill.value_2;
 				_craneCtrl._skillDeffence.Add(eve);
 				break;
-			case (int)SkillType.HEAL_TURN:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Supporthealing:
 				CraneController.CraneSkillHeal doku = new CraneController.CraneSkillHeal();
 				doku._heal = skill.value_1;
 				doku._turn = (int)skill.value_2;
 				_craneCtrl._skillHeal.Add(doku);
 				break;
-			case (int)SkillType.BLIND:
-				break;
-			case (int)SkillType.BARRIER:
-				break;
-			case (int)SkillType.SHOT:
-				break;
-			case (int)SkillType.HOMING:
-				break;
-			case (int)SkillType.RULLET:
-				break;
-			case (int)SkillType.DEATH:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Suicideattack:
 				// Leaves a tiny HP above zero rather than zero, so the hp_real greater-than-zero
 				// loop checks still pass.
 				_oppositeData.hp_real = 0.0001f;
 				break;
-			case (int)SkillType.FEVER_PROB:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Feverpromotion:
 				break;
-			case (int)SkillType.HEAL_DUMAGE:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Hpabsorb:
 				// The flying order is kept so DummyAbsorb can heal by value_2 times the damage
 				// this unit later deals.
 				_o_absorbList.Add(flyingOrder);
 				break;
-			case (int)SkillType.BIND:
-				break;
-			case (int)SkillType.TENSE:
-				break;
-			case (int)SkillType.AUTO_HOMING:
-				break;
-			case (int)SkillType.GAUGE_UP_ELM:
-				break;
-			case (int)SkillType.GUT_OUT:
-				break;
-			case (int)SkillType.GAUGE_UP_STATUS:
-				break;
-			case (int)SkillType.TENSE_POW:
-				break;
-			case (int)SkillType.RECOVER_POW:
-				break;
-			case (int)SkillType.SKIP_FEVER:
-				break;	
-			case (int)SkillType.SLIP:
-				break;
-			case (int)SkillType.EOA_POINT_UP:
-				break;
-			case (int)SkillType.DAMPING:
-				break;
-			case (int)SkillType.DEF_ATTRIBUTE_RECIEVER:
+			case (int)CommonDefine.Normal_Skill.Battleunitskill_Perfectshield:
 				CraneController.CraneSkillDeffence attObf = new CraneController.CraneSkillDeffence();
 				// The large defence value blocks the element for value_1 turns.
 				attObf._deffence = 100000.0f;
@@ -709,8 +671,6 @@ public class ColosseumEnemy : MonoBehaviour
 				attObf._turn = (int)skill.value_1;
 				_craneCtrl._skillDeffence.Add(attObf);
 				break;	
-			case (int)SkillType.POWER_RACE:
-				break;
 			default:
 				break;
 		}

@@ -109,7 +109,7 @@ public class GroupBattleUnitSkills
                     cpy_attack._element = (CommonDefine.Element)exec._m_unit_skill.element_1;
                 break;
             case eSkillType.ABNORMAL_CONDITION:
-                if (enemy._data._element == (CommonDefine.Element)exec._m_unit_skill.element_1 || enemy._data._tribe == (CommonDefine.Tribe)exec._m_unit_skill.race_1)
+                if (enemy._data._element == (CommonDefine.Element)exec._m_unit_skill.element_1 || enemy._data._tribe == (CommonDefine.Race_Type)exec._m_unit_skill.race_1)
                     cpy_attack._attack = (int)(cpy_attack._attack * exec._m_unit_skill.value_1);
                 break;
             case eSkillType.POSITIVE_HP_SP_ATTACK_UP:

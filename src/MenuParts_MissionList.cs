@@ -243,7 +243,7 @@ public class MenuParts_MissionList : MenuPartsBase
                 {
                     int addMessageID = 1578;
                     // Evil-race units use a different message template.
-                    if(unitData.race == (int)CommonDefine.MonsterRace.EVIL)  
+                    if(unitData.race == (int)CommonDefine.Race_Type.Race_Type_Devil)  
                     {
                         addMessageID = 1579;
                     }

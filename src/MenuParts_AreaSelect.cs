@@ -416,7 +416,7 @@ public class MenuParts_AreaSelect : MenuPartsBase
 						foreach(Dungeon dungeon in quest.dungeon)
 						{
 							//dungeonのステータスが新規
-							if(dungeon.status == (int)eDungeonStatus.status_New)
+							if(dungeon.status == (int)CommonDefine.Quest_Status.Quest_Status_New)
 							{
 								currentIcon.areaStatusSprite_.spriteName = "map_icon_new";
 								currentIcon.statusTween_.enabled = true;
@@ -434,7 +434,7 @@ public class MenuParts_AreaSelect : MenuPartsBase
 							// and is complete.
 							if(!dungeonNewHit ||
 								mDungeon[mDungeon.Length - 1].id == quest.dungeon[quest.dungeon.Length - 1].dungeon_id &&
-								quest.dungeon[quest.dungeon.Length - 1].status == (int)eDungeonStatus.status_Complete)
+								quest.dungeon[quest.dungeon.Length - 1].status == (int)CommonDefine.Quest_Status.Quest_Status_Complete)
 							{
 								currentIcon.statusTween_.enabled = false;
 								currentIcon.areaStatusSprite_.spriteName = "map_icon_clear";
@@ -1240,8 +1240,8 @@ public class MenuParts_AreaSelect : MenuPartsBase
 				{
 					// A guerrilla event lights the index-0 icon on every map. A nonstop, story or
 					// area quest event shows that icon's status sprite.
-					bool bGuerrilla = System.Array.Exists(eventData, a => (a.event_type == (int)eEventType.Guerrilla) && GetServer_EventInfoMng.isinEvent(a));
-					bool bQuestEvent = System.Array.Exists(eventData, a => ( (a.event_type == (int)eEventType.NonstopDungeon) || (a.event_type == (int)eEventType.OpenStory) ||  (a.event_type == (int)eEventType.Quest_Area)) && GetServer_EventInfoMng.isinEvent(a));
+					bool bGuerrilla = System.Array.Exists(eventData, a => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Guerrilla) && GetServer_EventInfoMng.isinEvent(a));
+					bool bQuestEvent = System.Array.Exists(eventData, a => ( (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Dropup) || (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Spaned) ||  (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Present)) && GetServer_EventInfoMng.isinEvent(a));
 
 					foreach( List<MapAreaIcon> areaIcon in childMapIcons_ )
 					{
@@ -1257,7 +1257,7 @@ public class MenuParts_AreaSelect : MenuPartsBase
 					}
 
 
-					bool bRankingGuerrilla = System.Array.Exists(eventData, a => (a.event_type == (int)eEventType.RankingGuerrilla) && GetServer_EventInfoMng.isinEvent(a));
+					bool bRankingGuerrilla = System.Array.Exists(eventData, a => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking_Guerrilla) && GetServer_EventInfoMng.isinEvent(a));
 					if( rankingGuerrillaIconTrans_ != null )
 					{
 						rankingGuerrillaIconTrans_.gameObject.SetActive( bRankingGuerrilla );

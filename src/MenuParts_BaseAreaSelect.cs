@@ -153,7 +153,7 @@ public class MenuParts_BaseAreaSelect : MenuPartsBase
 				// the final label text.
 				foreach (Param.EventData ev in evData)
 				{
-					if (ev.event_type == (int)CommonDefine.Event_Define.Ev_Slot
+					if (ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking
 					    && GetServer_EventInfoMng.isinEvent(ev))
 					{
 						Param_m_colosseum_ev mColosseumEv = MasterData.getColosseumEvDataFromId(ev.event_target_id);
@@ -331,9 +331,9 @@ public class MenuParts_BaseAreaSelect : MenuPartsBase
 				Param.EventData[] eventData = homeData.event_data;
 
 				// クレーン系のイベント
-				if (Array.Exists(eventData,  (Param.EventData a) => (a.event_type == (int)CommonDefine.Event_Define.Ev_Crane || 
-				                                                    a.event_type == (int)CommonDefine.Event_Define.Ev_Lvup  ||
-				                                                    a.event_type == (int)CommonDefine.Event_Define.Ev_Scrapup)&&
+				if (Array.Exists(eventData,  (Param.EventData a) => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Scrapdown || 
+				                                                    a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Belldown ||
+				                                                    a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Mix_Belldown)&&
 				                                                     GetServer_EventInfoMng.isinEvent(a))
 					)
 				{
@@ -345,17 +345,17 @@ public class MenuParts_BaseAreaSelect : MenuPartsBase
 				}
 
 				// 採掘系のイベント
-				if (Array.Exists(eventData, (Param.EventData a) => (a.event_type == (int)CommonDefine.Event_Define.Ev_Mine    ||
-				                                                    a.event_type == (int)CommonDefine.Event_Define.Ev_Mine10  ||
-				                                                    a.event_type == (int)CommonDefine.Event_Define.Ev_Mine20  ||
-				                                                    a.event_type == (int)CommonDefine.Event_Define.Ev_Mine30  ||
-				                                                    a.event_type == (int)CommonDefine.Event_Define.Ev_Mining_Power_Up) &&
+				if (Array.Exists(eventData, (Param.EventData a) => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Costdown ||
+				                                                    a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Spaned ||
+				                                                    a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Present ||
+				                                                    a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Daily ||
+				                                                    a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Dropup) &&
 				                                                     GetServer_EventInfoMng.isinEvent(a))
 					)
 				{
 					// The mine light is shown only while a mining power-up event is running, and
 					// only inside the mining-event branch.
-					light_.SetActive(Array.Exists(eventData, (Param.EventData a) => (a.event_type == (int)CommonDefine.Event_Define.Ev_Mining_Power_Up && GetServer_EventInfoMng.isinEvent(a))));
+					light_.SetActive(Array.Exists(eventData, (Param.EventData a) => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Dropup && GetServer_EventInfoMng.isinEvent(a))));
 					minEvIcon.SetActive(true);
 				}
 				else
@@ -366,7 +366,7 @@ public class MenuParts_BaseAreaSelect : MenuPartsBase
 
 				// The guerrilla icon is turned on only when ranking info has a colosseum event id.
 				// Otherwise its previous state is kept.
-				if (Array.Exists(eventData, (Param.EventData a) => (a.event_type == (int)CommonDefine.Event_Define.Ev_GuerrillaMatchFinalDay) && GetServer_EventInfoMng.isinEvent(a)))
+				if (Array.Exists(eventData, (Param.EventData a) => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking_Guerrilla) && GetServer_EventInfoMng.isinEvent(a)))
 				{
 					Param.EvRankingInfo rankingInfo = GetServer_RankingInfoMng.GetRankingInfo();
 					

@@ -160,7 +160,7 @@ public class MenuParts_SelectRanking : MenuPartsBase
 			//開催中のイベントに基づいて開催名を決める
 			if (mColosseumEv != null && matchingButtonLabel_ != null)
 			{
-				if (mColosseumEv.ranking_type == (int)CommonDefine.Event_Ranking_Type.Event_Ranking_Type_Friend)
+				if (mColosseumEv.ranking_type == (int)CommonDefine.Ev_Ranking_Define.Ev_Ranking_Type_Colosseum_Pvp)
 				{
 					matchingButtonLabel_.text = TextMessage.Instance.getMessage(4240);
 				}
@@ -198,7 +198,7 @@ public class MenuParts_SelectRanking : MenuPartsBase
 			if (matchingButtonIcon_ != null && mColosseumEv != null)
 			{
 				//イベント種別によってアイコンを切り替え
-				if(mColosseumEv.ranking_type == (int)CommonDefine.Event_Ranking_Type.Event_Ranking_Type_Friend)
+				if(mColosseumEv.ranking_type == (int)CommonDefine.Ev_Ranking_Define.Ev_Ranking_Type_Colosseum_Pvp)
 				{
 					matchingButtonIcon_.spriteName = "Col_Menu_Icon_03";
 				}
@@ -372,7 +372,7 @@ public class MenuParts_SelectRanking : MenuPartsBase
 		}
 
 		// Only the first guerrilla multiplayer event currently in its period is used.
-		var guerilla = Array.Find(eventInfo, eventData => eventData.event_type == (int)CommonDefine.Event_Type_Contents.Event_Type_Contents_Battle_GuerrillaMultiPlay && GetServer_EventInfoMng.isinEvent(eventData));
+		var guerilla = Array.Find(eventInfo, eventData => eventData.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking_Guerrilla && GetServer_EventInfoMng.isinEvent(eventData));
 
 		// The activeSelf checks avoid calling SetActive when the state already matches.
 		if(guerilla == null)

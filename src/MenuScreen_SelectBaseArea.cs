@@ -58,7 +58,7 @@ public class MenuScreen_SelectBaseArea : MenuScreenBase
 					{
 						// Ranking data is refetched once for each TOPICS_RANKING event currently
 						// in its period, with input blocked during each request.
-						if( ev.event_type == (int)Param.eEventType.TOPICS_RANKING &&
+						if( ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking &&
 						    GetServer_EventInfoMng.isinEvent( ev ) )
 						{
 							Input.enable = false;

@@ -169,7 +169,7 @@ public class CraneController : MonoBehaviour {
 			Param_m_crane crane_param = MasterData.getCraneData( _u_crane.m_crane_id );
 			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( _u_crane.lv, crane_param, _u_crane );
 			Param_m_crane_slayer hp_slayer = MasterData.getCraneSlayerData( _u_crane.m_crane_id ).Find( (Param_m_crane_slayer a) =>
-			                                                                                { return a.slayer_type == (int)CommonDefine.CraneSlayerType.Slayer_BattleStart_HP_Rate; });
+			                                                                                { return a.slayer_type == (int)CommonDefine.Slayer_Define.Slayer_Define_Type_Crane_Hp; });
 			if ( hp_slayer != null )
 			{
 				// Slayer rates are percentages, so a rate of 120 on 1000 HP gives 1200. The float
@@ -177,7 +177,7 @@ public class CraneController : MonoBehaviour {
 				_crane_data.calced_hp = (int)( (float)_crane_data.calced_hp * (float)hp_slayer.slayer_rate / 100.0f );
 			}
 			Param_m_crane_slayer deff_slayer = MasterData.getCraneSlayerData( _u_crane.m_crane_id ).Find( (Param_m_crane_slayer a) =>
-			                                                                                              { return a.slayer_type == (int)CommonDefine.CraneSlayerType.Slayer_BaseDef_Rate; });
+			                                                                                              { return a.slayer_type == (int)CommonDefine.Slayer_Define.Slayer_Define_Type_Crane_Deff; });
 			if ( deff_slayer != null )
 			{
 				_crane_data.calced_def = (int)( (float)_crane_data.calced_def * (float)deff_slayer.slayer_rate / 100.0f );
@@ -194,7 +194,7 @@ public class CraneController : MonoBehaviour {
 				{
 					CalcedUserCraneParam friend_crane = GetServer_UserCraneMng.CalcUserCraneParam( frined_data._craneData.lv, MasterData.getCraneData( frined_data._craneData.m_crane_id ), frined_data._craneData );
 					Param_m_crane_slayer hp_slayer_f = MasterData.getCraneSlayerData( frined_data._craneData.m_crane_id ).Find( (Param_m_crane_slayer a) =>
-					                                                                                                {return a.slayer_type == (int)CommonDefine.CraneSlayerType.Slayer_BattleStart_HP_Rate;});
+					                                                                                                {return a.slayer_type == (int)CommonDefine.Slayer_Define.Slayer_Define_Type_Crane_Hp;});
 					if ( hp_slayer_f != null )
 					{
 						friend_crane.calced_hp = (int)( (float)friend_crane.calced_hp * (float)hp_slayer_f.slayer_rate / 100.0f );
@@ -782,7 +782,7 @@ public class CraneController : MonoBehaviour {
 			}
 			if ( ColosseumDataManager.instance != null && ColosseumDataManager.instance._thisTraffic != null)
 			{
-				if ( ColosseumDataManager.instance._thisTraffic.state > (int)CommonDefine.eColosseumTrafficState.Heal_Small )
+				if ( ColosseumDataManager.instance._thisTraffic.state > (int)ColosseumTraffic.eState.in_battle )
 				{
 					isPermitFinishHeal = false;
 				}
@@ -906,7 +906,7 @@ public class CraneController : MonoBehaviour {
     /// </summary>
     public bool ExecuteColosseumDamage( ColosseumDamage damage )
 	{
-		if ( ColosseumDataManager.instance != null && ColosseumDataManager.instance._thisTraffic != null && ColosseumDataManager.instance._thisTraffic.state > (int)CommonDefine.eColosseumTrafficState.Crane_Critical )
+		if ( ColosseumDataManager.instance != null && ColosseumDataManager.instance._thisTraffic != null && ColosseumDataManager.instance._thisTraffic.state > (int)ColosseumTraffic.eState.in_battle )
 		{
 			// 鎮火弾になっていたら何もしない
 			return false;

@@ -672,7 +672,7 @@ public class CraneSelecter : MonoBehaviour
 				ColosseumDataManager.instance._oppositeTraffic.fever_real = Mathf.Min (ColosseumDataManager.instance._oppositeTraffic.fever_real, 20.0f);
 			}
 
-			if (damage.skill.skill_type == (int)CommonDefine.Get_Crane_Skill_Type.DAM_ABSORB) {
+			if (damage.skill.skill_type == (int)CommonDefine.Normal_Skill.Battleunitskill_Hpabsorb) {
 				_part_battle._colosseumEnemy.DummyAbsorb (damage);
 			}
 		}

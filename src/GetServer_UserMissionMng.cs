@@ -77,7 +77,7 @@ public class GetServer_UserMissionMng : MonoBehaviour {
 			Param_m_mission masterMission = MasterData.getMissionFromId( indivMission.m_mission_id );
 			
 			// クリア済みかつクエスト一回クリア型以外ならOKにする
-			if( indivMission.is_clear == 1 && masterMission != null && masterMission.mission_type != (int)Mission_Type.CLEARED_QUEST_ONCE ){
+			if( indivMission.is_clear == 1 && masterMission != null && masterMission.mission_type != (int)CommonDefine.Mission_Define.Mission_Type_Quest_Clear ){
 				clearMissions.Add( indivMission );
 			}
 		}

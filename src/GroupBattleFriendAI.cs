@@ -497,7 +497,7 @@ public class GroupBattleFriendAI : MonoBehaviour
 
 	public void setPoison(int damage, int turn)
 	{
-		if (_crane_skill.IsShield((int)CommonDefine.SkillMiss.Poison)) return;
+		if (_crane_skill.IsShield((int)CommonDefine.Crane_Skill.Skillsheild_Flag_Poison)) return;
 		_poison_damage = damage;
 		_poison_turn = turn;
 	}
@@ -508,7 +508,7 @@ public class GroupBattleFriendAI : MonoBehaviour
 	/// <param name="down"></param>
 	public void setFeverdown(int down)
 	{
-		if (_crane_skill.IsShield((int)CommonDefine.SkillMiss.BanFdown)) return;
+		if (_crane_skill.IsShield((int)CommonDefine.Crane_Skill.Skillsheild_Flag_Feverdamage)) return;
 		_traffic.fever_real = Mathf.Clamp(_traffic.fever_real - down, 0f, 20f);
 	}
 
@@ -518,7 +518,7 @@ public class GroupBattleFriendAI : MonoBehaviour
 	/// <param name="turn"></param>
 	public void setFeverStop(int turn)
 	{
-		if (_crane_skill.IsShield((int)CommonDefine.SkillMiss.BanFstop)) return;
+		if (_crane_skill.IsShield((int)CommonDefine.Crane_Skill.Skillsheild_Flag_Feverstop)) return;
 		_fever_stop = turn;
 	}
 
@@ -575,7 +575,7 @@ public class GroupBattleFriendAI : MonoBehaviour
 			PartyUnit pu;
 			// The reset shield blocks only the reset itself; when no slot was picked and damage is
 			// positive, that damage goes through above.
-			if (_crane_skill.IsShield((int)CommonDefine.SkillMiss.BanReset)) return;
+			if (_crane_skill.IsShield((int)CommonDefine.Crane_Skill.Skillsheild_Flag_Skillreset)) return;
 			foreach (PartyUnit unit_data in _unit_data_list)
 			{
 				pu = unit_data;

@@ -370,7 +370,7 @@ public class MenuParts_BonusChallenge : MenuPartsBase
 		{
 			// Every entry is dereferenced, so any null slot (an unhandled incentive type) would
 			// fail here.
-			if(iconParts_[i].GetIconType() == MenuPartsUtility.eIconType.Item)
+			if(iconParts_[i].GetIconType() == MenuParts_Icon.eMenuIconType.Icon_Item)
 			{
 				(iconParts_[i] as MenuParts_IconItem).DisapperItemInfo();
 			}

@@ -648,7 +648,7 @@ public class MenuParts_MissionList : MenuPartsBase
 
         string window_text = string.Empty;
 
-        if (userMissionData_[index].mission_.is_clear == (int)CommonDefine.Mission_Status_Define.Mission_Status_Finished)
+        if (userMissionData_[index].mission_.is_clear == (int)CommonDefine.Mission_Clear_State.Is_Clear)
         {
             // クリアしてるミッションタップの場合
             string rewardStr;

@@ -75,17 +75,17 @@ public class GetServer_FunctionStatusMng : MonoBehaviour {
 			errCode = wwwMng.getError();
 			// The review error code ends the loop without a dialog and the body is still parsed.
 			// Any other negative code shows the error dialog and retries.
-			if(errCode == (int)CommonDefine.Error_Code.ERROR_CODE_IOS_REVIEW){
+			if(errCode == (int)CommonDefine.Error_Code.E_Review_Ios){
 				isiOSReview_ = true;
 			}
-			if(errCode < 0 && errCode != (int)CommonDefine.Error_Code.ERROR_CODE_IOS_REVIEW)
+			if(errCode < 0 && errCode != (int)CommonDefine.Error_Code.E_Review_Ios)
 			{
 				partManager_.showLoadingIcon(false, true);
 				Debug.Log("[GetServer_HelperMng] www err");
 				Debug.Log("Err Code = [" + System.Enum.GetName(typeof(CommonDefine.Error_Code), errCode) + "]");
 				yield return CommErrorWindow.Instance.errorCheck(wwwMng.getError());
 			}
-		}while(errCode < 0 && errCode != (int)CommonDefine.Error_Code.ERROR_CODE_IOS_REVIEW);
+		}while(errCode < 0 && errCode != (int)CommonDefine.Error_Code.E_Review_Ios);
 		
 		partManager_.showLoadingIcon(false, true);
 		// Replaces the invalid-UI list that isClosedFunction checks, on every successful call.

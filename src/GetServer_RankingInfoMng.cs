@@ -94,7 +94,7 @@ public class GetServer_RankingInfoMng : MonoBehaviour
 			errCode = wwwMng.getError();
 			// The out-of-period code ends the loop with no dialog, and rankingInfo_ is then
 			// cleared below.
-			if(errCode == (int)CommonDefine.Error_Code.ERROR_CODE_EV_ENTRY_PERIOD_OUT){
+			if(errCode == (int)CommonDefine.Error_Code.E_Cannot_Join_Ranking_By_Period){
 				//エラーになるが入力時間外なのでランキングのコインはリセットされてるはず。エラーを返して一旦制御処理を飛ばす。
 				_enableJoin = eJoin.Disabled_period;
 				break;

@@ -481,7 +481,7 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
     void setCustomProperty()
     {
         userProperties_ = new ExitGames.Client.Photon.Hashtable() {
-           { "phase", (int)CommonDefine.Colosseum_Define.MatchingPhase.startMatching },
+           { "phase", (int)CommonDefine.MatchingPhase.startMatching },
            { "auid", auid_ },
            { "craneId", craneId_ },
            { "partyId", partyId_ },
@@ -637,7 +637,7 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
         enemyUserData_s.u_unit_party_data = enemyUserData[0].u_unit_party_data;
         
 		//通信をすべて終了したのでルームのカスタムプロパティ設定
-		userProperties_["phase"] = (int)CommonDefine.Colosseum_Define.MatchingPhase.matched;
+		userProperties_["phase"] = (int)CommonDefine.MatchingPhase.matched;
 		PhotonNetwork.player.SetCustomProperties(userProperties_);
 
         //前回選んだチームをセーブ
@@ -744,7 +744,7 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
         enemyUserData_s.u_crane_data = enemyUserData[0].u_crane_data;
         enemyUserData_s.u_unit_party_data = enemyUserData[0].u_unit_party_data;
         //通信をすべて終了したのでルームのカスタムプロパティ設定
-        userProperties_["phase"] = (int)CommonDefine.Colosseum_Define.MatchingPhase.matched;
+        userProperties_["phase"] = (int)CommonDefine.MatchingPhase.matched;
         PhotonNetwork.player.SetCustomProperties(userProperties_);
 
         //前回選んだチームをセーブ

@@ -638,7 +638,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 			// The "not held" notice is shown once per event id. The id is stored in local save
 			// only after the window is closed, so leaving early shows it again.
 			if (!LocalSaveData.Instance.checkSeenOutsideOfPeriodRankingMenuColosseumEvId(mColosseumEv.id) &&
-			    GetServer_RankingInfoMng.enableJoin == GetServer_RankingInfoMng.eJoin.Disabled)
+			    GetServer_RankingInfoMng.enableJoin == GetServer_RankingInfoMng.eJoin.Disabled_period)
 			{
 				//未開催ウィンドウ表示
 				commWindowParts_.SetButtonCB(null);

@@ -889,19 +889,19 @@ public class MenuScreen_Home : MenuScreenBase
 				break;
 			//ユニット系→モンスター一覧
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Unit_Upgrade:
-				checkFunc = (int)CommonDefine.Function_Manage_Define.Ui_Btn_UnitList;
+				checkFunc = (int)CommonDefine.Function_Manage_Define.Ui_Btn_Team_List;
 				break;
 			//鉱山系→鉱山
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Mine_Costdown:
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Mine_Itemup:
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Mine_Limit_Areaup:
-				checkFunc = (int)CommonDefine.Function_Manage_Define.Ui_Btn_Mine;
+				checkFunc = (int)CommonDefine.Function_Manage_Define.Ui_Btn_Base_Mine;
 				break;
 			//クレーンラボ系→資源変換（クレーンラボ）
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Labo_Scrap_Usedown:
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Labo_Bell_Usedown:
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Labo_Scrap_Bell_Usedown:
-				checkFunc = (int)CommonDefine.Function_Manage_Define.Ui_Btn_CraneList;
+				checkFunc = (int)CommonDefine.Function_Manage_Define.Ui_Btn_Base_Cranelab;
 				break;
 			//コアメダル販売→ショップ
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Shop_On_Sale:
@@ -1255,27 +1255,27 @@ public class MenuScreen_Home : MenuScreenBase
 			Param_m_mission_incentive mMissionIncentive = MasterData.getMissionIncentiveFromId( targetMission[i].id );
 			Param_m_incentive mIncentive = MasterData.getIncentiveFromId( mMissionIncentive.m_incentive_id );
 			switch( (CommonDefine.Object_Type_Data)mIncentive.object_type ){
-				case CommonDefine.Object_Type_Data.Rare_Core:
+				case CommonDefine.Object_Type_Data.Object_Type_Core_Stone:
 					if( GetServer_UserDataMng.checkCoreStoneMaxOver( mIncentive.num ) ){
 						missionFullCheck[i] = true;
 					}
 					break;
-				case CommonDefine.Object_Type_Data.EvoStone:
+				case CommonDefine.Object_Type_Data.Object_Type_Evolution_Stone:
 					if( GetServer_UserItemMng.checkEvoItemMaxOver( mIncentive.object_id, mIncentive.num ) ){
 						missionFullCheck[i] = true;
 					}
 					break;
-				case CommonDefine.Object_Type_Data.Item_Bell:
+				case CommonDefine.Object_Type_Data.Object_Type_Bell:
 					if( GetServer_UserDataMng.checkBellMaxOver( mIncentive.num ) ){
 						missionFullCheck[i] = true;
 					}
 					break;
-				case CommonDefine.Object_Type_Data.FriendSickParam:
+				case CommonDefine.Object_Type_Data.Object_Type_Friend_Point:
 					if( GetServer_UserDataMng.checkFriendPointMaxOver( mIncentive.num ) ){
 						missionFullCheck[i] = true;
 					}
 					break;
-				case CommonDefine.Object_Type_Data.Item_Gold:
+				case CommonDefine.Object_Type_Data.Object_Type_Scrap:
 					if( GetServer_UserDataMng.checkScrapMaxOver( mIncentive.num ) ){
 						missionFullCheck[i] = true;
 					}
@@ -1298,8 +1298,8 @@ public class MenuScreen_Home : MenuScreenBase
 		// インセンティブが２つ取れている場合。
 		if( missionIncentive[0] != null && missionIncentive[1] != null ){
 			// 両方アイテムであり、同じアイテムで、現在数+加算数がMAXを超えている場合、
-			if( missionIncentive[0].object_type == (int)CommonDefine.Object_Type_Data.EvoStone &&
-				missionIncentive[1].object_type == (int)CommonDefine.Object_Type_Data.EvoStone ){
+			if( missionIncentive[0].object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Evolution_Stone &&
+				missionIncentive[1].object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Evolution_Stone ){
 				if( missionIncentive[0].object_id == missionIncentive[1].object_id &&
 					GetServer_UserItemMng.checkEvoItemMaxOver( missionIncentive[0].object_id, missionIncentive[0].num + missionIncentive[1].num ) ){
 					// When both rewards are the same evolution stone, their combined count is
@@ -1311,22 +1311,22 @@ public class MenuScreen_Home : MenuScreenBase
 			// 対象が同じA_CoreとFS、Scrap、Bellであれば、１つ目と２つ目を足し算して判定を行う
 			else if( missionIncentive[0].object_type == missionIncentive[1].object_type ){
 				switch( (CommonDefine.Object_Type_Data)missionIncentive[0].object_type ){
-					case CommonDefine.Object_Type_Data.Rare_Core:
+					case CommonDefine.Object_Type_Data.Object_Type_Core_Stone:
 						if( GetServer_UserDataMng.checkCoreStoneMaxOver( missionIncentive[0].num + missionIncentive[1].num ) ){
 							missionFullCheck[1] = true;
 						}
 						break;
-					case CommonDefine.Object_Type_Data.Item_Bell:
+					case CommonDefine.Object_Type_Data.Object_Type_Bell:
 						if( GetServer_UserDataMng.checkBellMaxOver( missionIncentive[0].num + missionIncentive[1].num ) ){
 							missionFullCheck[1] = true;
 						}
 						break;
-					case CommonDefine.Object_Type_Data.FriendSickParam:
+					case CommonDefine.Object_Type_Data.Object_Type_Friend_Point:
 						if( GetServer_UserDataMng.checkFriendPointMaxOver( missionIncentive[0].num + missionIncentive[1].num ) ){
 							missionFullCheck[1] = true;
 						}
 						break;
-					case CommonDefine.Object_Type_Data.Item_Gold:
+					case CommonDefine.Object_Type_Data.Object_Type_Scrap:
 						if( GetServer_UserDataMng.checkScrapMaxOver( missionIncentive[0].num + missionIncentive[1].num ) ){
 							missionFullCheck[1] = true;
 						}
@@ -1384,26 +1384,26 @@ public class MenuScreen_Home : MenuScreenBase
 
 			//  受け取った内容取得
 			switch( (CommonDefine.Object_Type_Data)mIncentive.object_type ){
-				case CommonDefine.Object_Type_Data.Rare_Core:
+				case CommonDefine.Object_Type_Data.Object_Type_Core_Stone:
 					incentiveStr = textMsg.getMessage(550);
 					incentiveStr = textMsg.castCtrlCode(incentiveStr, 1, textMsg.castColorCode("[Yellow]") +  mIncentive.num.ToString() + "[-]" );
 					Debug.Log(incentiveStr);
 					break;
-				case CommonDefine.Object_Type_Data.EvoStone:
+				case CommonDefine.Object_Type_Data.Object_Type_Evolution_Stone:
 					Param_m_evolution_stone mEvoItem = MasterData.getEvoStoneData( mIncentive.object_id );
 					incentiveStr = textMsg.getMessage(551);
 					incentiveStr = textMsg.castCtrlCode(incentiveStr, 1, mEvoItem.name );
 					incentiveStr = textMsg.castCtrlCode(incentiveStr, 2, textMsg.castColorCode("[Yellow]") +  mIncentive.num.ToString() + "[-]");
 					break;
-				case CommonDefine.Object_Type_Data.Item_Bell:
+				case CommonDefine.Object_Type_Data.Object_Type_Bell:
 					incentiveStr = textMsg.getMessage(553);
 					incentiveStr = textMsg.castCtrlCode(incentiveStr, 1, textMsg.castColorCode("[Yellow]") +  mIncentive.num.ToString() + "[-]");
 					break;
-				case CommonDefine.Object_Type_Data.FriendSickParam:
+				case CommonDefine.Object_Type_Data.Object_Type_Friend_Point:
 					incentiveStr = textMsg.getMessage(552);
 					incentiveStr = textMsg.castCtrlCode(incentiveStr, 1, textMsg.castColorCode("[Yellow]") + mIncentive.num.ToString() + "[-]");
 					break;
-				case CommonDefine.Object_Type_Data.Item_Gold:
+				case CommonDefine.Object_Type_Data.Object_Type_Scrap:
 					incentiveStr = textMsg.getMessage(554);
 					incentiveStr = textMsg.castCtrlCode(incentiveStr, 1, textMsg.castColorCode("[Yellow]") + mIncentive.num.ToString() + "[-]");
 					break;

@@ -214,6 +214,7 @@ namespace CommonDefine {
 		Mission_Type_Colosseum_Lv = 12, // コロシアムLv到達
 		Mission_Type_Inherit_Code_Make = 13, // 引き継ぎコード作成
 		Mission_Type_Bonus_Challenge_Complete = 14, //ボーナスチャレンジ 完了回数～回
+		Mission_Type_MultiPartyPlayDays = 15, // 協力プレイ日数
 	}
 
 

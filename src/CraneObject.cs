@@ -30,7 +30,7 @@ public class Crane : MonoBehaviour
 	public CalcedUserCraneParam data_ { get; private set; }
 	private float _weight_rate = 1.0f;
 	private float _power_rate = 1.0f;
-	private int _arm_type = (int)MasterData.CRANE_ARM._NORMAL;
+	private int _arm_type = (int)CommonDefine.Crane_Arm_Type.Crane_Arm_Type_Normal;
 	//<summary> 毒中フラグ </summary>
 	public bool _is_poison { get; private set; }
 	private List<Renderer> _renderer_list;
@@ -368,7 +368,7 @@ public class Crane : MonoBehaviour
 
 		Vector3 _keepPos = transform_.position;
 		float restTime = CraneActionParameter.wait_before_catch;	// 爪が下がりきるまでの待ち時間
-		if (_arm_type == (int)MasterData.CRANE_ARM._LONG)
+		if (_arm_type == (int)CommonDefine.Crane_Arm_Type.Crane_Arm_Type_Long)
 		{
 			restTime = CraneActionParameter.wait_before_catch_long;
 		}
@@ -407,7 +407,7 @@ public class Crane : MonoBehaviour
 		r_arm.SetCatchState();
 
 		float restTime = CraneActionParameter.wait_after_catch;	// 爪が上がるまでの待ち時間
-		if (_arm_type == (int)MasterData.CRANE_ARM._LONG)
+		if (_arm_type == (int)CommonDefine.Crane_Arm_Type.Crane_Arm_Type_Long)
 		{
 			restTime = CraneActionParameter.wait_after_catch_long;
 		}

@@ -928,7 +928,7 @@ public class EnemyMonstor : MonoBehaviour
 
     public IEnumerator FirstAttack()
     {
-        EnemyStateData.ActionPtn fptn = _data._ptns.Find(a => a.condition.enemy_condition_type == (int)CommonDefine.Enemy_Condition_Type.Enemy_Condition_At_Battle_Start);
+        EnemyStateData.ActionPtn fptn = _data._ptns.Find(a => a.condition.enemy_condition_type == (int)CommonDefine.Enemy_Condition_Type.Enemy_Condition_First_Attack);
         
         if(fptn == null)
         {

@@ -4,6 +4,22 @@ using System.Collections.Generic;
 
 public class MasterData
 {
+	/// <summary>
+	/// m_tutorial ids that screens check by name (CheckTutorialPlayed / UpdateTutorialPlayed); the
+	/// numbers are the ones other screens pass as literals for the same steps.
+	/// </summary>
+	public enum Tutorial_Ids
+	{
+		Welcome				= 1,	// 最初のチュートリアル
+		MoveScreen_Quest	= 2,	// ホームからクエストへ
+		Leave_Helper		= 7,	// ガチャ（本編チュートリアル終了）
+		EQUIP				= 8,	// クエスト3
+		BuildingUpgrade		= 12,	// 本部
+		MINE				= 14,	// 鉱山
+		COLOSSEUM			= 16,	// コロシアム
+		RECOMMEND			= 23,	// クレーン強化
+	}
+
 	// jsonのパス
 	private const string jsonPath_ = "_Outside/Text/Parameter/MasterData/";
 

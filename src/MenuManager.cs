@@ -66,6 +66,11 @@ public class MenuManager : MonoBehaviour
         MenuMax,
     }
 
+    // メニューパーツのプレハブパス ("Prefabs/GUI/Menu/...", "Prefabs/GUI/Battle/...")
+    public const string commonPath_ = "Prefabs/GUI/";
+    public const string menuPath_   = "Menu/";
+    public const string battlePath_ = "Battle/";
+
     private PartManager partManager_;   // パーツマネージャー
 
     // オブジェクト関連

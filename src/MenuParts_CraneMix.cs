@@ -164,9 +164,9 @@ public class MenuParts_CraneMix : MenuPartsBase
 		Evo_Icon_.Find ("Icon_03").GetComponent<UISprite>().spriteName = evoLv_ >= 2 ? "Crane_Evo_03_On" : "Crane_Evo_03_Off";
 
 		label_Crane_Name_.text = m_crane_.name;
-		string cranestr = textMsg_.getMessage( ( int )eTextMessageId.CRANE_TYPE_01 + m_crane_.crane_type );
-		string armstr   = textMsg_.getMessage( ( int )eTextMessageId.CRANE_ARM_TYPE_01 + m_crane_.crane_arm_type );
-		label_Crane_Type_.text = textMsg_.castCtrlCode (textMsg_.castCtrlCode ( textMsg_.getMessage ((int)eTextMessageId.CRANE_DETAIL_01) , 1 , cranestr ) , 2 , armstr );
+		string cranestr = textMsg_.getMessage( ( int )TextMessage.eID.CRANE_TYPE_01 + m_crane_.crane_type );
+		string armstr   = textMsg_.getMessage( ( int )TextMessage.eID.CRANE_ARM_TYPE_01 + m_crane_.crane_arm_type );
+		label_Crane_Type_.text = textMsg_.castCtrlCode (textMsg_.castCtrlCode ( textMsg_.getMessage ((int)TextMessage.eID.CRANE_DETAIL_01) , 1 , cranestr ) , 2 , armstr );
 
 		Label_HP_Num_.text = calcedParam_.calced_hp.ToString();
 		Label_Guard_Num_.text = calcedParam_.calced_def.ToString();
@@ -174,11 +174,11 @@ public class MenuParts_CraneMix : MenuPartsBase
 		Label_Power_Num_.text = calcedParam_.calced_power.ToString();
 		Label_Weight_Num_.text = calcedParam_.calced_weight.ToString();
 		
-		Label_HP_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )eTextMessageId.PLAM_UP_02) , 1, crane.extend_hp.ToString());
-		Label_Guard_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )eTextMessageId.PLAM_UP_02) , 1, crane.extend_def.ToString());
-		Label_Cure_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )eTextMessageId.PLAM_UP_02) , 1, crane.extend_recovery.ToString());
-		Label_Power_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )eTextMessageId.PLAM_UP_02) , 1, crane.extend_catch.ToString());
-		Label_Weight_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )eTextMessageId.PLAM_UP_02) , 1, crane.extend_weight.ToString());
+		Label_HP_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )TextMessage.eID.PLAM_UP_02) , 1, crane.extend_hp.ToString());
+		Label_Guard_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )TextMessage.eID.PLAM_UP_02) , 1, crane.extend_def.ToString());
+		Label_Cure_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )TextMessage.eID.PLAM_UP_02) , 1, crane.extend_recovery.ToString());
+		Label_Power_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )TextMessage.eID.PLAM_UP_02) , 1, crane.extend_catch.ToString());
+		Label_Weight_Num_Plus_.text = textMsg_.castCtrlCode (textMsg_.getMessage(( int )TextMessage.eID.PLAM_UP_02) , 1, crane.extend_weight.ToString());
 
 
 		Hashtable hash = new Hashtable ();
@@ -357,13 +357,13 @@ public class MenuParts_CraneMix : MenuPartsBase
 	/// </summary>
 	private void afterParamMsg( UILabel label , int current, int after, int max ) {
 		if (current == max) {
-			label.text = textMsg_.getMessage ((int)eTextMessageId.PLAM_UP_MAX);
+			label.text = textMsg_.getMessage ((int)TextMessage.eID.PLAM_UP_MAX);
 			return;
 		}
 		if (after > max) {
 			after = max; 
 		}
-		string msg = textMsg_.castCtrlCode(textMsg_.getMessage(( int )eTextMessageId.PLAM_UP_02) , 1, after.ToString());
+		string msg = textMsg_.castCtrlCode(textMsg_.getMessage(( int )TextMessage.eID.PLAM_UP_02) , 1, after.ToString());
 		if (after == max) {
 			label.text = textMsg_.getColorCode ("[Yellow]") + msg;
 			// 最大値の色切り替え用にセットしておく
@@ -392,7 +392,7 @@ public class MenuParts_CraneMix : MenuPartsBase
 		while( textMsg_ == null ){
 			yield return null;
 		}
-		string maxLabel = textMsg_.getMessage ((int)eTextMessageId.PLAM_UP_MAX);
+		string maxLabel = textMsg_.getMessage ((int)TextMessage.eID.PLAM_UP_MAX);
 		while (true) {
 			foreach( KeyValuePair<UILabel, string> item in switchLabelDic_ ){
 				item.Key.text = 	item.Value;

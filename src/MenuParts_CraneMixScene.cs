@@ -116,7 +116,7 @@ public class MenuParts_CraneMixScene : MenuPartsBase
 		// UpdateClipが必要から、強制更新の為コード原因かわらない
 		gameObject.SampleAnimation( GetComponent< Animation >().clip, 0f );
 
-		lable_.text = textMsg_.getMessage ((int)eTextMessageId.CRANE_MIX_02);
+		lable_.text = textMsg_.getMessage ((int)TextMessage.eID.CRANE_MIX_02);
 	}
 
 	public IEnumerator executeScene()
@@ -139,7 +139,7 @@ public class MenuParts_CraneMixScene : MenuPartsBase
 			yield break;
 		}
 		objButton_.SetActive (false);
-		lable_.text = textMsg_.getMessage((int)eTextMessageId.CRANE_MIX_01);
+		lable_.text = textMsg_.getMessage((int)TextMessage.eID.CRANE_MIX_01);
 		// After the full animation, the screen waits for a mouse release or a skip before
 		// returning.
 		while( !bSkip_ ) {

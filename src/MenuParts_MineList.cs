@@ -251,7 +251,7 @@ public class MenuParts_MineList : MenuPartsBase
 				bool isNoConsiderationTutrial = true;
 				if(isListGrayOutTutorialConsideration)
 				{
-					isNoConsiderationTutrial = GetServer_UserDataMng.CheckTutorialPlayed((int)ePlayerStatusTutorialFlagId.MINE);
+					isNoConsiderationTutrial = GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.MINE);
 				}
 				//フレンドポイントがなければグレー表示
 				if( (one_play_point * minimum_playcount) > friendPoint_ 
@@ -342,7 +342,7 @@ public class MenuParts_MineList : MenuPartsBase
 				case 1:
 				case 4:
 					data.mineEventLabel_.gameObject.SetActive(true);
-					data.mineEventLabel_.text = TextMessage.Instance.getMessage((int)TextMessage.eTextId.EVENT_NAME_00 + data.data_.ev_type);
+					data.mineEventLabel_.text = TextMessage.Instance.getMessage((int)TextMessage.eID.EVENT_NAME_00 + data.data_.ev_type);
 					break;
 				default:
 					// An id missing from the saved list counts as unseen; clicking an entry adds

@@ -144,7 +144,7 @@ public class MenuParts_Rebuild : MenuPartsBase
 
 		// Before the building-upgrade tutorial is played, rotates left step by step with no
 		// animation until the Coliseum is in front. From index 0 that is two steps: 0 to 3 to 2.
-		if (GetServer_UserDataMng.CheckTutorialPlayed((int)TutorialEndIndex.BuildingUpgrade) == false)
+		if (GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.BuildingUpgrade) == false)
 		{
 			while (rebuildIndex_ != RebuildIndex.Coliseum)
 			{

@@ -946,17 +946,17 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
             yield return StartCoroutine(commonWindow_.DisapperCommonWindowPopUp("out"));
         }
 
-        dialogMsg = textMsg.getMessage((int)TextMessage.eCommonId.shop_limit_01);
+        dialogMsg = textMsg.getMessage((int)TextMessage.eID.shop_limit_01);
         if (before > 0 && after > 0)
         {
-            dialogMsg = textMsg.castCtrlCode(textMsg.castCtrlCode(dialogMsg, (int)TextMessage.eCtrlCode.Num_1, before.ToString()), (int)TextMessage.eCtrlCode.Num_2, after.ToString());
+            dialogMsg = textMsg.castCtrlCode(textMsg.castCtrlCode(dialogMsg, (int)TextMessage.CastCtrlCodeDefine.MY_NUM, before.ToString()), (int)TextMessage.CastCtrlCodeDefine.OTHER_NUM_1, after.ToString());
         }
 
         commonWindow_.SetWindowMainText(dialogMsg, "");
         commonWindow_.ChangePatten_2Button();
         commonWindow_.SetButtonCB(OnButton_ShopLimit_YesNo);
-        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)(TextMessage.eCommonId.yes)));
-        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)(TextMessage.eCommonId.no)));
+        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)(TextMessage.eID.eID_menu_common_yes)));
+        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)(TextMessage.eID.eID_menu_common_no)));
 
         StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 
@@ -1001,11 +1001,11 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
         }
 
         //コモンウィンドウを出す
-        commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage((int)(TextMessage.eCommonId.exchange_0)), "");
+        commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage((int)(TextMessage.eID.exchange_0)), "");
         commonWindow_.ChangePatten_2Button();
         commonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
-        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)(TextMessage.eCommonId.yes)));
-        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)(TextMessage.eCommonId.no)));
+        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)(TextMessage.eID.eID_menu_common_yes)));
+        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)(TextMessage.eID.eID_menu_common_no)));
         StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
         return true;
     }
@@ -1056,8 +1056,8 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
         {
             commonWindow_.ChangePatten_1Button("common_button_02");
             commonWindow_.SetButtonCB(OnButton_CommonWindowCloceShop);
-            commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eCommonId.shop_closed));
-            commonWindow_.SetWindowMainText(textMsg.getMessage((int)(TextMessage.eCommonId.exchange_Success)), "");
+            commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
+            commonWindow_.SetWindowMainText(textMsg.getMessage((int)(TextMessage.eID.exchange_Success)), "");
             Param.UserData userData = GetServer_UserDataMng.GetUserData();
             menuManager_.getMainUI().GetComponent<MenuParts_MainUITopStatus>().SetUserParameter(userData);
             StaminaManager.Instance.SetStaminaParameter(
@@ -1086,7 +1086,7 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
         Sound.Instance.playSe(eSe.c_se3, false, 1.0f);
         commonWindow_.transform.localPosition = new Vector3(0.0f, 0.0f, -20.0f);
         commonWindow_.ChangePatten_1Button("common_button_02");
-        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eCommonId.common_error_return));
+        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eID.common_error_return));
         // The message ID comes from the error code, for example -510002 gives 1510002.
         commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(1000000 + Mathf.Abs(err_no)), "");
         StartCoroutine(commonWindow_.AppearCommonWindowPopUp(true));

@@ -234,15 +234,15 @@ public class MenuScreen_Home : MenuScreenBase
 
 		// 起動時のHelper情報表示でアプリ終了している場合
 		// [チュートリアル済み] [ヘルパー情報表示済み]
-		if( GetServer_UserDataMng.CheckTutorialPlayed( CommonDefine.TutorialType.Leave_Helper ) ) {
+		if( GetServer_UserDataMng.CheckTutorialPlayed( (int)MasterData.Tutorial_Ids.Leave_Helper ) ) {
 			// The startup popups are gated on the Leave_Helper tutorial flag.
 			// isStartUpHelperInfoDraw_ is static, so each popup below is shown only once per app
 			// run.
 			yield return StartCoroutine( AppStartUpPopUp() );
 		}
 
-		if( GetServer_UserDataMng.CheckTutorialPlayed(CommonDefine.TutorialType.Welcome) &&
-			!GetServer_UserDataMng.CheckTutorialPlayed(CommonDefine.TutorialType.MoveScreen_Quest) &&
+		if( GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.Welcome) &&
+			!GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.MoveScreen_Quest) &&
 			!Tutorial.Instance.isActive() ) {
 			Tutorial.Instance.execute( MasterData.getTutorialData(2).tutorial_id );
 			Tutorial.Instance.SetTutorialOnDisable( new System.Action<int>(OnTutorialEndCB) );
@@ -280,7 +280,7 @@ public class MenuScreen_Home : MenuScreenBase
 	}
 
 	void OnTutorialEndCB( int tutorialId ) {
-		LocalSaveData.Instance.UpdateTutorialPlayed ( CommonDefine.TutorialType.MoveScreen_Quest );
+		LocalSaveData.Instance.UpdateTutorialPlayed ( (int)MasterData.Tutorial_Ids.MoveScreen_Quest );
 	}
 
     /// <summary>

@@ -84,8 +84,8 @@ public class MenuScreen_SelectBaseArea : MenuScreenBase
 		// If the EQUIP tutorial is done but RECOMMEND is not, the tutorial is advanced before the
 		// base loop starts.
 		if(Tutorial.Instance.isActive()){
-			if(GetServer_UserDataMng.CheckTutorialPlayed((int)Param.Tutorial.EQUIP) &&
-			   !GetServer_UserDataMng.CheckTutorialPlayed((int)Param.Tutorial.RECOMMEND)){
+			if(GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.EQUIP) &&
+			   !GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.RECOMMEND)){
 				Tutorial.Instance.advanceTutorial(-1);	//問答無用でTutorial
 			}
 		}

@@ -26,6 +26,46 @@ public class TextMessage : MonoBehaviour
     //----------------------------------------
     static public TextMessage Instance { get { return instance_; } }
 
+    /// <summary>
+    /// メッセージID (getMessage). Ids that screens also pass as literals keep those numbers;
+    /// 4308-4311, 4110, 4462, 4463 and 40057-40059 are free ids given to texts no literal names.
+    /// </summary>
+    public enum eID
+    {
+        eID_menu_common_yes                     = 1,        // はい
+        eID_menu_common_no                      = 2,        // いいえ
+        eID_menu_common_ok                      = 28,       // OK
+        common_error_return                     = 1328,     // エラー時の戻るボタン
+        shop_limit_01                           = 2700,     // 購入上限 (%CTRL01% → %CTRL02%)
+        EVENT_NAME_00                           = 4110,     // 鉱山イベント名 (+ ev_type 1..4)
+        eID_menu_mix_1000                       = 4308,     // クレーン合成 サブウィンドウ
+        eID_menu_craneSelect_title              = 4309,
+        eID_menu_mix_title                      = 4310,
+        eID_menu_material_title                 = 4311,
+        CRANE_DETAIL_01                         = 4357,     // タイプ: %CTRL01% / %CTRL02%
+        CRANE_TYPE_01                           = 4360,     // クレーン種類名 (+ crane_type)
+        CRANE_ARM_TYPE_01                       = 4370,     // アーム種類名 (+ crane_arm_type)
+        PLAM_UP_02                              = 4455,     // +%CTRL01%
+        PLAM_UP_MAX                             = 4459,     // MAX
+        CRANE_MIX_01                            = 4462,     // 合成演出 終了
+        CRANE_MIX_02                            = 4463,     // 合成演出 開始
+        exchange_Success                        = 5041,     // 交換完了
+        exchange_0                              = 6006,     // コアストーン不足
+        eID_monster_being_skill_acquired_coment = 40000,    // 詳細表示中のスクリーンインフォ
+        eID_menu_craneSelect_info               = 40057,
+        eID_menu_mix_info                       = 40058,
+        eID_menu_material_info                  = 40059,
+    }
+
+    /// <summary>
+    /// 制御文字の番号 (castCtrlCode の index: %CTRL01%, %CTRL02%)
+    /// </summary>
+    public enum CastCtrlCodeDefine
+    {
+        MY_NUM      = 1,
+        OTHER_NUM_1 = 2,
+    }
+
     //----------------------------------------
     // 変数群.
     //----------------------------------------

@@ -172,7 +172,7 @@ public class ThrowGimmickManager : MonoBehaviour
     _throwItemList = new List<BattleUnitGimmickThrow>();
     foreach (var throwg in _throwList)
     {
-      if (throwg.throwType == BattleUnitGimmickThrow.eThrowType.Gimmick ||
+      if (throwg.throwType == BattleUnitGimmickThrow.eThrowType.Prize ||
           throwg.throwType == BattleUnitGimmickThrow.eThrowType.RandomPrize
       )
       {
@@ -195,7 +195,7 @@ public class ThrowGimmickManager : MonoBehaviour
     _throwItemList = new List<BattleUnitGimmickThrow>();
     foreach (var throwg in _throwList)
     {
-      if (throwg.throwType == BattleUnitGimmickThrow.eThrowType.Gimmick ||
+      if (throwg.throwType == BattleUnitGimmickThrow.eThrowType.Prize ||
           throwg.throwType == BattleUnitGimmickThrow.eThrowType.RandomPrize
       )
       {

@@ -520,8 +520,8 @@ public class Tutorial : MonoBehaviour {
 
 			text_.enabled = true;
 			string msg = textMsg_.getMessage (messageNumber);			
-			if (textMsg_.isCtrlCode(msg, (int) TextMessage.eCtrlCode.name)){
-				text_.text = textMsg_.castCtrlCode(msg, (int)TextMessage.eCtrlCode.name, player_name);//プレイヤー情報		
+			if (textMsg_.isCtrlCode(msg, (int) TextMessage.CastCtrlCodeDefine.MY_NUM)){
+				text_.text = textMsg_.castCtrlCode(msg, (int)TextMessage.CastCtrlCodeDefine.MY_NUM, player_name);//プレイヤー情報		
 			}else{
 				text_.text = msg;
 			}
@@ -874,8 +874,8 @@ public class Tutorial : MonoBehaviour {
 	private IEnumerator SpeakCharacter()
 	{
 		string message = textMsg_.getMessage( Mathf.RoundToInt (currentData_.array_args[0]) );
-		if (textMsg_.isCtrlCode(message, (int) TextMessage.eCtrlCode.name)){
-			message = textMsg_.castCtrlCode(message, (int)TextMessage.eCtrlCode.name, player_name);//プレイヤー情報
+		if (textMsg_.isCtrlCode(message, (int) TextMessage.CastCtrlCodeDefine.MY_NUM)){
+			message = textMsg_.castCtrlCode(message, (int)TextMessage.CastCtrlCodeDefine.MY_NUM, player_name);//プレイヤー情報
 		}
 		int posIndex = Mathf.RoundToInt(this.currentData_.array_args[1]);
 		// array_args[1] must be 0 (bottom) or 1 (top) to index the two balloons; other values

@@ -808,6 +808,18 @@ public class BattleUnitController : MonoBehaviour
     /// <summary>
     /// ポーズ状態の指定
     /// </summary>
+    /// <summary>
+    /// 敵スキル「スキルリセット」: the skills of the given slots go back to their full charge turns.
+    /// </summary>
+    public IEnumerator SkillReset( List<int> slots )
+    {
+        foreach ( int slot in slots )
+        {
+            _skillManager.ResetSkillBySlotId( slot );
+        }
+        yield break;
+    }
+
     public void SetPause( bool isPause )
     {
         // Repeated calls with the same state do nothing.

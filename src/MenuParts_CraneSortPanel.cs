@@ -31,6 +31,25 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		DrawMaskAll      = DrawMaskBalance | DrawMaskPower | DrawMaskHP | DrawMaskHeal | DrawMaskDefense | DrawMaskWeight,	//!< 全部
 	}
 
+	/// <summary>
+	/// 並び替え式のindex (orderIndex_): the order of sortActions_ and of the messages from 4320.
+	/// </summary>
+	public enum eSortIndex
+	{
+		OPERATION_TIME,		//!< レベル
+		RARITY,				//!< レア度
+		ARM_LENGTH,			//!< アーム
+		TOTAL,				//!< タイプ
+		HP,					//!< HP
+		DEF,				//!< 防御
+		HEAL,				//!< 回復
+		CATCH,				//!< 捕獲力
+		WEIGHT,				//!< 重さ
+		SKILL,				//!< スキル
+		RECENTLY_GET,		//!< ロック
+		UNIT_ID,			//!< 図鑑順
+	}
+
 	public class SortCraneData
 	{
 		public string sortName_;

@@ -209,7 +209,7 @@ public class MenuParts_MonsterEvoConfirm : MenuPartsBase
 		Param_m_evolution_rarity[] m_next_evo = MasterData.getEvolutionRarityData( GetServer_UserUnitMng.GetUnitEvolutionRarity( m_next_unit ), m_next_unit.attribute );
 		Param_m_unit_rarity	m_base_rarity	= MasterData.getUnitRarityData( GetServer_UserUnitMng.GetUnitEvolutionRarity( m_base_unit ) );
 		Param_m_unit_rarity	m_next_rarity	= MasterData.getUnitRarityData( GetServer_UserUnitMng.GetUnitEvolutionRarity( m_next_unit ) );
-		int 				nextUnitMaxLv 	= this.GetServer_UserUnitMng.GetUnitMaxLv(m_next_unit, m_next_rarity);
+		int 				nextUnitMaxLv 	= GetServer_UserUnitMng.GetUnitMaxLv(m_next_unit, m_next_rarity);
 		int					evoBell			= GetServer_UserUnitMng.GetUnitEvolutionBell(m_base_unit.id);
 		userEvoItem_	= GetServer_UserItemMng.GetUserItemEvolution( m_next_evo );
 		UserData			userData 		= GetServer_UserDataMng.GetUserData();
@@ -327,7 +327,7 @@ public class MenuParts_MonsterEvoConfirm : MenuPartsBase
 			isEnableEvo	= false;
 			labelEvoStartButtonLabel_.text	= TextMessage.Instance.getMessage(3404);
 		}
-		if(baseUnit.level < this.GetServer_UserUnitMng.GetUnitMaxLv(m_base_unit, m_base_rarity))
+		if(baseUnit.level < GetServer_UserUnitMng.GetUnitMaxLv(m_base_unit, m_base_rarity))
 		{
 			isEnableEvo	= false;
 			labelEvoStartButtonLabel_.text	= TextMessage.Instance.getMessage(3405);

@@ -6,6 +6,16 @@ using UnityEngine;
 
 public class MenuParts_MonsterSelect : MenuPartsBase
 {
+	/// <summary>
+	/// Number of units to pick (StartMonsterSelect's selectMaxNum): one to swap a slot, a whole
+	/// party of five (u_unit_id_1..5) at once.
+	/// </summary>
+	public static class eMonsterSelectMode
+	{
+		public const int Change = 1;
+		public const int AllAtOne = 5;
+	}
+
 	public delegate void ButtonCB();
 
 	public delegate void ButtonCB_UnitHoliding(UserUnit unit);

@@ -165,7 +165,7 @@ public class MenuScreen_MenuSupport : MenuScreenBase
 				yield return StartCoroutine(menuParts_MenuList_.EndList());
 				
 				// Shows the FAQ address from GetServer_WebViewURLMng with the help title.
-				yield return StartCoroutine(menuParts_WebViewWindow_.AppearPopUp(GetServer_WebViewURLMng.GetWebViewURL(GetServer_WebViewURLMng.eType.Faq), TextMessage.Instance.getMessage(1650), false));
+				yield return StartCoroutine(menuParts_WebViewWindow_.AppearPopUp(GetServer_WebViewURLMng.GetWebViewURL((int)CommonDefine.Webview_Type.Webview_Support), TextMessage.Instance.getMessage(1650), false));
 			break;
 
 		// 1: お問い合わせ.

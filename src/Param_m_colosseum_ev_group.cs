@@ -6,6 +6,15 @@ using UnityEngine;
 /// </summary>
 public class Param_m_colosseum_ev_group : JsonParamBase
 {
+	/// <summary>
+	/// Play currency of the group as the deck screen takes it; event groups play on item points
+	/// and pass 0, as the group battle event screen does.
+	/// </summary>
+	public enum Currency_Ids
+	{
+		ITEM = 0,
+	}
+
 	public int id;
     public string name;
     public int m_colosseum_ev_id;

@@ -160,7 +160,7 @@ public class CraneController : MonoBehaviour {
 			_u_crane = new Param.UserCrane();
 			_u_crane.m_crane_id = 1;
 			Param_m_crane crane_param = MasterData.getCraneData( _u_crane.m_crane_id );
-			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( 1, crane_param, null );
+			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( 1, crane_param );
 			_crane_speed = SPEED_HORIZONTAL_;
 		}
 		else
@@ -733,7 +733,7 @@ public class CraneController : MonoBehaviour {
 		{
 			// Stats are recalculated at the user crane's level without user data, and the old
 			// stats stay if the master entry is missing. HP is not rescaled.
-			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( _u_crane.lv, crane_param, null );
+			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( _u_crane.lv, crane_param );
 		}
 		crane_.Initialize( m_crane_id, _crane_data, _transform, null, null );
         crane_.SetupStart( posBuf );

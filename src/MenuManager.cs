@@ -217,7 +217,7 @@ public class MenuManager : MonoBehaviour
     // MenuRequestTransition() メニュー変更
     //=========================================================================
     #region
-    public void MenuRequestTransition(eMenuType nextMenu, Hashtable args, FadeMng.eType fadeType, bool isMainUI = false)
+    public void MenuRequestTransition(eMenuType nextMenu, Hashtable args = null, FadeMng.eType fadeType = FadeMng.eType.AllMask, bool isMainUI = false)
     {
         StartCoroutine(MenuTransition(nextMenu, args, fadeType, isMainUI));
     }
@@ -407,7 +407,7 @@ public class MenuManager : MonoBehaviour
     // RequestFadeIn() フェードインの遷移
     //=========================================================================
     #region
-    public IEnumerator RequestFadeIn(FadeMng.eType fadeType)
+    public IEnumerator RequestFadeIn(FadeMng.eType fadeType = FadeMng.eType.AllMask)
     {
         // Input is turned back on at the end even when the caller, such as MenuTransition, wants
         // it off for longer.
@@ -422,7 +422,7 @@ public class MenuManager : MonoBehaviour
     // RequestFadeOut() フェードアウトの遷移
     //=========================================================================
     #region
-    public IEnumerator RequestFadeOut(FadeMng.eType fadeType)
+    public IEnumerator RequestFadeOut(FadeMng.eType fadeType = FadeMng.eType.AllMask)
     {
         Input.enable = false;
         menuFadeManager_.setActive(fadeType, true);

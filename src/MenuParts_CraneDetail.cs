@@ -645,7 +645,7 @@ public class MenuParts_CraneDetailMini : MonoBehaviour
 		{
 			Param_m_crane m_crane = MasterData.getCraneData( crane.m_crane_id );
 			Param_m_crane_rarity m_rarity = MasterData.getCraneRarityData( m_crane.crane_rarity );
-			CalcedUserCraneParam param = GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, m_crane, null);
+			CalcedUserCraneParam param = GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, m_crane);
 
 			evoLv_ = 0;
 			// The evolution level is the number of earlier forms found by following prev_crane_id
@@ -810,12 +810,12 @@ public class MenuParts_CraneDetailMini : MonoBehaviour
 		if (uCrane_ != null) 
 		{
 			m_crane = MasterData.getCraneData( uCrane_.m_crane_id );
-			calcedParam = GetServer_UserCraneMng.CalcUserCraneParam( uCrane_.lv, m_crane, null );
+			calcedParam = GetServer_UserCraneMng.CalcUserCraneParam( uCrane_.lv, m_crane );
 			
 			if (uCompareCrane_ != null) 
 			{
 				compare_m_crane = MasterData.getCraneData( uCompareCrane_.m_crane_id );
-				compare_calcedParam = GetServer_UserCraneMng.CalcUserCraneParam( uCompareCrane_.lv, compare_m_crane, null );
+				compare_calcedParam = GetServer_UserCraneMng.CalcUserCraneParam( uCompareCrane_.lv, compare_m_crane );
 				
 				string highlightColor = textMsg.getColorCode("[Yellow]"); // 比較用クレーンより数値が高い場合に使用するカラーコード
 				

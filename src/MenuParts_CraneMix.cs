@@ -148,7 +148,7 @@ public class MenuParts_CraneMix : MenuPartsBase
 
 		// The stat caps used by updateLabel come from this result, so setBase must run before any
 		// setMaterials call.
-		calcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, m_crane_, null );
+		calcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, m_crane_ );
 		evoLv_ = 0;
 		// evoLv_ counts how many earlier forms precede this crane; evoLvMax_ adds the later forms.
 		// For example, the second form of a three-step line gives evoLv_ 1 and evoLvMax_ 2.

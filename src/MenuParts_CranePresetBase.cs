@@ -167,7 +167,7 @@ public class MenuParts_CranePresetBase : MenuPartsBase
 		
 		deckCrane.userCraneParam_ = param_user_crane;
 		deckCrane.m_crane_ = MasterData.getCraneData( param_user_crane.m_crane_id );
-		deckCrane.calcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam( param_user_crane.lv, deckCrane.m_crane_, null );
+		deckCrane.calcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam( param_user_crane.lv, deckCrane.m_crane_ );
 		deckCrane.craneScript_ = deckCrane.objCrane_.GetComponent<Crane>();
 		deckCrane.craneScript_.MenuInitialize( modelId );
 

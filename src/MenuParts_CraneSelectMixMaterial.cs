@@ -94,7 +94,7 @@ public class MenuParts_CraneSelectMixMaterial : MenuParts_CraneSelect
 		m_crane_ = MasterData.getCraneData(crane.m_crane_id);
 
 		// 計算する
-		calcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, m_crane_, null);
+		calcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, m_crane_);
 
 		updateLabel();
 	}

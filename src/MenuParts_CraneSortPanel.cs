@@ -305,7 +305,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_hp + crane.extend_hp, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_hp + crane.extend_hp, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -319,7 +319,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_def + crane.extend_def, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_def + crane.extend_def, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -333,7 +333,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_recovery + crane.extend_recovery, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_recovery + crane.extend_recovery, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -347,7 +347,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_power + crane.extend_catch, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_power + crane.extend_catch, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -361,7 +361,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_weight + crane.extend_weight, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_weight + crane.extend_weight, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;

@@ -73,7 +73,7 @@ public class MenuParts_IconCrane : MenuParts_IconUnit
 		if( userCrane_ == null ) return;
 
 		m_crane_ = MasterData.getCraneData( userCrane_.m_crane_id );
-		carcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam( userCrane_.lv, m_crane_, null );
+		carcedParam_ = GetServer_UserCraneMng.CalcUserCraneParam( userCrane_.lv, m_crane_ );
 
 		// The second level label starts hidden; updateIconDisplay_crane later swaps which label is
 		// enabled.

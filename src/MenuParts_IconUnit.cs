@@ -813,7 +813,7 @@ public class MenuParts_IconUnit : MenuParts_Icon
 	 * @param flg オンオフ
 	 * @return 
 	 */
-	public void SetStateIcon(eIconUnit_State state ,bool flg)
+	public void SetStateIcon(eIconUnit_State state ,bool flg = true)
 	{
 		// The stored state is rebuilt from the marker objects after every call. Priority is New,
 		// then Target, then Using, and State_None means no marker is shown.

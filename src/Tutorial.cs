@@ -850,7 +850,7 @@ public class Tutorial : MonoBehaviour {
 
 
 	// スキップができる場合はこちらでスキップを行う
-	public void advanceTutorial(int tutorialId )
+	public void advanceTutorial(int tutorialId = -1 )
 	{
 		// アクティブじゃない時は実行しない
 		if( this.isActive() == false )

@@ -21,7 +21,7 @@ public class ColosseumOppositeUnitManager : MonoBehaviour
 			_dataManager._oppositeStational == null)
 			yield break;
 
-		for (int i = 0; i < _dataManager._oppositeStational._party.Count; ++i)
+		for (int i = 0; i < _dataManager._oppositeStational._party.Length; ++i)
 		{
 			UserUnit opponentUnit = _dataManager._oppositeStational._party[i];
 			yield return StartCoroutine(CreateOppositeUnitManager(opponentUnit.m_unit_id)); 

@@ -333,7 +333,7 @@ public class CraneSelecter : MonoBehaviour
 		_is_in_feverdamaging = false;
 	}
 
-	public IEnumerator StartFeverMode(bool isFirstFever)
+	public IEnumerator StartFeverMode(bool isFirstFever = false)
 	{
 		//フィーバー状態でなければ、フィーバーは発動しない
 		if(!isFirstFever){

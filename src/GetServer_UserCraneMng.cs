@@ -615,7 +615,7 @@ public class GetServer_UserCraneMng : MonoBehaviour
 	/// <summary>
 	/// Slayerの種別によるアイコンの名前取得
 	/// </summary>
-	public static string getSlayerIconName(int slayer_type, bool is_minisize)
+	public static string getSlayerIconName(int slayer_type, bool is_minisize = false)
 	{
 		string return_name = "";
 		switch (slayer_type)

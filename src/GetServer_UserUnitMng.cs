@@ -1099,7 +1099,7 @@ public class GetServer_UserUnitMng : MonoBehaviour
 	}
 
 
-	public static string getSlayerIconName(int slayer_type,bool is_minisize){
+	public static string getSlayerIconName(int slayer_type,bool is_minisize = false){
 		string str = string.Empty;
 		switch(slayer_type){
 		case 1:

@@ -177,7 +177,7 @@ public class MenuParts_CommonWindow : MenuPartsBase
     /// this component, which handles it in MyOnClick. The coroutine does not finish until
     /// Input.enable is true again.
     /// </summary>
-    public override IEnumerator InitializeParts(Hashtable args)
+    public override IEnumerator InitializeParts(Hashtable args = null)
     {
         Initialize();
 

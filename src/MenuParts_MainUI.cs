@@ -1075,7 +1075,7 @@ public class MenuParts_MainUI : MenuPartsBase
 	/// Hiding the bottom bar stops the ticker. Showing it restarts the ticker from the beginning
 	/// with the current text.
 	/// </summary>
-	public void SetEnableUI( bool bUiTop, bool bUiUnder )
+	public void SetEnableUI( bool bUiTop, bool bUiUnder = false )
 	{
 		if( !bUiUnder )
 		{

@@ -167,7 +167,7 @@ public class MenuParts_MonsterTeamEdit : MenuPartsBase
 			GameObject iconRoot = Object.Instantiate(_resource_obj_array[1]) as GameObject;
 			newTeam.unitIcons_[j] = iconRoot.AddComponent<MenuParts_IconUnit>();
 			newTeam.unitIcons_[j].InitializeParts(null);
-			newTeam.unitIcons_[j].SetDrawPlate(isDraw: true);
+			newTeam.unitIcons_[j].SetDrawPlate(true);
 			Utility.setParent(iconRoot, newTeam.objUnitIconRoots_[j].transform);
 			// Icon clicks go through a shared button handler; MyOnClick finds which team and slot
 			// own the clicked object.
@@ -214,8 +214,8 @@ public class MenuParts_MonsterTeamEdit : MenuPartsBase
 		for (int i = 0; i < teamData.unitIcons_.Length; i++)
 		{
 			MenuParts_IconUnit menuParts_IconUnit = teamData.unitIcons_[i];
-			menuParts_IconUnit.SetDrawBack(isDraw: false);
-			menuParts_IconUnit.SetDrawLevel(isDraw: false);
+			menuParts_IconUnit.SetDrawBack(false);
+			menuParts_IconUnit.SetDrawLevel(false);
 			Param.UserUnit userUnit = teamData.partyUnits_[i];
 			// Empty slots hide the icon, both labels and the hold callback, so holding an empty
 			// slot does nothing.
@@ -239,8 +239,8 @@ public class MenuParts_MonsterTeamEdit : MenuPartsBase
 				num += teamData.unit_attacks[i];
 				menuParts_IconUnit.SetUnitIcon(userUnit.m_unit_id);
 				menuParts_IconUnit.SetLabelUnitLevel(userUnit.level.ToString());
-				menuParts_IconUnit.SetDrawLevel(isDraw: true);
-				menuParts_IconUnit.SetDrawIcon(isDraw: true);
+				menuParts_IconUnit.SetDrawLevel(true);
+				menuParts_IconUnit.SetDrawIcon(true);
 				teamData.labelUnitAttack_[i].text = instance.castCtrlCode(instance.getMessage(3103), 1, teamData.unit_attacks[i].ToString());
 				teamData.labelUnitWeight_[i].text = instance.castCtrlCode(instance.getMessage(3104), 1, unitData.weight.ToString());
 				teamData.labelUnitAttack_[i].enabled = true;
@@ -250,8 +250,8 @@ public class MenuParts_MonsterTeamEdit : MenuPartsBase
 			}
 			else
 			{
-				menuParts_IconUnit.SetDrawIcon(isDraw: false);
-				menuParts_IconUnit.SetDrawLevel(isDraw: false);
+				menuParts_IconUnit.SetDrawIcon(false);
+				menuParts_IconUnit.SetDrawLevel(false);
 				menuParts_IconUnit.SetButtonCB_OnHold(null);
 				teamData.labelUnitAttack_[i].enabled = false;
 				teamData.labelUnitWeight_[i].enabled = false;

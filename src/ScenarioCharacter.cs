@@ -183,7 +183,7 @@ public class ScenarioCharacter : FadeBase
     /// <param name="alpha">α値</param>
     /// <param name="priority">優先度</param>
     /// <param name="useFaceList">デルタ部位を実装する表情番号</param> 
-    public void initialize(Transform parent, Vector3 pos, Vector3 scale, float alpha, float priority, List<Int32> useFaceList)
+    public void initialize(Transform parent, Vector3 pos, Vector3 scale, float alpha, float priority, List<Int32> useFaceList = null)
     {
         // Must run first: the layers used below are created in setup.
         setup(useFaceList);

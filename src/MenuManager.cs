@@ -398,7 +398,7 @@ public class MenuManager : MonoBehaviour
     // PartRequestTransition アウトゲーム全体の遷移を指示
     //=========================================================================
     #region
-    public void PartRequestTransition(PartManager.ePart nextPart, Hashtable args, FadeMng.eType fadeType, bool loadIcon)
+    public void PartRequestTransition(PartManager.ePart nextPart, Hashtable args, FadeMng.eType fadeType, bool loadIcon = false)
     {
         partManager_.requestTransition(nextPart, args, fadeType, loadIcon);
     }

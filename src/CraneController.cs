@@ -160,7 +160,7 @@ public class CraneController : MonoBehaviour {
 			_u_crane = new Param.UserCrane();
 			_u_crane.m_crane_id = 1;
 			Param_m_crane crane_param = MasterData.getCraneData( _u_crane.m_crane_id );
-			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( 1, crane_param, null );
+			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( 1, crane_param );
 			_crane_speed = SPEED_HORIZONTAL_;
 		}
 		else
@@ -169,7 +169,7 @@ public class CraneController : MonoBehaviour {
 			Param_m_crane crane_param = MasterData.getCraneData( _u_crane.m_crane_id );
 			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( _u_crane.lv, crane_param, _u_crane );
 			Param_m_crane_slayer hp_slayer = MasterData.getCraneSlayerData( _u_crane.m_crane_id ).Find( (Param_m_crane_slayer a) =>
-			                                                                                { return a.slayer_type == (int)CommonDefine.CraneSlayerType.Slayer_BattleStart_HP_Rate; });
+			                                                                                { return a.slayer_type == (int)CommonDefine.Slayer_Define.Slayer_Define_Type_Crane_Hp; });
 			if ( hp_slayer != null )
 			{
 				// Slayer rates are percentages, so a rate of 120 on 1000 HP gives 1200. The float
@@ -177,7 +177,7 @@ public class CraneController : MonoBehaviour {
 				_crane_data.calced_hp = (int)( (float)_crane_data.calced_hp * (float)hp_slayer.slayer_rate / 100.0f );
 			}
 			Param_m_crane_slayer deff_slayer = MasterData.getCraneSlayerData( _u_crane.m_crane_id ).Find( (Param_m_crane_slayer a) =>
-			                                                                                              { return a.slayer_type == (int)CommonDefine.CraneSlayerType.Slayer_BaseDef_Rate; });
+			                                                                                              { return a.slayer_type == (int)CommonDefine.Slayer_Define.Slayer_Define_Type_Crane_Deff; });
 			if ( deff_slayer != null )
 			{
 				_crane_data.calced_def = (int)( (float)_crane_data.calced_def * (float)deff_slayer.slayer_rate / 100.0f );
@@ -194,7 +194,7 @@ public class CraneController : MonoBehaviour {
 				{
 					CalcedUserCraneParam friend_crane = GetServer_UserCraneMng.CalcUserCraneParam( frined_data._craneData.lv, MasterData.getCraneData( frined_data._craneData.m_crane_id ), frined_data._craneData );
 					Param_m_crane_slayer hp_slayer_f = MasterData.getCraneSlayerData( frined_data._craneData.m_crane_id ).Find( (Param_m_crane_slayer a) =>
-					                                                                                                {return a.slayer_type == (int)CommonDefine.CraneSlayerType.Slayer_BattleStart_HP_Rate;});
+					                                                                                                {return a.slayer_type == (int)CommonDefine.Slayer_Define.Slayer_Define_Type_Crane_Hp;});
 					if ( hp_slayer_f != null )
 					{
 						friend_crane.calced_hp = (int)( (float)friend_crane.calced_hp * (float)hp_slayer_f.slayer_rate / 100.0f );
@@ -733,7 +733,7 @@ public class CraneController : MonoBehaviour {
 		{
 			// Stats are recalculated at the user crane's level without user data, and the old
 			// stats stay if the master entry is missing. HP is not rescaled.
-			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( _u_crane.lv, crane_param, null );
+			_crane_data = GetServer_UserCraneMng.CalcUserCraneParam( _u_crane.lv, crane_param );
 		}
 		crane_.Initialize( m_crane_id, _crane_data, _transform, null, null );
         crane_.SetupStart( posBuf );
@@ -782,7 +782,7 @@ public class CraneController : MonoBehaviour {
 			}
 			if ( ColosseumDataManager.instance != null && ColosseumDataManager.instance._thisTraffic != null)
 			{
-				if ( ColosseumDataManager.instance._thisTraffic.state > (int)CommonDefine.eColosseumTrafficState.Heal_Small )
+				if ( ColosseumDataManager.instance._thisTraffic.state > (int)ColosseumTraffic.eState.in_battle )
 				{
 					isPermitFinishHeal = false;
 				}
@@ -906,7 +906,7 @@ public class CraneController : MonoBehaviour {
     /// </summary>
     public bool ExecuteColosseumDamage( ColosseumDamage damage )
 	{
-		if ( ColosseumDataManager.instance != null && ColosseumDataManager.instance._thisTraffic != null && ColosseumDataManager.instance._thisTraffic.state > (int)CommonDefine.eColosseumTrafficState.Crane_Critical )
+		if ( ColosseumDataManager.instance != null && ColosseumDataManager.instance._thisTraffic != null && ColosseumDataManager.instance._thisTraffic.state > (int)ColosseumTraffic.eState.in_battle )
 		{
 			// 鎮火弾になっていたら何もしない
 			return false;
@@ -928,8 +928,8 @@ public class CraneController : MonoBehaviour {
 			eSe boom_se = eSe.b_se17;
 			if ( damage.elem != CommonDefine.Element.Element_None )
 			{
-				// Element sounds start after b_se17_fire, offset by the element value plus one.
-				boom_se = (eSe)(eSe.b_se17_fire + (int)damage.elem + 1);
+				// Element hit sounds run in element order from b_se11, as for enemy damage.
+				boom_se = (eSe)(eSe.b_se11 + (int)damage.elem - 1);
 			}
 			if ( Sound.Instance.isPlayingSe( boom_se ) )
 			{

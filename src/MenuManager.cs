@@ -66,6 +66,11 @@ public class MenuManager : MonoBehaviour
         MenuMax,
     }
 
+    // メニューパーツのプレハブパス ("Prefabs/GUI/Menu/...", "Prefabs/GUI/Battle/...")
+    public const string commonPath_ = "Prefabs/GUI/";
+    public const string menuPath_   = "Menu/";
+    public const string battlePath_ = "Battle/";
+
     private PartManager partManager_;   // パーツマネージャー
 
     // オブジェクト関連
@@ -212,7 +217,7 @@ public class MenuManager : MonoBehaviour
     // MenuRequestTransition() メニュー変更
     //=========================================================================
     #region
-    public void MenuRequestTransition(eMenuType nextMenu, Hashtable args, FadeMng.eType fadeType, bool isMainUI = false)
+    public void MenuRequestTransition(eMenuType nextMenu, Hashtable args = null, FadeMng.eType fadeType = FadeMng.eType.AllMask, bool isMainUI = false)
     {
         StartCoroutine(MenuTransition(nextMenu, args, fadeType, isMainUI));
     }
@@ -393,7 +398,7 @@ public class MenuManager : MonoBehaviour
     // PartRequestTransition アウトゲーム全体の遷移を指示
     //=========================================================================
     #region
-    public void PartRequestTransition(PartManager.ePart nextPart, Hashtable args, FadeMng.eType fadeType, bool loadIcon)
+    public void PartRequestTransition(PartManager.ePart nextPart, Hashtable args, FadeMng.eType fadeType, bool loadIcon = false)
     {
         partManager_.requestTransition(nextPart, args, fadeType, loadIcon);
     }
@@ -402,7 +407,7 @@ public class MenuManager : MonoBehaviour
     // RequestFadeIn() フェードインの遷移
     //=========================================================================
     #region
-    public IEnumerator RequestFadeIn(FadeMng.eType fadeType)
+    public IEnumerator RequestFadeIn(FadeMng.eType fadeType = FadeMng.eType.AllMask)
     {
         // Input is turned back on at the end even when the caller, such as MenuTransition, wants
         // it off for longer.
@@ -417,7 +422,7 @@ public class MenuManager : MonoBehaviour
     // RequestFadeOut() フェードアウトの遷移
     //=========================================================================
     #region
-    public IEnumerator RequestFadeOut(FadeMng.eType fadeType)
+    public IEnumerator RequestFadeOut(FadeMng.eType fadeType = FadeMng.eType.AllMask)
     {
         Input.enable = false;
         menuFadeManager_.setActive(fadeType, true);

@@ -31,6 +31,25 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		DrawMaskAll      = DrawMaskBalance | DrawMaskPower | DrawMaskHP | DrawMaskHeal | DrawMaskDefense | DrawMaskWeight,	//!< 全部
 	}
 
+	/// <summary>
+	/// 並び替え式のindex (orderIndex_): the order of sortActions_ and of the messages from 4320.
+	/// </summary>
+	public enum eSortIndex
+	{
+		OPERATION_TIME,		//!< レベル
+		RARITY,				//!< レア度
+		ARM_LENGTH,			//!< アーム
+		TOTAL,				//!< タイプ
+		HP,					//!< HP
+		DEF,				//!< 防御
+		HEAL,				//!< 回復
+		CATCH,				//!< 捕獲力
+		WEIGHT,				//!< 重さ
+		SKILL,				//!< スキル
+		RECENTLY_GET,		//!< ロック
+		UNIT_ID,			//!< 図鑑順
+	}
+
 	public class SortCraneData
 	{
 		public string sortName_;
@@ -286,7 +305,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_hp + crane.extend_hp, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_hp + crane.extend_hp, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -300,7 +319,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_def + crane.extend_def, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_def + crane.extend_def, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -314,7 +333,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_recovery + crane.extend_recovery, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_recovery + crane.extend_recovery, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -328,7 +347,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_power + crane.extend_catch, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_power + crane.extend_catch, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;
@@ -342,7 +361,7 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		Param_m_crane data = MasterData.getCraneData(crane.m_crane_id);
 		
 		sortData.userCrane_ = crane;
-		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data, null).calced_weight + crane.extend_weight, 
+		sortData.sortName_ = sortName(GetServer_UserCraneMng.CalcUserCraneParam(crane.lv, data).calced_weight + crane.extend_weight, 
 		                              crane.m_crane_id, getStateUserCrane(crane, usingCranes, targetUid));
 		sortData.isSortOrderClear_ = CheckCraneIconMaskingData(crane);
 		sortData.categoryNum_ = -1;

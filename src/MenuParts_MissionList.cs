@@ -243,7 +243,7 @@ public class MenuParts_MissionList : MenuPartsBase
                 {
                     int addMessageID = 1578;
                     // Evil-race units use a different message template.
-                    if(unitData.race == (int)CommonDefine.MonsterRace.EVIL)  
+                    if(unitData.race == (int)CommonDefine.Race_Type.Race_Type_Devil)  
                     {
                         addMessageID = 1579;
                     }
@@ -648,7 +648,7 @@ public class MenuParts_MissionList : MenuPartsBase
 
         string window_text = string.Empty;
 
-        if (userMissionData_[index].mission_.is_clear == (int)CommonDefine.Mission_Status_Define.Mission_Status_Finished)
+        if (userMissionData_[index].mission_.is_clear == (int)CommonDefine.Mission_Clear_State.Is_Clear)
         {
             // クリアしてるミッションタップの場合
             string rewardStr;

@@ -58,7 +58,7 @@ public class MenuScreen_SelectBaseArea : MenuScreenBase
 					{
 						// Ranking data is refetched once for each TOPICS_RANKING event currently
 						// in its period, with input blocked during each request.
-						if( ev.event_type == (int)Param.eEventType.TOPICS_RANKING &&
+						if( ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking &&
 						    GetServer_EventInfoMng.isinEvent( ev ) )
 						{
 							Input.enable = false;
@@ -84,8 +84,8 @@ public class MenuScreen_SelectBaseArea : MenuScreenBase
 		// If the EQUIP tutorial is done but RECOMMEND is not, the tutorial is advanced before the
 		// base loop starts.
 		if(Tutorial.Instance.isActive()){
-			if(GetServer_UserDataMng.CheckTutorialPlayed((int)Param.Tutorial.EQUIP) &&
-			   !GetServer_UserDataMng.CheckTutorialPlayed((int)Param.Tutorial.RECOMMEND)){
+			if(GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.EQUIP) &&
+			   !GetServer_UserDataMng.CheckTutorialPlayed((int)MasterData.Tutorial_Ids.RECOMMEND)){
 				Tutorial.Instance.advanceTutorial(-1);	//問答無用でTutorial
 			}
 		}

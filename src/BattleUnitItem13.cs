@@ -49,7 +49,7 @@ public class BattleUnitItem13 : BattleUnitItemBase
 				_manager._craneSelecter.DamageNoEnemy(_poison_dam, false);
 				_manager._part_battle._effectController.play2D(CommonDefine.Effect.Ef_Poisonitem, NGUIPositionConverter.NGUIfromWorld(_transform.position), true, true);
 			}
-			_renderer.sprite = _emptySprite;
+			((SpriteRenderer)_renderer).sprite = _emptySprite;
 			yield return StartCoroutine(base.FigureThrow(skillOn));
 		}
 		// 連鎖外なら上昇してフェードアウト
@@ -93,11 +93,11 @@ public class BattleUnitItem13 : BattleUnitItemBase
 					}
 
 					float rate = (height - DISAPPEAR_HEIGHT) / (FLY_OVER_HEIGHT - DISAPPEAR_HEIGHT);
-					Color rc = _renderer.color;
+					Color rc = ((SpriteRenderer)_renderer).color;
 					// Quarter cosine fade: rate 0 gives alpha 1, rate 0.5 about 0.71, rate 1 about
 					// 0.
 					rc.a = Mathf.Cos(1.57f * rate);
-					_renderer.color = rc;
+					((SpriteRenderer)_renderer).color = rc;
 				}
 
 				yield return 0;
@@ -118,9 +118,9 @@ public class BattleUnitItem13 : BattleUnitItemBase
 			_manager._connectionManager.RemoveConnection(_index);
 		}
 
-		_renderer.sprite = _baseSprite;
+		((SpriteRenderer)_renderer).sprite = _baseSprite;
 		// Colour and sprite are reset so the next use starts from the base look.
-		_renderer.color = Color.black;
+		((SpriteRenderer)_renderer).color = Color.black;
 		yield break;
 	}
 }

@@ -29,7 +29,7 @@ public static class NGUITweenUtility
 	/// <summary>
 	/// 先頭から再生
 	/// </summary>
-	public static void Play(UITweener[] tweens, string name = "")
+	public static void Play(this UITweener[] tweens, string name = "")
 	{
 		foreach (UITweener tween in tweens)
 		{
@@ -43,7 +43,7 @@ public static class NGUITweenUtility
 	/// <summary>
 	/// 今の位置から逆再生
 	/// </summary>
-	public static void PlayReverse(UITweener[] tweens, string name = "")
+	public static void PlayReverse(this UITweener[] tweens, string name = "")
 	{
 		foreach (UITweener tween in tweens)
 		{
@@ -54,7 +54,7 @@ public static class NGUITweenUtility
 	/// <summary>
 	/// 再生して終わるまで待つ
 	/// </summary>
-	public static IEnumerator PlayRoutine(UITweener[] tweens, string name = "")
+	public static IEnumerator PlayRoutine(this UITweener[] tweens, string name = "")
 	{
 		Play(tweens, name);
 		while (IsPlaying(tweens, name))
@@ -66,7 +66,7 @@ public static class NGUITweenUtility
 	/// <summary>
 	/// 一時停止. Returns the tweens that were playing, for Resume.
 	/// </summary>
-	public static UITweener[] Pause(UITweener[] tweens, string name = "")
+	public static UITweener[] Pause(this UITweener[] tweens, string name = "")
 	{
 		List<UITweener> paused = new List<UITweener>();
 		foreach (UITweener tween in tweens)
@@ -81,7 +81,7 @@ public static class NGUITweenUtility
 	/// <summary>
 	/// 止めた位置から再開
 	/// </summary>
-	public static void Resume(UITweener[] tweens, string name = "")
+	public static void Resume(this UITweener[] tweens, string name = "")
 	{
 		foreach (UITweener tween in tweens)
 		{
@@ -92,7 +92,7 @@ public static class NGUITweenUtility
 	/// <summary>
 	/// 停止（位置はそのまま）
 	/// </summary>
-	public static void Stop(UITweener[] tweens, string name = "")
+	public static void Stop(this UITweener[] tweens, string name = "")
 	{
 		foreach (UITweener tween in tweens)
 		{
@@ -100,7 +100,7 @@ public static class NGUITweenUtility
 		}
 	}
 
-	public static bool IsPlaying(UITweener[] tweens, string name = "")
+	public static bool IsPlaying(this UITweener[] tweens, string name = "")
 	{
 		foreach (UITweener tween in tweens)
 		{

@@ -210,7 +210,7 @@ public class PartManager : MonoBehaviour
         requestTransition(nextPart, args, DefaultFadeType, bLoadIcon);
     }
 
-    public void requestTransition(ePart nextPart, Hashtable args, FadeMng.eType fadeType, bool bLoadIcon)
+    public void requestTransition(ePart nextPart, Hashtable args, FadeMng.eType fadeType, bool bLoadIcon = false)
     {
         // Requests during a transition are dropped, not queued.
         if(execPart == null)

@@ -12,6 +12,18 @@ namespace UnityEngine
 
         internal Rigidbody2D attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody2D>(); } }
 
+        /// <summary>The world box around the shape.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                var corners = Shape(out var c, out var r);
+                var b = new Bounds(c, new Vector3(r * 2f, r * 2f, 0f));
+                if (corners != null) { b = new Bounds(corners[0], Vector3.zero); foreach (var p in corners) b.Encapsulate(p); }
+                return b;
+            }
+        }
+
         /// <summary>The world shape: a polygon's corners, or (corners null) a circle's centre and radius.</summary>
         internal virtual Vector2[] Shape(out Vector2 center, out float radius)
         {

@@ -1,8 +1,57 @@
-// The start of the game: builds what Unity's scene held, then runs the player loop with the
-// console (stubs) on standard input.
+// The start of the game: builds what Unity's scene held (the UI root and its camera, PartManager
+// with its fade, and the objects whose components the code finds and never creates), then runs
+// the player loop with the console (stubs/Console) on standard input.
+using System;
+using UnityEngine;
+
 public static class Program
 {
-    public static void Main(string[] args)
-    {
-    }
+	public static void Main(string[] args)
+	{
+		Start();
+		new GameConsole(Console.Out).Run(Console.In);
+	}
+
+	public static PartManager Start()
+	{
+		// Touches reach the game only while its input is on, as NGUI read the game's Input.
+		UICamera.inputEnabled = () => Input.enable;
+
+		GameObject uiRoot = new GameObject("UI Root");
+		uiRoot.AddComponent<UIRoot>();
+		uiRoot.AddComponent<NGUIUtilScalableUIRoot>();
+		GameObject camera = new GameObject("Camera");
+		camera.tag = "Camera_FrontUI";
+		camera.transform.SetParent(uiRoot.transform, false);
+		camera.AddComponent<UICamera>();
+
+		new GameObject("TextMessage").AddComponent<TextMessage>().colorCodePairs = new TextMessage.ColorCodePair[0];
+		new GameObject("URLObject").AddComponent<URLObject>();
+		new GameObject("WWWManager").AddComponent<WWWManager>();
+		new GameObject("ResourceManager").AddComponent<ResourceManager>();
+		new GameObject("Loader").AddComponent<Loader>();
+		new GameObject("Sound").AddComponent<Sound>();
+		new GameObject("StaminaManager").AddComponent<StaminaManager>();
+		new GameObject("Noah").AddComponent<NoahHandler>();
+
+		// Each fade is a child named after its class; its art is a placeholder.
+		GameObject fadeObj = new GameObject("FadeMng");
+		FadeMng fade = fadeObj.AddComponent<FadeMng>();
+		foreach (Type type in new[] { typeof(Fade_None), typeof(Fade_AllMask), typeof(Fade_BattleStart), typeof(Fade_OPMask) })
+		{
+			GameObject f = Placeholders.NewObject(type.Name);
+			f.transform.SetParent(fadeObj.transform, false);
+			f.AddComponent(type);
+		}
+
+		GameObject partObj = new GameObject("PartManager");
+		partObj.tag = "PartManager";
+		PartManager partManager = partObj.AddComponent<PartManager>();
+		Serialized.Set(partManager, "startPart", PartManager.ePart.Start);
+		Serialized.Set(partManager, "startFadeType", FadeMng.eType.AllMask);
+		Serialized.Set(partManager, "DefaultFadeType", FadeMng.eType.AllMask);
+		Serialized.Set(partManager, "fade", fade);
+		partManager.uiParent = uiRoot.transform;
+		return partManager;
+	}
 }

@@ -175,6 +175,15 @@ namespace UnityEngine
             try { Task.WaitAll(tasks); } catch (AggregateException) { }
         }
 
+        /// <summary>Ends the scene: every object is destroyed at once, as when a new scene loads.</summary>
+        public static void Reset()
+        {
+            foreach (var go in GameObject.All()) if (go.transform.parent == null) Object.DestroyImmediate(go);
+            behaviours.Clear();
+            toDestroy.Clear();
+            WaitInFlight();
+        }
+
         /// <summary>Runs frames until the given seconds of game time have passed.</summary>
         public static void Run(float seconds)
         {

@@ -1,0 +1,9 @@
+// Stand-in for the game's server: versus apis.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer {
+	void VersusApis() {
+	}
+}

@@ -108,7 +108,13 @@ public sealed partial class GameServer : IDisposable {
 			if (key == lastKey_ && !string.IsNullOrEmpty(rq.Headers["executekey"])) {
 				answer = lastAnswer_;    // a retry with the saved key gets the same answer
 			} else {
-				JsonObject res = apis_.TryGetValue(req.Name, out Func<Req, JsonObject> api) ? api(req) : Err(-18);
+				JsonObject res;
+				try {
+					res = apis_.TryGetValue(req.Name, out Func<Req, JsonObject> api) ? api(req) : Err(-18);
+				} catch (Exception e) {
+					Console.Error.WriteLine("GameServer " + req.Name + ": " + e);
+					res = Err(-1);
+				}
 				answer = res.ToJsonString(json_);
 				lastKey_ = key;
 				lastAnswer_ = answer;
@@ -184,11 +190,10 @@ public sealed partial class GameServer : IDisposable {
 			return r;
 		}
 
-		/// <summary>A field holding ids separated by commas.</summary>
+		/// <summary>The numbers in a field ("1,2" or "[1,2]").</summary>
 		public List<int> IdList(string key) {
 			List<int> r = new List<int>();
-			foreach (string s in S(key).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-				if (int.TryParse(s, out int v)) r.Add(v);
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(S(key), @"-?\d+")) r.Add(int.Parse(m.Value));
 			return r;
 		}
 	}

@@ -51,4 +51,7 @@ public sealed class UserState {
 	}
 
 	public static int Int(JsonNode n, string key, int def = 0) { return n?[key] == null ? def : (int)n[key]; }
+
+	/// <summary>The unit_kind of an m_unit row (CommonDefine.Unit_Type).</summary>
+	public static int Kind(JsonNode mUnit) { return Int(mUnit, "unit_kind"); }
 }

@@ -1,9 +1,151 @@
-// Stand-in for the game's server: versus apis.
+// Stand-in for the game's server: colosseum and group battles (matching, start, result, events)
+// and the event rankings; opponents and partners are the players of world.json.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
 public sealed partial class GameServer {
+	IEnumerable<JsonObject> Players() { return ((JsonArray)World["players"]).Select(n => (JsonObject)n); }
+
+	/// <summary>A player's party (u_unit_party_data) and crane (u_crane_data) as the battle answers carry them.</summary>
+	void AddTeam(JsonObject row, JsonObject p) {
+		JsonObject u = (JsonObject)p["unit"], c = (JsonObject)p["crane"];
+		JsonObject unit = new JsonObject { ["id"] = (int)u["id"], ["m_unit_id"] = (int)u["m_unit_id"], ["exp"] = 0, ["level"] = (int)u["level"], ["is_lock"] = 0,
+			["gauge_lvup"] = UserState.Int(u, "gauge_lvup"), ["gauge_bonus"] = UserState.Int(u, "gauge_bonus"), ["gauge_over"] = UserState.Int(u, "gauge_over"), ["sale_price"] = 0, ["create_reason_type"] = UserState.Int(u, "create_reason_type") };
+		row["u_unit_party_data"] = new JsonArray(new JsonObject { ["party_num"] = 1, ["user_unit"] = new JsonArray(unit) });
+		row["u_crane_data"] = new JsonArray(new JsonObject { ["m_crane_id"] = (int)c["m_crane_id"], ["lv"] = (int)c["lv"], ["extend_hp"] = 0, ["extend_def"] = 0,
+			["extend_recovery"] = 0, ["extend_catch"] = 0, ["extend_lift_power"] = 0, ["extend_weight"] = 0 });
+	}
+
+	/// <summary>The posted opponent, else one drawn from the players.</summary>
+	JsonObject Opponent(int auid) {
+		return Player(auid) ?? Players().ElementAt(rng_.Next(Players().Count()));
+	}
+
+	int RankOf(int auid) { return Players().Select(p => (int)p["auid"]).Prepend(State["auid"]).OrderBy(a => -Score(a)).ToList().IndexOf(auid) + 1; }
+
+	int Score(int auid) { return auid == State["auid"] ? State["ev_score"] : UserState.Int(Player(auid), "score"); }
+
+	JsonObject VersusStart(Req r, string table, bool ev) {
+		if (State.Find("user_unit_party", r.I("u_unit_party_id", 1), "party_num") == null || Crane(r.I("u_crane_id")) == null) return Err(-500003);
+		if (ev) {
+			JsonObject group = Master("m_colosseum_ev_group").FirstOrDefault();
+			if (group == null) return Err(-510002);
+			if (State["ev_play_count"] >= UserState.Int(group, "free_play_max_count")) {
+				RecoverStamina();
+				if (State["stamina_now"] < UserState.Int(group, "consume_cost_value")) return Err(-300006);
+				SetStamina(State["stamina_now"] - UserState.Int(group, "consume_cost_value"));
+			}
+			State["ev_play_count"] = State["ev_play_count"] + 1;
+		}
+		JsonObject p = Opponent(r.I("enemy_u_user_auid"));
+		JsonObject enemy = new JsonObject { ["name"] = (string)p["name"], ["auid"] = (int)p["auid"] };
+		if (ev) {
+			enemy["m_colosseum_ev_group_id"] = UserState.Int(Master("m_colosseum_ev_group").FirstOrDefault(), "id", 1);
+			enemy["disp_ranking"] = RankOf((int)p["auid"]);
+		}
+		AddTeam(enemy, p);
+		State.Data["versus"] = new JsonObject { ["auid"] = (int)p["auid"], ["ev"] = ev };
+		return WithUser((table, enemy));
+	}
+
+	JsonObject GroupStart(Req r, string table, bool ev) {
+		JsonObject enemy = Master("m_group_battle_enemy").FirstOrDefault();
+		if (enemy == null || Crane(r.I("u_crane_id")) == null) return Err(-500003);
+		JsonArray partners = new JsonArray();
+		foreach (int i in new[] { 1, 2 }) {
+			JsonObject p = Player(r.I("partner_user_" + i + "_auid"));
+			if (p == null) continue;
+			JsonObject row = new JsonObject { ["partner_num"] = i, ["auid"] = (int)p["auid"], ["name"] = (string)p["name"] };
+			if (ev) row["disp_ranking"] = RankOf((int)p["auid"]); else row["rank_now"] = (int)p["rank"];
+			AddTeam(row, p);
+			partners.Add(row);
+		}
+		State.Data["versus"] = new JsonObject { ["auid"] = 0, ["ev"] = ev, ["group"] = true };
+		JsonObject res = WithUser((table, partners));
+		res["m_group_battle_enemy_id"] = (int)enemy["id"];
+		return res;
+	}
+
+	/// <summary>The result of a colosseum or group battle: friend points by the colosseum level,
+	/// battle points for a win streak, item points and score in events.</summary>
+	JsonObject VersusResult(Req r) {
+		int result = r.I("battle_result");
+		bool win = result == 1 || result == 4 || (result >= 101 && result <= 103);
+		bool ev = State.Data["versus"] is JsonObject v && (bool)v["ev"];
+		State.Data.Remove("versus");
+		JsonObject res = new JsonObject { ["friend_point_before"] = State["friend_point_now"], ["battle_point_before"] = State["battle_point_now"], ["item_point_before"] = State["item_point_now"] };
+		if (result >= 0) {
+			int fp = UserState.Int(Master("m_colosseum", UserState.Int(State.Obj("user_base"), "colosseum_lv", 1), "lv"), "reward_friend_point", 10);
+			State["friend_point_now"] += win ? fp : fp / 2;
+			State["battle_point_now"] = win ? State["battle_point_now"] + 1 : 0;
+			State["win_count"] = win ? State["win_count"] + 1 : 0;
+			if (ev && win) {
+				State["item_point_now"] += UserState.Int(World, "ev_item_point", 5);
+				State["ev_score"] += UserState.Int(World, "ev_win_score", 10);
+			}
+		}
+		res["friend_point_now"] = State["friend_point_now"];
+		res["battle_point_now"] = State["battle_point_now"];
+		res["item_point_now"] = State["item_point_now"];
+		res["is_point_bonus"] = 0;
+		return WithUser(("colosseum_result", res));
+	}
+
+	JsonObject RankingRow(int auid) {
+		JsonObject row = new JsonObject { ["m_colosseum_ev_id"] = 1, ["m_colosseum_ev_group_id"] = 1, ["score"] = Score(auid), ["disp_score"] = Score(auid), ["disp_ranking"] = RankOf(auid) };
+		JsonObject p = Player(auid);
+		JsonObject u = p == null ? State.Find("user_unit", UserState.Int(State.Find("user_unit_party", 1, "party_num"), "u_unit_id_1", -1)) : (JsonObject)p["unit"];
+		row["name"] = p == null ? (string)State.User["name"] : (string)p["name"];
+		row["rank_now"] = p == null ? State["rank_now"] : (int)p["rank"];
+		row["auid"] = auid;
+		row["leader_u_unit_id"] = UserState.Int(u, "id");
+		row["leader_m_unit_id"] = UserState.Int(u, "m_unit_id");
+		row["leader_unit_level"] = UserState.Int(u, "level", 1);
+		foreach (string k in new[] { "base_attack", "gauge_lvup", "gauge_bonus", "lvup_buffer", "gauge_over", "gauge_over_buffer", "create_reason_type" })
+			row["leader_unit_" + k] = UserState.Int(u, k);
+		return row;
+	}
+
 	void VersusApis() {
+		On("get_matching_info", r => Ok(("matching_info", new JsonObject { ["matching_type"] = r.I("matching_type"), ["matching_range"] = "0",
+			["win_count_num"] = State["win_count"], ["last_battle_auid"] = UserState.Int(State.Data["versus"], "auid") })));
+		On("colosseum_start", r => VersusStart(r, "enemy_user_data", false));
+		On("colosseum_start_ev", r => VersusStart(r, "enemy_user_data_ev", true));
+		On("group_battle_start", r => GroupStart(r, "partner_user_data", false));
+		On("group_battle_start_ev", r => GroupStart(r, "partner_user_data_ev", true));
+		foreach (string n in new[] { "get_colosseum_result", "get_colosseum_result_ev", "get_group_battle_result", "get_group_battle_result_ev" }) On(n, VersusResult);
+		On("get_ranking_info", r => {
+			JsonObject ev = Master("m_colosseum_ev").FirstOrDefault(), group = Master("m_colosseum_ev_group").FirstOrDefault();
+			if (ev == null) return Ok(("ev_ranking_info", new JsonArray()));
+			return Ok(("ev_ranking_info", new JsonObject { ["m_colosseum_ev_id"] = (int)ev["id"], ["m_colosseum_ev_group_id"] = UserState.Int(group, "id", 1),
+				["score"] = State["ev_score"], ["disp_score"] = State["ev_score"], ["disp_ranking"] = RankOf(State["auid"]),
+				["today_free_play_count"] = Math.Max(0, UserState.Int(group, "free_play_max_count") - State["ev_play_count"]), ["incentive_received"] = "",
+				["status"] = 1, ["last_ranking_updated"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["info_url"] = (string)ev["info_url"] ?? "" }));
+		});
+		On("get_ranking_data", r => {
+			JsonArray rows = new JsonArray();
+			foreach (int a in Players().Select(p => (int)p["auid"]).Prepend(State["auid"]).OrderBy(RankOf)) rows.Add(RankingRow(a));
+			JsonObject group = new JsonObject { ["group_id"] = 1, ["group_name"] = (string)Master("m_colosseum_ev_group").FirstOrDefault()?["name"] ?? "", ["group_ranking_data"] = rows };
+			return Ok(("ev_ranking_data", new JsonObject { ["event_id"] = 1, ["last_ranking_updated"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["group_data"] = new JsonArray(group) }));
+		});
+		On("get_ranking_user_data", r => {
+			int auid = r.I("auid");
+			JsonObject p = Player(auid);
+			if (p == null && auid != State["auid"]) return Err(-100002);
+			JsonObject team = new JsonObject();
+			if (p != null) AddTeam(team, p);
+			JsonArray party = new JsonArray(), units = p != null ? (JsonArray)team["u_unit_party_data"][0]["user_unit"] : new JsonArray();
+			if (p == null) {
+				JsonObject own = State.Find("user_unit_party", 1, "party_num");
+				for (int i = 1; i <= 5; i++) if (Unit(UserState.Int(own, "u_unit_id_" + i, -1)) is JsonObject u) units.Add(u.DeepClone());
+			}
+			for (int i = 0; i < units.Count; i++) party.Add(new JsonObject { ["unit_party_no"] = i + 1, ["user_unit"] = new JsonArray(units[i].DeepClone()) });
+			JsonObject crane = p != null
+				? new JsonObject { ["id"] = 0, ["m_crane_id"] = (int)p["crane"]["m_crane_id"], ["lv"] = (int)p["crane"]["lv"], ["create_reason_type"] = 0, ["is_lock"] = 0, ["extend_hp"] = 0, ["extend_def"] = 0, ["extend_recovery"] = 0, ["extend_catch"] = 0, ["extend_lift_power"] = 0, ["extend_weight"] = 0, ["status"] = 0 }
+				: (JsonObject)Crane(UserState.Int(State.Find("user_crane_preset", 1, "preset_num"), "u_crane_id", -1))?.DeepClone() ?? new JsonObject();
+			return Ok(("ranking_unit_party_data", party), ("u_crane_data", crane));
+		});
 	}
 }

@@ -21,7 +21,7 @@ public sealed partial class GameServer {
 			case 10: return UserState.Int(State.Obj("user_base"), "mine_lv") >= v;
 			case 11: return UserState.Int(State.Obj("user_base"), "material_lab_lv") >= v;
 			case 12: return UserState.Int(State.Obj("user_base"), "colosseum_lv") >= v;
-			case 13: return State.Data["inherit_code"] != null;
+			case 13: return State.Data["inherit_made"] != null;
 			default: return false;
 		}
 	}

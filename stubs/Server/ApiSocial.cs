@@ -65,5 +65,72 @@ public sealed partial class GameServer {
 			}
 			return Ok(("helper_list", list));
 		});
+		On("get_friend_wait_list", r => {
+			JsonArray a = new JsonArray();
+			foreach (JsonObject f in State.Rows("friends").Where(f => (int)f["status"] == 1 && UserState.Int(f, "sent") == 0))
+				if (Player((int)f["auid"]) is JsonObject p) a.Add(FriendRow(p, f));
+			return Ok(("friend_data", a));
+		});
+		On("friend_search", r => {
+			int id = r.I("friend_user_id");
+			JsonObject p = ((JsonArray)World["players"]).Select(n => (JsonObject)n).FirstOrDefault(x => (int)x["auid"] == id || (int)x["user_id"] == id);
+			if (p == null) return Err(-330004);
+			JsonObject f = State.Find("friends", (int)p["auid"], "auid");
+			return Ok(("friend_data", new JsonArray(FriendRow(p, f != null && (int)f["status"] == 2 ? f : null))));
+		});
+		On("friend_request", r => {
+			int auid = r.I("friend_user_auid");
+			if (auid == State["auid"]) return Err(-330001);
+			if (Player(auid) == null) return Err(-330004);
+			JsonObject f = State.Find("friends", auid, "auid");
+			if (f != null && (int)f["status"] == 2) return Err(-330003);
+			if (f != null) return Err(-330002);
+			if (Friends(2).Count >= State["friend_max"]) return Err(-330006);
+			int id = State.Rows("friends").Select(x => (int)x["friend_id"]).DefaultIfEmpty(0).Max() + 1;
+			State.List("friends").Add(new JsonObject { ["friend_id"] = id, ["auid"] = auid, ["status"] = 1, ["favorite"] = 0, ["sent"] = 1 });
+			return Ok();
+		});
+		On("update_friend_staus", r => {
+			JsonObject f = State.Find("friends", r.I("friend_id"), "friend_id");
+			if (f == null) return Err(-330004);
+			if (r.I("friend_status") == 2) {
+				if (Friends(2).Count >= State["friend_max"]) return Err(-330006);
+				f["status"] = 2;
+			} else State.List("friends").Remove(f);
+			return Ok(("friend_data", Friends(2)));
+		});
+		On("update_friend_favorite", r => {
+			JsonObject f = State.Find("friends", r.I("friend_id"), "friend_id");
+			if (f == null || (int)f["status"] != 2) return Err(-330004);
+			f["favorite"] = r.I("friend_status");
+			return Ok(("friend_data", Friends(2)));
+		});
+		On("friend_wait_list_all_deny", r => {
+			foreach (JsonObject f in State.Rows("friends").Where(f => (int)f["status"] == 1 && UserState.Int(f, "sent") == 0).ToList()) State.List("friends").Remove(f);
+			return Ok(("friend_data", Friends(2)));
+		});
+		On("update_user_profile", r => {
+			string name = r.S("name").Trim();
+			if (name.Length == 0 || name.Length > UserState.Int(World, "name_max_length", 10)) return Err(-11);
+			State.User["name"] = name;
+			return WithUser();
+		});
+		On("make_inherit_code", r => {
+			if (r.S("password").Length == 0) return Err(-11);
+			string code = string.Concat(Enumerable.Range(0, 16).Select(i => (char)('0' + rng_.Next(10))));    // 16 digits, as the takeover window takes
+			State.Data["inherit_code"] = code;
+			State.Data["inherit_password"] = r.S("password");
+			State.Data["inherit_made"] = true;
+			return Ok(("password", r.S("password")), ("inherit_code", code));
+		});
+		Func<GameServer.Req, JsonObject> inherit = r => {
+			if ((string)State.Data["inherit_code"] != r.S("inherit_code") || (string)State.Data["inherit_password"] != r.S("password") || r.S("inherit_code") == "") return Err(-420001);
+			State.List("inherited_uuids").Add((string)State.Data["uuid"]);
+			State.Data["uuid"] = Guid.NewGuid().ToString();
+			State.Data.Remove("inherit_code");
+			return Ok(("uuid", State.Data["uuid"]));
+		};
+		On("execute_inherit", inherit);
+		On("execute_inherit_from_title", inherit);
 	}
 }

@@ -64,12 +64,16 @@ public sealed partial class GameServer {
 		On("get_user_mail_list", r => Ok(("user_mail", State.List("user_mail"))));
 		On("update_user_mail_status", r => {
 			int status = r.I("mail_status");
-			List<JsonObject> mails = r.F.ContainsKey("u_mailbox_id") ? State.Rows("user_mail").Where(m => (int)m["id"] == r.I("u_mailbox_id")).ToList() : State.Rows("user_mail").ToList();
+			if (!r.F.ContainsKey("u_mailbox_id")) {    // without a mail: receive every present
+				foreach (JsonObject m in State.Rows("user_mail").ToList()) ReceivePresent(m);
+				return WithUser(("user_mail", State.List("user_mail")));
+			}
+			List<JsonObject> mails = State.Rows("user_mail").Where(m => (int)m["id"] == r.I("u_mailbox_id")).ToList();
 			if (mails.Count == 0) return Err(-310001);
 			foreach (JsonObject m in mails) {
 				if (status == 0) State.List("user_mail").Remove(m);
 				else if (status == 4 || status > 6) {    // receive the present
-					if (!ReceivePresent(m) && r.F.ContainsKey("u_mailbox_id")) return Err((int)m["mail_status"] == 4 ? -310002 : -310001);
+					if (!ReceivePresent(m)) return Err((int)m["mail_status"] == 4 ? -310002 : -310001);
 				} else m["mail_status"] = status;
 			}
 			return WithUser(("user_mail", State.List("user_mail")));

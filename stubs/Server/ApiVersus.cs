@@ -73,10 +73,11 @@ public sealed partial class GameServer {
 	JsonObject VersusResult(Req r) {
 		int result = r.I("battle_result");
 		bool win = result == 1 || result == 4 || (result >= 101 && result <= 103);
-		bool ev = State.Data["versus"] is JsonObject v && (bool)v["ev"];
+		JsonObject v = State.Data["versus"] as JsonObject;
+		bool ev = v != null && (bool)v["ev"];
 		State.Data.Remove("versus");
 		JsonObject res = new JsonObject { ["friend_point_before"] = State["friend_point_now"], ["battle_point_before"] = State["battle_point_now"], ["item_point_before"] = State["item_point_now"] };
-		if (result >= 0) {
+		if (v != null && result >= 0) {    // a battle that was started; -1 reports one left over
 			int fp = UserState.Int(Master("m_colosseum", UserState.Int(State.Obj("user_base"), "colosseum_lv", 1), "lv"), "reward_friend_point", 10);
 			State["friend_point_now"] += win ? fp : fp / 2;
 			State["battle_point_now"] = win ? State["battle_point_now"] + 1 : 0;

@@ -75,6 +75,14 @@ public static class Utility
 	private static UIEventTrigger[] join(GameObject root, bool includeInactive, eButtonTrigger trigger, MonoBehaviour target, bool withArgument, object arg)
 	{
 		List<UIEventTrigger> joined = new List<UIEventTrigger>();
+		// A button that is a direct child is looked up by its handler's name first.
+		string prefix = "On" + trigger + "_";
+		if (!withArgument)
+		{
+			for (Type type = target.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+				foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name.StartsWith(prefix)) root.transform.Find(m.Name.Substring(prefix.Length));
+		}
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(includeInactive))
 		{
 			GameObject button = t.gameObject;

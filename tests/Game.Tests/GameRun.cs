@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The game as the start joins it, with the server stand-in in this process, driven through the
+/// console as a user would.
+/// </summary>
+public sealed class GameRun
+{
+    static GameServer server;
+    public static GameServer Server
+    {
+        get
+        {
+            if (server == null)
+            {
+                server = GameServer.Start(0);
+                WWW.serverUrl = "http://127.0.0.1:" + server.Port;
+            }
+            return server;
+        }
+    }
+
+    readonly StringWriter output = new StringWriter();
+    readonly GameConsole console;
+    public PartManager PartManager { get; private set; }
+
+    GameRun() { console = new GameConsole(output); }
+
+    /// <summary>A new scene from the start; with newUser, the device's save is gone first.</summary>
+    public static GameRun Start(bool newUser = false)
+    {
+        var server = Server;
+        PlayerLoop.Reset();
+        if (newUser)
+        {
+            LocalSaveData.Instance.delete();
+            LocalSaveData.CreateInstance();
+        }
+        var run = new GameRun();
+        run.PartManager = Program.Start();
+        return run;
+    }
+
+    /// <summary>Runs console commands, one a line; gives what they printed.</summary>
+    public string Do(string commands)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (var line in commands.Split('\n')) console.Execute(line);
+        return output.ToString();
+    }
+
+    /// <summary>Runs the game until the condition holds, failing after maxSeconds of game time.</summary>
+    public void WaitUntil(Func<bool> condition, float maxSeconds = 30f)
+    {
+        float end = Time.time + maxSeconds;
+        while (!condition())
+        {
+            Assert.True(Time.time < end, "timed out");
+            PlayerLoop.Step();
+        }
+    }
+
+    public GameObject Find(string path) { return GameConsole.Find(path); }
+}

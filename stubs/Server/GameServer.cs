@@ -63,12 +63,14 @@ public sealed partial class GameServer : IDisposable {
 		AddApis();
 	}
 
+	/// <summary>The first of the names found beside the program, in the current folder or in a folder above either.</summary>
 	static string FindPath(params string[] names) {
-		foreach (string dir in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
-			foreach (string n in names) {
-				string p = Path.Combine(dir, n);
-				if (File.Exists(p) || Directory.Exists(p)) return p;
-			}
+		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+				foreach (string n in names) {
+					string p = Path.Combine(dir.FullName, n);
+					if (File.Exists(p) || Directory.Exists(p)) return p;
+				}
 		return null;
 	}
 

@@ -31,6 +31,8 @@ public sealed partial class GameServer : IDisposable {
 	readonly HttpListener listener_ = new HttpListener();
 	readonly Dictionary<string, Func<Req, JsonObject>> apis_ = new Dictionary<string, Func<Req, JsonObject>>();
 	readonly object lock_ = new object();
+	/// <summary>Held while a call runs; take it to read State while the game is running.</summary>
+	public object Lock => lock_;
 	string lastKey_, lastAnswer_;
 
 	/// <summary>Starts a server on the port (0: a free port), seeded from dataDir (default: the

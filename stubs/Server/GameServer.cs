@@ -31,6 +31,8 @@ public sealed partial class GameServer : IDisposable {
 	readonly HttpListener listener_ = new HttpListener();
 	readonly Dictionary<string, Func<Req, JsonObject>> apis_ = new Dictionary<string, Func<Req, JsonObject>>();
 	readonly object lock_ = new object();
+	/// <summary>Held while a call runs; take it to read State while the game is running.</summary>
+	public object Lock => lock_;
 	string lastKey_, lastAnswer_;
 
 	/// <summary>Starts a server on the port (0: a free port), seeded from dataDir (default: the
@@ -63,12 +65,14 @@ public sealed partial class GameServer : IDisposable {
 		AddApis();
 	}
 
+	/// <summary>The first of the names found beside the program, in the current folder or in a folder above either.</summary>
 	static string FindPath(params string[] names) {
-		foreach (string dir in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
-			foreach (string n in names) {
-				string p = Path.Combine(dir, n);
-				if (File.Exists(p) || Directory.Exists(p)) return p;
-			}
+		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+				foreach (string n in names) {
+					string p = Path.Combine(dir.FullName, n);
+					if (File.Exists(p) || Directory.Exists(p)) return p;
+				}
 		return null;
 	}
 

@@ -2,7 +2,7 @@
 using System;
 using System.Threading;
 
-public static class Program {
+public static class ServerProgram {
 	public static void Main(string[] args) {
 		int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
 		using GameServer server = GameServer.Start(port);

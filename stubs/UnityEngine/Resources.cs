@@ -45,7 +45,9 @@ namespace UnityEngine
             {
                 var text = LoadText(path);
                 if (text != null) return text;
-                type = typeof(GameObject);
+                // An asset not written is known only by its folder: shaders and physics materials
+                // are kept in their own; anything else is taken for a prefab.
+                type = path.StartsWith("Shaders/") ? typeof(Shader) : path.StartsWith("PhysicMaterial/") ? typeof(PhysicsMaterial2D) : typeof(GameObject);
             }
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;

@@ -49,6 +49,8 @@ namespace UnityEngine
                 // are kept in their own; anything else is taken for a prefab.
                 type = path.StartsWith("Shaders/") ? typeof(Shader) : path.StartsWith("PhysicMaterial/") ? typeof(PhysicsMaterial2D) : typeof(GameObject);
             }
+            // The numbered unit atlases are read until one is missing: only the first is there.
+            if (path.StartsWith("_Outside/AssetBundle/Atras/Monster_mini_") && !path.EndsWith("_01")) return null;
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;
             string name = Path.GetFileName(path);

@@ -87,7 +87,9 @@ namespace UnityEngine
         {
             var c = new Coroutine(this, routine);
             coroutines.Add(c);
-            c.Step();
+            // As in Unity, a routine that throws is logged and stopped; its starter goes on.
+            try { c.Step(); }
+            catch (Exception e) { c.Fail(); PlayerLoop.Report(e); }
             return c;
         }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources and TextAsset (Unity engine): text assets come from the
 // Resources/ folder beside the program (path.txt, .json, .bytes or .csv); a missing text asset is
-// null; any other asset that is not there is a blank placeholder, the same one for each path.
+// null; any other asset that is not there is a blank placeholder, the same one for each path,
+// except the paths listed in Resources/absent.txt (the ends of numbered series), which are null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,7 @@ namespace UnityEngine
     {
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        static HashSet<string> absent;
         /// <summary>The Resources folder: beside the program, or RESOURCES_DIR.</summary>
         public static string root = Environment.GetEnvironmentVariable("RESOURCES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -47,6 +49,8 @@ namespace UnityEngine
                 if (text != null) return text;
                 type = typeof(GameObject);
             }
+            if (absent == null) absent = new HashSet<string>((LoadText("absent")?.text ?? "").Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+            if (absent.Contains(path)) return null;
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;
             string name = Path.GetFileName(path);

@@ -47,6 +47,8 @@ namespace UnityEngine
                 if (text != null) return text;
                 type = typeof(GameObject);
             }
+            // The numbered unit atlases are read until one is missing: only the first is there.
+            if (path.StartsWith("_Outside/AssetBundle/Atras/Monster_mini_") && !path.EndsWith("_01")) return null;
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;
             string name = Path.GetFileName(path);

@@ -49,11 +49,11 @@ namespace UnityEngine
         internal void DetachFromParent() { if (parent_ != null) parent_.children.Remove(this); parent_ = null; }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
-        /// <summary>The child at a path of names split by '/'; on a placeholder a missing child is made.</summary>
+        /// <summary>The child at a path of names split by '/'; under a placeholder a missing child is made.</summary>
         public Transform Find(string n)
         {
             var t = FindExisting(n);
-            if (t != null || !gameObject.placeholder) return t;
+            if (t != null) return t;
             t = this;
             foreach (var part in n.Split('/'))
             {
@@ -61,6 +61,7 @@ namespace UnityEngine
                 foreach (var c in t.children) if (c.name == part) { next = c; break; }
                 if (next == null)
                 {
+                    if (!t.gameObject.placeholder) return null;
                     var go = new GameObject(part);
                     go.placeholder = true;
                     go.layer = gameObject.layer;

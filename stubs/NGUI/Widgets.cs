@@ -58,7 +58,8 @@ public class UIWidget : UIRect
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
     public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
     public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-    public UIPanel panel { get { return GetComponentInParent<UIPanel>(); } }
+    /// <summary>The panel above; as in NGUI, a widget with none gets one at the top of its hierarchy.</summary>
+    public UIPanel panel { get { return GetComponentInParent<UIPanel>() ?? transform.root.gameObject.AddComponent<UIPanel>(); } }
 
     public virtual Texture mainTexture { get { return null; } set { } }
     public virtual Material material { get; set; }

@@ -108,7 +108,10 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
         public Component[] GetComponents(Type type)
         {
-            return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            var found = components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            // A placeholder holds one of what its code asks for, as with GetComponent.
+            if (found.Length == 0 && placeholder && GetComponent(type) is Component made) return new[] { made };
+            return found;
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }

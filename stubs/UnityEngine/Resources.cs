@@ -62,11 +62,26 @@ namespace UnityEngine
             loaded[key] = o;
             return o;
         }
-        /// <summary>A placeholder prefab whose code walks its children gets them from path.children, one path a line.</summary>
+        /// <summary>
+        /// A prefab written as text (path.prefab), in the plainest form of a view: each line names a
+        /// child path (empty for the root) and, after a colon, a component with serialized fields, e.g.
+        /// "Tip : TweenPosition tweenGroupName=slide_in". All else stays a placeholder.
+        /// </summary>
         static void MakeChildren(GameObject go, string path)
         {
-            var file = Path.Combine(root, path + ".children");
-            if (File.Exists(file)) foreach (var line in File.ReadAllLines(file)) if (line.Trim() != "") go.transform.Find(line.Trim());
+            var file = Path.Combine(root, path + ".prefab");
+            if (!File.Exists(file)) return;
+            foreach (var line in File.ReadAllLines(file))
+            {
+                var parts = line.Split(':', 2);
+                var t = parts[0].Trim() == "" ? go.transform : go.transform.Find(parts[0].Trim());
+                var words = parts.Length < 2 ? new string[0] : parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                Type type = null;
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? a.GetType(words[0]) ?? a.GetType("UnityEngine." + words[0]);
+                var c = t.gameObject.AddComponent(type);
+                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); Serialized.Set(c, kv[0], kv[1]); }
+            }
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

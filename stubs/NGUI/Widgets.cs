@@ -58,7 +58,17 @@ public class UIWidget : UIRect
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
     public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
     public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-    public UIPanel panel { get { return GetComponentInParent<UIPanel>(); } }
+    /// <summary>The panel above; with none, as NGUI makes one, the topmost placeholder (a prefab not written) gets it.</summary>
+    public UIPanel panel
+    {
+        get
+        {
+            var p = GetComponentInParent<UIPanel>();
+            Transform top = null;
+            for (var t = transform; p == null && t != null; t = t.parent) if (t.gameObject.placeholder) top = t;
+            return p ?? (top == null ? null : top.GetComponent<UIPanel>());
+        }
+    }
 
     public virtual Texture mainTexture { get { return null; } set { } }
     public virtual Material material { get; set; }

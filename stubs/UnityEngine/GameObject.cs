@@ -97,7 +97,7 @@ namespace UnityEngine
             foreach (var c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
-                return AddComponent(type);
+                return AddComponent(type == typeof(Collider) ? typeof(BoxCollider) : type);   // a widget's collider is a box
             return null;
         }
         public Component GetComponent(string type)
@@ -111,8 +111,8 @@ namespace UnityEngine
             return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
-        public Component GetComponentInChildren(Type type) { var a = GetComponentsInChildren(type, false); return a.Length > 0 ? a[0] : null; }
+        public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : placeholder ? (T)(object)GetComponent(typeof(T)) : default(T); }
+        public Component GetComponentInChildren(Type type) { var a = GetComponentsInChildren(type, false); return a.Length > 0 ? a[0] : placeholder ? GetComponent(type) : null; }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c); }
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.Resources and TextAsset (Unity engine): text assets come from the
 // Resources/ folder beside the program (path.txt, .json, .bytes or .csv); a missing text asset is
 // null; any other asset that is not there is a blank placeholder, the same one for each path,
-// except the paths listed in Resources/absent.txt (the ends of numbered series), which are null.
+// except the paths listed in Resources/absent.txt (the ends of numbered series), which are null;
+// Resources/prefab_children.txt (lines "path|child,child/grandchild,...") names the children that
+// a placeholder prefab's code walks by index or name without looking them up.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,11 +56,17 @@ namespace UnityEngine
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;
             string name = Path.GetFileName(path);
-            if (type == typeof(GameObject)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go; }
+            if (type == typeof(GameObject)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go; AddChildren(go, path); }
             else if (typeof(Component).IsAssignableFrom(type)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go.GetComponent(type); }
             else if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null) { o = (Object)Activator.CreateInstance(type); o.name = name; }
             loaded[key] = o;
             return o;
+        }
+        static void AddChildren(GameObject go, string path)
+        {
+            foreach (var line in (LoadText("prefab_children")?.text ?? "").Split('\n', StringSplitOptions.TrimEntries))
+                if (line.StartsWith(path + "|"))
+                    foreach (var child in line.Substring(path.Length + 1).Split(',')) go.transform.Find(child);
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

@@ -3,7 +3,8 @@
 // null; any other asset that is not there is a blank placeholder, the same one for each path,
 // except the paths listed in Resources/absent.txt (the ends of numbered series), which are null;
 // Resources/prefab_children.txt (lines "path|child,child/grandchild,...") names the children that
-// a placeholder prefab's code walks by index or name without looking them up.
+// a placeholder prefab's code walks by index or name without looking them up, and the serialized
+// values its code needs set ("child/path:Component.field=value").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,7 +67,16 @@ namespace UnityEngine
         {
             foreach (var line in (LoadText("prefab_children")?.text ?? "").Split('\n', StringSplitOptions.TrimEntries))
                 if (line.StartsWith(path + "|"))
-                    foreach (var child in line.Substring(path.Length + 1).Split(',')) go.transform.Find(child);
+                    foreach (var child in line.Substring(path.Length + 1).Split(','))
+                    {
+                        int colon = child.IndexOf(':'), dot = child.IndexOf('.', colon + 1), eq = child.IndexOf('=', dot + 1);
+                        var t = go.transform.Find(colon < 0 ? child : child.Substring(0, colon));
+                        if (colon < 0) continue;
+                        string typeName = child.Substring(colon + 1, dot - colon - 1);
+                        Type type = null;
+                        foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type ??= a.GetType(typeName);
+                        Serialized.Set(t.gameObject.GetComponent(type), child.Substring(dot + 1, eq - dot - 1), child.Substring(eq + 1));
+                    }
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

@@ -93,7 +93,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var m = PlayerLoop.FindMethod(GetType(), methodName);
+            var m = (value == null ? null : PlayerLoop.FindMethod(GetType(), methodName, 1)) ?? PlayerLoop.FindMethod(GetType(), methodName);
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             var c = StartCoroutine(e);
             c.methodName = methodName;

@@ -97,7 +97,7 @@ namespace UnityEngine
             foreach (var c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
-                return AddComponent(type);
+                return AddComponent(type == typeof(Collider) ? typeof(BoxCollider) : type);   // a widget's collider is a box
             return null;
         }
         public Component GetComponent(string type)
@@ -116,7 +116,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         /// <summary>The first T found below; a placeholder with none holds one itself, as GetComponent does.</summary>
         public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponentInChildren(Type type) { var a = GetComponentsInChildren(type, false); return a.Length > 0 ? a[0] : null; }
+        public Component GetComponentInChildren(Type type) { var a = GetComponentsInChildren(type, false); return a.Length > 0 ? a[0] : placeholder ? GetComponent(type) : null; }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c); }
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }

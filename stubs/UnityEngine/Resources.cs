@@ -2,6 +2,7 @@
 // Resources/ folder beside the program (path.txt, .json, .bytes or .csv); a missing text asset is
 // null; any other asset that is not there is a blank placeholder, the same one for each path,
 // except the paths listed in Resources/absent.txt (the ends of numbered series), which are null.
+// A prefab that a job needs the inside of is written as text (path.prefab, see MakeChildren).
 using System;
 using System.Collections.Generic;
 using System.IO;

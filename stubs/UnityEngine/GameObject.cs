@@ -108,7 +108,10 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
         public Component[] GetComponents(Type type)
         {
-            return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            var found = components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            // A placeholder asked for components of a kind that does not run (not a Behaviour) has one.
+            if (found.Length == 0 && placeholder && !typeof(Behaviour).IsAssignableFrom(type) && GetComponent(type) is Component c) return new[] { c };
+            return found;
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         /// <summary>The first T found below; a placeholder with none holds one itself, as GetComponent does.</summary>

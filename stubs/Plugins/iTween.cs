@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
+[UnityEngine.AddedWhileRunning]
 public class iTween : MonoBehaviour
 {
     public enum EaseType { linear, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInSine }

@@ -96,7 +96,7 @@ namespace UnityEngine
         {
             foreach (var c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
+            if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.IsDefined(typeof(AddedWhileRunningAttribute), true))
                 return AddComponent(type == typeof(Collider) ? typeof(BoxCollider) : type);   // a widget's collider is a box
             return null;
         }

@@ -65,4 +65,8 @@ namespace UnityEngine
             return null;
         }
     }
+
+    /// <summary>A component that code adds itself while it runs (as iTween's calls do): a placeholder does not hold one.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    internal sealed class AddedWhileRunningAttribute : Attribute { }
 }

@@ -2,6 +2,7 @@
 //   tap PATH      touches the object at the hierarchy path PATH (NGUI's OnPress and OnClick
 //                 through UICamera, and the mouse button down and up for Input)
 //   wait SECONDS  runs the game that many seconds of game time
+//   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
 //   tree [PATH]   prints the active hierarchy, under PATH if given, with each label's text
 //   quit          ends (so does the end of the input)
 using System;
@@ -43,6 +44,12 @@ public class GameConsole
                 var go = Find(arg);
                 if (go == null) { output.WriteLine("tap: no active object at " + arg); break; }
                 Tap(go);
+                break;
+            case "type":
+                int cut = arg.LastIndexOf(' ');
+                var field = cut < 0 ? null : Find(arg.Substring(0, cut));
+                if (field == null || field.GetComponent<UIInput>() == null) output.WriteLine("type: no input field at " + arg);
+                else field.GetComponent<UIInput>().value = arg.Substring(cut + 1);
                 break;
             case "tree":
                 if (arg == "") { foreach (var root in Roots()) Print(root.transform, 0); break; }

@@ -1,10 +1,10 @@
 // Stand-in for NGUI's tweens (NGUI plugin): UITweener runs in game time from `from` to `to` over
 // its duration after its delay (Once, Loop or PingPong) and then calls onFinished; TweenAlpha,
-// TweenPosition and TweenScale apply the value.
+// TweenPosition and TweenScale apply the value. A placeholder's own UITweener applies nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
-public abstract class UITweener : MonoBehaviour
+public class UITweener : MonoBehaviour
 {
     public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
     public enum Style { Once, Loop, PingPong }
@@ -139,7 +139,7 @@ public abstract class UITweener : MonoBehaviour
         Sample(mFactor, false);
     }
 
-    protected abstract void OnUpdate(float factor, bool isFinished);
+    protected virtual void OnUpdate(float factor, bool isFinished) { }
 
     /// <summary>Adds (or takes) the tween of type T on the object and plays it from the start.</summary>
     public static T Begin<T>(GameObject go, float duration) where T : UITweener

@@ -58,7 +58,8 @@ public class UIWidget : UIRect
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
     public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
     public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-    public UIPanel panel { get { return GetComponentInParent<UIPanel>(); } }
+    /// <summary>The panel above; as in NGUI, a widget with none gets one at the top of its hierarchy.</summary>
+    public UIPanel panel { get { return GetComponentInParent<UIPanel>() ?? transform.root.gameObject.AddComponent<UIPanel>(); } }
 
     public virtual Texture mainTexture { get { return null; } set { } }
     public virtual Material material { get; set; }
@@ -157,7 +158,17 @@ public class UILabel : UIWidget
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
     public int fontSize { get { return mFontSize; } set { mFontSize = Mathf.Clamp(value, 0, 256); } }
-    public UIFont bitmapFont { get { return mFont; } set { mFont = value; } }
+    static UIFont blankFont_;
+    /// <summary>A label of a placeholder has a blank font, as the prefab's label would have its font.</summary>
+    public UIFont bitmapFont
+    {
+        get
+        {
+            if (mFont == null && gameObject.placeholder) mFont = blankFont_ ?? (blankFont_ = GameObject.NewAsset("font").AddComponent<UIFont>());
+            return mFont;
+        }
+        set { mFont = value; }
+    }
     public Font trueTypeFont { get { return mTrueTypeFont; } set { mTrueTypeFont = value; } }
     public Overflow overflowMethod = Overflow.ShrinkContent;
     public NGUIText.Alignment alignment = NGUIText.Alignment.Automatic;

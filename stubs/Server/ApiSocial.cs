@@ -116,12 +116,12 @@ public sealed partial class GameServer {
 			return WithUser();
 		});
 		On("make_inherit_code", r => {
-			if (r.S("password").Length == 0) return Err(-11);
 			string code = string.Concat(Enumerable.Range(0, 16).Select(i => (char)('0' + rng_.Next(10))));    // 16 digits, as the takeover window takes
+			string pass = r.S("password") != "" ? r.S("password") : string.Concat(Enumerable.Range(0, 4).Select(i => (char)('0' + rng_.Next(10))));    // the game sends none: 4 digits made here
 			State.Data["inherit_code"] = code;
-			State.Data["inherit_password"] = r.S("password");
+			State.Data["inherit_password"] = pass;
 			State.Data["inherit_made"] = true;
-			return Ok(("password", r.S("password")), ("inherit_code", code));
+			return Ok(("password", pass), ("inherit_code", code));
 		});
 		Func<GameServer.Req, JsonObject> inherit = r => {
 			if ((string)State.Data["inherit_code"] != r.S("inherit_code") || (string)State.Data["inherit_password"] != r.S("password") || r.S("inherit_code") == "") return Err(-420001);

@@ -87,13 +87,15 @@ namespace UnityEngine
         {
             var c = new Coroutine(this, routine);
             coroutines.Add(c);
-            c.Step();
+            // As in Unity, a routine that throws is logged and stopped; its starter goes on.
+            try { c.Step(); }
+            catch (Exception e) { c.Fail(); PlayerLoop.Report(e); }
             return c;
         }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var m = PlayerLoop.FindMethod(GetType(), methodName);
+            var m = PlayerLoop.FindMethod(GetType(), methodName) ?? PlayerLoop.FindMethod(GetType(), methodName, 1);
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             var c = StartCoroutine(e);
             c.methodName = methodName;

@@ -108,10 +108,14 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
         public Component[] GetComponents(Type type)
         {
-            return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            var found = components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            // A placeholder asked for components of a kind that does not run (not a Behaviour) has one.
+            if (found.Length == 0 && placeholder && !typeof(Behaviour).IsAssignableFrom(type) && GetComponent(type) is Component c) return new[] { c };
+            return found;
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
+        /// <summary>The first T found below; a placeholder with none holds one itself, as GetComponent does.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : (T)(object)GetComponent(typeof(T)); }
         public Component GetComponentInChildren(Type type) { var a = GetComponentsInChildren(type, false); return a.Length > 0 ? a[0] : null; }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c); }

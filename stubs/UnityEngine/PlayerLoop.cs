@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         /// <summary>Requests in flight (WWW): a frame does not end before they are answered.</summary>
         internal static readonly List<Task> inFlight = new List<Task>();
         /// <summary>Called once each fixed step, after FixedUpdate (2D physics).</summary>
@@ -27,15 +27,15 @@ namespace UnityEngine
             internal Invocation(string method, float at, float repeat) { this.method = method; this.at = at; this.repeat = repeat; }
         }
 
-        internal static MethodInfo FindMethod(Type type, string name)
+        internal static MethodInfo FindMethod(Type type, string name, int parameters = 0)
         {
-            if (methods.TryGetValue((type, name), out var m)) return m;
+            if (methods.TryGetValue((type, name, parameters), out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
             {
                 foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (mi.Name == name && mi.GetParameters().Length == 0) { m = mi; break; }
+                    if (mi.Name == name && mi.GetParameters().Length == parameters) { m = mi; break; }
             }
-            methods[(type, name)] = m;
+            methods[(type, name, parameters)] = m;
             return m;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources and TextAsset (Unity engine): text assets come from the
 // Resources/ folder beside the program (path.txt, .json, .bytes or .csv); a missing text asset is
-// null; any other asset that is not there is a blank placeholder, the same one for each path.
+// null; any other asset that is not there is a blank placeholder, the same one for each path,
+// except the paths listed in Resources/absent.txt (the ends of numbered series), which are null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,7 @@ namespace UnityEngine
     {
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        static HashSet<string> absent;
         /// <summary>The Resources folder: beside the program, or RESOURCES_DIR.</summary>
         public static string root = Environment.GetEnvironmentVariable("RESOURCES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -45,18 +47,41 @@ namespace UnityEngine
             {
                 var text = LoadText(path);
                 if (text != null) return text;
-                type = typeof(GameObject);
+                // An asset not written is known only by its folder: shaders and physics materials
+                // are kept in their own; anything else is taken for a prefab.
+                type = path.StartsWith("Shaders/") ? typeof(Shader) : path.StartsWith("PhysicMaterial/") ? typeof(PhysicsMaterial2D) : typeof(GameObject);
             }
-            // The numbered unit atlases are read until one is missing: only the first is there.
-            if (path.StartsWith("_Outside/AssetBundle/Atras/Monster_mini_") && !path.EndsWith("_01")) return null;
+            if (absent == null) absent = new HashSet<string>((LoadText("absent")?.text ?? "").Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+            if (absent.Contains(path)) return null;
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;
             string name = Path.GetFileName(path);
-            if (type == typeof(GameObject)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go; }
+            if (type == typeof(GameObject)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go; MakeChildren(go, path); }
             else if (typeof(Component).IsAssignableFrom(type)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go.GetComponent(type); }
             else if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null) { o = (Object)Activator.CreateInstance(type); o.name = name; }
             loaded[key] = o;
             return o;
+        }
+        /// <summary>
+        /// A prefab written as text (path.prefab), in the plainest form of a view: each line names a
+        /// child path (empty for the root) and, after a colon, a component with serialized fields, e.g.
+        /// "Tip : TweenPosition tweenGroupName=slide_in". All else stays a placeholder.
+        /// </summary>
+        static void MakeChildren(GameObject go, string path)
+        {
+            var file = Path.Combine(root, path + ".prefab");
+            if (!File.Exists(file)) return;
+            foreach (var line in File.ReadAllLines(file))
+            {
+                var parts = line.Split(':', 2);
+                var t = parts[0].Trim() == "" ? go.transform : go.transform.Find(parts[0].Trim());
+                var words = parts.Length < 2 ? new string[0] : parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                Type type = null;
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? a.GetType(words[0]) ?? a.GetType("UnityEngine." + words[0]);
+                var c = t.gameObject.AddComponent(type);
+                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); Serialized.Set(c, kv[0], kv[1]); }
+            }
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

@@ -57,6 +57,7 @@ namespace UnityEngine
             t = this;
             foreach (var part in n.Split('/'))
             {
+                if (part == "") continue;
                 Transform next = null;
                 foreach (var c in t.children) if (c.name == part) { next = c; break; }
                 if (next == null)

@@ -1,6 +1,7 @@
 // Stand-in for the phone's touch screen: reads commands, one a line, and runs the player loop.
 //   tap PATH      touches the object at the hierarchy path PATH (NGUI's OnPress and OnClick
-//                 through UICamera, and the mouse button down and up for Input)
+//                 through UICamera, and the mouse button down and up for Input); Name#N in a
+//                 path is the N-th active child of that name
 //   wait SECONDS  runs the game that many seconds of game time
 //   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
 //   tree [PATH]   prints the active hierarchy, under PATH if given, with each label's text
@@ -94,7 +95,9 @@ public class GameConsole
             for (int i = 1; i < parts.Length && t != null; i++)
             {
                 Transform next = null;
-                foreach (Transform c in t) if (c.name == parts[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+                string name = parts[i]; int nth = 1, hash = name.LastIndexOf('#');   // Name#N: the N-th of that name
+                if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash); else nth = 1;
+                foreach (Transform c in t) if (c.name == name && c.gameObject.activeInHierarchy && --nth == 0) { next = c; break; }
                 t = next;
             }
             if (t != null) return t.gameObject;

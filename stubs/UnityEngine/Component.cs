@@ -56,6 +56,7 @@ namespace UnityEngine
             PlayerLoop.Removed(this, gameObject_.activeInHierarchy);
             destroyed = true;
             gameObject_.components.Remove(this);
+            gameObject_.removed.Add(GetType());
         }
     }
 

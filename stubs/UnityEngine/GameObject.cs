@@ -13,6 +13,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool activeSelf_ = true;
         internal bool placeholder;
+        /// <summary>Component types removed from a placeholder: it makes them no more.</summary>
+        internal readonly HashSet<Type> removed = new HashSet<Type>();
         /// <summary>A loaded prefab: not in the scene, gets no messages until instantiated.</summary>
         internal bool assetRoot;
         internal bool asset { get { return assetRoot || (transform_.parent != null && transform_.parent.gameObject.asset); } }
@@ -96,7 +98,7 @@ namespace UnityEngine
         {
             foreach (var c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
+            if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !removed.Contains(type))
                 return AddComponent(type);
             return null;
         }

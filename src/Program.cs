@@ -33,6 +33,8 @@ public static class Program
 		new GameObject("Sound").AddComponent<Sound>();
 		new GameObject("StaminaManager").AddComponent<StaminaManager>();
 		new GameObject("Noah").AddComponent<NoahHandler>();
+		new GameObject("Battle_Camera").AddComponent<Camera>();
+		new GameObject("CameraEnemy").AddComponent<Camera>();
 
 		// Each fade is a child named after its class; its art is a placeholder.
 		GameObject fadeObj = new GameObject("FadeMng");

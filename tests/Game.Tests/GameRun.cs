@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +37,10 @@ public sealed class GameRun
     {
         var server = Server;
         PlayerLoop.Reset();
+        // What a new process would start with: input on, no load in progress, no exceptions seen.
+        Input.resetCount();
+        typeof(Loader).GetField("bLoading", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        PlayerLoop.exceptions.Clear();
         if (newUser)
         {
             LocalSaveData.Instance.delete();

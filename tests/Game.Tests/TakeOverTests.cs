@@ -4,14 +4,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The takeover code: made in the menu, taken on the title of another device.</summary>
-public class TakeOverTests : IDisposable
+public class TakeOverTests
 {
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
     const string Title = "UI Root/Part_Title/Panel_Title(Clone)/";
     const string In = "UI Root/Part_Title/Panel_Menu_Window_Title(Clone)/pos/";
     const string Window = "UI Root/Part_Title/Panel_common_window(Clone)/common_window/";
-
-    public void Dispose() { TitleTests.Fresh(); }
 
     static string Label(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 
@@ -105,7 +103,6 @@ public class TakeOverTests : IDisposable
     public void TheOldDeviceIsOfferedANewGame()
     {
         lock (GameRun.Server.Lock) GameRun.Server.State.List("inherited_uuids").Add("old-device");
-        TitleTests.Fresh();
         LocalSaveData.Instance.uuid_ = "old-device";
         LocalSaveData.Instance.setTermsAgreed();
         LocalSaveData.Instance.save();

@@ -22,20 +22,10 @@ public class TitleTests : IDisposable
 
     /// <summary>Input counts, the loader's busy flag (left set by a load that threw) and the
     /// exception list as a fresh process has them.</summary>
-    public static void Fresh()
-    {
-        Input.resetCount();
-        typeof(Loader).GetField("bLoading", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        PlayerLoop.exceptions.Clear();
-    }
-
     public static GameRun Start(bool newUser = false)
     {
-        Fresh();
         return GameRun.Start(newUser);
     }
-
-    public void Dispose() { Fresh(); }
 
     static string Label(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 

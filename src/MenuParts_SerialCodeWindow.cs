@@ -67,6 +67,10 @@ public class MenuParts_SerialCodeWindow : MenuPartsBase
 		//フェード用
 		tweens_ = NGUITweenUtility.GetTweeners(gameObject, string.Empty);
 
+		//入力エリアと入力制限の内容のラベルを取得
+		inputNumberArea_ = transform_.FindChild("pos/S_SerialCode/Input").GetComponent<UIInput>();
+		labelInputInfo_ = transform_.FindChild("pos/S_SerialCode/Input_Info").GetComponent<UILabel>();
+
 		//入力エリアの文字ラベルを取得
 		labelNumberArea_ = inputNumberArea_.label;
 		

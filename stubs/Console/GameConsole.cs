@@ -1,8 +1,10 @@
 // Stand-in for the phone's touch screen: reads commands, one a line, and runs the player loop.
 //   tap PATH      touches the object at the hierarchy path PATH (NGUI's OnPress and OnClick
-//                 through UICamera, and the mouse button down and up for Input)
+//                 through UICamera, and the mouse button down and up for Input); a step
+//                 "name#N" of PATH is the Nth active child of that name
 //   wait SECONDS  runs the game that many seconds of game time
 //   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
+//   slide PATH VALUE  drags the slider (UISlider) at PATH to VALUE (0 to 1)
 //   tree [PATH]   prints the active hierarchy, under PATH if given, with each label's text
 //   quit          ends (so does the end of the input)
 using System;
@@ -51,6 +53,13 @@ public class GameConsole
                 if (field == null || field.GetComponent<UIInput>() == null) output.WriteLine("type: no input field at " + arg);
                 else field.GetComponent<UIInput>().value = arg.Substring(cut + 1);
                 break;
+            case "slide":
+                int at2 = arg.LastIndexOf(' ');
+                float to;
+                var bar = at2 < 0 ? null : Find(arg.Substring(0, at2));
+                if (bar == null || bar.GetComponent<UISlider>() == null || !float.TryParse(arg.Substring(at2 + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out to)) output.WriteLine("slide: no slider at " + arg);
+                else { bar.GetComponent<UISlider>().value = to; bar.GetComponent<UISlider>().onDragFinished?.Invoke(); }
+                break;
             case "tree":
                 if (arg == "") { foreach (var root in Roots()) Print(root.transform, 0); break; }
                 var at = Find(arg);
@@ -83,7 +92,7 @@ public class GameConsole
         return Array.ConvertAll(roots, t => t.gameObject);
     }
 
-    /// <summary>The active object at a path of names from a root, split by '/'.</summary>
+    /// <summary>The active object at a path of names from a root, split by '/'; "name#2" is the second active child of that name.</summary>
     public static GameObject Find(string path)
     {
         var parts = path.Trim('/').Split('/');
@@ -94,7 +103,10 @@ public class GameConsole
             for (int i = 1; i < parts.Length && t != null; i++)
             {
                 Transform next = null;
-                foreach (Transform c in t) if (c.name == parts[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+                int hash = parts[i].LastIndexOf('#'), nth;
+                string name = parts[i];
+                if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out nth)) nth = 1; else name = name.Substring(0, hash);
+                foreach (Transform c in t) if (c.name == name && c.gameObject.activeInHierarchy && --nth == 0) { next = c; break; }
                 t = next;
             }
             if (t != null) return t.gameObject;

@@ -103,4 +103,33 @@ public class ScenarioTests : IDisposable
         Assert.Null(run_.Find("UI Root/Part_Scenario"));
         lock (GameRun.Server.Lock) Assert.Equal(0, GameRun.Server.State["tutorial_step"]);
     }
+
+    [Fact]
+    public void SeenScenarioIsReplayedFromTheMenuScenarioList()
+    {
+        const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
+        const string Row = Parts + "Panel_Scenario_List/ScrollView/Draggable/Scenario_List_Tip_01(Clone)";
+        var server = GameRun.Server;
+        lock (server.Lock)
+        {
+            server.State["tutorial_step"] = (int)saved_["user_data"]["tutorial_step"];
+            server.State.Obj("quest_status")["3"] = 3;      // Meadow 3 cleared: both its scenarios seen
+        }
+        var run = GameRun.Start();
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n"
+            + "tap " + Parts + "Panel_Menu/ScrollView/Draggable/02_Scenario_tip\nwait 3");
+        Assert.Contains("get_scenario_progress", server.Calls.Skip(calls_));
+        Assert.Equal("Green Hills - Meadow - Meadow 3\u3000(before)", run.Find(Row + "/Background/Label_QuestTitle").GetComponent<UILabel>().text);
+        Assert.Equal("Green Hills - Meadow - Meadow 3\u3000(after)", run.Find(Row + "#2/Background/Label_QuestTitle").GetComponent<UILabel>().text);
+
+        run.Do("tap " + Row + "#2");
+        run.WaitUntil(() => run.Find(Scenario + "/balloon_bottom/Label") != null);
+        Assert.Equal("The meadow is quiet again. Well done, Player!", run.Find(Scenario + "/balloon_bottom/Label").GetComponent<UILabel>().text);
+        run.Do("tap " + Scenario + "/Panel_scenario_common\nwait 1");
+        Assert.Equal("On to the hills!", run.Find(Scenario + "/balloon_bottom/Label").GetComponent<UILabel>().text);
+        run.Do("tap " + Scenario + "/Panel_scenario_common");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && run.Find(Row + "#2") != null && Input.enable);
+    }
 }

@@ -4,6 +4,7 @@
 //                 path is the N-th active child of that name
 //   wait SECONDS  runs the game that many seconds of game time
 //   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
+//   slide PATH VALUE  drags the slider (UISlider) at PATH to VALUE (0 to 1)
 //   tree [PATH]   prints the active hierarchy, under PATH if given, with each label's text
 //   quit          ends (so does the end of the input)
 using System;
@@ -52,6 +53,13 @@ public class GameConsole
                 if (field == null || field.GetComponent<UIInput>() == null) output.WriteLine("type: no input field at " + arg);
                 else field.GetComponent<UIInput>().value = arg.Substring(cut + 1);
                 break;
+            case "slide":
+                int at2 = arg.LastIndexOf(' ');
+                float to;
+                var bar = at2 < 0 ? null : Find(arg.Substring(0, at2));
+                if (bar == null || bar.GetComponent<UISlider>() == null || !float.TryParse(arg.Substring(at2 + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out to)) output.WriteLine("slide: no slider at " + arg);
+                else { bar.GetComponent<UISlider>().value = to; bar.GetComponent<UISlider>().onDragFinished?.Invoke(); }
+                break;
             case "tree":
                 if (arg == "") { foreach (var root in Roots()) Print(root.transform, 0); break; }
                 var at = Find(arg);
@@ -84,7 +92,7 @@ public class GameConsole
         return Array.ConvertAll(roots, t => t.gameObject);
     }
 
-    /// <summary>The active object at a path of names from a root, split by '/'.</summary>
+    /// <summary>The active object at a path of names from a root, split by '/'; "name#2" is the second active child of that name.</summary>
     public static GameObject Find(string path)
     {
         var parts = path.Trim('/').Split('/');

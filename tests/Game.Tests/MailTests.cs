@@ -59,13 +59,15 @@ public class MailTests : IDisposable
         Assert.Equal(4, Status(1));
         Assert.Equal(3, Status(3));
 
+        int points;
+        lock (GameRun.Server.Lock) points = GameRun.Server.State["friend_point_now"];
         run.Do("tap " + List + "/UI/Under/Receive_Button\nwait 3");
         Assert.Equal("All presents received.", HomeTests.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
         run.Do("tap " + Parts + "/Panel_common_window/common_window/1Button/Button1\nwait 5");
 
         Assert.Equal("5500", HomeTests.Label(run, HomeTests.Top + "/Coin_Label"));
         Assert.Equal(new[] { 4, 1, 4, 4 }, new[] { 1, 2, 3, 4 }.Select(Status));
-        lock (GameRun.Server.Lock) Assert.Equal(250, GameRun.Server.State["friend_point_now"]);
+        lock (GameRun.Server.Lock) Assert.Equal(points + 50, GameRun.Server.State["friend_point_now"]);
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
     }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The first start: caution, title, terms, a new user made and loaded; a second start.</summary>
-public class TitleTests : IDisposable
+public class TitleTests
 {
     const string Title = "UI Root/Part_Title/Panel_Title(Clone)/";
     const string Terms = "UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/";

@@ -52,11 +52,18 @@ namespace UnityEngine
             var key = path + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var o)) return o;
             string name = Path.GetFileName(path);
-            if (type == typeof(GameObject)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go; }
+            if (type == typeof(GameObject)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go; Layout(go, path); }
             else if (typeof(Component).IsAssignableFrom(type)) { var go = GameObject.NewAsset(name); go.placeholder = true; o = go.GetComponent(type); }
             else if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null) { o = (Object)Activator.CreateInstance(type); o.name = name; }
             loaded[key] = o;
             return o;
+        }
+        /// <summary>The children that code finds by going through them (not by name) are written
+        /// in path.prefab, one path a line, in their order; they are made as placeholders.</summary>
+        static void Layout(GameObject go, string path)
+        {
+            var file = Path.Combine(root, path + ".prefab");
+            if (File.Exists(file)) foreach (var line in File.ReadAllLines(file)) if (line.Trim() != "") go.transform.Find(line.Trim());
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

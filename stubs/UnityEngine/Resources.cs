@@ -58,12 +58,23 @@ namespace UnityEngine
             loaded[key] = o;
             return o;
         }
-        /// <summary>The children that code finds by going through them (not by name) are written
-        /// in path.prefab, one path a line, in their order; they are made as placeholders.</summary>
+        /// <summary>What code finds by going through it (not by name) is written in path.prefab: a
+        /// child path a line, in order ("." the prefab itself), made as a placeholder; after "|" a
+        /// component of that object with its serialized fields, e.g. ". | TweenAlpha tweenGroupName=in".</summary>
         static void Layout(GameObject go, string path)
         {
             var file = Path.Combine(root, path + ".prefab");
-            if (File.Exists(file)) foreach (var line in File.ReadAllLines(file)) if (line.Trim() != "") go.transform.Find(line.Trim());
+            if (!File.Exists(file)) return;
+            foreach (var line in File.ReadAllLines(file))
+            {
+                var parts = line.Split('|');
+                if (parts[0].Trim() == "") continue;
+                var t = parts[0].Trim() == "." ? go.transform : go.transform.Find(parts[0].Trim());
+                if (parts.Length < 2) continue;
+                var words = parts[1].Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var c = t.gameObject.AddComponent(words[0]);
+                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('='); Serialized.Set(c, kv[0], kv[1]); }
+            }
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

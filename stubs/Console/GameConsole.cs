@@ -1,6 +1,7 @@
 // Stand-in for the phone's touch screen: reads commands, one a line, and runs the player loop.
-//   tap PATH      touches the object at the hierarchy path PATH (NGUI's OnPress and OnClick
-//                 through UICamera, and the mouse button down and up for Input)
+//   tap PATH      touches the object at the hierarchy path PATH (name#2: the second of that
+//                 name): NGUI's OnPress and OnClick through UICamera, and the mouse button down
+//                 and up for Input
 //   wait SECONDS  runs the game that many seconds of game time
 //   tree [PATH]   prints the active hierarchy, under PATH if given, with each label's text
 //   quit          ends (so does the end of the input)
@@ -86,8 +87,11 @@ public class GameConsole
             var t = root.transform;
             for (int i = 1; i < parts.Length && t != null; i++)
             {
+                // "name#2" is the second active child of that name.
+                var name = parts[i]; int nth = 1, hash = name.LastIndexOf('#');
+                if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash); else nth = 1;
                 Transform next = null;
-                foreach (Transform c in t) if (c.name == parts[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+                foreach (Transform c in t) if (c.name == name && c.gameObject.activeInHierarchy && --nth == 0) { next = c; break; }
                 t = next;
             }
             if (t != null) return t.gameObject;

@@ -24,6 +24,10 @@ public static class Program
 		camera.tag = "Camera_FrontUI";
 		camera.transform.SetParent(uiRoot.transform, false);
 		camera.AddComponent<UICamera>();
+		camera.AddComponent<Camera>();
+		// The battle's cameras, found by name (Part_Battle, TouchInput, EnemyMonstorManager).
+		new GameObject("Battle_Camera").AddComponent<Camera>();
+		new GameObject("CameraEnemy").AddComponent<Camera>();
 
 		new GameObject("TextMessage").AddComponent<TextMessage>().colorCodePairs = new TextMessage.ColorCodePair[0];
 		new GameObject("URLObject").AddComponent<URLObject>();

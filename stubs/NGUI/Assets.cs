@@ -15,7 +15,7 @@ public class UISpriteData
 public class UIAtlas : MonoBehaviour
 {
     [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
-    Material mMaterial;
+    [SerializeField] Material mMaterial;
 
     public List<UISpriteData> spriteList { get { return mSprites; } set { mSprites = value; } }
     public Material spriteMaterial { get { return mMaterial; } set { mMaterial = value; } }

@@ -111,7 +111,7 @@ public abstract class UIBasicSprite : UIWidget
 public class UISprite : UIBasicSprite
 {
     [SerializeField] string mSpriteName = "";
-    UIAtlas mAtlas;
+    [SerializeField] UIAtlas mAtlas;
 
     public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
     public string spriteName { get { return mSpriteName; } set { mSpriteName = value ?? ""; } }

@@ -182,6 +182,7 @@ namespace UnityEngine
             behaviours.Clear();
             toDestroy.Clear();
             WaitInFlight();
+            exceptions.Clear();
         }
 
         /// <summary>Runs frames until the given seconds of game time have passed.</summary>

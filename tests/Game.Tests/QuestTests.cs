@@ -1,0 +1,49 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Quest battle: area, dungeon, quest, helper and deck chosen in the menu, then the battle.</summary>
+public class QuestTests
+{
+    const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
+
+    /// <summary>From the title to the deck of the quest at the list's tip (1: Meadow 3, 2: Meadow 2).</summary>
+    static GameRun ToDeck(int tip)
+    {
+        var run = GameRun.Start(true);
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n" +
+            "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 2\n" +
+            "tap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 10\n" +
+            "tap " + Parts + "Menu_MainUI/panel_MainMenu/Under/QuestButton/QuestButton\nwait 5\n" +
+            "tap " + Parts + "Panel_map_area_select/ScrollView/Draggable/Map_01(Clone)/Icon_01/Icon_01\nwait 5\n" +
+            "tap " + Parts + "Panel_map_area_01_d02/point_01/map_icon_dungeon_01/map_icon_dungeon_01\nwait 5\n" +
+            "tap " + Parts + "Panel_quest_list/ScrollView/Draggable/Quest_list_tip_01#" + tip + "\nwait 5\n" +
+            "tap " + Parts + "Panel_quest_friend_list/ScrollView/Draggable/Quest_friend_list_tip_01\nwait 5");
+        return run;
+    }
+
+    [Fact]
+    public void ChallengeStartsTheBattleAndTakesStamina()
+    {
+        var server = GameRun.Server;
+        var run = ToDeck(2);
+        int stamina = server.State["stamina_now"];
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 8");
+        Assert.Equal("battle_start", server.Calls[server.Calls.Count - 1]);
+        Assert.Equal(stamina - 4, server.State["stamina_now"]);
+        Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
+        Assert.NotNull(run.Find("UI Root/Part_Battle/Panel_battletop"));
+    }
+
+    [Fact]
+    public void QuestNotOpenIsRefusedWithTheErrorWindow()
+    {
+        var server = GameRun.Server;
+        var run = ToDeck(1);
+        int stamina = server.State["stamina_now"];
+        string tree = run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 8\ntree UI Root");
+        Assert.Equal("battle_start", server.Calls[server.Calls.Count - 1]);
+        Assert.Equal(stamina, server.State["stamina_now"]);
+        Assert.Contains("(500001)", tree);
+        Assert.Null(run.Find("UI Root/Part_Battle/Panel_battletop"));
+    }
+}

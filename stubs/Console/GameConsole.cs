@@ -2,6 +2,7 @@
 //   tap PATH      touches the object at the hierarchy path PATH (NGUI's OnPress and OnClick
 //                 through UICamera, and the mouse button down and up for Input)
 //   wait SECONDS  runs the game that many seconds of game time
+//   drag PATH DX DY  swipes the touch on the object at PATH by DX, DY screen pixels (y up)
 //   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
 //   tree [PATH]   prints the active hierarchy, under PATH if given, with each label's text
 //   quit          ends (so does the end of the input)
@@ -44,6 +45,13 @@ public class GameConsole
                 var go = Find(arg);
                 if (go == null) { output.WriteLine("tap: no active object at " + arg); break; }
                 Tap(go);
+                break;
+            case "drag":
+                var d = arg.Split(' ');
+                var dragged = d.Length < 3 ? null : Find(string.Join(" ", d, 0, d.Length - 2));
+                if (dragged == null) { output.WriteLine("drag: no active object at " + arg); break; }
+                UICamera.Drag(dragged, new Vector2(float.Parse(d[d.Length - 2], CultureInfo.InvariantCulture), float.Parse(d[d.Length - 1], CultureInfo.InvariantCulture)));
+                PlayerLoop.Step();
                 break;
             case "type":
                 int cut = arg.LastIndexOf(' ');

@@ -54,6 +54,27 @@ public class UICamera : MonoBehaviour
         Press(go, false);
     }
 
+    /// <summary>The console's swipe (a stand-in API): one drag of the touch by delta (onDrag, then
+    /// OnDrag to the object), as a finger moved across the screen sends it.</summary>
+    public static void Drag(GameObject go, Vector2 delta)
+    {
+        if (go == null || !go.activeInHierarchy || !inputEnabled()) return;
+        current = list.Count > 0 ? list[0] : null;
+        currentTouch = new MouseOrTouch { current = go, pressed = go, dragged = go, delta = delta, totalDelta = delta, dragStarted = true, pressTime = RealTime.time };
+        currentTouchID = 0;
+        try
+        {
+            if (onDrag != null) onDrag(go, delta);
+            Notify(go, "OnDrag", delta);
+        }
+        finally
+        {
+            currentTouch = null;
+            currentTouchID = -100;
+            current = null;
+        }
+    }
+
     /// <summary>One half of a tap: OnPress(true), or OnPress(false) then OnClick.</summary>
     public static void Press(GameObject go, bool pressed)
     {

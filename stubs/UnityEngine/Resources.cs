@@ -65,7 +65,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab written as text (path.prefab), in the plainest form of a view: each line names a
         /// child path (empty for the root) and, after a colon, a component with serialized fields, e.g.
-        /// "Tip : TweenPosition tweenGroupName=slide_in". All else stays a placeholder.
+        /// "Tip : TweenPosition tweenGroupName=slide_in"; "path !" ends a numbered series of children.
+        /// All else stays a placeholder.
         /// </summary>
         static void MakeChildren(GameObject go, string path)
         {
@@ -74,14 +75,30 @@ namespace UnityEngine
             foreach (var line in File.ReadAllLines(file))
             {
                 var parts = line.Split(':', 2);
-                var t = parts[0].Trim() == "" ? go.transform : go.transform.Find(parts[0].Trim());
+                var at = parts[0].Trim();
+                bool written = at.EndsWith("!");    // "path !": that object holds only the children listed before
+                if (written) at = at.TrimEnd('!').Trim();
+                var t = at == "" ? go.transform : go.transform.Find(at);
+                if (written) t.gameObject.placeholder = false;
                 var words = parts.Length < 2 ? new string[0] : parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;
                 Type type = null;
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? a.GetType(words[0]) ?? a.GetType("UnityEngine." + words[0]);
                 var c = t.gameObject.AddComponent(type);
-                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); Serialized.Set(c, kv[0], kv[1]); }
+                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); SetMember(go, c, kv[0], kv[1]); }
             }
+        }
+        /// <summary>A serialized field of c; "@path" is the child at path (from the prefab's root) or
+        /// its component of the member's type, also for a reference the stand-in keeps as a property.</summary>
+        static void SetMember(GameObject root, Component c, string name, string value)
+        {
+            var p = c.GetType().GetProperty(name);
+            if (!value.StartsWith("@")) { Serialized.Set(c, name, value); return; }
+            Type type = p?.PropertyType;
+            for (var t = c.GetType(); type == null && t != null; t = t.BaseType) type = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)?.FieldType;
+            var o = root.transform.Find(value.Substring(1)).gameObject;
+            object v = type == typeof(GameObject) ? (object)o : o.GetComponent(type);
+            if (p != null) p.SetValue(c, v); else Serialized.Set(c, name, v);
         }
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

@@ -102,7 +102,8 @@ public sealed partial class GameServer {
 		On("update_friend_favorite", r => {
 			JsonObject f = State.Find("friends", r.I("friend_id"), "friend_id");
 			if (f == null || (int)f["status"] != 2) return Err(-330004);
-			f["favorite"] = r.I("friend_status");
+			if (r.I("friend_status") == 0) State.List("friends").Remove(f);    // the game removes a friend through this api (0)
+			else f["favorite"] = 1 - UserState.Int(f, "favorite");    // and toggles the favourite with 1
 			return Ok(("friend_data", Friends(2)));
 		});
 		On("friend_wait_list_all_deny", r => {

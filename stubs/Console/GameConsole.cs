@@ -110,9 +110,6 @@ public class GameConsole
             var t = root.transform;
             for (int i = 1; i < parts.Length && t != null; i++)
             {
-                // "name#2" is the second active child of that name.
-                var name = parts[i]; int nth = 1, hash = name.LastIndexOf('#');
-                if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash); else nth = 1;
                 Transform next = null;
                 string name = parts[i]; int nth = 1, hash = name.LastIndexOf('#');   // Name#N: the N-th of that name
                 if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash); else nth = 1;

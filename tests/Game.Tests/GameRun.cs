@@ -5,6 +5,14 @@ using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: NewWorld]
+
+/// <summary>After each test the next one gets a new server and a new device, as a new process would.</summary>
+[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method)]
+public sealed class NewWorldAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+{
+    public override void After(MethodInfo methodUnderTest) { GameRun.NewWorld(); }
+}
 
 /// <summary>
 /// The game as the start joins it, with the server stand-in in this process, driven through the
@@ -13,17 +21,18 @@ using Xunit;
 public sealed class GameRun
 {
     static GameServer server;
-    public static GameServer Server
+    /// <summary>The server stand-in of the running test.</summary>
+    public static GameServer Server { get { if (server == null) NewWorld(); return server; } }
+
+    /// <summary>A new server from its seed and a new device.</summary>
+    internal static void NewWorld()
     {
-        get
-        {
-            if (server == null)
-            {
-                server = GameServer.Start(0);
-                WWW.serverUrl = "http://127.0.0.1:" + server.Port;
-            }
-            return server;
-        }
+        server?.Dispose();
+        server = GameServer.Start(0);
+        WWW.serverUrl = "http://127.0.0.1:" + server.Port;
+        PlayerLoop.Reset();
+        LocalSaveData.Instance.delete();
+        LocalSaveData.CreateInstance();
     }
 
     readonly StringWriter output = new StringWriter();
@@ -35,7 +44,7 @@ public sealed class GameRun
     /// <summary>A new scene from the start; with newUser, the device's save is gone first.</summary>
     public static GameRun Start(bool newUser = false)
     {
-        var server = Server;
+        if (server == null) NewWorld();
         PlayerLoop.Reset();
         // What a new process would start with: input on, no load in progress, no exceptions seen.
         Input.resetCount();

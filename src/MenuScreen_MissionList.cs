@@ -215,15 +215,15 @@ public class MenuScreen_MissionList : MenuScreenBase
 					break;
 			}
 		}
-		yield return StartCoroutine( GetServer_UserDataMng.GetServer_UserData( true, false ) );
-		menuParts_MainUi_.GetComponent<MenuParts_MainUITopStatus>().SetUserParameter( GetServer_UserDataMng.GetUserData() );
-
+		// 獲得演出は受け取り前のユーザデータに加えて表示する
 		if( addCoreStone > 0 || addBell > 0 )
 		{
 			Input.enable = false;
 			yield return StartCoroutine( MenuPartsUtility.WaitGetIncentiveAnimationRoutine( addCoreStone, addBell ) );
 			Input.enable = true;
 		}
+		yield return StartCoroutine( GetServer_UserDataMng.GetServer_UserData( true, false ) );
+		menuParts_MainUi_.GetComponent<MenuParts_MainUITopStatus>().SetUserParameter( GetServer_UserDataMng.GetUserData() );
 
 		yield return StartCoroutine( GetServer_UserMissionMng.GetServer_UserMIssion( false ) );
 

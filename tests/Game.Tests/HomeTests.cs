@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -94,5 +95,58 @@ public class HomeTests : IDisposable
         Assert.Equal("18/20", Label(run, Top + "/Stamina_Label"));
         run.Do("wait 10");
         Assert.Equal("19/20", Label(run, Top + "/Stamina_Label"));
+    }
+
+    const string Rebuild = Parts + "/Panel_Rebuild";
+
+    /// <summary>Home, its popups closed, then the menu's Base button and the base map's headquarters.</summary>
+    static GameRun ToHeadquarters()
+    {
+        var run = ToHome();
+        run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3\ntap " + Parts + "/Panel_common_window_M/common_window/1Button/Button1\nwait 2\n" +
+               "tap " + Parts + "/Menu_MainUI/panel_MainMenu/Under/BaseButton\nwait 4\ntap " + Parts + "/Panel_BaseMap/Transform/Icon_01\nwait 4");
+        return run;
+    }
+
+    [Fact]
+    public void HeadquartersUpgradesTheMineAndTakesItsCost()
+    {
+        var run = ToHeadquarters();
+        // The mine is in front: level 1, the next level costs 2000 of the 5000 bells.
+        Assert.Equal("Lv 1", Label(run, Rebuild + "/Rotate_List/A/Rebuild_Dig(Clone)/BG_02/Label_Potential"));
+        Assert.Equal("Cost: 2000 bells", Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
+        Assert.True(run.Find(Rebuild + "/Rebuild_Button").GetComponent<MenuParts_Button>().isEnabled());
+        // The prefab joins Rebuild_Button to OnClick_Rebuild_Button; the console reaches that handler
+        // through the child that setupButton made for it.
+        run.Do("tap " + Rebuild + "/Scroll_Collider/Team_left_Button/Rebuild_Button\nwait 5");
+
+        Assert.Contains("upgrade_mine", GameRun.Server.Calls);
+        Assert.Equal(2, GetServer_UserBaseMng.GetUserBase().mine_lv);
+        Assert.Equal(3000, GetServer_UserDataMng.GetUserData().bell_now);
+        lock (GameRun.Server.Lock)
+        {
+            Assert.Equal(2, (int)GameRun.Server.State.Obj("user_base")["mine_lv"]);
+            Assert.Equal(3000, GameRun.Server.State["bell_now"]);
+        }
+        // Back to the base map and in again: the mine shows its new level and the next cost.
+        run.Do("tap " + Top + "/Sub_Window/BackButton\nwait 4\ntap " + Parts + "/Panel_BaseMap/Transform/Icon_01\nwait 4");
+        Assert.Equal("Lv 2", Label(run, Rebuild + "/Rotate_List/A/Rebuild_Dig(Clone)/BG_02/Label_Potential"));
+        Assert.Equal("Cost: 3000 bells", Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
+        Assert.Equal("3000", Label(run, Top + "/Coin_Label"));
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+    }
+
+    [Fact]
+    public void HeadquartersUpgradeWithTooFewBellsIsOff()
+    {
+        lock (GameRun.Server.Lock) GameRun.Server.State["bell_now"] = 1500;
+        var run = ToHeadquarters();
+        int calls = GameRun.Server.Calls.Count;
+        run.Do("tap " + Rebuild + "/Rebuild_Button\nwait 3");
+
+        Assert.Equal("Cost: 2000 bells", Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
+        Assert.False(run.Find(Rebuild + "/Rebuild_Button").GetComponent<MenuParts_Button>().isEnabled());
+        Assert.DoesNotContain("upgrade_mine", GameRun.Server.Calls.Skip(calls));
+        lock (GameRun.Server.Lock) Assert.Equal(1, (int)GameRun.Server.State.Obj("user_base")["mine_lv"]);
     }
 }

@@ -44,7 +44,7 @@ public class ShopTests
         int calls = server.Calls.Count;
         run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/01_Buy_CoreStone_tip\nwait 2\n"
             + "tap " + Parts + "Panel_Shop_Age/Pos/Button_Set/Button3\nwait 3");
-        Assert.Equal("500 core stones", Text(run, Parts + "Panel_Shop_Buy/ScrollView/Draggable/01/BG/Label_01"));
+        Assert.Equal("x500", Text(run, Parts + "Panel_Shop_Buy/ScrollView/Draggable/01/BG/Label_01"));
         run.Do("tap " + Parts + "Panel_Shop_Buy/ScrollView/Draggable/01/BG/Button_01\nwait 10");
         Assert.Equal("The purchase did not go through. No core stones were added.", Text(run, Window + "text_label"));
         var after = server.Calls.Skip(calls).ToList();

@@ -72,6 +72,14 @@ public sealed partial class GameServer {
 			if (!Pay("scrap_now", scrap)) return Err(-300002);
 			Pay("bell_now", bell);
 			c["lv"] = target;
+			// At the form's max level a crane with a next form (m_crane whose prev_crane_id is its own) becomes a new crane of it.
+			JsonObject next = Master("m_crane").FirstOrDefault(m => UserState.Int(m, "prev_crane_id") == (int)c["m_crane_id"]);
+			if (next != null && target == UserState.Int(Master("m_crane_rarity", rarity), "max_lv")) {
+				JsonObject n = NewCrane((int)next["id"], target, UserState.Int(c, "create_reason_type"));
+				foreach (string k in new[] { "is_lock", "extend_hp", "extend_def", "extend_recovery", "extend_catch", "extend_lift_power", "extend_weight" }) n[k] = c[k].DeepClone();
+				State.List("user_crane").Remove(c);
+				foreach (JsonObject p in State.Rows("user_crane_preset")) if (UserState.Int(p, "u_crane_id", -1) == (int)c["id"]) p["u_crane_id"] = (int)n["id"];
+			}
 			return WithUser(("user_crane", State.List("user_crane")), ("user_crane_preset", State.List("user_crane_preset")));
 		});
 		On("mix_user_crane", r => {

@@ -10,7 +10,7 @@ using UnityEngine;
 public class MenuParts_CranePowerUp : MenuPartsBase
 {
 	// 研究所レベル不足の文言
-	private const int MSG_CRANE_LAB_LEVEL_SHORTAGE = 4310;
+	private const int MSG_CRANE_LAB_LEVEL_SHORTAGE = 4312;
 
 	private Transform transform_;
 	private MenuManager menuManager_;

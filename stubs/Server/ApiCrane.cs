@@ -12,6 +12,24 @@ public sealed partial class GameServer {
 
 	JsonObject CraneLv(int rarity, int lv) { return Master("m_crane_lv").FirstOrDefault(r => (int)r["crane_rarity"] == rarity && (int)r["lv"] == lv); }
 
+	static readonly string[] Stats = { "hp", "def", "recovery", "catch", "lift_power", "weight" };
+
+	/// <summary>A crane's stat k at its level (without extend), and the cap of its extend, as GetServer_UserCraneMng.CalcUserCraneParam computes them.</summary>
+	(int val, int max) CraneStat(JsonObject c, string k) {
+		JsonObject m = Master("m_crane", (int)c["m_crane_id"]), prev = Master("m_crane", UserState.Int(m, "prev_crane_id"));
+		int from = prev == null ? 1 : UserState.Int(Master("m_crane_rarity", UserState.Int(prev, "crane_rarity")), "max_lv");
+		int maxLv = UserState.Int(Master("m_crane_rarity", UserState.Int(m, "crane_rarity")), "max_lv");
+		int b = UserState.Int(m, "base_" + k), a = UserState.Int(m, "add_" + k);
+		return (b + a * ((int)c["lv"] - from), (b + a * (maxLv - from)) * UserState.Int(m, "extend_max_rate") / 100);
+	}
+
+	/// <summary>crane_mix_same_type_rate of the client's setting file (client_avairable_setting).</summary>
+	int SameTypeMixRate() {
+		string f = FindPath("Resources/_Outside/Text/Parameter/client_avairable_setting.json");
+		JsonNode row = f == null ? null : ((JsonArray)JsonNode.Parse(System.IO.File.ReadAllText(f))["client_avairable_setting"]).FirstOrDefault(r => (string)r["key"] == "crane_mix_same_type_rate");
+		return row == null ? -1 : int.Parse((string)row["val"]);
+	}
+
 	bool InPreset(int uCraneId) { return State.Rows("user_crane_preset").Any(p => UserState.Int(p, "u_crane_id", -1) == uCraneId); }
 
 	/// <summary>Raises a base building (user_base key) one level, paying upgrade_consume_bell of its master table.</summary>
@@ -87,12 +105,16 @@ public sealed partial class GameServer {
 			List<JsonObject> mats = r.IdList("material_u_crane_ids").Select(Crane).ToList();
 			if (b == null || mats.Count == 0 || mats.Any(m => m == null || m == b || UserState.Int(m, "is_lock") == 1)) return Err(-100002);
 			if (!Pay("bell_now", UserState.Int(World, "mix_base_cost", 100) * (int)b["lv"] * mats.Count)) return Err(-300001);
-			int max = UserState.Int(Master("m_crane", (int)b["m_crane_id"]), "extend_max_rate", 10);
+			JsonObject mb = Master("m_crane", (int)b["m_crane_id"]);
+			long baseRate = UserState.Int(Master("m_crane_rarity", CraneRarity(b)), "base_mix_add_rate");
 			foreach (JsonObject m in mats) {
-				JsonObject rar = Master("m_crane_rarity", CraneRarity(m));
-				int add = (int)m["m_crane_id"] == (int)b["m_crane_id"] ? UserState.Int(rar, "base_mix_add_rate", 1) : UserState.Int(rar, "material_mix_add_rate", 1);
-				foreach (string k in new[] { "extend_hp", "extend_def", "extend_recovery", "extend_catch", "extend_lift_power", "extend_weight" })
-					b[k] = Math.Min(max, UserState.Int(b, k) + add);
+				JsonObject mm = Master("m_crane", (int)m["m_crane_id"]);
+				// as the material list computes it: the material's stat * the base's rate * the material's rate * (same type ? the setting's rate : 100), in millionths, at least 1
+				long rate = UserState.Int(Master("m_crane_rarity", CraneRarity(m)), "material_mix_add_rate") * (UserState.Int(mm, "crane_type") == UserState.Int(mb, "crane_type") ? SameTypeMixRate() : 100);
+				foreach (string k in Stats) {
+					int add = Math.Max(1, (int)(CraneStat(m, k).val * baseRate * rate / 1000000));
+					b["extend_" + k] = Math.Min(CraneStat(b, k).max, UserState.Int(b, "extend_" + k) + add);
+				}
 				State.List("user_crane").Remove(m);
 				foreach (JsonObject p in State.Rows("user_crane_preset")) if (UserState.Int(p, "u_crane_id", -1) == (int)m["id"]) p["u_crane_id"] = -1;
 			}

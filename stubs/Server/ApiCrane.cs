@@ -70,7 +70,8 @@ public sealed partial class GameServer {
 			List<JsonObject> cranes = r.IdList("sell_crane_ids").Select(Crane).ToList();
 			if (cranes.Count == 0 || cranes.Any(c => c == null || UserState.Int(c, "is_lock") == 1 || InPreset((int)c["id"]))) return Err(-100002);
 			foreach (JsonObject c in cranes) {
-				State["bell_now"] = Math.Min(State["bell_max"], State["bell_now"] + UserState.Int(CraneLv(CraneRarity(c), (int)c["lv"]), "selling_price"));
+				// a scrapped crane gives scrap (the list counts it as MasterData.getCraneSellingPrice)
+				State["scrap_now"] += UserState.Int(CraneLv(CraneRarity(c), (int)c["lv"]), "selling_price");
 				State.List("user_crane").Remove(c);
 			}
 			return WithUser(("user_crane", State.List("user_crane")));

@@ -55,7 +55,7 @@ public sealed partial class GameServer {
 			foreach (JsonNode s in sets) {
 				int num = int.Parse(s["preset_num"].ToString()), id = int.Parse(s["u_crane_id"].ToString());
 				JsonObject p = State.Find("user_crane_preset", num, "preset_num");
-				if (p == null || (id != -1 && Crane(id) == null)) return Err(-100002);
+				if (p == null || (id > 0 && Crane(id) == null)) return Err(-100002);	// 0 or -1: the slot is emptied
 				p["u_crane_id"] = id;
 			}
 			return Ok(("user_crane_preset", State.List("user_crane_preset")));

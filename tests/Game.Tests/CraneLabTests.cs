@@ -1,16 +1,151 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>Issue 24: the crane lab, from the monster menu's crane button.</summary>
-public class CraneLabTests
+public class CraneLabTests : IDisposable
 {
+    const string Parts = MonsterTests.Parts;
+    const string List = Parts + "Panel_monster_list_camera_scroll/";
+    const string PowerUp = Parts + "Panel_CraneCombine_Base/";
+    const string Window = Parts + "Panel_common_window/common_window/";
+
+    readonly JsonObject saved_;
+
+    public CraneLabTests() { lock (GameRun.Server.Lock) saved_ = (JsonObject)GameRun.Server.State.Data.DeepClone(); }
+
+    /// <summary>The server's user as it was before the test.</summary>
+    public void Dispose()
+    {
+        lock (GameRun.Server.Lock)
+        {
+            GameRun.Server.State.Data.Clear();
+            foreach (var kv in saved_) GameRun.Server.State.Data[kv.Key] = kv.Value?.DeepClone();
+        }
+    }
+
+    /// <summary>The menu, the monster button, the crane button, then the lab's tip.</summary>
+    static GameRun ToLab(string tip)
+    {
+        var run = MonsterTests.ToMonsterMenu();
+        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/012_Crane_tip/012_Crane_tip\nwait 5\n" +
+               "tap " + Parts + "Panel_Crane/ScrollView/Draggable/" + tip + "\nwait 5");
+        return run;
+    }
+
+    /// <summary>The list's icon of a crane, as a path to tap.</summary>
+    static string Icon(GameRun run, string list, int uCraneId)
+    {
+        var icon = run.Find(list + "ScrollCameraPanel/Draggable").GetComponentsInChildren<MenuParts_IconCrane>().First(i => i.getUserCrane().id == uCraneId);
+        return list + "ScrollCameraPanel/Draggable/" + icon.name + "/BG_Grid";
+    }
+
+    static string Text(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
+
+    static JsonObject Crane(int id) { return GameRun.Server.State.Find("user_crane", id); }
+
     [Fact]
     public void CraneListShowsTheUsersCranes()
     {
-        var run = MonsterTests.ToMonsterMenu();
-        run.Do("tap " + MonsterTests.Parts + "Panel_monster/ScrollView/Draggable/012_Crane_tip/012_Crane_tip\nwait 5\n" +
-               "tap " + MonsterTests.Parts + "Panel_Crane/ScrollView/Draggable/04_List_tip\nwait 5");
+        var run = ToLab("04_List_tip");
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-        var icons = run.Find(MonsterTests.Parts + "Panel_monster_list_camera_scroll/ScrollCameraPanel/Draggable").GetComponentsInChildren<MenuParts_IconCrane>();
+        var icons = run.Find(List + "ScrollCameraPanel/Draggable").GetComponentsInChildren<MenuParts_IconCrane>();
         Assert.Equal(GameRun.Server.State.List("user_crane").Count, icons.Length);
+    }
+
+    [Fact]
+    public void PowerUpToTheFormsMaxLevelMakesTheCraneItsNextForm()
+    {
+        var server = GameRun.Server;
+        int bell = server.State["bell_now"], scrap = server.State["scrap_now"];
+        var run = ToLab("02_PowerUp_tip");
+        // Twin Arm (crane 2, in preset 2) from lv 1 to its rarity's max, lv 5
+        run.Do("tap " + Icon(run, List, 2) + "\nwait 3\n" + string.Concat(Enumerable.Repeat("tap " + PowerUp + "UI/Under/PlusButton/PlusButton\n", 3)) + "wait 1");
+        Assert.Equal("5", Text(run, PowerUp + "Crane_Detail/Param/After/Label_Lv_Num"));
+        Assert.Equal("1400", Text(run, PowerUp + "UI/Under/Label_Bell_Value"));
+        run.Do("tap " + PowerUp + "UI/Under/PowerUpButton/PowerUpButton\nwait 15\ntap " + Parts + "Panel_CraneScene\nwait 4");
+        Assert.Equal("Twin Arm EX", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/MonsterName_Label"));
+        run.Do("tap " + Parts + "Panel_Crane_Detail/top_UI/title/BackButton/BackButton\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Contains("upgrade_user_crane", server.Calls);
+        Assert.Null(Crane(2));
+        var evolved = server.State.Rows("user_crane").Single(c => (int)c["m_crane_id"] == 4);
+        Assert.Equal(5, (int)evolved["lv"]);
+        Assert.Equal((int)evolved["id"], (int)server.State.Find("user_crane_preset", 2, "preset_num")["u_crane_id"]);
+        Assert.Equal(bell - 1400, server.State["bell_now"]);
+        Assert.Equal(scrap - 140, server.State["scrap_now"]);
+        Assert.Equal((bell - 1400).ToString(), Text(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label"));
+    }
+
+    [Fact]
+    public void PowerUpBeyondTheLabsAllowedLevelIsRefused()
+    {
+        // crane 2 already the next form at lv 5 (rarity max 10); the lab at lv 1 allows lv 5
+        Crane(2)["m_crane_id"] = 4;
+        Crane(2)["lv"] = 5;
+        var run = ToLab("02_PowerUp_tip");
+        run.Do("tap " + Icon(run, List, 2) + "\nwait 3\ntap " + PowerUp + "UI/Under/PowerUpButton/PowerUpButton\nwait 2");
+        Assert.Equal("Raise the crane lab's level to power up further.", Text(run, Window + "text_label"));
+        Assert.DoesNotContain("upgrade_user_crane", GameRun.Server.Calls);
+        Assert.Equal(5, (int)Crane(2)["lv"]);
+    }
+
+    [Fact]
+    public void MixAddsWhatTheMaterialListComputedToTheBase()
+    {
+        var server = GameRun.Server;
+        int bell = server.State["bell_now"];
+        const string Mix = Parts + "Panel_CraneMix_Base/", Materials = Parts + "Panel_CraneMix_parts_list_camera_scroll/";
+        var run = ToLab("021_Mix_tip");
+        run.Do("tap " + Icon(run, List, 1) + "\nwait 3\ntap " + Mix + "Anchor/CraneMix_parts_01/Crane_Root/hang_item_01/BG_Grid\nwait 3");
+        run.Do("tap " + Icon(run, Materials, 3) + "\nwait 1\ntap " + Icon(run, Materials, 4) + "\nwait 1");
+        Assert.Equal("200", Text(run, Materials + "UI/Under/Change/Label_Money_Value"));
+        run.Do("tap " + Materials + "UI/Under/Change/OKButton/OKButton\nwait 3\ntap " + Mix + "UI/Button1\nwait 5\n" +
+               "tap " + Parts + "Panel_CraneCombinScene\nwait 5\ntap " + Parts + "Panel_Crane_Detail/top_UI/title/BackButton/BackButton\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        // each Basic Arm (hp 1000 at lv 1, 1050 at lv 2) adds hp x 10% x 5% x 150% = 7; def 50 x 0.375% rounds down to 0, so 1
+        Assert.Equal(14, (int)Crane(1)["extend_hp"]);
+        Assert.Equal(2, (int)Crane(1)["extend_def"]);
+        Assert.Null(Crane(3));
+        Assert.Null(Crane(4));
+        Assert.Equal(bell - 200, server.State["bell_now"]);
+        Assert.Equal("+14", Text(run, Mix + "Crane_Detail/Param/Before/Label_HP_Num_Plus"));
+    }
+
+    [Fact]
+    public void ScrappingTwoCranesPaysScrapAndAPresetCraneIsRefused()
+    {
+        var server = GameRun.Server;
+        int scrap = server.State["scrap_now"];
+        const string Sell = Parts + "Panel_monster_parts_list_camera_scroll/";
+        var run = ToLab("03_Decomposition_tip");
+        // crane 1 is in preset 1: the list refuses it
+        run.Do("tap " + Icon(run, Sell, 1) + "\nwait 1\ntap " + Icon(run, Sell, 3) + "\nwait 1\ntap " + Icon(run, Sell, 4) + "\nwait 1");
+        Assert.Equal("150", Text(run, Sell + "UI/Under/Change/Crane_Decomposition/Label_GetIron_Value"));
+        run.Do("tap " + Sell + "UI/Under/Change/OKButton/OKButton\nwait 2");
+        Assert.Equal("Scrap them for 150 scrap?", Text(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Equal("sell_user_crane", server.Calls.Last());
+        Assert.Equal(scrap + 150, server.State["scrap_now"]);
+        Assert.NotNull(Crane(1));
+        Assert.Null(Crane(3));
+        Assert.Null(Crane(4));
+        Assert.Equal((scrap + 150).ToString(), Text(run, Sell + "UI/Under/Change/Crane_Decomposition/Label_HaveIron_Value"));
+    }
+
+    [Fact]
+    public void PresetEditPutsTheChosenCraneInTheSet()
+    {
+        const string Set = Parts + "Panel_Crane_Edit/Select_Crane_Set_Root/Select_Crane_Set/";
+        var run = ToLab("01_Preset_tip");
+        run.Do("tap " + Set + "Crane_scroll/Grid/00\nwait 4");
+        run.Do("tap " + Icon(run, List, 5) + "\nwait 4\n" +
+               "tap " + Parts + "Panel_Crane_Change/2Button/Button2\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Equal("set_user_crane_preset", GameRun.Server.Calls.Last());
+        Assert.Equal(5, (int)GameRun.Server.State.Find("user_crane_preset", 1, "preset_num")["u_crane_id"]);
+        Assert.Equal("Gold Arm", Text(run, Set + "Crane_select/Title_crane/Crane_Label"));
     }
 }

@@ -55,8 +55,9 @@ public sealed partial class GameServer {
 		if (enemy == null || Crane(r.I("u_crane_id")) == null) return Err(-500003);
 		JsonArray partners = new JsonArray();
 		foreach (int i in new[] { 1, 2 }) {
-			JsonObject p = Player(r.I("partner_user_" + i + "_auid"));
-			if (p == null) continue;
+			// A partner that nobody played (auid 0) is a player drawn for the friends' AI.
+			JsonObject p = Player(r.I("partner_user_" + i + "_auid"))
+				?? Players().Where(q => !partners.Any(a => (int)a["auid"] == (int)q["auid"])).OrderBy(q => rng_.Next()).First();
 			JsonObject row = new JsonObject { ["partner_num"] = i, ["auid"] = (int)p["auid"], ["name"] = (string)p["name"] };
 			if (ev) row["disp_ranking"] = RankOf((int)p["auid"]); else row["rank_now"] = (int)p["rank"];
 			AddTeam(row, p);

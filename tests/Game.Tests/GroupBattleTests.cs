@@ -1,0 +1,69 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+public class GroupBattleTests
+{
+    const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
+    const string Window = Parts + "Panel_common_window/common_window/";
+
+    /// <summary>The base map's colosseum, its group battle, random partners: the deck select.</summary>
+    static GameRun ToDeckSelect()
+    {
+        var run = ColosseumTests.ToBaseMap("Transform/Icon_02");
+        run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/04_CooperationBattle\nwait 2\n"
+            + "tap " + Parts + "Panel_Colosseum_CooperationSelect#2/Grid/01_Random\nwait 5");
+        return run;
+    }
+
+    [Fact]
+    public void RandomGroupBattleWaitsInItsOwnRoomThenStartsWithTheServersPartners()
+    {
+        var server = GameRun.Server;
+        var undo = ColosseumTests.FillFirstParty();
+        try
+        {
+            var run = ToDeckSelect();
+            int calls = server.Calls.Count;
+            run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 2");
+            Assert.Equal("Looking for partners...", run.Find(Window + "with_Title/text_label").GetComponent<UILabel>().text);
+            // No one else plays: the random join fails and the room made holds the local player alone, as its master.
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal(new[] { PhotonNetwork.player }, new[] { PhotonNetwork.masterClient }.Concat(PhotonNetwork.otherPlayers));
+            Assert.Equal(1, PhotonNetwork.room.playerCount);
+            Assert.Equal(server.State["auid"], (int)PhotonNetwork.player.customProperties["auid"]);
+            Assert.Equal(1, (int)PhotonNetwork.player.customProperties["partyId"]);
+            // After the matching wait the battle starts with those who came: the room, closed, is marked as hosting.
+            run.WaitUntil(() => server.Calls.Skip(calls).Contains("group_battle_start"), 15);
+            Assert.Equal((int)CommonDefine.Room_Prop_Step.Host, (int)PhotonNetwork.room.customProperties["Step"]);
+            Assert.False(PhotonNetwork.room.open);
+            // The battle's data manager sends this side through a networked view of its own in the room;
+            // alone there, it then leaves Photon, and the partners the server filled in are played by the friends' AI.
+            run.WaitUntil(() => GroupBattleDataManager.instance != null, 10);
+            var data = GroupBattleDataManager.instance;
+            Assert.True(data._this_side._transciever.photonView.isMine);
+            Assert.Equal(server.State["auid"], data._this_side._traffic.auid);
+            run.Do("wait 5");
+            Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
+            Assert.True(data.shutdown_by_others);
+            Assert.False(PhotonNetwork.connected);
+            var players = ((JsonArray)server.World["players"]).ToDictionary(p => (int)p["auid"], p => (string)p["name"]);
+            var friends = data._friend_stationals;
+            Assert.Equal(2, friends.Count);
+            Assert.All(friends, f => Assert.Equal(players[f._auid], f._userName));
+            Assert.NotEqual(friends[0]._auid, friends[1]._auid);
+        }
+        finally { undo(); }
+    }
+
+    [Fact]
+    public void ATeamWithAnEmptySlotCannotLookForPartners()
+    {
+        var server = GameRun.Server;
+        var run = ToDeckSelect();
+        int calls = server.Calls.Count;
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 3");
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.DoesNotContain("group_battle_start", server.Calls.Skip(calls));
+    }
+}

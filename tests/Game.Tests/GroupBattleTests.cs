@@ -52,6 +52,20 @@ public class GroupBattleTests
             Assert.Equal(2, friends.Count);
             Assert.All(friends, f => Assert.Equal(players[f._auid], f._userName));
             Assert.NotEqual(friends[0]._auid, friends[1]._auid);
+            // The battle stops in its setup; the room it played in stays saved, and the next start
+            // reports that battle to the server as left over (-1): no points for it.
+            Assert.Equal(47, LocalSaveData.Instance.photon_battle_result_type);
+            LocalSaveData.Instance.pre_battle_ = null;
+            LocalSaveData.Instance.battle_ = null;
+            LocalSaveData.Instance.save();
+            int friendPoints = server.State["friend_point_now"];
+            calls = server.Calls.Count;
+            run = GameRun.Start();
+            run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3");
+            Assert.Contains("get_group_battle_result", server.Calls.Skip(calls));
+            Assert.Null(server.State.Data["versus"]);
+            Assert.Equal(friendPoints, server.State["friend_point_now"]);
+            Assert.Equal(0, LocalSaveData.Instance.photon_room_id);
         }
         finally { undo(); }
     }

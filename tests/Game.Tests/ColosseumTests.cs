@@ -80,6 +80,34 @@ public class ColosseumTests
     }
 
     [Fact]
+    public void ARankingBattleSpendsAFreePlayNotStamina()
+    {
+        var server = GameRun.Server;
+        int plays = server.State["ev_play_count"], stamina = server.State["stamina_now"];
+        var undo = FillFirstParty();
+        try
+        {
+            var run = ToBaseMap("01_Ranking");
+            run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/01_Competition\nwait 5\n"
+                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 2");
+            // m_colosseum_ev_group 1: three free plays a day.
+            Assert.Equal("Use a free play? Free plays: " + (3 - plays) + " -> " + (2 - plays), Text(run, Window + "text_label"));
+            int calls = server.Calls.Count;
+            run.Do("tap " + Window + "2Button/Button1\nwait 15");
+            Assert.Contains("colosseum_start_ev", server.Calls.Skip(calls));
+            Assert.Equal(plays + 1, server.State["ev_play_count"]);
+            Assert.Equal(stamina, server.State["stamina_now"]);
+            Assert.True((bool)server.State.Data["versus"]["ev"]);
+            Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
+        }
+        finally
+        {
+            undo();
+            server.State["ev_play_count"] = plays;
+        }
+    }
+
+    [Fact]
     public void ATeamWithAnEmptySlotCannotChallenge()
     {
         var server = GameRun.Server;

@@ -25,7 +25,8 @@ public static class Program
 		camera.transform.SetParent(uiRoot.transform, false);
 		camera.AddComponent<UICamera>();
 
-		new GameObject("TextMessage").AddComponent<TextMessage>().colorCodePairs = new TextMessage.ColorCodePair[0];
+		new GameObject("TextMessage").AddComponent<TextMessage>().colorCodePairs = new[] {
+			new TextMessage.ColorCodePair { name = "[Red]", code = "[ff0000]" }, new TextMessage.ColorCodePair { name = "[Yellow]", code = "[ffff00]" } };
 		new GameObject("URLObject").AddComponent<URLObject>();
 		new GameObject("WWWManager").AddComponent<WWWManager>();
 		new GameObject("ResourceManager").AddComponent<ResourceManager>();

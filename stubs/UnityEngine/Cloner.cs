@@ -38,7 +38,7 @@ namespace UnityEngine
             map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var root = Build(original, map);
             root.name = original.name + "(Clone)";
-            foreach (var pair in map)
+            foreach (var pair in new List<KeyValuePair<object, object>>(map))   // copying adds the copied plain objects to map
                 if (pair.Key is Component oc) CopyFields(oc, (Component)pair.Value, map);
             if (parent != null) root.transform.SetParent(parent, false);
             root.assetRoot = false;

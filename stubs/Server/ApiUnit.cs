@@ -23,13 +23,21 @@ public sealed partial class GameServer {
 		return price * lv * gauge / 10000;
 	}
 
-	/// <summary>Adds exp to a unit and sets its level from m_unit_rarity_lv (capped at max_lv).</summary>
+	/// <summary>
+	/// Adds exp to a unit as the client counts it (GetServer_UserUnitMng.CalcLevelUp): each level
+	/// above the unit's own, up to its max, costs that level's m_unit_rarity_lv exp and adds
+	/// lvup_attack / (max - 1) to gauge_lvup; the exp left over is kept.
+	/// </summary>
 	void AddUnitExp(JsonObject u, int exp) {
 		JsonObject m = Master("m_unit", (int)u["m_unit_id"]);
-		int rarity = UserState.Int(m, "lv_rarity", 1), maxLv = UserState.Int(m, "max_lv", 99);
-		u["exp"] = (int)u["exp"] + exp;
-		foreach (JsonObject lv in Master("m_unit_rarity_lv").Where(r => (int)r["m_unit_rarity_id"] == rarity && (int)r["lv"] <= maxLv))
-			if ((int)u["exp"] >= (int)lv["exp"] && (int)lv["lv"] > (int)u["level"]) u["level"] = (int)lv["lv"];
+		int rarity = UserState.Int(m, "rarity", 1), maxLv = UserState.Int(m, "max_lv");
+		if (maxLv <= 0) maxLv = UserState.Int(Master("m_unit_rarity", rarity), "max_lv", 1);
+		int left = exp + UserState.Int(u, "exp"), ups = 0;
+		foreach (JsonObject lv in Master("m_unit_rarity_lv").Where(r => (int)r["m_unit_rarity_id"] == rarity && (int)r["lv"] > (int)u["level"]))
+			if ((int)lv["lv"] <= maxLv && (int)lv["exp"] <= left) { left -= (int)lv["exp"]; ups++; }
+		u["level"] = (int)u["level"] + ups;
+		u["exp"] = left;
+		u["gauge_lvup"] = UserState.Int(u, "gauge_lvup") + UserState.Int(m, "lvup_attack") / (maxLv == 1 ? 1 : maxLv - 1) * ups;
 		u["sale_price"] = SalePrice(u);
 	}
 
@@ -70,7 +78,7 @@ public sealed partial class GameServer {
 			int attr = UserState.Int(Master("m_unit", (int)b["m_unit_id"]), "attribute"), exp = 0;
 			foreach (JsonObject m in mats) {
 				JsonObject mm = Master("m_unit", (int)m["m_unit_id"]);
-				JsonObject rar = Master("m_unit_rarity", UserState.Kind(mm) == 1 ? 1 : UserState.Int(mm, "rarity", 1));
+				JsonObject rar = Master("m_unit_rarity", UserState.Kind(mm) == 1 ? 1 : UserState.Int(mm, "lvup_rarity") > 0 ? UserState.Int(mm, "lvup_rarity") : UserState.Int(mm, "rarity", 1));
 				exp += UserState.Int(rar, "material_exp") * (int)m["level"] * (UserState.Int(mm, "attribute") == attr ? 150 : 100) / 100;
 				if (UserState.Kind(mm) == 1 || UserState.Kind(mm) == 4) b["gauge_bonus"] = Math.Min(100, UserState.Int(b, "gauge_bonus") + UserState.Int(mm, "powerup_attack"));
 			}

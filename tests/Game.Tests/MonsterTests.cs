@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>Issue 23: the monster screens, from the title through the menu's monster button.</summary>
@@ -20,20 +21,23 @@ public class MonsterTests
     [Fact]
     public void ListDetailLockSentOnBack()
     {
-        var run = ToMonsterMenu();
-        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/05_List_tip/05_List_tip\nwait 5");
-        var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
-        Assert.Equal(GameRun.Server.State.List("user_unit").Count, icons.Length);
-        var icon = icons.Last();
-        int id = icon.GetUserUnitdata().id;
-        int before = (int)GameRun.Server.State.Find("user_unit", id)["is_lock"];
-        run.Do("tap " + List + icon.name + "/BG_Grid\nwait 3\n" +
-               "tap " + Parts + "Panel_monster_detail/top_UI/Lock_Button/Lock_Button\nwait 3\n" +
-               "tap " + Parts + "Panel_monster_detail/top_UI/title/BackButton/BackButton\nwait 4");
-        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-        Assert.Equal("set_user_unit_is_lock", GameRun.Server.Calls.Last());
-        Assert.Equal(1 - before, (int)GameRun.Server.State.Find("user_unit", id)["is_lock"]);
-        Assert.Equal(before == 0, run.Find(List + icon.name + "/BG_Grid/Icon_Lock") != null && run.Find(List + icon.name + "/BG_Grid/Icon_Lock").activeInHierarchy);
+        Restoring(() =>
+        {
+            var run = ToMonsterMenu();
+            run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/05_List_tip/05_List_tip\nwait 5");
+            var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
+            Assert.Equal(GameRun.Server.State.List("user_unit").Count, icons.Length);
+            var icon = icons.Last();
+            int id = icon.GetUserUnitdata().id;
+            int before = (int)GameRun.Server.State.Find("user_unit", id)["is_lock"];
+            run.Do("tap " + List + icon.name + "/BG_Grid\nwait 3\n" +
+                   "tap " + Parts + "Panel_monster_detail/top_UI/Lock_Button/Lock_Button\nwait 3\n" +
+                   "tap " + Parts + "Panel_monster_detail/top_UI/title/BackButton/BackButton\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Equal("set_user_unit_is_lock", GameRun.Server.Calls.Last());
+            Assert.Equal(1 - before, (int)GameRun.Server.State.Find("user_unit", id)["is_lock"]);
+            Assert.Equal(before == 0, run.Find(List + icon.name + "/BG_Grid/Icon_Lock") != null && run.Find(List + icon.name + "/BG_Grid/Icon_Lock").activeInHierarchy);
+        });
     }
 
     const string Sale = Parts + "Panel_monster_parts_list_camera_scroll/";
@@ -48,23 +52,103 @@ public class MonsterTests
     [Fact]
     public void SaleOfTwoUnitsPaysTheirPriceAndPartyUnitIsRefused()
     {
-        var run = ToMonsterMenu();
-        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/04_Sale_tip/04_Sale_tip\nwait 5");
-        var sale = run.Find(Sale).GetComponent<MenuParts_MonsterSelectSale>();
-        // unit 1 is in party 1: the code refuses to select it
-        run.Do("tap " + Icon(run, Sale, 1) + "\nwait 1");
-        Assert.Null(sale.GetSelectedUserUnit());
-        var free = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["id"]).Where(id => id >= 6).Take(2).ToArray();
+        Restoring(() =>
+        {
+            var run = ToMonsterMenu();
+            run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/04_Sale_tip/04_Sale_tip\nwait 5");
+            var sale = run.Find(Sale).GetComponent<MenuParts_MonsterSelectSale>();
+            // unit 1 is in party 1: the code refuses to select it
+            run.Do("tap " + Icon(run, Sale, 1) + "\nwait 1");
+            Assert.Null(sale.GetSelectedUserUnit());
+            var free = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["id"]).Where(id => id >= 6).Take(2).ToArray();
+            int bell = GameRun.Server.State["bell_now"];
+            run.Do("tap " + Icon(run, Sale, free[0]) + "\nwait 1\ntap " + Icon(run, Sale, free[1]) + "\nwait 1");
+            Assert.Equal(2, sale.GetSelectedUserUnit().Length);
+            int price = sale.GetSelectedUserUnit().Sum(u => GetServer_UserUnitMng.CalcUnitSalePrice(u));
+            run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2\n" +
+                   "tap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Equal("sale_user_unit", GameRun.Server.Calls.Last());
+            Assert.Equal(bell + price, GameRun.Server.State["bell_now"]);
+            Assert.True(free.All(id => GameRun.Server.State.Find("user_unit", id) == null));
+            Assert.Equal((bell + price).ToString(), run.Find(Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label").GetComponent<UILabel>().text);
+        });
+    }
+
+    /// <summary>Runs the test, then puts back the user's units, parties, stones and bells.</summary>
+    static void Restoring(System.Action test)
+    {
+        var data = GameRun.Server.State.Data;
+        var keep = new[] { "user_unit", "user_unit_party", "u_evolution_item" }.ToDictionary(k => k, k => data[k].DeepClone());
         int bell = GameRun.Server.State["bell_now"];
-        run.Do("tap " + Icon(run, Sale, free[0]) + "\nwait 1\ntap " + Icon(run, Sale, free[1]) + "\nwait 1");
-        Assert.Equal(2, sale.GetSelectedUserUnit().Length);
-        int price = sale.GetSelectedUserUnit().Sum(u => GetServer_UserUnitMng.CalcUnitSalePrice(u));
-        run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2\n" +
-               "tap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
-        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-        Assert.Equal("sale_user_unit", GameRun.Server.Calls.Last());
-        Assert.Equal(bell + price, GameRun.Server.State["bell_now"]);
-        Assert.True(free.All(id => GameRun.Server.State.Find("user_unit", id) == null));
-        Assert.Equal((bell + price).ToString(), run.Find(Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label").GetComponent<UILabel>().text);
+        try { test(); }
+        finally
+        {
+            foreach (var k in keep) data[k.Key] = k.Value;
+            GameRun.Server.State["bell_now"] = bell;
+        }
+    }
+
+    const string Confirm = Parts + "Panel_Combine_Base/";
+
+    /// <summary>The power-up screen with unit 1 chosen as the base; gives two free units to feed it.</summary>
+    static int[] ToPowerUpOfUnit1(GameRun run)
+    {
+        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/02_PowerUp_tip/02_PowerUp_tip\nwait 5");
+        run.Do("tap " + Icon(run, Parts + "Panel_monster_list_camera_scroll/", 1) + "\nwait 4\n" +
+               "tap " + Confirm + "Confirm/MaterialButton/MaterialButton\nwait 4");
+        var mats = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["id"])
+            .Where(id => id != 1 && (int)GameRun.Server.State.Find("user_unit", id)["is_lock"] == 0 &&
+                         !GameRun.Server.State.Rows("user_unit_party").Any(p => Enumerable.Range(1, 5).Any(i => (int)p["u_unit_id_" + i] == id)))
+            .Take(2).ToArray();
+        Assert.Equal(2, mats.Length);
+        run.Do("tap " + Icon(run, Sale, mats[0]) + "\nwait 1");
+        run.Do("tap " + Icon(run, Sale, mats[1]) + "\nwait 1\ntap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 4");
+        return mats;
+    }
+
+    static int Label(GameRun run, string path) { return int.Parse(run.Find(path).GetComponent<UILabel>().text); }
+
+    [Fact]
+    public void PowerUpRaisesTheLevelTheGameForetoldAndSpendsMaterialsAndBells()
+    {
+        Restoring(() =>
+        {
+            var run = ToMonsterMenu();
+            int bell = GameRun.Server.State["bell_now"];
+            var mats = ToPowerUpOfUnit1(run);
+            // The preview, computed by the game from the materials' exp and the level table.
+            int cost = Label(run, Confirm + "Origin/Bell/bell_number_Label"), level = Label(run, Confirm + "Status/LV_After_Label");
+            int attack = Label(run, Confirm + "Status/Attack_After_Label");
+            Assert.True(level > 1);
+            run.Do("tap " + Confirm + "Confirm/StartButton/StartButton\nwait 5\ntap " + Parts + "Panel_CombineScene/bg\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Contains("update_user_unit", GameRun.Server.Calls);
+            JsonObject unit = GameRun.Server.State.Find("user_unit", 1);
+            Assert.Equal(level, (int)unit["level"]);
+            Assert.Equal(attack, 100 + (int)unit["gauge_lvup"]);
+            Assert.True(mats.All(id => GameRun.Server.State.Find("user_unit", id) == null));
+            Assert.Equal(bell - cost, GameRun.Server.State["bell_now"]);
+            // The result shows the base before and after, from the server's answer.
+            Assert.True(run.Find(Confirm + "Result").activeInHierarchy);
+            Assert.Equal(1, Label(run, Confirm + "Status/LV_Label"));
+            Assert.Equal(level, Label(run, Confirm + "Status/LV_After_Label"));
+        });
+    }
+
+    [Fact]
+    public void PowerUpWithoutEnoughBellsIsRefused()
+    {
+        Restoring(() =>
+        {
+            GameRun.Server.State["bell_now"] = 100;
+            var run = ToMonsterMenu();
+            ToPowerUpOfUnit1(run);
+            int calls = GameRun.Server.Calls.Count;
+            run.Do("tap " + Confirm + "Confirm/StartButton/StartButton\nwait 3");
+            Assert.Equal("You do not have enough bells for this power-up.", run.Find(Parts + "Panel_common_window/common_window/text_label").GetComponent<UILabel>().text);
+            Assert.DoesNotContain("update_user_unit", GameRun.Server.Calls.Skip(calls));
+            Assert.Equal(1, (int)GameRun.Server.State.Find("user_unit", 1)["level"]);
+        });
     }
 }

@@ -91,9 +91,12 @@ public sealed partial class GameServer {
 		On("evolution_user_unit", r => {
 			JsonObject u = Unit(r.I("evolution_u_unit_id"));
 			JsonObject m = u == null ? null : Master("m_unit", (int)u["m_unit_id"]);
-			int next = r.I("next_m_unit_id");
-			if (m == null || next == 0 || UserState.Int(m, "next_unit_id") != next || Master("m_unit", next) == null) return Err(-100002);
-			List<JsonObject> stones = Master("m_evolution_rarity").Where(e => UserState.Int(e, "attribute_type") == UserState.Int(m, "attribute") && UserState.Int(e, "rarity_id") == UserState.Int(m, "evolution_rarity", UserState.Int(m, "rarity"))).ToList();
+			// As the client reads m_unit: an evolved form's next_unit_id names the form it comes from,
+			// and the stones are those of the evolved form's evolution rarity and attribute.
+			JsonObject n = Master("m_unit", r.I("next_m_unit_id"));
+			if (m == null || n == null || UserState.Int(n, "next_unit_id") != (int)m["id"]) return Err(-100002);
+			int next = (int)n["id"];
+			List<JsonObject> stones = Master("m_evolution_rarity").Where(e => UserState.Int(e, "attribute_type") == UserState.Int(n, "attribute") && UserState.Int(e, "rarity_id") == UserState.Int(n, "evolution_rarity", UserState.Int(n, "rarity"))).ToList();
 			if (stones.Any(e => UserState.Int(State.Find("u_evolution_item", (int)e["m_evolution_stone_id"]), "num") < (int)e["num"])) return Err(-300004);
 			if (!Pay("bell_now", UserState.Int(m, "evolution_bell"))) return Err(-300001);
 			foreach (JsonObject e in stones) AddEvoItem((int)e["m_evolution_stone_id"], -(int)e["num"]);

@@ -45,8 +45,10 @@ public class MonsterTests
     /// <summary>The list's icon of a unit, as a path to tap.</summary>
     static string Icon(GameRun run, string list, int uUnitId)
     {
-        var icon = run.Find(list + "ScrollCameraPanel/Draggable").GetComponentsInChildren<MenuParts_IconUnit>().First(i => i.GetUserUnitdata().id == uUnitId);
-        return list + "ScrollCameraPanel/Draggable/" + icon.name + "/BG_Grid";
+        var icons = run.Find(list + "ScrollCameraPanel/Draggable").GetComponentsInChildren<MenuParts_IconUnit>();
+        var icon = icons.First(i => i.GetUserUnitdata().id == uUnitId);
+        var sameName = icons.Where(i => i.name == icon.name && i.transform.parent == icon.transform.parent).ToList();  // icons of one kind share a name
+        return list + "ScrollCameraPanel/Draggable/" + icon.name + (sameName.Count > 1 ? "#" + (sameName.IndexOf(icon) + 1) : "") + "/BG_Grid";
     }
 
     [Fact]
@@ -150,5 +152,51 @@ public class MonsterTests
             Assert.DoesNotContain("update_user_unit", GameRun.Server.Calls.Skip(calls));
             Assert.Equal(1, (int)GameRun.Server.State.Find("user_unit", 1)["level"]);
         });
+    }
+
+    const string Evo = Parts + "Panel_evo_Confirm/";
+
+    static GameRun ToEvoConfirmOf(int uUnitId)
+    {
+        var run = ToMonsterMenu();
+        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/03_Evo_tip/03_Evo_tip\nwait 5");
+        run.Do("tap " + Icon(run, Parts + "Panel_monster_list_camera_scroll/", uUnitId) + "\nwait 4");
+        return run;
+    }
+
+    [Fact]
+    public void EvolutionOfAMaxLevelUnitSpendsItsStonesAndBellsAndGivesTheNextForm()
+    {
+        Restoring(() =>
+        {
+            // Seed unit 9 is a Flame Pup (m_unit 1) at its top level; Flame Hound (m_unit 6) evolves from it.
+            var server = GameRun.Server;
+            int bell = server.State["bell_now"];
+            int stones = (int)server.State.Find("u_evolution_item", 2)["num"];
+            var run = ToEvoConfirmOf(9);
+            Assert.Equal("500", run.Find(Evo + "Origin/Bell/bell_number_Label").GetComponent<UILabel>().text);
+            Assert.Equal("Evolve", run.Find(Evo + "StartButton/Label").GetComponent<UILabel>().text);
+            run.Do("tap " + Evo + "StartButton\nwait 6\ntap " + Parts + "Panel_EvoScene/bg\nwait 5");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Contains("evolution_user_unit", server.Calls);
+            Assert.Null(server.State.Find("user_unit", 9));
+            var evolved = server.State.Rows("user_unit").Last();
+            Assert.Equal(6, (int)evolved["m_unit_id"]);
+            Assert.Equal(1, (int)evolved["level"]);
+            Assert.Equal(stones - 2, (int)server.State.Find("u_evolution_item", 2)["num"]);
+            Assert.Equal(bell - 500, server.State["bell_now"]);
+            Assert.Contains(GetServer_UserUnitMng.GetUserUnit(), u => u.id == (int)evolved["id"] && u.m_unit_id == 6);
+        });
+    }
+
+    [Fact]
+    public void EvolutionBelowTheTopLevelIsRefused()
+    {
+        var run = ToEvoConfirmOf(5);
+        int calls = GameRun.Server.Calls.Count;
+        Assert.Equal("Reach the top level first", run.Find(Evo + "StartButton/Label").GetComponent<UILabel>().text);
+        run.Do("tap " + Evo + "StartButton\nwait 4");
+        Assert.DoesNotContain("evolution_user_unit", GameRun.Server.Calls.Skip(calls));
+        Assert.NotNull(GameRun.Server.State.Find("user_unit", 5));
     }
 }

@@ -199,4 +199,42 @@ public class MonsterTests
         Assert.DoesNotContain("evolution_user_unit", GameRun.Server.Calls.Skip(calls));
         Assert.NotNull(GameRun.Server.State.Find("user_unit", 5));
     }
+
+    const string Team = Parts + "Panel_Team_Edit/ScrollView/Draggable/Team_Edit_tip_01(Clone)/";
+
+    /// <summary>Party 1's empty fourth slot, then the given unit from the list, then OK.</summary>
+    static GameRun PutInFourthSlotOfParty1(int uUnitId)
+    {
+        var run = ToMonsterMenu();
+        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/01_Team_tip/01_Team_tip\nwait 5\n" +
+               "tap " + Team + "04_Member/hang_item_01(Clone)/BG_Grid\nwait 4");
+        run.Do("tap " + Icon(run, Parts + "Panel_monster_list_camera_scroll/", uUnitId) + "\nwait 4\n" +
+               "tap " + Parts + "Panel_monster_change/2Button/Button1\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        return run;
+    }
+
+    static int[] Party1() { var p = GameRun.Server.State.Find("user_unit_party", 1, "party_num"); return Enumerable.Range(1, 5).Select(i => (int)p["u_unit_id_" + i]).ToArray(); }
+
+    [Fact]
+    public void TeamEditPutsTheChosenUnitInTheEmptySlot()
+    {
+        Restoring(() =>
+        {
+            var run = PutInFourthSlotOfParty1(8);
+            Assert.Equal("set_user_unit_party", GameRun.Server.Calls.Last());
+            Assert.Equal(new[] { 1, 2, 3, 8, -1 }, Party1());
+            Assert.Equal(8, run.Find(Team + "04_Member").GetComponentInChildren<MenuParts_IconUnit>().GetUserUnitdata().id);
+        });
+    }
+
+    [Fact]
+    public void TeamEditMovesAMemberAlreadyInThePartyInsteadOfCopyingIt()
+    {
+        Restoring(() =>
+        {
+            PutInFourthSlotOfParty1(2);
+            Assert.Equal(new[] { 1, -1, 3, 2, -1 }, Party1());
+        });
+    }
 }

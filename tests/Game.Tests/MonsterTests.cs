@@ -237,4 +237,31 @@ public class MonsterTests
             Assert.Equal(new[] { 1, -1, 3, 2, -1 }, Party1());
         });
     }
+
+    [Fact]
+    public void BookAfterATakeOverMarksTheKindsTheServerCountsAsGot()
+    {
+        var run = GameRun.Start(true);
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3\n" +
+               "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 15");
+        // As a take-over leaves the device: the book is fetched from the server once.
+        LocalSaveData.Instance.inherited_flag_unit_book = true;
+        int calls = GameRun.Server.Calls.Count;
+        run.Do("tap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
+               "tap " + Parts + "Panel_Menu/ScrollView/Draggable/03_MonsBook_tip\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Contains("get_unit_list_progress", GameRun.Server.Calls.Skip(calls));
+        Assert.False(LocalSaveData.Instance.inherited_flag_unit_book);
+        var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
+        Assert.Equal(MasterData.getUnitAllData().Length, icons.Length);
+        var held = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["m_unit_id"]).Distinct().OrderBy(i => i);
+        var got = icons.Where(i => i.GetButtonObject().GetComponent<UnityEngine.Collider>().enabled).Select(i => i.GetUnitId()).OrderBy(i => i);
+        Assert.Equal(held, got);
+        // A kind not got stays dark and cannot be opened.
+        var dark = icons.First(i => !held.Contains(i.GetUnitId()));
+        run.Do("tap " + List + dark.name + "/BG_Grid\nwait 3");
+        Assert.Null(run.Find(Parts + "Panel_monster_detail"));
+        run.Do("tap " + List + icons.First(i => held.Contains(i.GetUnitId())).name + "/BG_Grid\nwait 3");
+        Assert.NotNull(run.Find(Parts + "Panel_monster_detail"));
+    }
 }

@@ -202,6 +202,7 @@ public class UIToggle : MonoBehaviour
                 if (t != this && t != null && t.group == group && t.mIsActive) t.Set(false);
         mIsActive = state;
         if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
+        if (current != null) return;   // a change made by an onChange handler notifies no one
         var prev = current;
         current = this;
         try { EventDelegate.Execute(onChange); }

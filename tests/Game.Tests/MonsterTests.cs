@@ -241,27 +241,94 @@ public class MonsterTests
     [Fact]
     public void BookAfterATakeOverMarksTheKindsTheServerCountsAsGot()
     {
-        var run = GameRun.Start(true);
-        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3\n" +
-               "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 15");
-        // As a take-over leaves the device: the book is fetched from the server once.
-        LocalSaveData.Instance.inherited_flag_unit_book = true;
-        int calls = GameRun.Server.Calls.Count;
-        run.Do("tap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
-               "tap " + Parts + "Panel_Menu/ScrollView/Draggable/03_MonsBook_tip\nwait 5");
-        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-        Assert.Contains("get_unit_list_progress", GameRun.Server.Calls.Skip(calls));
-        Assert.False(LocalSaveData.Instance.inherited_flag_unit_book);
-        var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
-        Assert.Equal(MasterData.getUnitAllData().Length, icons.Length);
-        var held = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["m_unit_id"]).Distinct().OrderBy(i => i);
-        var got = icons.Where(i => i.GetButtonObject().GetComponent<UnityEngine.Collider>().enabled).Select(i => i.GetUnitId()).OrderBy(i => i);
-        Assert.Equal(held, got);
-        // A kind not got stays dark and cannot be opened.
-        var dark = icons.First(i => !held.Contains(i.GetUnitId()));
-        run.Do("tap " + List + dark.name + "/BG_Grid\nwait 3");
-        Assert.Null(run.Find(Parts + "Panel_monster_detail"));
-        run.Do("tap " + List + icons.First(i => held.Contains(i.GetUnitId())).name + "/BG_Grid\nwait 3");
-        Assert.NotNull(run.Find(Parts + "Panel_monster_detail"));
+        KeepingSortSettings(() =>
+        {
+            var run = GameRun.Start(true);
+            run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3\n" +
+                   "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 15");
+            // As a take-over leaves the device: the book is fetched from the server once.
+            LocalSaveData.Instance.inherited_flag_unit_book = true;
+            int calls = GameRun.Server.Calls.Count;
+            run.Do("tap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
+                   "tap " + Parts + "Panel_Menu/ScrollView/Draggable/03_MonsBook_tip\nwait 5");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Contains("get_unit_list_progress", GameRun.Server.Calls.Skip(calls));
+            Assert.False(LocalSaveData.Instance.inherited_flag_unit_book);
+            var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
+            Assert.Equal(MasterData.getUnitAllData().Length, icons.Length);
+            var held = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["m_unit_id"]).Distinct().OrderBy(i => i);
+            var got = icons.Where(i => i.GetButtonObject().GetComponent<UnityEngine.Collider>().enabled).Select(i => i.GetUnitId()).OrderBy(i => i);
+            Assert.Equal(held, got);
+            // A kind not got stays dark and cannot be opened.
+            var dark = icons.First(i => !held.Contains(i.GetUnitId()));
+            run.Do("tap " + List + dark.name + "/BG_Grid\nwait 3");
+            Assert.Null(run.Find(Parts + "Panel_monster_detail"));
+            run.Do("tap " + List + icons.First(i => held.Contains(i.GetUnitId())).name + "/BG_Grid\nwait 3");
+            Assert.NotNull(run.Find(Parts + "Panel_monster_detail"));
+        });
+    }
+
+    const string SortPanel = Parts + "Panel_Sort/Sort/";
+
+    /// <summary>The monster list with the sort panel open; the panel's settings are put back after the test.</summary>
+    static void WithSortPanel(System.Action<GameRun> test)
+    {
+        KeepingSortSettings(() =>
+        {
+            var run = ToMonsterMenu();
+            run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/05_List_tip/05_List_tip\nwait 5\n" +
+                   "tap " + Parts + "Panel_monster_list_camera_scroll/UI/Top/Sort_Window/Button_Sort\nwait 3");
+            test(run);
+        });
+    }
+
+    /// <summary>Runs the test, then puts back the sort settings that every monster list shares.</summary>
+    static void KeepingSortSettings(System.Action test)
+    {
+        var sort = MenuParts_MonsterSortPanel.enumSortType_;
+        var element = MenuParts_MonsterSortPanel.enumMaskElement_;
+        var size = MenuParts_MonsterSortPanel.enumMaskSize_;
+        try { test(); }
+        finally
+        {
+            MenuParts_MonsterSortPanel.enumSortType_ = sort;
+            MenuParts_MonsterSortPanel.enumMaskElement_ = element;
+            MenuParts_MonsterSortPanel.enumMaskSize_ = size;
+        }
+    }
+
+    static int[] ListedUnits(GameRun run)
+    {
+        return run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>().Select(i => i.GetUserUnitdata().id).ToArray();
+    }
+
+    static int Attribute(JsonObject u) { return MasterData.getUnitData((int)u["m_unit_id"]).attribute; }
+
+    [Fact]
+    public void SortByLevelWithTheFireFilterListsOnlyFireUnitsHighestLevelFirst()
+    {
+        WithSortPanel(run =>
+        {
+            run.Do("tap " + SortPanel + "sort_order/pos/Table/Level\ntap " + SortPanel + "select_element/fire/checkbox\nwait 1\n" +
+                   "tap " + SortPanel + "aplpy_Button\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            var listed = ListedUnits(run);
+            var fire = GameRun.Server.State.Rows("user_unit").Where(u => Attribute(u) == 1).Select(u => (int)u["id"]);
+            Assert.Equal(fire.OrderBy(i => i), listed.OrderBy(i => i));
+            // Outside the parties, seed unit 9 (level 10) comes before unit 5 (level 1).
+            Assert.True(System.Array.IndexOf(listed, 9) < System.Array.IndexOf(listed, 5));
+        });
+    }
+
+    [Fact]
+    public void SortPanelsAllElementsCheckClearsTheSingleElementChecks()
+    {
+        WithSortPanel(run =>
+        {
+            run.Do("tap " + SortPanel + "select_element/fire/checkbox\nwait 1\ntap " + SortPanel + "select_element/all/checkbox\nwait 1\n" +
+                   "tap " + SortPanel + "aplpy_Button\nwait 4");
+            Assert.Equal(MenuParts_MonsterSortPanel.eMaskElement.DrawMaskAll, MenuParts_MonsterSortPanel.enumMaskElement_);
+            Assert.Equal(GameRun.Server.State.List("user_unit").Count, ListedUnits(run).Length);
+        });
     }
 }

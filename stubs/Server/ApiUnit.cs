@@ -23,13 +23,21 @@ public sealed partial class GameServer {
 		return price * lv * gauge / 10000;
 	}
 
-	/// <summary>Adds exp to a unit and sets its level from m_unit_rarity_lv (capped at max_lv).</summary>
+	/// <summary>
+	/// Adds exp to a unit as the client counts it (GetServer_UserUnitMng.CalcLevelUp): each level
+	/// above the unit's own, up to its max, costs that level's m_unit_rarity_lv exp and adds
+	/// lvup_attack / (max - 1) to gauge_lvup; the exp left over is kept.
+	/// </summary>
 	void AddUnitExp(JsonObject u, int exp) {
 		JsonObject m = Master("m_unit", (int)u["m_unit_id"]);
-		int rarity = UserState.Int(m, "lv_rarity", 1), maxLv = UserState.Int(m, "max_lv", 99);
-		u["exp"] = (int)u["exp"] + exp;
-		foreach (JsonObject lv in Master("m_unit_rarity_lv").Where(r => (int)r["m_unit_rarity_id"] == rarity && (int)r["lv"] <= maxLv))
-			if ((int)u["exp"] >= (int)lv["exp"] && (int)lv["lv"] > (int)u["level"]) u["level"] = (int)lv["lv"];
+		int rarity = UserState.Int(m, "rarity", 1), maxLv = UserState.Int(m, "max_lv");
+		if (maxLv <= 0) maxLv = UserState.Int(Master("m_unit_rarity", rarity), "max_lv", 1);
+		int left = exp + UserState.Int(u, "exp"), ups = 0;
+		foreach (JsonObject lv in Master("m_unit_rarity_lv").Where(r => (int)r["m_unit_rarity_id"] == rarity && (int)r["lv"] > (int)u["level"]))
+			if ((int)lv["lv"] <= maxLv && (int)lv["exp"] <= left) { left -= (int)lv["exp"]; ups++; }
+		u["level"] = (int)u["level"] + ups;
+		u["exp"] = left;
+		u["gauge_lvup"] = UserState.Int(u, "gauge_lvup") + UserState.Int(m, "lvup_attack") / (maxLv == 1 ? 1 : maxLv - 1) * ups;
 		u["sale_price"] = SalePrice(u);
 	}
 
@@ -70,7 +78,7 @@ public sealed partial class GameServer {
 			int attr = UserState.Int(Master("m_unit", (int)b["m_unit_id"]), "attribute"), exp = 0;
 			foreach (JsonObject m in mats) {
 				JsonObject mm = Master("m_unit", (int)m["m_unit_id"]);
-				JsonObject rar = Master("m_unit_rarity", UserState.Kind(mm) == 1 ? 1 : UserState.Int(mm, "rarity", 1));
+				JsonObject rar = Master("m_unit_rarity", UserState.Kind(mm) == 1 ? 1 : UserState.Int(mm, "lvup_rarity") > 0 ? UserState.Int(mm, "lvup_rarity") : UserState.Int(mm, "rarity", 1));
 				exp += UserState.Int(rar, "material_exp") * (int)m["level"] * (UserState.Int(mm, "attribute") == attr ? 150 : 100) / 100;
 				if (UserState.Kind(mm) == 1 || UserState.Kind(mm) == 4) b["gauge_bonus"] = Math.Min(100, UserState.Int(b, "gauge_bonus") + UserState.Int(mm, "powerup_attack"));
 			}
@@ -83,9 +91,12 @@ public sealed partial class GameServer {
 		On("evolution_user_unit", r => {
 			JsonObject u = Unit(r.I("evolution_u_unit_id"));
 			JsonObject m = u == null ? null : Master("m_unit", (int)u["m_unit_id"]);
-			int next = r.I("next_m_unit_id");
-			if (m == null || next == 0 || UserState.Int(m, "next_unit_id") != next || Master("m_unit", next) == null) return Err(-100002);
-			List<JsonObject> stones = Master("m_evolution_rarity").Where(e => UserState.Int(e, "attribute_type") == UserState.Int(m, "attribute") && UserState.Int(e, "rarity_id") == UserState.Int(m, "evolution_rarity", UserState.Int(m, "rarity"))).ToList();
+			// As the client reads m_unit: an evolved form's next_unit_id names the form it comes from,
+			// and the stones are those of the evolved form's evolution rarity and attribute.
+			JsonObject n = Master("m_unit", r.I("next_m_unit_id"));
+			if (m == null || n == null || UserState.Int(n, "next_unit_id") != (int)m["id"]) return Err(-100002);
+			int next = (int)n["id"];
+			List<JsonObject> stones = Master("m_evolution_rarity").Where(e => UserState.Int(e, "attribute_type") == UserState.Int(n, "attribute") && UserState.Int(e, "rarity_id") == UserState.Int(n, "evolution_rarity", UserState.Int(n, "rarity"))).ToList();
 			if (stones.Any(e => UserState.Int(State.Find("u_evolution_item", (int)e["m_evolution_stone_id"]), "num") < (int)e["num"])) return Err(-300004);
 			if (!Pay("bell_now", UserState.Int(m, "evolution_bell"))) return Err(-300001);
 			foreach (JsonObject e in stones) AddEvoItem((int)e["m_evolution_stone_id"], -(int)e["num"]);

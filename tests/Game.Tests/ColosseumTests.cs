@@ -111,7 +111,7 @@ public class ColosseumTests
     public void ATeamWithAnEmptySlotCannotChallenge()
     {
         var server = GameRun.Server;
-        Assert.Contains(-1, Enumerable.Range(1, 5).Select(i => (int)server.State.Find("user_unit_party", 1, "party_num")["u_unit_id_" + i]));
+        server.State.Find("user_unit_party", 1, "party_num")["u_unit_id_5"] = -1;
         var run = ToBaseMap("Transform/Icon_02");
         run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
             + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5");

@@ -74,6 +74,7 @@ public class GroupBattleTests
     public void ATeamWithAnEmptySlotCannotLookForPartners()
     {
         var server = GameRun.Server;
+        server.State.Find("user_unit_party", 1, "party_num")["u_unit_id_5"] = -1;
         var run = ToDeckSelect();
         int calls = server.Calls.Count;
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 3");

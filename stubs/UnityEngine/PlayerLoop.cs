@@ -116,6 +116,7 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
+            DestroyDue();
             float dt = targetFrameRate > 0 ? 1f / targetFrameRate : 1f / 60f;
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
@@ -159,6 +160,13 @@ namespace UnityEngine
             foreach (var mb in live) if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
 
             WaitInFlight();
+            DestroyDue();
+        }
+
+        /// <summary>Destroys what is due; also before a frame, for a Destroy made between frames (a
+        /// console tap stands for a touch in the frame before).</summary>
+        static void DestroyDue()
+        {
             foreach (var d in toDestroy.ToArray())
             {
                 if (d.Value > Time.time) continue;

@@ -47,4 +47,91 @@ public class FriendTests
         Assert.Contains("You cannot send a friend request to yourself.", run.Do("tree UI Root"));
         Assert.DoesNotContain("friend_search", server.Calls.Skip(calls));
     }
+
+    const string Requests = Parts + "Panel_Friend_Request_List/";
+    const string List = Parts + "Panel_Friend_List/";
+    const string Window = Parts + "Panel_Friend_window/common_window/";
+    const string Name = "/Background/Line_01/Label_FriendName";
+
+    /// <summary>Title, terms agreed, the home's friend button, then the hub's button (01_List_tip or 02_Request_tip).</summary>
+    static GameRun ToHub(string button)
+    {
+        var run = GameRun.Start();
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n"
+            + "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        run.Do("wait 3\ntap " + Parts + "Panel_home/top/Buttons/Button_Friend\nwait 3\ntap " + Parts + "Panel_Friend/ScrollView/Draggable/" + button + "\nwait 4");
+        return run;
+    }
+
+    static int Status(int auid) { return (int)GameRun.Server.State.Find("friends", auid, "auid")["status"]; }
+
+    [Fact]
+    public void RequestsAreAcceptedOneByOneAndTheRestRefusedAllAtOnce()
+    {
+        var server = GameRun.Server;
+        var run = ToHub("02_Request_tip");
+        Assert.Equal("Bob", Text(run, Requests + "ScrollView/Draggable/000" + Name));
+        Assert.Equal("Dave", Text(run, Requests + "ScrollView/Draggable/001" + Name));
+        Assert.Equal("Friends 1/20", Text(run, Requests + "UI/Under/Num/Info_Label"));
+
+        run.Do("tap " + Requests + "ScrollView/Draggable/000\nwait 2");
+        Assert.Equal("Accept the friend request from this player?", Text(run, Window + "02_Approval/text_label"));
+        run.Do("tap " + Window + "3Button/Button1\nwait 4");
+        Assert.Equal(2, Status(200002));
+        Assert.Equal("Dave", Text(run, Requests + "ScrollView/Draggable/000" + Name));
+        Assert.Null(run.Find(Requests + "ScrollView/Draggable/001"));
+        Assert.Equal("Friends 2/20", Text(run, Requests + "UI/Under/Num/Info_Label"));
+
+        run.Do("tap " + Requests + "UI/Top/Receive_Button/Receive_Button\nwait 2\ntap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
+        Assert.Equal("You have no friend requests.", Text(run, Parts + "Panel_common_window/common_window/text_label"));
+        Assert.Contains("friend_wait_list_all_deny", server.Calls);
+        Assert.Null(server.State.Find("friends", 200004, "auid"));
+        Assert.Equal(new[] { 200001, 200002 }, server.State.Rows("friends").Select(f => (int)f["auid"]).OrderBy(a => a));
+    }
+
+    [Fact]
+    public void AcceptingWithAFullFriendListIsRefusedWithTheGamesMessage()
+    {
+        var server = GameRun.Server;
+        server.State["friend_max"] = 1;
+        var run = ToHub("02_Request_tip");
+        run.Do("tap " + Requests + "ScrollView/Draggable/000\nwait 2\ntap " + Window + "3Button/Button1\nwait 4");
+        Assert.Contains("Your friend list is full.", run.Do("tree UI Root"));
+        Assert.Equal(1, Status(200002));
+        Assert.Equal(2, server.State.Rows("friends").Count(f => (int)f["status"] == 1));
+    }
+
+    [Fact]
+    public void AFriendMadeFavouriteIsLockedAndCannotBeRemoved()
+    {
+        var server = GameRun.Server;
+        var run = ToHub("01_List_tip");
+        run.Do("tap " + List + "ScrollView/Draggable/000\nwait 2");
+        Assert.Equal("Make favourite", Text(run, Window + "4Button/Button2/back_text"));
+        run.Do("tap " + Window + "4Button/Button2\nwait 5");
+        Assert.Equal(1, (int)server.State.Find("friends", 200001, "auid")["favorite"]);
+        Assert.True(run.Find(List + "ScrollView/Draggable/000/Background/Icon_Lock").GetComponent<UISprite>().enabled);
+
+        run.Do("tap " + List + "ScrollView/Draggable/000\nwait 2");
+        Assert.Equal("Drop favourite", Text(run, Window + "4Button/Button2/back_text"));
+        int calls = server.Calls.Count;
+        run.Do("tap " + Window + "4Button/Button3\nwait 2");
+        Assert.NotNull(run.Find(Window + "4Button/Button3"));
+        Assert.DoesNotContain("update_friend_favorite", server.Calls.Skip(calls));
+        Assert.Equal(2, Status(200001));
+    }
+
+    [Fact]
+    public void AFriendIsRemovedFromItsRow()
+    {
+        var server = GameRun.Server;
+        var run = ToHub("01_List_tip");
+        Assert.Equal("Alice", Text(run, List + "ScrollView/Draggable/000" + Name));
+        run.Do("tap " + List + "ScrollView/Draggable/000\nwait 2\ntap " + Window + "4Button/Button3\nwait 1");
+        Assert.Equal("Remove this friend?", Text(run, Window + "02_Approval/text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 5");
+        Assert.Null(server.State.Find("friends", 200001, "auid"));
+        Assert.Equal("You have no friends yet.", Text(run, Parts + "Panel_common_window/common_window/text_label"));
+    }
 }

@@ -71,4 +71,52 @@ public class GachaTests
             server.State["pay_corestone_now"] = pay;
         }
     }
+
+    [Fact]
+    public void StepUpGachaShowsItsStepsDrawsTheCurrentStepAndRevealsTheNewUnit()
+    {
+        var server = GameRun.Server;
+        var gacha = (System.Text.Json.Nodes.JsonObject)((System.Text.Json.Nodes.JsonArray)server.World["gacha"]).Single(g => (int)g["id"] == 3);
+        gacha["lot"] = new System.Text.Json.Nodes.JsonArray(6);    // a unit the seed user never had
+        int units = server.State.List("user_unit").Count;
+        const string Step = Parts + "Panel_Gacha/ScrollView/Draggable/tip_0003_9996/";
+        var run = GameRun.Start();
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n"
+            + "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Under/GachaButton/GachaButton\nwait 5\ntap " + Step + "Gacha_Banner\nwait 2\n"
+            + "tap " + Step + "Tween_01/Front/Button/Button1\nwait 3");
+        Assert.Equal("Step 2: 3 draw(s) for 10 core stones", Text(run, Parts + "Panel_SUGacha_Detail_Window/pos/L_Help/ScrollView/Draggable/0000001"));
+
+        run.Do("tap " + Parts + "Panel_SUGacha_Detail_Window/pos/BG_L/Button_03/Button3\nwait 2\ntap " + Step + "Tween_01/Front/Button/Button10\nwait 2");
+        Assert.Equal("Step 1", Text(run, Parts + "Panel_SUGacha_window/common_window/Gacha/Title02_label"));
+        Assert.Equal("Draw for 5 core stones? You have 50.", Text(run, Parts + "Panel_SUGacha_window/common_window/Gacha/Cost_label"));
+        run.Do("tap " + Parts + "Panel_SUGacha_window/common_window/2Button/Button1\nwait 3\n"
+            + "drag UI Root/Part_Menu/Menu_Manager_UI/MenuManager_GachaListSelect 0 -400\nwait 5\ntap UI Root\nwait 3");
+        Assert.True(run.Find(Parts + "Panel_GetRareScene").activeInHierarchy);
+        run.Do("tap UI Root\nwait 3");
+        Assert.Equal("Flame Hound", Text(run, Parts + "Panel_monster_detail/top_UI/title/MonsterName_Label"));
+        run.Do("tap " + Parts + "Panel_monster_detail/top_UI/title/BackButton\nwait 2\ntap UI Root\nwait 3");
+        Assert.Equal("Step 1 is done. Next comes step 2.\n\nThree monsters at once!\nStep 2: 3 draw(s) for 10 core stones",
+            Text(run, Parts + "Panel_common_window_L/common_window/ScrollView/Draggable/text_label"));
+        Assert.Equal(2, server.State.Obj("step_gacha")["3"].GetValue<int>());
+        Assert.Equal(units + 1, server.State.List("user_unit").Count);
+        Assert.Equal(45, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
+    }
+
+    [Fact]
+    public void AStepUpDrawCostsItsStepsStonesNotTheSinglePrice()
+    {
+        var server = GameRun.Server;
+        server.State.Obj("step_gacha")["3"] = 2;    // step 2 costs 10
+        server.State["free_corestone_now"] = 7;
+        server.State["pay_corestone_now"] = 0;
+        const string Step = Parts + "Panel_Gacha/ScrollView/Draggable/tip_0003_9996/";
+        var run = ToGacha();
+        int calls = server.Calls.Count;
+        run.Do("tap " + Step + "Gacha_Banner\nwait 2\ntap " + Step + "Tween_01/Front/Button/Button10\nwait 2");
+        Assert.Equal("You do not have enough core stones. Buy some?", Text(run, Window + "text_label"));
+        Assert.DoesNotContain("draw_step_gacha_data", server.Calls.Skip(calls));
+        Assert.Equal(7, server.State["free_corestone_now"]);
+    }
 }

@@ -148,7 +148,7 @@ public class ColosseumTests
         var tips = run.Find(Parts + "Panel_Colosseum_Ranking_List_All/ScrollView/Draggable/Panel_Colosseum_Ranking_List(Clone)/ScrollView/Draggable").transform;
         var rows = Enumerable.Range(0, tips.childCount).Select(i => tips.GetChild(i).Find("Background"))
             .Select(b => Text(b, "Line_01/Label_UseName") + " " + Text(b, "Line_01/Conne_Icon/Label_Ranking") + " " + Text(b, "Line_02/Label_Point")).ToArray();
-        Assert.Equal(new[] { "Carol 1 300 pt", "Alice 2 120 pt", "Bob 3 60 pt", "Player 4 0 pt" }, rows);
+        Assert.Equal(new[] { "Carol 1 300 pt", "Alice 2 120 pt", "Bob 3 60 pt", "Dave 4 40 pt", "Player 5 0 pt" }, rows);
     }
 
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }

@@ -5,6 +5,14 @@ using Xunit;
 /// <summary>Issue 23: the monster screens, from the title through the menu's monster button.</summary>
 public class MonsterTests
 {
+    /// <summary>These tests take units 4 and 5 out of the first party, so that it has free slots.</summary>
+    public MonsterTests()
+    {
+        var party = GameRun.Server.State.Find("user_unit_party", 1, "party_num");
+        party["u_unit_id_4"] = -1;
+        party["u_unit_id_5"] = -1;
+    }
+
     internal const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
     const string List = Parts + "Panel_monster_list_camera_scroll/ScrollCameraPanel/Draggable/";
 

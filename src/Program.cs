@@ -24,9 +24,15 @@ public static class Program
 		camera.tag = "Camera_FrontUI";
 		camera.transform.SetParent(uiRoot.transform, false);
 		camera.AddComponent<UICamera>();
-		camera.AddComponent<Camera>();
-		// The battle's cameras, found by name (Part_Battle, TouchInput, EnemyMonstorManager).
-		new GameObject("Battle_Camera").AddComponent<Camera>();
+		Camera uiCamera = camera.AddComponent<Camera>();
+		// NGUI's camera: orthographic, one unit to half the screen's height, as the UI root scales.
+		uiCamera.orthographic = true;
+		uiCamera.orthographicSize = 1f;
+		// The battle's cameras, found by name (Part_Battle, TouchInput, EnemyMonstorManager); the
+		// battle's is the main camera (BGController).
+		GameObject battleCamera = new GameObject("Battle_Camera");
+		battleCamera.tag = "MainCamera";
+		battleCamera.AddComponent<Camera>();
 		new GameObject("CameraEnemy").AddComponent<Camera>();
 
 		new GameObject("TextMessage").AddComponent<TextMessage>().colorCodePairs = new TextMessage.ColorCodePair[0];
@@ -37,8 +43,6 @@ public static class Program
 		new GameObject("Sound").AddComponent<Sound>();
 		new GameObject("StaminaManager").AddComponent<StaminaManager>();
 		new GameObject("Noah").AddComponent<NoahHandler>();
-		new GameObject("Battle_Camera").AddComponent<Camera>();
-		new GameObject("CameraEnemy").AddComponent<Camera>();
 
 		// Each fade is a child named after its class; its art is a placeholder.
 		GameObject fadeObj = new GameObject("FadeMng");

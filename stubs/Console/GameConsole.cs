@@ -2,6 +2,8 @@
 //   tap PATH      touches the object at the hierarchy path PATH (NGUI's OnPress and OnClick
 //                 through UICamera, and the mouse button down and up for Input); Name#N in a
 //                 path is the N-th active child of that name
+//   touch X Y     presses the screen at pixel X, Y (from the bottom left; 640 x 960) for a frame and
+//                 lets go, as Input sees it: for a screen area that no object covers
 //   wait SECONDS  runs the game that many seconds of game time
 //   drag PATH DX DY  swipes the touch on the object at PATH by DX, DY screen pixels (y up)
 //   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
@@ -48,6 +50,16 @@ public class GameConsole
                 if (go == null) { output.WriteLine("tap: no active object at " + arg); break; }
                 Tap(go);
                 break;
+            case "touch":
+                var xy = arg.Split(' ');
+                float x, y;
+                if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) { output.WriteLine("touch: X Y?"); break; }
+                UnityEngine.Input.SetMousePosition(new Vector3(x, y, 0f));
+                UnityEngine.Input.SetMouseButton(0, true);
+                PlayerLoop.Step();
+                UnityEngine.Input.SetMouseButton(0, false);
+                PlayerLoop.Step();
+                break;
             case "drag":
                 var d = arg.Split(' ');
                 var dragged = d.Length < 3 ? null : Find(string.Join(" ", d, 0, d.Length - 2));
@@ -84,7 +96,9 @@ public class GameConsole
     /// <summary>A finger's touch: down for a frame, then up, as NGUI and Input see it.</summary>
     public static void Tap(GameObject go)
     {
-        var cam = Camera.main;
+        // The camera that shows it: NGUI's for an object under the UI root, else the main camera.
+        var ui = go.transform.root.GetComponentInChildren<UICamera>();
+        var cam = ui != null ? ui.GetComponent<Camera>() : Camera.main;
         UnityEngine.Input.SetMousePosition(cam != null ? cam.WorldToScreenPoint(go.transform.position) : Vector3.zero);
         UnityEngine.Input.SetMouseButton(0, true);
         UICamera.Press(go, true);

@@ -1,7 +1,7 @@
 // Part of the engine stand-in (Unity engine): the blank placeholders for prefabs and art that are
 // not written. A component added to a placeholder gets its null serialized fields filled as
 // Unity's deserializer leaves them: objects as placeholder children named after the field,
-// strings "", arrays and lists empty.
+// strings "", arrays and lists empty, [Serializable] classes new.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -56,6 +56,7 @@ namespace UnityEngine
                 var child = owner.transform.Find(name).gameObject;
                 return type == typeof(GameObject) ? (object)child : child.GetComponent(type);
             }
+            if (!typeof(Object).IsAssignableFrom(type) && type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var asset = (Object)Activator.CreateInstance(type);

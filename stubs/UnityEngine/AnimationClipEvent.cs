@@ -1,0 +1,19 @@
+// Stand-in for an event of the animation clip that an Animator plays as its object starts (Unity
+// engine): the clip's art is not here, so a prefab names the event, and `time` seconds after the
+// start the message `function` goes to the object, as Unity sends it to the Animator's object.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class AnimationClipEvent : MonoBehaviour
+    {
+        public string function = "";
+        public float time;
+
+        IEnumerator Start()
+        {
+            yield return new WaitForSeconds(time);
+            SendMessage(function, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

@@ -46,4 +46,24 @@ public class QuestTests
         Assert.Contains("(500001)", tree);
         Assert.Null(run.Find("UI Root/Part_Battle/Panel_battletop"));
     }
+
+    [Fact]
+    public void TapsInTheLowerBandMoveAndDropTheCraneAndTheEnemiesStrikeBack()
+    {
+        var run = ToDeck(2);
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        var battle = Part_Battle.instance;
+        var crane = battle._selecter._controllCrane._crane;
+        Assert.Equal(CraneController.eCraneState.CraneState_NORMAL, crane.enumCraneState_);
+        int hp = crane.hp_current;
+        // A touch 26% up the screen at x 400 of 640: the crane goes to x 0.82 (of -2..2) and drops.
+        run.Do("touch 400 250\nwait 0.5");
+        Assert.Equal(CraneController.eCraneState.CraneState_DOWN, crane.enumCraneState_);
+        Assert.InRange(crane.craneTransform.position.x, 0.8f, 0.84f);
+        run.Do("wait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 8");
+        Assert.Equal(3, battle._codedData.play_count.Value);
+        // The enemies' turn came after the third drop: their attack took the crane's HP.
+        Assert.True(crane.hp_current < hp);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

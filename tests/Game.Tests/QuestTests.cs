@@ -66,4 +66,22 @@ public class QuestTests
         Assert.True(crane.hp_current < hp);
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void GivingUpFromThePauseMenuAsksFirstThenEndsTheQuestOnTheServer()
+    {
+        var server = GameRun.Server;
+        var run = ToDeck(2);
+        const string Window = "UI Root/Part_Battle/Panel_common_window_battle/common_window/";
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12\n" +
+            "tap UI Root/Part_Battle/Panel_battletop/menu\nwait 2\ntap UI Root/Part_Battle/Panel_battlemenu/Button_Continue\nwait 2");
+        Assert.Equal("Give up this quest? The stamina used is not returned.", run.Find(Window + "text_label").GetComponent<UILabel>().text);
+        Assert.DoesNotContain("battle_giveup", server.Calls);
+        run.Do("tap " + Window + "2Button/Button1\nwait 5");
+        Assert.Equal("Tip", run.Find(Window + "with_Title/Title_label").GetComponent<UILabel>().text);
+        run.Do("tap " + Window + "1Button/Button1\nwait 8");
+        Assert.Contains("battle_giveup", server.Calls);
+        Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

@@ -46,4 +46,42 @@ public class QuestTests
         Assert.Contains("(500001)", tree);
         Assert.Null(run.Find("UI Root/Part_Battle/Panel_battletop"));
     }
+
+    [Fact]
+    public void TapsInTheLowerBandMoveAndDropTheCraneAndTheEnemiesStrikeBack()
+    {
+        var run = ToDeck(2);
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        var battle = Part_Battle.instance;
+        var crane = battle._selecter._controllCrane._crane;
+        Assert.Equal(CraneController.eCraneState.CraneState_NORMAL, crane.enumCraneState_);
+        int hp = crane.hp_current;
+        // A touch 26% up the screen at x 400 of 640: the crane goes to x 0.82 (of -2..2) and drops.
+        run.Do("touch 400 250\nwait 0.5");
+        Assert.Equal(CraneController.eCraneState.CraneState_DOWN, crane.enumCraneState_);
+        Assert.InRange(crane.craneTransform.position.x, 0.8f, 0.84f);
+        run.Do("wait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 8");
+        Assert.Equal(3, battle._codedData.play_count.Value);
+        // The enemies' turn came after the third drop: their attack took the crane's HP.
+        Assert.True(crane.hp_current < hp);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void GivingUpFromThePauseMenuAsksFirstThenEndsTheQuestOnTheServer()
+    {
+        var server = GameRun.Server;
+        var run = ToDeck(2);
+        const string Window = "UI Root/Part_Battle/Panel_common_window_battle/common_window/";
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12\n" +
+            "tap UI Root/Part_Battle/Panel_battletop/menu\nwait 2\ntap UI Root/Part_Battle/Panel_battlemenu/Button_Continue\nwait 2");
+        Assert.Equal("Give up this quest? The stamina used is not returned.", run.Find(Window + "text_label").GetComponent<UILabel>().text);
+        Assert.DoesNotContain("battle_giveup", server.Calls);
+        run.Do("tap " + Window + "2Button/Button1\nwait 5");
+        Assert.Equal("Tip", run.Find(Window + "with_Title/Title_label").GetComponent<UILabel>().text);
+        run.Do("tap " + Window + "1Button/Button1\nwait 8");
+        Assert.Contains("battle_giveup", server.Calls);
+        Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

@@ -25,20 +25,7 @@ public class UIGrid : MonoBehaviour
     void Start() { mStarted = true; Reposition(); }
     void Update() { if (repositionNow) Reposition(); }
 
-    public List<Transform> GetChildList()
-    {
-        var list = new List<Transform>();
-        foreach (Transform t in transform)
-            if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-        switch (sorting)
-        {
-            case Sorting.Alphabetic: list.Sort((a, b) => string.CompareOrdinal(a.name, b.name)); break;
-            case Sorting.Horizontal: list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x)); break;
-            case Sorting.Vertical: list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y)); break;
-            case Sorting.Custom: if (onCustomSort != null) list.Sort(onCustomSort); break;
-        }
-        return list;
-    }
+    public List<Transform> GetChildList() { return UITable.ChildList(transform, hideInactive, (UITable.Sorting)sorting, onCustomSort); }
 
     /// <summary>Places the children in cells, line by line (maxPerLine to a line, 0 for one line), then shifts them to the pivot.</summary>
     public void Reposition()
@@ -81,17 +68,20 @@ public class UITable : MonoBehaviour
     void Start() { Reposition(); }
     void LateUpdate() { if (repositionNow) Reposition(); }
 
-    public List<Transform> GetChildList()
+    public List<Transform> GetChildList() { return ChildList(transform, hideInactive, sorting, onCustomSort); }
+
+    /// <summary>The children to place (the active ones with hideInactive), in the order sorting asks.</summary>
+    internal static List<Transform> ChildList(Transform parent, bool hideInactive, Sorting sorting, System.Comparison<Transform> custom)
     {
         var list = new List<Transform>();
-        foreach (Transform t in transform)
+        foreach (Transform t in parent)
             if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
         switch (sorting)
         {
             case Sorting.Alphabetic: list.Sort((a, b) => string.CompareOrdinal(a.name, b.name)); break;
             case Sorting.Horizontal: list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x)); break;
             case Sorting.Vertical: list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y)); break;
-            case Sorting.Custom: if (onCustomSort != null) list.Sort(onCustomSort); break;
+            case Sorting.Custom: if (custom != null) list.Sort(custom); break;
         }
         return list;
     }

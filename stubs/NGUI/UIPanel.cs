@@ -46,15 +46,6 @@ public class UIPanel : UIRect
             return new[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
         }
     }
-    public override Vector3[] worldCorners
-    {
-        get
-        {
-            var c = localCorners;
-            for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]);
-            return c;
-        }
-    }
 
     /// <summary>Whether any part of the rect given by world corners lies inside the clip region.</summary>
     public bool IsVisible(Vector3 a, Vector3 b, Vector3 c, Vector3 d)

@@ -24,7 +24,15 @@ public abstract class UIRect : MonoBehaviour
 
     public abstract float alpha { get; set; }
     public abstract Vector3[] localCorners { get; }
-    public abstract Vector3[] worldCorners { get; }
+    public Vector3[] worldCorners
+    {
+        get
+        {
+            var c = localCorners;
+            for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]);
+            return c;
+        }
+    }
     public GameObject cachedGameObject { get { return gameObject; } }
     public Transform cachedTransform { get { return transform; } }
 
@@ -72,15 +80,6 @@ public class UIWidget : UIRect
             var po = pivotOffset;
             float x0 = -po.x * mWidth, y0 = -po.y * mHeight, x1 = x0 + mWidth, y1 = y0 + mHeight;
             return new[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
-        }
-    }
-    public override Vector3[] worldCorners
-    {
-        get
-        {
-            var c = localCorners;
-            for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]);
-            return c;
         }
     }
 

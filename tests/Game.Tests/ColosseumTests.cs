@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -9,59 +8,33 @@ public class ColosseumTests
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
     const string Window = Parts + "Panel_common_window/common_window/";
 
-    /// <summary>Title, terms agreed, the menu, the base map; then the colosseum icon or the ranking button.</summary>
-    internal static GameRun ToBaseMap(string button)
-    {
-        var run = GameRun.Start();
-        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n"
-            + "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
-        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
-        run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Under/BaseButton\nwait 4\n"
-            + "tap " + Parts + "Panel_BaseMap/" + button + "\nwait 4");
-        return run;
-    }
-
-    /// <summary>The first party filled to five (the deck select lets only a full team challenge); gives the undo.</summary>
-    internal static Action FillFirstParty()
+    /// <summary>The first party filled to five (the deck select lets only a full team challenge).</summary>
+    internal static void FillFirstParty()
     {
         var state = GameRun.Server.State;
         var party = state.Find("user_unit_party", 1, "party_num");
-        var before = party.DeepClone();
         foreach (int slot in new[] { 4, 5 })
         {
             var unit = state.Add("user_unit", new JsonObject { ["m_unit_id"] = 1, ["exp"] = 0, ["level"] = 1, ["is_lock"] = 0, ["gauge_lvup"] = 0,
                 ["gauge_bonus"] = 0, ["gauge_over"] = 0, ["sale_price"] = 100, ["create_reason_type"] = 1 });
             party["u_unit_id_" + slot] = (int)unit["id"];
         }
-        return () =>
-        {
-            foreach (int slot in new[] { 4, 5 }) state.Remove("user_unit", (int)party["u_unit_id_" + slot]);
-            foreach (var kv in (JsonObject)before) party[kv.Key] = kv.Value.DeepClone();
-            // The battle left unfinished: the next start would offer to resume it.
-            LocalSaveData.Instance.pre_battle_ = null;
-            LocalSaveData.Instance.battle_ = null;
-            LocalSaveData.Instance.save();
-            state.Data.Remove("versus");
-            PhotonNetwork.Disconnect();
-        };
     }
-
-    static string Text(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 
     [Fact]
     public void RandomMatchFindsNoPlayerSoTheServersOpponentIsFought()
     {
         var server = GameRun.Server;
-        var undo = FillFirstParty();
+        FillFirstParty();
         try
         {
-            var run = ToBaseMap("Transform/Icon_02");
+            var run = Route.ToBaseMap("Transform/Icon_02");
             int calls = server.Calls.Count;
             run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
                 + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5");
             Assert.Contains("get_matching_info", server.Calls.Skip(calls));
             run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 2");
-            Assert.Equal("Looking for an opponent...", Text(run, Window + "with_Title/text_label"));
+            Assert.Equal("Looking for an opponent...", Route.Label(run, Window + "with_Title/text_label"));
             // Photon has no other player: the room made stays empty until the matching wait (10 s) ends.
             Assert.True(PhotonNetwork.inRoom);
             run.Do("wait 12");
@@ -76,7 +49,7 @@ public class ColosseumTests
             Assert.Equal((int)opponent["crane"]["m_crane_id"], opposite._craneData.m_crane_id);
             Assert.NotNull(Part_Battle.instance._colosseumEnemy.GetComponent<ColosseumOppositeUnitManager>());
         }
-        finally { undo(); }
+        finally { PhotonNetwork.Disconnect(); }     // Photon is not new with each test
     }
 
     [Fact]
@@ -84,14 +57,14 @@ public class ColosseumTests
     {
         var server = GameRun.Server;
         int plays = server.State["ev_play_count"], stamina = server.State["stamina_now"];
-        var undo = FillFirstParty();
+        FillFirstParty();
         try
         {
-            var run = ToBaseMap("01_Ranking");
+            var run = Route.ToBaseMap("01_Ranking");
             run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/01_Competition\nwait 5\n"
                 + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 2");
             // m_colosseum_ev_group 1: three free plays a day.
-            Assert.Equal("Use a free play? Free plays: " + (3 - plays) + " -> " + (2 - plays), Text(run, Window + "text_label"));
+            Assert.Equal("Use a free play? Free plays: " + (3 - plays) + " -> " + (2 - plays), Route.Label(run, Window + "text_label"));
             int calls = server.Calls.Count;
             run.Do("tap " + Window + "2Button/Button1\nwait 15");
             Assert.Contains("colosseum_start_ev", server.Calls.Skip(calls));
@@ -100,11 +73,7 @@ public class ColosseumTests
             Assert.True((bool)server.State.Data["versus"]["ev"]);
             Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
         }
-        finally
-        {
-            undo();
-            server.State["ev_play_count"] = plays;
-        }
+        finally { PhotonNetwork.Disconnect(); }
     }
 
     [Fact]
@@ -112,7 +81,7 @@ public class ColosseumTests
     {
         var server = GameRun.Server;
         server.State.Find("user_unit_party", 1, "party_num")["u_unit_id_5"] = -1;
-        var run = ToBaseMap("Transform/Icon_02");
+        var run = Route.ToBaseMap("Transform/Icon_02");
         run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
             + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5");
         int calls = server.Calls.Count;
@@ -125,12 +94,12 @@ public class ColosseumTests
     [Fact]
     public void APrivateCodeShorterThanSixDigitsIsRefused()
     {
-        var run = ToBaseMap("Transform/Icon_02");
+        var run = Route.ToBaseMap("Transform/Icon_02");
         run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
             + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/02_NearFriend\nwait 2\n"
             + "type " + Window + "Coliseum_02/Input 12345\n"
             + "tap " + Window + "1Button/Button1\nwait 0.3");
-        Assert.Equal("Enter a code of at least six digits.", Text(run, Parts + "Panel_common_window_S/common_window/text_label"));
+        Assert.Equal("Enter a code of at least six digits.", Route.Label(run, Parts + "Panel_common_window_S/common_window/text_label"));
         // The code window stays for another try; no matching screen is opened.
         Assert.NotNull(run.Find(Window + "Coliseum_02/Input"));
         Assert.Null(run.Find(Parts + "Panel_deckselect"));
@@ -140,7 +109,7 @@ public class ColosseumTests
     public void TheRankingListsEveryPlayerByScore()
     {
         var server = GameRun.Server;
-        var run = ToBaseMap("01_Ranking");
+        var run = Route.ToBaseMap("01_Ranking");
         int calls = server.Calls.Count;
         run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Ranking\nwait 5");
         Assert.Contains("get_ranking_data", server.Calls.Skip(calls));
@@ -157,33 +126,25 @@ public class ColosseumTests
     public void PointsAreExchangedForAnItemAndTooFewAreRefused()
     {
         var server = GameRun.Server;
-        int points = server.State["item_point_now"], stones = (int)server.State.Find("u_evolution_item", 1)["num"];
+        int stones = (int)server.State.Find("u_evolution_item", 1)["num"];
         server.State["item_point_now"] = 25;
-        try
-        {
-            var run = ToBaseMap("01_Ranking");
-            run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Shop\nwait 5");
-            const string List = Parts + "Panel_Colosseum_Exchange_List/";
-            Assert.Equal("25 pt", Text(run, List + "Top/BP/IP_Label"));
-            // Stone 1 (10 pt) for one evolution stone 1, then the Bell pouch (20 pt) with 15 left.
-            run.Do("tap " + List + "ScrollView/Draggable/order_999999/BG/Button_01\nwait 2");
-            Assert.Equal("Exchange 10 points for Stone 1?", Text(run, Window + "text_label"));
-            run.Do("tap " + Window + "2Button/Button1\nwait 4");
-            Assert.Equal("You received Stone 1.", Text(run, Window + "text_label"));
-            run.Do("tap " + Window + "1Button/Button1\nwait 2");
+        var run = Route.ToBaseMap("01_Ranking");
+        run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Shop\nwait 5");
+        const string List = Parts + "Panel_Colosseum_Exchange_List/";
+        Assert.Equal("25 pt", Route.Label(run, List + "Top/BP/IP_Label"));
+        // Stone 1 (10 pt) for one evolution stone 1, then the Bell pouch (20 pt) with 15 left.
+        run.Do("tap " + List + "ScrollView/Draggable/order_999999/BG/Button_01\nwait 2");
+        Assert.Equal("Exchange 10 points for Stone 1?", Route.Label(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 4");
+        Assert.Equal("You received Stone 1.", Route.Label(run, Window + "text_label"));
+        run.Do("tap " + Window + "1Button/Button1\nwait 2");
+        Assert.Equal(15, server.State["item_point_now"]);
+        Assert.Equal(stones + 1, (int)server.State.Find("u_evolution_item", 1)["num"]);
+        Assert.Equal("15 pt", Route.Label(run, List + "Top/BP/IP_Label"));
+        int calls = server.Calls.Count;
+        run.Do("tap " + List + "ScrollView/Draggable/order_999998/BG/Button_01\nwait 2");
+        Assert.Equal("Not enough points for this exchange.", Route.Label(run, Window + "text_label"));
+        Assert.DoesNotContain("exchange_item", server.Calls.Skip(calls));
             Assert.Equal(15, server.State["item_point_now"]);
-            Assert.Equal(stones + 1, (int)server.State.Find("u_evolution_item", 1)["num"]);
-            Assert.Equal("15 pt", Text(run, List + "Top/BP/IP_Label"));
-            int calls = server.Calls.Count;
-            run.Do("tap " + List + "ScrollView/Draggable/order_999998/BG/Button_01\nwait 2");
-            Assert.Equal("Not enough points for this exchange.", Text(run, Window + "text_label"));
-            Assert.DoesNotContain("exchange_item", server.Calls.Skip(calls));
-            Assert.Equal(15, server.State["item_point_now"]);
-        }
-        finally
-        {
-            server.State["item_point_now"] = points;
-            server.State.Find("u_evolution_item", 1)["num"] = stones;
-        }
     }
 }

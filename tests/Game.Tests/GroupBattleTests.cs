@@ -10,7 +10,7 @@ public class GroupBattleTests
     /// <summary>The base map's colosseum, its group battle, random partners: the deck select.</summary>
     static GameRun ToDeckSelect()
     {
-        var run = ColosseumTests.ToBaseMap("Transform/Icon_02");
+        var run = Route.ToBaseMap("Transform/Icon_02");
         run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/04_CooperationBattle\nwait 2\n"
             + "tap " + Parts + "Panel_Colosseum_CooperationSelect#2/Grid/01_Random\nwait 5");
         return run;
@@ -20,7 +20,7 @@ public class GroupBattleTests
     public void RandomGroupBattleWaitsInItsOwnRoomThenStartsWithTheServersPartners()
     {
         var server = GameRun.Server;
-        var undo = ColosseumTests.FillFirstParty();
+        ColosseumTests.FillFirstParty();
         try
         {
             var run = ToDeckSelect();
@@ -67,7 +67,7 @@ public class GroupBattleTests
             Assert.Equal(friendPoints, server.State["friend_point_now"]);
             Assert.Equal(0, LocalSaveData.Instance.photon_room_id);
         }
-        finally { undo(); }
+        finally { PhotonNetwork.Disconnect(); }     // Photon is not new with each test
     }
 
     [Fact]

@@ -4,35 +4,10 @@ using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>Issue 18: the menu's home with the user's status, the helper reward popup, closed functions and stamina.</summary>
-public class HomeTests : IDisposable
+public class HomeTests
 {
     public const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts";
     public const string Top = Parts + "/Menu_MainUI/panel_MainMenu/Top";
-
-    readonly JsonObject saved_;
-    readonly JsonNode savedClosed_;
-
-    public HomeTests()
-    {
-        var server = GameRun.Server;
-        lock (server.Lock)
-        {
-            saved_ = (JsonObject)server.State.Data.DeepClone();
-            savedClosed_ = server.World["invalid_ui_ids"].DeepClone();
-        }
-    }
-
-    /// <summary>The server's user and world as they were before the test.</summary>
-    public void Dispose()
-    {
-        var server = GameRun.Server;
-        lock (server.Lock)
-        {
-            server.State.Data.Clear();
-            foreach (var kv in saved_) server.State.Data[kv.Key] = kv.Value?.DeepClone();
-            server.World["invalid_ui_ids"] = savedClosed_.DeepClone();
-        }
-    }
 
     /// <summary>From the title (terms agreed) to the menu's home, the news panel up.</summary>
     public static GameRun ToHome()
@@ -43,8 +18,6 @@ public class HomeTests : IDisposable
         run.WaitUntil(() => run.Find(Parts + "/Panel_Information/OK_Button") != null);
         return run;
     }
-
-    public static string Label(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 
     [Fact]
     public void HomeShowsStatusAndHelperRewardFromServer()
@@ -58,13 +31,13 @@ public class HomeTests : IDisposable
         var run = ToHome();
         run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3");
 
-        Assert.Equal("7", Label(run, Top + "/Rank_Label"));
-        Assert.Equal("42", Label(run, Top + "/Stone_Label"));
-        Assert.Equal("1234", Label(run, Top + "/Coin_Label"));
-        Assert.Equal("20/20", Label(run, Top + "/Stamina_Label"));
+        Assert.Equal("7", Route.Label(run, Top + "/Rank_Label"));
+        Assert.Equal("42", Route.Label(run, Top + "/Stone_Label"));
+        Assert.Equal("1234", Route.Label(run, Top + "/Coin_Label"));
+        Assert.Equal("20/20", Route.Label(run, Top + "/Stamina_Label"));
         // Helpers' names come Base64-encoded; the home decodes them, last first, and fills in the points.
         Assert.Equal("\nBob\nAlice\nFriends took your monsters along: you got 20 friend points (now 220).",
-            Label(run, Parts + "/Panel_common_window_M/common_window/Gacha/Text_label"));
+            Route.Label(run, Parts + "/Panel_common_window_M/common_window/Gacha/Text_label"));
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
     }
 
@@ -77,7 +50,7 @@ public class HomeTests : IDisposable
         int calls = GameRun.Server.Calls.Count;
         run.Do("tap " + Parts + "/Panel_home/top/Buttons/Button_message\nwait 2");
 
-        Assert.Equal("This function is not open yet.", Label(run, "UI Root/Panel_common_window(Clone)/common_window/text_label"));
+        Assert.Equal("This function is not open yet.", Route.Label(run, "UI Root/Panel_common_window(Clone)/common_window/text_label"));
         Assert.Null(run.Find(Parts + "/Panel_mail_list"));
         Assert.Equal(calls, GameRun.Server.Calls.Count);
     }
@@ -92,9 +65,9 @@ public class HomeTests : IDisposable
             GameRun.Server.State.Data["stamina_at"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 295;
         }
         var run = ToHome();
-        Assert.Equal("18/20", Label(run, Top + "/Stamina_Label"));
+        Assert.Equal("18/20", Route.Label(run, Top + "/Stamina_Label"));
         run.Do("wait 10");
-        Assert.Equal("19/20", Label(run, Top + "/Stamina_Label"));
+        Assert.Equal("19/20", Route.Label(run, Top + "/Stamina_Label"));
     }
 
     const string Rebuild = Parts + "/Panel_Rebuild";
@@ -113,8 +86,8 @@ public class HomeTests : IDisposable
     {
         var run = ToHeadquarters();
         // The mine is in front: level 1, the next level costs 2000 of the 5000 bells.
-        Assert.Equal("Lv 1", Label(run, Rebuild + "/Rotate_List/A/Rebuild_Dig(Clone)/BG_02/Label_Potential"));
-        Assert.Equal("Cost: 2000 bells", Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
+        Assert.Equal("Lv 1", Route.Label(run, Rebuild + "/Rotate_List/A/Rebuild_Dig(Clone)/BG_02/Label_Potential"));
+        Assert.Equal("Cost: 2000 bells", Route.Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
         Assert.True(run.Find(Rebuild + "/Rebuild_Button").GetComponent<MenuParts_Button>().isEnabled());
         // The prefab joins Rebuild_Button to OnClick_Rebuild_Button; the console reaches that handler
         // through the child that setupButton made for it.
@@ -130,9 +103,9 @@ public class HomeTests : IDisposable
         }
         // Back to the base map and in again: the mine shows its new level and the next cost.
         run.Do("tap " + Top + "/Sub_Window/BackButton\nwait 4\ntap " + Parts + "/Panel_BaseMap/Transform/Icon_01\nwait 4");
-        Assert.Equal("Lv 2", Label(run, Rebuild + "/Rotate_List/A/Rebuild_Dig(Clone)/BG_02/Label_Potential"));
-        Assert.Equal("Cost: 3000 bells", Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
-        Assert.Equal("3000", Label(run, Top + "/Coin_Label"));
+        Assert.Equal("Lv 2", Route.Label(run, Rebuild + "/Rotate_List/A/Rebuild_Dig(Clone)/BG_02/Label_Potential"));
+        Assert.Equal("Cost: 3000 bells", Route.Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
+        Assert.Equal("3000", Route.Label(run, Top + "/Coin_Label"));
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
     }
 
@@ -144,7 +117,7 @@ public class HomeTests : IDisposable
         int calls = GameRun.Server.Calls.Count;
         run.Do("tap " + Rebuild + "/Rebuild_Button\nwait 3");
 
-        Assert.Equal("Cost: 2000 bells", Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
+        Assert.Equal("Cost: 2000 bells", Route.Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
         Assert.False(run.Find(Rebuild + "/Rebuild_Button").GetComponent<MenuParts_Button>().isEnabled());
         Assert.DoesNotContain("upgrade_mine", GameRun.Server.Calls.Skip(calls));
         lock (GameRun.Server.Lock) Assert.Equal(1, (int)GameRun.Server.State.Obj("user_base")["mine_lv"]);

@@ -1,16 +1,13 @@
-using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>Issue 29: the mail list and present box: one present received, then all.</summary>
-public class MailTests : IDisposable
+public class MailTests
 {
     const string Parts = HomeTests.Parts;
     const string List = Parts + "/Panel_mail_list";
     const string Window = Parts + "/Panel_common_window_L/common_window";
-
-    readonly JsonObject saved_;
 
     /// <summary>The seed's mails: presents 1 (5 core stones), 3 (500 bells) and 4 (50 friend points), notice 2.</summary>
     public MailTests()
@@ -18,20 +15,9 @@ public class MailTests : IDisposable
         var server = GameRun.Server;
         lock (server.Lock)
         {
-            saved_ = (JsonObject)server.State.Data.DeepClone();
             foreach (JsonObject m in server.State.Rows("user_mail")) m["mail_status"] = (int)m["mail_type"] == 1 ? 3 : 1;
             server.State["free_corestone_now"] = 50; server.State["pay_corestone_now"] = 0;
             server.State["bell_now"] = 5000; server.State["friend_point_now"] = 200;
-        }
-    }
-
-    public void Dispose()
-    {
-        var server = GameRun.Server;
-        lock (server.Lock)
-        {
-            server.State.Data.Clear();
-            foreach (var kv in saved_) server.State.Data[kv.Key] = kv.Value?.DeepClone();
         }
     }
 
@@ -52,20 +38,20 @@ public class MailTests : IDisposable
         var run = ToMailList();
         Assert.Equal(4, run.Find(List + "/ScrollView/Draggable").transform.childCount);
         run.Do("tap " + List + "/ScrollView/Draggable/Mail_list_tip_01\nwait 2");
-        Assert.Equal("Welcome", HomeTests.Label(run, Window + "/title_label"));
+        Assert.Equal("Welcome", Route.Label(run, Window + "/title_label"));
         run.Do("tap " + Window + "/1Button/Button1\nwait 5");
 
-        Assert.Equal("55", HomeTests.Label(run, HomeTests.Top + "/Stone_Label"));
+        Assert.Equal("55", Route.Label(run, HomeTests.Top + "/Stone_Label"));
         Assert.Equal(4, Status(1));
         Assert.Equal(3, Status(3));
 
         int points;
         lock (GameRun.Server.Lock) points = GameRun.Server.State["friend_point_now"];
         run.Do("tap " + List + "/UI/Under/Receive_Button\nwait 3");
-        Assert.Equal("All presents received.", HomeTests.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
+        Assert.Equal("All presents received.", Route.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
         run.Do("tap " + Parts + "/Panel_common_window/common_window/1Button/Button1\nwait 5");
 
-        Assert.Equal("5500", HomeTests.Label(run, HomeTests.Top + "/Coin_Label"));
+        Assert.Equal("5500", Route.Label(run, HomeTests.Top + "/Coin_Label"));
         Assert.Equal(new[] { 4, 1, 4, 4 }, new[] { 1, 2, 3, 4 }.Select(Status));
         lock (GameRun.Server.Lock) Assert.Equal(points + 50, GameRun.Server.State["friend_point_now"]);
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
@@ -79,7 +65,7 @@ public class MailTests : IDisposable
         int calls = GameRun.Server.Calls.Count;
         run.Do("tap " + List + "/ScrollView/Draggable/Mail_list_tip_01\nwait 2\ntap " + Window + "/1Button/Button1\nwait 3");
 
-        Assert.Equal("You cannot hold more core stones.", HomeTests.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
+        Assert.Equal("You cannot hold more core stones.", Route.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
         Assert.Equal(3, Status(1));
         Assert.DoesNotContain("update_user_mail_status", GameRun.Server.Calls.Skip(calls));
     }

@@ -9,63 +9,35 @@ public class MaterialLabTests
     const string Recipes = Parts + "Panel_Material_Create_List/ScrollView/Draggable/Material_Create_List_Tip(Clone)";
     const string Window = Parts + "Panel_common_window/common_window/";
 
-    /// <summary>Title, terms agreed, the menu, the base map, then the lab through its icon.</summary>
-    static GameRun ToLab()
-    {
-        var run = GameRun.Start();
-        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n"
-            + "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
-        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
-        run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Under/BaseButton\nwait 4\n"
-            + "tap " + Parts + "Panel_BaseMap/Transform/Icon_05\nwait 4");
-        return run;
-    }
-
-    static string Text(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
+    /// <summary>The menu, the base map, then the lab through its icon.</summary>
+    static GameRun ToLab() { return Route.ToBaseMap("Transform/Icon_05"); }
 
     static int Stones(int id) { return (int)GameRun.Server.State.Find("u_evolution_item", id)["num"]; }
-
-    /// <summary>Runs the test, then puts back the stones and bells it may have changed.</summary>
-    static void Restoring(System.Action test)
-    {
-        var server = GameRun.Server;
-        int bell = server.State["bell_now"];
-        var held = server.State.Rows("u_evolution_item").ToDictionary(r => (int)r["id"], r => (int)r["num"]);
-        try { test(); }
-        finally
-        {
-            server.State["bell_now"] = bell;
-            foreach (var r in server.State.Rows("u_evolution_item")) r["num"] = held.TryGetValue((int)r["id"], out int n) ? n : 0;
-        }
-    }
 
     [Fact]
     public void CombiningSpendsTheRecipesStonesAndBellsAndGivesTheMaterial()
     {
-        Restoring(() =>
-        {
-            var server = GameRun.Server;
-            int bell = server.State["bell_now"], stone1 = Stones(1), stone2 = Stones(2);
-            var run = ToLab();
-            run.Do("tap " + Parts + "Panel_Material/01_Team_tip\nwait 4");
-            // The lab's level (2) opens two level rows, each from the master data's combine list.
-            Assert.Equal("Stone 1", Text(run, Levels + "Lv01/BG/Label/Before"));
-            Assert.Equal("300", Text(run, Levels + "Lv02/BG/Label/Money"));
-            Assert.False(run.Find(Levels + "Lv03") != null && run.Find(Levels + "Lv03").activeInHierarchy);
-            int calls = server.Calls.Count;
-            run.Do("tap " + Levels + "Lv01\nwait 2");
-            Assert.Equal("Make Stone 2 from Stone 1 for 100 bells?", Text(run, Window + "text_label"));
-            run.Do("tap " + Window + "2Button/Button1\nwait 6\ntap " + Parts + "Panel_MaterialScene/Item/Result\nwait 6");
-            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-            Assert.Contains("combine_material", server.Calls.Skip(calls));
-            Assert.Equal(stone1 - 3, Stones(1));
-            Assert.Equal(stone2 + 1, Stones(2));
-            Assert.Equal(bell - 100, server.State["bell_now"]);
-            Assert.Equal((bell - 100).ToString(), Text(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label"));
-            // The next level's recipes count the stone just made.
-            run.Do("tap " + Levels + "Lv02\nwait 4");
-            Assert.Equal((stone2 + 1).ToString(), Text(run, Recipes + "/BG/Label/Before/have"));
-        });
+        var server = GameRun.Server;
+        int bell = server.State["bell_now"], stone1 = Stones(1), stone2 = Stones(2);
+        var run = ToLab();
+        run.Do("tap " + Parts + "Panel_Material/01_Team_tip\nwait 4");
+        // The lab's level (2) opens two level rows, each from the master data's combine list.
+        Assert.Equal("Stone 1", Route.Label(run, Levels + "Lv01/BG/Label/Before"));
+        Assert.Equal("300", Route.Label(run, Levels + "Lv02/BG/Label/Money"));
+        Assert.False(run.Find(Levels + "Lv03") != null && run.Find(Levels + "Lv03").activeInHierarchy);
+        int calls = server.Calls.Count;
+        run.Do("tap " + Levels + "Lv01\nwait 2");
+        Assert.Equal("Make Stone 2 from Stone 1 for 100 bells?", Route.Label(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 6\ntap " + Parts + "Panel_MaterialScene/Item/Result\nwait 6");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Contains("combine_material", server.Calls.Skip(calls));
+        Assert.Equal(stone1 - 3, Stones(1));
+        Assert.Equal(stone2 + 1, Stones(2));
+        Assert.Equal(bell - 100, server.State["bell_now"]);
+        Assert.Equal((bell - 100).ToString(), Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label"));
+        // The next level's recipes count the stone just made.
+        run.Do("tap " + Levels + "Lv02\nwait 4");
+        Assert.Equal((stone2 + 1).ToString(), Route.Label(run, Recipes + "/BG/Label/Before/have"));
     }
 
     [Fact]
@@ -76,10 +48,10 @@ public class MaterialLabTests
         run.Do("tap " + Parts + "Panel_Material/01_Team_tip\nwait 4\ntap " + Levels + "Lv02\nwait 4");
         // The second recipe of level 2 needs 4 of Stone 2; the seed holds fewer, marked in red.
         Assert.True(Stones(2) < 4);
-        Assert.Equal("[ff0000]" + Stones(2) + "[-]", Text(run, Recipes + "#2/BG/Label/Before/have"));
+        Assert.Equal("[ff0000]" + Stones(2) + "[-]", Route.Label(run, Recipes + "#2/BG/Label/Before/have"));
         int calls = server.Calls.Count;
         run.Do("tap " + Recipes + "#2\nwait 2");
-        Assert.Equal("You do not have enough of the material needed.", Text(run, Window + "text_label"));
+        Assert.Equal("You do not have enough of the material needed.", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "1Button/Button1\nwait 2");
         Assert.DoesNotContain("combine_material", server.Calls.Skip(calls));
     }
@@ -87,17 +59,14 @@ public class MaterialLabTests
     [Fact]
     public void TooFewBellsIsRefusedBeforeAsking()
     {
-        Restoring(() =>
-        {
-            var server = GameRun.Server;
-            server.State["bell_now"] = 50;
-            var run = ToLab();
-            int stone1 = Stones(1), calls = server.Calls.Count;
-            run.Do("tap " + Parts + "Panel_Material/01_Team_tip\nwait 4\ntap " + Levels + "Lv01\nwait 2");
-            Assert.Equal("You do not have enough bells.", Text(run, Window + "text_label"));
-            Assert.DoesNotContain("combine_material", server.Calls.Skip(calls));
-            Assert.Equal(stone1, Stones(1));
-        });
+        var server = GameRun.Server;
+        server.State["bell_now"] = 50;
+        var run = ToLab();
+        int stone1 = Stones(1), calls = server.Calls.Count;
+        run.Do("tap " + Parts + "Panel_Material/01_Team_tip\nwait 4\ntap " + Levels + "Lv01\nwait 2");
+        Assert.Equal("You do not have enough bells.", Route.Label(run, Window + "text_label"));
+        Assert.DoesNotContain("combine_material", server.Calls.Skip(calls));
+        Assert.Equal(stone1, Stones(1));
     }
 
     [Fact]
@@ -105,8 +74,8 @@ public class MaterialLabTests
     {
         var run = ToLab();
         run.Do("tap " + Parts + "Panel_Material/02_PowerUp_tip\nwait 4");
-        Assert.Equal("Stone 1", Text(run, Parts + "Panel_Material_List/Tourmaline/BG_Grid/Item_Name"));
-        Assert.Equal(Stones(1).ToString(), Text(run, Parts + "Panel_Material_List/Tourmaline/BG_Grid/Lv/Label_Lv"));
-        Assert.Equal(Stones(2).ToString(), Text(run, Parts + "Panel_Material_List/Fluorite/BG_Grid/Lv/Label_Lv"));
+        Assert.Equal("Stone 1", Route.Label(run, Parts + "Panel_Material_List/Tourmaline/BG_Grid/Item_Name"));
+        Assert.Equal(Stones(1).ToString(), Route.Label(run, Parts + "Panel_Material_List/Tourmaline/BG_Grid/Lv/Label_Lv"));
+        Assert.Equal(Stones(2).ToString(), Route.Label(run, Parts + "Panel_Material_List/Fluorite/BG_Grid/Lv/Label_Lv"));
     }
 }

@@ -12,26 +12,21 @@ public class MenuListTests
     const string Rename = Parts + "Panel_Menu_Window/pos/";
     const string Option = Parts + "Panel_Menu_window/pos/";
 
-    /// <summary>Title, terms agreed, the menu, then the menu list through the home button.</summary>
+    /// <summary>The menu, then the menu list through the home button.</summary>
     static GameRun ToMenuList()
     {
-        var run = GameRun.Start();
-        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n"
-            + "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
-        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        var run = Route.ToMenu();
         run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3");
         Assert.NotNull(run.Find(List + "17_Title_tip"));
         return run;
     }
-
-    static string Text(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 
     /// <summary>The player info list, its second row (the rename window) open.</summary>
     static GameRun ToRename()
     {
         var run = ToMenuList();
         run.Do("tap " + List + "07_UserData_tip\nwait 3");
-        Assert.Equal("Change your name", Text(run, Rows + "#2/pos/Label"));
+        Assert.Equal("Change your name", Route.Label(run, Rows + "#2/pos/Label"));
         run.Do("tap " + Rows + "#2\nwait 2");
         return run;
     }
@@ -40,19 +35,13 @@ public class MenuListTests
     public void PlayerRenamesHimselfFromThePlayerInfo()
     {
         var server = GameRun.Server;
-        string name;
-        lock (server.Lock) name = (string)server.State.User["name"];
-        try
-        {
-            var run = ToRename();
-            run.Do("type " + Rename + "S_Rename/Input Bob\ntap " + Rename + "BG_S/Button_01/Button1\nwait 3");
-            lock (server.Lock) Assert.Equal("Bob", (string)server.State.User["name"]);
-            Assert.Equal("Bob", GetServer_UserDataMng.GetUserData().name);
-            Assert.Equal("Bob", Text(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
-            Assert.NotNull(run.Find(Rows + "#2"));
-            Assert.Null(run.Find(Rename + "S_Rename"));
-        }
-        finally { lock (server.Lock) server.State.User["name"] = name; }
+        var run = ToRename();
+        run.Do("type " + Rename + "S_Rename/Input Bob\ntap " + Rename + "BG_S/Button_01/Button1\nwait 3");
+        lock (server.Lock) Assert.Equal("Bob", (string)server.State.User["name"]);
+        Assert.Equal("Bob", GetServer_UserDataMng.GetUserData().name);
+        Assert.Equal("Bob", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
+        Assert.NotNull(run.Find(Rows + "#2"));
+        Assert.Null(run.Find(Rename + "S_Rename"));
     }
 
     [Fact]
@@ -61,7 +50,7 @@ public class MenuListTests
         var run = ToRename();
         int calls = GameRun.Server.Calls.Count;
         run.Do("tap " + Rename + "BG_S/Button_01/Button1\nwait 2");
-        Assert.Equal("Please enter a name.", Text(run, Window + "text_label"));
+        Assert.Equal("Please enter a name.", Route.Label(run, Window + "text_label"));
         Assert.DoesNotContain("update_user_profile", GameRun.Server.Calls.Skip(calls));
     }
 
@@ -73,7 +62,7 @@ public class MenuListTests
         lock (server.Lock) name = (string)server.State.User["name"];
         var run = ToRename();
         run.Do("type " + Rename + "S_Rename/Input Abcdefghijklmnop\ntap " + Rename + "BG_S/Button_01/Button1\nwait 3");
-        Assert.Equal("That name cannot be used. Please choose another.", Text(run, Window + "text_label"));
+        Assert.Equal("That name cannot be used. Please choose another.", Route.Label(run, Window + "text_label"));
         lock (server.Lock) Assert.Equal(name, (string)server.State.User["name"]);
         Assert.NotNull(run.Find(Rename + "S_Rename"));
     }
@@ -81,37 +70,26 @@ public class MenuListTests
     [Fact]
     public void OptionsAreSavedAndReadBackAfterANewStart()
     {
-        var saved = LocalSaveData.Instance.craneCtrlOption_.Clone();
-        try
-        {
-            var run = ToMenuList();
-            run.Do("tap " + List + "05_Option_tip\nwait 3\n"
-                + "slide " + Option + "S_Option/BGM_Gauge 0.25\nslide " + Option + "S_Option/SE_Gauge 0.5\n"
-                + "tap " + Option + "S_Option/CC_01/Team_right_Button_02\ntap " + Option + "S_Option/BtnOpt_01/left_Button_05\n"
-                + "tap " + Option + "S_Option/Correlation_01/Button_off\nwait 1");
-            Assert.Equal("Buttons", Text(run, Option + "S_Option/CC_01/CraneCtrl_Text_01"));
-            Assert.Equal("Normal", Text(run, Option + "S_Option/BtnOpt_01/BtnOpt_Text_02"));
-            run.Do("tap " + Option + "BG_M/Button_02/Button2\nwait 3");
-            Assert.NotNull(run.Find(List + "05_Option_tip"));
+        var run = ToMenuList();
+        run.Do("tap " + List + "05_Option_tip\nwait 3\n"
+            + "slide " + Option + "S_Option/BGM_Gauge 0.25\nslide " + Option + "S_Option/SE_Gauge 0.5\n"
+            + "tap " + Option + "S_Option/CC_01/Team_right_Button_02\ntap " + Option + "S_Option/BtnOpt_01/left_Button_05\n"
+            + "tap " + Option + "S_Option/Correlation_01/Button_off\nwait 1");
+        Assert.Equal("Buttons", Route.Label(run, Option + "S_Option/CC_01/CraneCtrl_Text_01"));
+        Assert.Equal("Normal", Route.Label(run, Option + "S_Option/BtnOpt_01/BtnOpt_Text_02"));
+        run.Do("tap " + Option + "BG_M/Button_02/Button2\nwait 3");
+        Assert.NotNull(run.Find(List + "05_Option_tip"));
 
-            LocalSaveData.CreateInstance();     // the app ends: only the device's save is left
-            run = ToMenuList();
-            Assert.Equal(0.25f, Sound.Instance.getBgmMasterVolume());
-            Assert.Equal(0.5f, Sound.Instance.getSeMasterVolume());
-            Assert.Equal(CraneCtrlOption.eCtrlType.ButtonOnly, LocalSaveData.Instance.craneCtrlOption_.getSideCtrlType());
-            Assert.Equal(CraneCtrlOption.eBtnPlace.Normal, LocalSaveData.Instance.craneCtrlOption_.getButtonPlacement());
-            Assert.False(LocalSaveData.Instance.disp_element_relations_flag);
-            run.Do("tap " + List + "05_Option_tip\nwait 3");
-            Assert.Equal(0.25f, run.Find(Option + "S_Option/BGM_Gauge").GetComponent<UISlider>().value);
-            Assert.Equal("Buttons", Text(run, Option + "S_Option/CC_01/CraneCtrl_Text_01"));
-        }
-        finally
-        {
-            LocalSaveData.Instance.masterBgmVolume_ = LocalSaveData.Instance.masterSeVolume_ = 1f;
-            LocalSaveData.Instance.craneCtrlOption_ = saved;
-            LocalSaveData.Instance.disp_element_relations_flag = true;
-            LocalSaveData.Instance.save();
-        }
+        LocalSaveData.CreateInstance();     // the app ends: only the device's save is left
+        run = ToMenuList();
+        Assert.Equal(0.25f, Sound.Instance.getBgmMasterVolume());
+        Assert.Equal(0.5f, Sound.Instance.getSeMasterVolume());
+        Assert.Equal(CraneCtrlOption.eCtrlType.ButtonOnly, LocalSaveData.Instance.craneCtrlOption_.getSideCtrlType());
+        Assert.Equal(CraneCtrlOption.eBtnPlace.Normal, LocalSaveData.Instance.craneCtrlOption_.getButtonPlacement());
+        Assert.False(LocalSaveData.Instance.disp_element_relations_flag);
+        run.Do("tap " + List + "05_Option_tip\nwait 3");
+        Assert.Equal(0.25f, run.Find(Option + "S_Option/BGM_Gauge").GetComponent<UISlider>().value);
+        Assert.Equal("Buttons", Route.Label(run, Option + "S_Option/CC_01/CraneCtrl_Text_01"));
     }
 
     [Fact]
@@ -131,9 +109,9 @@ public class MenuListTests
     {
         var run = ToMenuList();
         run.Do("tap " + List + "06_Help_tip\nwait 3\ntap " + Rows + "#3\nwait 3");
-        Assert.Equal("Cranes", Text(run, Parts + "Panel_Menu_Window/pos/L_Help/Title_label"));
+        Assert.Equal("Cranes", Route.Label(run, Parts + "Panel_Menu_Window/pos/L_Help/Title_label"));
         Assert.Equal("Cranes differ in arm, weight and skill. Change them in a crane set.",
-            Text(run, Parts + "Panel_Menu_Window/pos/L_Help/ScrollView/Draggable/000"));
+            Route.Label(run, Parts + "Panel_Menu_Window/pos/L_Help/ScrollView/Draggable/000"));
     }
 
     [Fact]
@@ -142,13 +120,13 @@ public class MenuListTests
         var run = ToMenuList();
         run.Do("tap " + List + "11_Terms_01_tip\nwait 3");
         var view = run.Find(Parts + "webViewObject_HomeMenu").GetComponent<WebViewObject>();
-        Assert.Equal("Terms of use", Text(run, Parts + "Panel_WebView/common_window/Window_Title/Title_text"));
+        Assert.Equal("Terms of use", Route.Label(run, Parts + "Panel_WebView/common_window/Window_Title/Title_text"));
         Assert.EndsWith("/web/terms", view.url);
         Assert.True(view.visibility);
         run.Do("tap " + Parts + "Panel_WebView/common_window/Close_Button\nwait 3");
         Assert.False(view.visibility);
         run.Do("tap " + List + "10_Support_tip\nwait 3\ntap " + Rows + "\nwait 3");
-        Assert.Equal("Help pages", Text(run, Parts + "Panel_WebView/common_window/Window_Title/Title_text"));
+        Assert.Equal("Help pages", Route.Label(run, Parts + "Panel_WebView/common_window/Window_Title/Title_text"));
         Assert.EndsWith("/web/support", view.url);
         Assert.True(view.visibility);
     }
@@ -159,8 +137,8 @@ public class MenuListTests
         var run = ToMenuList();
         string input = Parts + "Panel_Menu_window/pos/S_SerialCode/Input";
         run.Do("tap " + List + "08_Code_tip\nwait 3\ntype " + input + " ABCD1234\ntap " + Parts + "Panel_Menu_window/pos/BG_S/Button_01/Button1\nwait 2");
-        Assert.Equal("A serial code has 14 or 16 characters.", Text(run, Window + "text_label"));
+        Assert.Equal("A serial code has 14 or 16 characters.", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "1Button/Button1\nwait 2\ntype " + input + " ABCD1234EFGH5678\ntap " + Parts + "Panel_Menu_window/pos/BG_S/Button_01/Button1\nwait 2");
-        Assert.Equal("The serial code was accepted.", Text(run, Window + "text_label"));
+        Assert.Equal("The serial code was accepted.", Route.Label(run, Window + "text_label"));
     }
 }

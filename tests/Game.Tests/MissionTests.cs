@@ -1,18 +1,14 @@
-using System;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>Issue 30: the mission list: a cleared mission's reward received, then all.</summary>
-public class MissionTests : IDisposable
+public class MissionTests
 {
     const string Parts = HomeTests.Parts;
     const string List = Parts + "/Panel_mission_list";
     const string Rows = List + "/ScrollView/Draggable/";
     const string WindowL = Parts + "/Panel_common_window_L/common_window";
     const string Window = Parts + "/Panel_common_window/common_window";
-
-    readonly JsonObject saved_;
 
     /// <summary>
     /// The seed's missions: 1 rank 1 (cleared, 5 core stones), 2 clear Meadow 3 (500 bells),
@@ -23,21 +19,10 @@ public class MissionTests : IDisposable
         var server = GameRun.Server;
         lock (server.Lock)
         {
-            saved_ = (JsonObject)server.State.Data.DeepClone();
             server.State.List("received_missions").Clear();
             server.State["total_login_count"] = 1;
             server.State["free_corestone_now"] = 50; server.State["pay_corestone_now"] = 0;
             server.State["friend_point_now"] = 200;
-        }
-    }
-
-    public void Dispose()
-    {
-        var server = GameRun.Server;
-        lock (server.Lock)
-        {
-            server.State.Data.Clear();
-            foreach (var kv in saved_) server.State.Data[kv.Key] = kv.Value?.DeepClone();
         }
     }
 
@@ -64,17 +49,17 @@ public class MissionTests : IDisposable
         Assert.True(run.Find(Row(1) + "/Background/Icon_clea").activeSelf);
 
         run.Do("tap " + Row(1) + "\nwait 2");
-        Assert.Equal("Reach rank 1\n\nReward:\n5 core stones", HomeTests.Label(run, WindowL + "/ScrollView/Draggable/text_label"));
+        Assert.Equal("Reach rank 1\n\nReward:\n5 core stones", Route.Label(run, WindowL + "/ScrollView/Draggable/text_label"));
         run.Do("tap " + WindowL + "/1Button/Button1\nwait 5");
-        Assert.Equal("Mission rewards received.", HomeTests.Label(run, Window + "/text_label"));
-        Assert.Equal("55", HomeTests.Label(run, HomeTests.Top + "/Stone_Label"));
+        Assert.Equal("Mission rewards received.", Route.Label(run, Window + "/text_label"));
+        Assert.Equal("55", Route.Label(run, HomeTests.Top + "/Stone_Label"));
         Assert.Equal(new[] { 1 }, Received());
 
         // OK rebuilds the list without the received mission; receive all takes the mine's.
         run.Do("tap " + Window + "/1Button/Button1\nwait 5");
         Assert.Null(run.Find(Row(1)));
         run.Do("tap " + List + "/Receive_Button\nwait 5");
-        Assert.Equal("Mission rewards received.", HomeTests.Label(run, Window + "/text_label"));
+        Assert.Equal("Mission rewards received.", Route.Label(run, Window + "/text_label"));
         Assert.Equal(new[] { 1, 4 }, Received());
         lock (GameRun.Server.Lock) Assert.Equal(250, GameRun.Server.State["friend_point_now"]);
         Assert.Equal(250, GetServer_UserDataMng.GetUserData().friend_point_now);
@@ -90,8 +75,8 @@ public class MissionTests : IDisposable
         int calls = GameRun.Server.Calls.Count;
         run.Do("tap " + Row(3) + "\nwait 2");
         // One login so far, three needed: the list counts the rest.
-        Assert.Equal("Log in 3 times\n50 friend points\n\nLogins so far: 1. Days to go: 2.", HomeTests.Label(run, WindowL + "/ScrollView/Draggable/text_label"));
-        Assert.Equal("OK", HomeTests.Label(run, WindowL + "/1Button/Button1/back_text"));
+        Assert.Equal("Log in 3 times\n50 friend points\n\nLogins so far: 1. Days to go: 2.", Route.Label(run, WindowL + "/ScrollView/Draggable/text_label"));
+        Assert.Equal("OK", Route.Label(run, WindowL + "/1Button/Button1/back_text"));
         run.Do("tap " + WindowL + "/1Button/Button1\nwait 3");
         Assert.DoesNotContain("receive_mission_incentive", GameRun.Server.Calls.Skip(calls));
         Assert.Empty(Received());
@@ -105,7 +90,7 @@ public class MissionTests : IDisposable
         int calls = GameRun.Server.Calls.Count;
         run.Do("tap " + Row(1) + "\nwait 2\ntap " + WindowL + "/1Button/Button1\nwait 3");
 
-        Assert.Equal("You cannot hold more core stones.", HomeTests.Label(run, Window + "/text_label"));
+        Assert.Equal("You cannot hold more core stones.", Route.Label(run, Window + "/text_label"));
         Assert.DoesNotContain("receive_mission_incentive", GameRun.Server.Calls.Skip(calls));
         Assert.Empty(Received());
     }

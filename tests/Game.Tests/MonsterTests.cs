@@ -29,23 +29,20 @@ public class MonsterTests
     [Fact]
     public void ListDetailLockSentOnBack()
     {
-        Restoring(() =>
-        {
-            var run = ToMonsterMenu();
-            run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/05_List_tip/05_List_tip\nwait 5");
-            var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
-            Assert.Equal(GameRun.Server.State.List("user_unit").Count, icons.Length);
-            var icon = icons.Last();
-            int id = icon.GetUserUnitdata().id;
-            int before = (int)GameRun.Server.State.Find("user_unit", id)["is_lock"];
-            run.Do("tap " + List + icon.name + "/BG_Grid\nwait 3\n" +
-                   "tap " + Parts + "Panel_monster_detail/top_UI/Lock_Button/Lock_Button\nwait 3\n" +
-                   "tap " + Parts + "Panel_monster_detail/top_UI/title/BackButton/BackButton\nwait 4");
-            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-            Assert.Equal("set_user_unit_is_lock", GameRun.Server.Calls.Last());
-            Assert.Equal(1 - before, (int)GameRun.Server.State.Find("user_unit", id)["is_lock"]);
-            Assert.Equal(before == 0, run.Find(List + icon.name + "/BG_Grid/Icon_Lock") != null && run.Find(List + icon.name + "/BG_Grid/Icon_Lock").activeInHierarchy);
-        });
+        var run = ToMonsterMenu();
+        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/05_List_tip/05_List_tip\nwait 5");
+        var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
+        Assert.Equal(GameRun.Server.State.List("user_unit").Count, icons.Length);
+        var icon = icons.Last();
+        int id = icon.GetUserUnitdata().id;
+        int before = (int)GameRun.Server.State.Find("user_unit", id)["is_lock"];
+        run.Do("tap " + List + icon.name + "/BG_Grid\nwait 3\n" +
+               "tap " + Parts + "Panel_monster_detail/top_UI/Lock_Button/Lock_Button\nwait 3\n" +
+               "tap " + Parts + "Panel_monster_detail/top_UI/title/BackButton/BackButton\nwait 4");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Equal("set_user_unit_is_lock", GameRun.Server.Calls.Last());
+        Assert.Equal(1 - before, (int)GameRun.Server.State.Find("user_unit", id)["is_lock"]);
+        Assert.Equal(before == 0, run.Find(List + icon.name + "/BG_Grid/Icon_Lock") != null && run.Find(List + icon.name + "/BG_Grid/Icon_Lock").activeInHierarchy);
     }
 
     const string Sale = Parts + "Panel_monster_parts_list_camera_scroll/";
@@ -62,41 +59,24 @@ public class MonsterTests
     [Fact]
     public void SaleOfTwoUnitsPaysTheirPriceAndPartyUnitIsRefused()
     {
-        Restoring(() =>
-        {
-            var run = ToMonsterMenu();
-            run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/04_Sale_tip/04_Sale_tip\nwait 5");
-            var sale = run.Find(Sale).GetComponent<MenuParts_MonsterSelectSale>();
-            // unit 1 is in party 1: the code refuses to select it
-            run.Do("tap " + Icon(run, Sale, 1) + "\nwait 1");
-            Assert.Null(sale.GetSelectedUserUnit());
-            var free = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["id"]).Where(id => id >= 6).Take(2).ToArray();
-            int bell = GameRun.Server.State["bell_now"];
-            run.Do("tap " + Icon(run, Sale, free[0]) + "\nwait 1\ntap " + Icon(run, Sale, free[1]) + "\nwait 1");
-            Assert.Equal(2, sale.GetSelectedUserUnit().Length);
-            int price = sale.GetSelectedUserUnit().Sum(u => GetServer_UserUnitMng.CalcUnitSalePrice(u));
-            run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2\n" +
-                   "tap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
-            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-            Assert.Equal("sale_user_unit", GameRun.Server.Calls.Last());
-            Assert.Equal(bell + price, GameRun.Server.State["bell_now"]);
-            Assert.True(free.All(id => GameRun.Server.State.Find("user_unit", id) == null));
-            Assert.Equal((bell + price).ToString(), run.Find(Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label").GetComponent<UILabel>().text);
-        });
-    }
-
-    /// <summary>Runs the test, then puts back the user's units, parties, stones and bells.</summary>
-    static void Restoring(System.Action test)
-    {
-        var data = GameRun.Server.State.Data;
-        var keep = new[] { "user_unit", "user_unit_party", "u_evolution_item" }.ToDictionary(k => k, k => data[k].DeepClone());
+        var run = ToMonsterMenu();
+        run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/04_Sale_tip/04_Sale_tip\nwait 5");
+        var sale = run.Find(Sale).GetComponent<MenuParts_MonsterSelectSale>();
+        // unit 1 is in party 1: the code refuses to select it
+        run.Do("tap " + Icon(run, Sale, 1) + "\nwait 1");
+        Assert.Null(sale.GetSelectedUserUnit());
+        var free = GameRun.Server.State.Rows("user_unit").Select(u => (int)u["id"]).Where(id => id >= 6).Take(2).ToArray();
         int bell = GameRun.Server.State["bell_now"];
-        try { test(); }
-        finally
-        {
-            foreach (var k in keep) data[k.Key] = k.Value;
-            GameRun.Server.State["bell_now"] = bell;
-        }
+        run.Do("tap " + Icon(run, Sale, free[0]) + "\nwait 1\ntap " + Icon(run, Sale, free[1]) + "\nwait 1");
+        Assert.Equal(2, sale.GetSelectedUserUnit().Length);
+        int price = sale.GetSelectedUserUnit().Sum(u => GetServer_UserUnitMng.CalcUnitSalePrice(u));
+        run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2\n" +
+               "tap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Equal("sale_user_unit", GameRun.Server.Calls.Last());
+        Assert.Equal(bell + price, GameRun.Server.State["bell_now"]);
+        Assert.True(free.All(id => GameRun.Server.State.Find("user_unit", id) == null));
+        Assert.Equal((bell + price).ToString(), run.Find(Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label").GetComponent<UILabel>().text);
     }
 
     const string Confirm = Parts + "Panel_Combine_Base/";
@@ -122,44 +102,38 @@ public class MonsterTests
     [Fact]
     public void PowerUpRaisesTheLevelTheGameForetoldAndSpendsMaterialsAndBells()
     {
-        Restoring(() =>
-        {
-            var run = ToMonsterMenu();
-            int bell = GameRun.Server.State["bell_now"];
-            var mats = ToPowerUpOfUnit1(run);
-            // The preview, computed by the game from the materials' exp and the level table.
-            int cost = Label(run, Confirm + "Origin/Bell/bell_number_Label"), level = Label(run, Confirm + "Status/LV_After_Label");
-            int attack = Label(run, Confirm + "Status/Attack_After_Label");
-            Assert.True(level > 1);
-            run.Do("tap " + Confirm + "Confirm/StartButton/StartButton\nwait 5\ntap " + Parts + "Panel_CombineScene/bg\nwait 4");
-            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-            Assert.Contains("update_user_unit", GameRun.Server.Calls);
-            JsonObject unit = GameRun.Server.State.Find("user_unit", 1);
-            Assert.Equal(level, (int)unit["level"]);
-            Assert.Equal(attack, 100 + (int)unit["gauge_lvup"]);
-            Assert.True(mats.All(id => GameRun.Server.State.Find("user_unit", id) == null));
-            Assert.Equal(bell - cost, GameRun.Server.State["bell_now"]);
-            // The result shows the base before and after, from the server's answer.
-            Assert.True(run.Find(Confirm + "Result").activeInHierarchy);
-            Assert.Equal(1, Label(run, Confirm + "Status/LV_Label"));
-            Assert.Equal(level, Label(run, Confirm + "Status/LV_After_Label"));
-        });
+        var run = ToMonsterMenu();
+        int bell = GameRun.Server.State["bell_now"];
+        var mats = ToPowerUpOfUnit1(run);
+        // The preview, computed by the game from the materials' exp and the level table.
+        int cost = Label(run, Confirm + "Origin/Bell/bell_number_Label"), level = Label(run, Confirm + "Status/LV_After_Label");
+        int attack = Label(run, Confirm + "Status/Attack_After_Label");
+        Assert.True(level > 1);
+        run.Do("tap " + Confirm + "Confirm/StartButton/StartButton\nwait 5\ntap " + Parts + "Panel_CombineScene/bg\nwait 4");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Contains("update_user_unit", GameRun.Server.Calls);
+        JsonObject unit = GameRun.Server.State.Find("user_unit", 1);
+        Assert.Equal(level, (int)unit["level"]);
+        Assert.Equal(attack, 100 + (int)unit["gauge_lvup"]);
+        Assert.True(mats.All(id => GameRun.Server.State.Find("user_unit", id) == null));
+        Assert.Equal(bell - cost, GameRun.Server.State["bell_now"]);
+        // The result shows the base before and after, from the server's answer.
+        Assert.True(run.Find(Confirm + "Result").activeInHierarchy);
+        Assert.Equal(1, Label(run, Confirm + "Status/LV_Label"));
+        Assert.Equal(level, Label(run, Confirm + "Status/LV_After_Label"));
     }
 
     [Fact]
     public void PowerUpWithoutEnoughBellsIsRefused()
     {
-        Restoring(() =>
-        {
-            GameRun.Server.State["bell_now"] = 100;
-            var run = ToMonsterMenu();
-            ToPowerUpOfUnit1(run);
-            int calls = GameRun.Server.Calls.Count;
-            run.Do("tap " + Confirm + "Confirm/StartButton/StartButton\nwait 3");
-            Assert.Equal("You do not have enough bells for this power-up.", run.Find(Parts + "Panel_common_window/common_window/text_label").GetComponent<UILabel>().text);
-            Assert.DoesNotContain("update_user_unit", GameRun.Server.Calls.Skip(calls));
-            Assert.Equal(1, (int)GameRun.Server.State.Find("user_unit", 1)["level"]);
-        });
+        GameRun.Server.State["bell_now"] = 100;
+        var run = ToMonsterMenu();
+        ToPowerUpOfUnit1(run);
+        int calls = GameRun.Server.Calls.Count;
+        run.Do("tap " + Confirm + "Confirm/StartButton/StartButton\nwait 3");
+        Assert.Equal("You do not have enough bells for this power-up.", run.Find(Parts + "Panel_common_window/common_window/text_label").GetComponent<UILabel>().text);
+        Assert.DoesNotContain("update_user_unit", GameRun.Server.Calls.Skip(calls));
+        Assert.Equal(1, (int)GameRun.Server.State.Find("user_unit", 1)["level"]);
     }
 
     const string Evo = Parts + "Panel_evo_Confirm/";
@@ -175,26 +149,23 @@ public class MonsterTests
     [Fact]
     public void EvolutionOfAMaxLevelUnitSpendsItsStonesAndBellsAndGivesTheNextForm()
     {
-        Restoring(() =>
-        {
-            // Seed unit 9 is a Flame Pup (m_unit 1) at its top level; Flame Hound (m_unit 6) evolves from it.
-            var server = GameRun.Server;
-            int bell = server.State["bell_now"];
-            int stones = (int)server.State.Find("u_evolution_item", 2)["num"];
-            var run = ToEvoConfirmOf(9);
-            Assert.Equal("500", run.Find(Evo + "Origin/Bell/bell_number_Label").GetComponent<UILabel>().text);
-            Assert.Equal("Evolve", run.Find(Evo + "StartButton/Label").GetComponent<UILabel>().text);
-            run.Do("tap " + Evo + "StartButton\nwait 6\ntap " + Parts + "Panel_EvoScene/bg\nwait 5");
-            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
-            Assert.Contains("evolution_user_unit", server.Calls);
-            Assert.Null(server.State.Find("user_unit", 9));
-            var evolved = server.State.Rows("user_unit").Last();
-            Assert.Equal(6, (int)evolved["m_unit_id"]);
-            Assert.Equal(1, (int)evolved["level"]);
-            Assert.Equal(stones - 2, (int)server.State.Find("u_evolution_item", 2)["num"]);
-            Assert.Equal(bell - 500, server.State["bell_now"]);
-            Assert.Contains(GetServer_UserUnitMng.GetUserUnit(), u => u.id == (int)evolved["id"] && u.m_unit_id == 6);
-        });
+        // Seed unit 9 is a Flame Pup (m_unit 1) at its top level; Flame Hound (m_unit 6) evolves from it.
+        var server = GameRun.Server;
+        int bell = server.State["bell_now"];
+        int stones = (int)server.State.Find("u_evolution_item", 2)["num"];
+        var run = ToEvoConfirmOf(9);
+        Assert.Equal("500", run.Find(Evo + "Origin/Bell/bell_number_Label").GetComponent<UILabel>().text);
+        Assert.Equal("Evolve", run.Find(Evo + "StartButton/Label").GetComponent<UILabel>().text);
+        run.Do("tap " + Evo + "StartButton\nwait 6\ntap " + Parts + "Panel_EvoScene/bg\nwait 5");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Contains("evolution_user_unit", server.Calls);
+        Assert.Null(server.State.Find("user_unit", 9));
+        var evolved = server.State.Rows("user_unit").Last();
+        Assert.Equal(6, (int)evolved["m_unit_id"]);
+        Assert.Equal(1, (int)evolved["level"]);
+        Assert.Equal(stones - 2, (int)server.State.Find("u_evolution_item", 2)["num"]);
+        Assert.Equal(bell - 500, server.State["bell_now"]);
+        Assert.Contains(GetServer_UserUnitMng.GetUserUnit(), u => u.id == (int)evolved["id"] && u.m_unit_id == 6);
     }
 
     [Fact]
@@ -227,23 +198,17 @@ public class MonsterTests
     [Fact]
     public void TeamEditPutsTheChosenUnitInTheEmptySlot()
     {
-        Restoring(() =>
-        {
-            var run = PutInFourthSlotOfParty1(8);
-            Assert.Equal("set_user_unit_party", GameRun.Server.Calls.Last());
-            Assert.Equal(new[] { 1, 2, 3, 8, -1 }, Party1());
-            Assert.Equal(8, run.Find(Team + "04_Member").GetComponentInChildren<MenuParts_IconUnit>().GetUserUnitdata().id);
-        });
+        var run = PutInFourthSlotOfParty1(8);
+        Assert.Equal("set_user_unit_party", GameRun.Server.Calls.Last());
+        Assert.Equal(new[] { 1, 2, 3, 8, -1 }, Party1());
+        Assert.Equal(8, run.Find(Team + "04_Member").GetComponentInChildren<MenuParts_IconUnit>().GetUserUnitdata().id);
     }
 
     [Fact]
     public void TeamEditMovesAMemberAlreadyInThePartyInsteadOfCopyingIt()
     {
-        Restoring(() =>
-        {
-            PutInFourthSlotOfParty1(2);
-            Assert.Equal(new[] { 1, -1, 3, 2, -1 }, Party1());
-        });
+        PutInFourthSlotOfParty1(2);
+        Assert.Equal(new[] { 1, -1, 3, 2, -1 }, Party1());
     }
 
     [Fact]

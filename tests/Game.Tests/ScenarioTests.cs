@@ -1,11 +1,9 @@
-using System;
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 17: the opening scenario, the opening tutorial (name, first monster) and the way to the menu.</summary>
-public class ScenarioTests : IDisposable
+public class ScenarioTests
 {
     const string Scenario = "UI Root/Part_Scenario/Panel_scenario_common";
     const string TutorialTap = "UI Root/Panel_Tutorial(Clone)/Collider/Collider";
@@ -13,7 +11,7 @@ public class ScenarioTests : IDisposable
     const string Window = "UI Root/Part_Opening/Panel_common_window(Clone)/common_window";
     const string Monsters = "UI Root/Part_Opening/Panel_OP_MonsSelect(Clone)";
 
-    readonly JsonObject saved_;
+    readonly int seedStep_;
     readonly int calls_;
     readonly GameRun run_;
 
@@ -23,7 +21,7 @@ public class ScenarioTests : IDisposable
         var server = GameRun.Server;
         lock (server.Lock)
         {
-            saved_ = (JsonObject)server.State.Data.DeepClone();
+            seedStep_ = server.State["tutorial_step"];
             calls_ = server.Calls.Count;
             server.State["tutorial_step"] = 0;
         }
@@ -31,17 +29,6 @@ public class ScenarioTests : IDisposable
         run_.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3\n" +
                 "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
         run_.WaitUntil(() => run_.Find(Scenario + "/Skip_Button") != null);
-    }
-
-    /// <summary>The server's user as it was before the test.</summary>
-    public void Dispose()
-    {
-        var server = GameRun.Server;
-        lock (server.Lock)
-        {
-            server.State.Data.Clear();
-            foreach (var kv in saved_) server.State.Data[kv.Key] = kv.Value?.DeepClone();
-        }
     }
 
     string Label(string path) { return run_.Find(path).GetComponent<UILabel>().text; }
@@ -112,7 +99,7 @@ public class ScenarioTests : IDisposable
         var server = GameRun.Server;
         lock (server.Lock)
         {
-            server.State["tutorial_step"] = (int)saved_["user_data"]["tutorial_step"];
+            server.State["tutorial_step"] = seedStep_;
             server.State.Obj("quest_status")["3"] = 3;      // Meadow 3 cleared: both its scenarios seen
         }
         var run = GameRun.Start();

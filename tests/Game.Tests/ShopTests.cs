@@ -6,19 +6,14 @@ public class ShopTests
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
     const string Window = Parts + "Panel_common_window/common_window/";
 
-    /// <summary>Title, terms agreed, the menu, then the shop through its button.</summary>
+    /// <summary>The menu, then the shop through its button.</summary>
     static GameRun ToShop()
     {
-        var run = GameRun.Start();
-        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n"
-            + "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
-        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        var run = Route.ToMenu();
         run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Under/ShopButton/ShopButton\nwait 5");
         Assert.NotNull(run.Find(Parts + "Panel_Shop/ScrollView/Draggable/07_Friend_Set_tip"));
         return run;
     }
-
-    static string Text(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 
     [Fact]
     public void MonsterBoxExtensionSpendsStonesAndRaisesTheLimit()
@@ -27,12 +22,12 @@ public class ShopTests
         int stones = server.State["free_corestone_now"] + server.State["pay_corestone_now"], box = server.State["unit_max"];
         var run = ToShop();
         run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/03_MonsBox_tip\nwait 2");
-        Assert.Equal("Raise the monster box from " + box + " to " + (box + 5) + " for core stones?", Text(run, Window + "text_label"));
+        Assert.Equal("Raise the monster box from " + box + " to " + (box + 5) + " for core stones?", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "2Button/Button1\nwait 5");
-        Assert.Equal("The monster box now holds " + (box + 5) + ".", Text(run, Window + "text_label"));
+        Assert.Equal("The monster box now holds " + (box + 5) + ".", Route.Label(run, Window + "text_label"));
         Assert.Equal(box + 5, server.State["unit_max"]);
         Assert.Equal(stones - 5, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
-        Assert.Equal((stones - 5).ToString(), Text(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Stone_Label"));
+        Assert.Equal((stones - 5).ToString(), Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Stone_Label"));
     }
 
     [Fact]
@@ -44,9 +39,9 @@ public class ShopTests
         int calls = server.Calls.Count;
         run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/01_Buy_CoreStone_tip\nwait 2\n"
             + "tap " + Parts + "Panel_Shop_Age/Pos/Button_Set/Button3\nwait 3");
-        Assert.Equal("x500", Text(run, Parts + "Panel_Shop_Buy/ScrollView/Draggable/01/BG/Label_01"));
+        Assert.Equal("x500", Route.Label(run, Parts + "Panel_Shop_Buy/ScrollView/Draggable/01/BG/Label_01"));
         run.Do("tap " + Parts + "Panel_Shop_Buy/ScrollView/Draggable/01/BG/Button_01\nwait 10");
-        Assert.Equal("The purchase did not go through. No core stones were added.", Text(run, Window + "text_label"));
+        Assert.Equal("The purchase did not go through. No core stones were added.", Route.Label(run, Window + "text_label"));
         var after = server.Calls.Skip(calls).ToList();
         Assert.Contains("begin_buy_corestone", after);
         Assert.DoesNotContain("end_buy_corestone", after);
@@ -57,21 +52,13 @@ public class ShopTests
     public void WithoutStonesAnExtensionOffersTheStoneShopInstead()
     {
         var server = GameRun.Server;
-        int free = server.State["free_corestone_now"], pay = server.State["pay_corestone_now"], friends = server.State["friend_max"];
+        int friends = server.State["friend_max"];
         server.State["free_corestone_now"] = 0;
         server.State["pay_corestone_now"] = 0;
-        try
-        {
-            var run = ToShop();
-            run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/07_Friend_Set_tip\nwait 2\ntap " + Window + "2Button/Button1\nwait 3");
-            Assert.Equal("You do not have enough core stones. Buy some?", Text(run, Window + "text_label"));
-            Assert.Equal(friends, server.State["friend_max"]);
-        }
-        finally
-        {
-            server.State["free_corestone_now"] = free;
-            server.State["pay_corestone_now"] = pay;
-        }
+        var run = ToShop();
+        run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/07_Friend_Set_tip\nwait 2\ntap " + Window + "2Button/Button1\nwait 3");
+        Assert.Equal("You do not have enough core stones. Buy some?", Route.Label(run, Window + "text_label"));
+        Assert.Equal(friends, server.State["friend_max"]);
     }
 
     [Fact]
@@ -79,7 +66,7 @@ public class ShopTests
     {
         var run = ToShop();
         run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/01_Buy_CoreStone_tip\nwait 2");
-        Assert.Equal("Up to 5,000 yen a month", Text(run, Parts + "Panel_Shop_Age/Pos/Button_Set/label_01"));
-        Assert.Equal("Up to 10,000 yen a month", Text(run, Parts + "Panel_Shop_Age/Pos/Button_Set/label_02"));
+        Assert.Equal("Up to 5,000 yen a month", Route.Label(run, Parts + "Panel_Shop_Age/Pos/Button_Set/label_01"));
+        Assert.Equal("Up to 10,000 yen a month", Route.Label(run, Parts + "Panel_Shop_Age/Pos/Button_Set/label_02"));
     }
 }

@@ -11,8 +11,6 @@ public class TakeOverTests
     const string In = "UI Root/Part_Title/Panel_Menu_Window_Title(Clone)/pos/";
     const string Window = "UI Root/Part_Title/Panel_common_window(Clone)/common_window/";
 
-    static string Label(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
-
     /// <summary>The title's takeover window with the code and password typed in, sent.</summary>
     static void TakeOverOnTitle(GameRun run, string code, string pass)
     {
@@ -26,25 +24,23 @@ public class TakeOverTests
     public void CodeMadeInTheMenuTakesTheUserOverOnAnotherDevice()
     {
         // This device: a new user reaches the menu and issues a code (menu list > takeover > issue).
-        var run = TitleTests.Start(newUser: true);
-        run.Do("wait 5\ntap " + Title + "touch_start\nwait 2\ntap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
-        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        var run = Route.ToMenu(newUser: true);
         string oldUuid = LocalSaveData.Instance.uuid_;
         run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
             "tap " + Parts + "Panel_Menu/ScrollView/Draggable/09_ModelChange_tip\nwait 3\n" +
             "tap " + Parts + "Panel_Menu_2nd_Category/ScrollView/Draggable/Menu_2nd_Category_Tip(Clone)\nwait 3");
-        string code = Label(run, Parts + "Panel_Menu_window/pos/M_TOCode_Output/Code/Input_01/Label_Name");
-        string pass = Label(run, Parts + "Panel_Menu_window/pos/M_TOCode_Output/Code/Input_02/Label_Name");
+        string code = Route.Label(run, Parts + "Panel_Menu_window/pos/M_TOCode_Output/Code/Input_01/Label_Name");
+        string pass = Route.Label(run, Parts + "Panel_Menu_window/pos/M_TOCode_Output/Code/Input_02/Label_Name");
         Assert.Equal(16, code.Length);
         Assert.Equal(4, pass.Length);
         run.Do("tap " + Parts + "Panel_Menu_window/pos/BG_M/2Button_01/Button2\nwait 0.5");
         Assert.Equal(code + "\n" + pass, UtilityPlugin.clipboard);
 
         // Another device: no save; the title's takeover takes the code, then the start loads that user.
-        run = TitleTests.Start(newUser: true);
+        run = GameRun.Start(newUser: true);
         int from = GameRun.Server.Calls.Count;
         TakeOverOnTitle(run, code, pass);
-        Assert.Equal("The data was taken over. The game starts again from the title.", Label(run, Window + "text_label"));
+        Assert.Equal("The data was taken over. The game starts again from the title.", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "1Button/Button1\nwait 2\ntap " + Title + "touch_start");
         run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
         Assert.Empty(PlayerLoop.exceptions);
@@ -60,16 +56,16 @@ public class TakeOverTests
         Assert.NotEqual(oldUuid, save.uuid_);
         Assert.Equal("100001", save.auid_);
         Assert.True(save.isTermsAgreed() && save.inherited_flag_unit_book && save.inherited_flag_crane_book);
-        Assert.Equal("Player", Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
+        Assert.Equal("Player", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
     }
 
     [Fact]
     public void ACodeOfTheWrongLengthIsRefusedWithoutAsking()
     {
-        var run = TitleTests.Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         int from = GameRun.Server.Calls.Count;
         TakeOverOnTitle(run, "12345", "4321");
-        Assert.Equal("Enter the 16-digit takeover code and the 4-digit password.", Label(run, Window + "text_label"));
+        Assert.Equal("Enter the 16-digit takeover code and the 4-digit password.", Route.Label(run, Window + "text_label"));
         Assert.Empty(GameRun.Server.Calls.Skip(from));
     }
 
@@ -77,9 +73,9 @@ public class TakeOverTests
     public void AWrongCodeGetsTheCodesOwnMessageAndChangesNothing()
     {
         lock (GameRun.Server.Lock) GameRun.Server.State.Data["inherit_code"] = "1111222233334444";
-        var run = TitleTests.Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         TakeOverOnTitle(run, "9999888877776666", "1234");
-        Assert.Equal("The takeover code or password is wrong.", Label(run, Window + "text_label"));
+        Assert.Equal("The takeover code or password is wrong.", Route.Label(run, Window + "text_label"));
         Assert.Equal("execute_inherit", GameRun.Server.Calls.Last());
         Assert.True(string.IsNullOrEmpty(LocalSaveData.Instance.uuid_));
     }
@@ -87,13 +83,13 @@ public class TakeOverTests
     [Fact]
     public void ADeviceWithDataAsksTwiceAndANoSendsNothing()
     {
-        var run = TitleTests.Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         LocalSaveData.Instance.uuid_ = "this-device";
         int from = GameRun.Server.Calls.Count;
         TakeOverOnTitle(run, "1111222233334444", "1234");
-        Assert.Equal("Take over the data of this code? The data on this device will be replaced.", Label(run, Window + "text_label"));
+        Assert.Equal("Take over the data of this code? The data on this device will be replaced.", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "2Button/Button1\nwait 2");
-        Assert.Equal("Really take over? This cannot be undone.", Label(run, Window + "text_label"));
+        Assert.Equal("Really take over? This cannot be undone.", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "2Button/Button2\nwait 2");
         Assert.Empty(GameRun.Server.Calls.Skip(from));
         Assert.Equal("this-device", LocalSaveData.Instance.uuid_);
@@ -109,7 +105,7 @@ public class TakeOverTests
         var run = GameRun.Start();
         run.Do("wait 5\ntap " + Title + "touch_start\nwait 2");
         Assert.Equal(-420002, WWWManager.Instance.getError());
-        Assert.Equal("This data was taken over by another device. Start a new game on this device?", Label(run, Window + "text_label"));
+        Assert.Equal("This data was taken over by another device. Start a new game on this device?", Route.Label(run, Window + "text_label"));
         Assert.Equal(PartManager.ePart.Title, run.PartManager.currentPart);
     }
 }

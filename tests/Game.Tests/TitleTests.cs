@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,31 +8,13 @@ public class TitleTests
     const string Title = "UI Root/Part_Title/Panel_Title(Clone)/";
     const string Terms = "UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/";
 
-    /// <summary>Runs body with the server's user at the given tutorial_step, restored after.</summary>
-    static void WithTutorialStep(int step, Action body)
-    {
-        var server = GameRun.Server;
-        int old;
-        lock (server.Lock) { old = server.State["tutorial_step"]; server.State["tutorial_step"] = step; }
-        try { body(); }
-        finally { lock (server.Lock) server.State["tutorial_step"] = old; }
-    }
-
-    /// <summary>Input counts, the loader's busy flag (left set by a load that threw) and the
-    /// exception list as a fresh process has them.</summary>
-    public static GameRun Start(bool newUser = false)
-    {
-        return GameRun.Start(newUser);
-    }
-
-    static string Label(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
-
     /// <summary>A new device agrees to the terms, is made a user and, tutorial 1 not played, goes to the opening.</summary>
     static GameRun NewUserToOpening()
     {
-        var run = Start(newUser: true);
+        lock (GameRun.Server.Lock) GameRun.Server.State["tutorial_step"] = 0;
+        var run = GameRun.Start(newUser: true);
         run.Do("wait 5\ntap " + Title + "touch_start\nwait 2");
-        Assert.Equal("Agree", Label(run, Terms + "Button2/back_text"));
+        Assert.Equal("Agree", Route.Label(run, Terms + "Button2/back_text"));
         int from = GameRun.Server.Calls.Count;
         run.Do("tap " + Terms + "Button2");
         run.WaitUntil(() => run.PartManager.currentPart != PartManager.ePart.Title);
@@ -50,42 +30,36 @@ public class TitleTests
     [Fact]
     public void NewUserAgreesToTermsIsMadeAndGoesToTheOpening()
     {
-        WithTutorialStep(0, () =>
-        {
-            NewUserToOpening();
-            var save = LocalSaveData.Instance;
-            lock (GameRun.Server.Lock) Assert.Equal((string)GameRun.Server.State.Data["uuid"], save.uuid_);
-            Assert.Equal("100001", save.auid_);
-            Assert.Equal("Player", save.userName_);
-            Assert.True(save.isTermsAgreed());
-        });
+        NewUserToOpening();
+        var save = LocalSaveData.Instance;
+        lock (GameRun.Server.Lock) Assert.Equal((string)GameRun.Server.State.Data["uuid"], save.uuid_);
+        Assert.Equal("100001", save.auid_);
+        Assert.Equal("Player", save.userName_);
+        Assert.True(save.isTermsAgreed());
     }
 
     [Fact]
     public void SecondStartSkipsTheNewUserStepsAndShowsTheId()
     {
-        WithTutorialStep(0, () =>
-        {
-            NewUserToOpening();
-            string uuid = LocalSaveData.Instance.uuid_;
-            var run = Start();
-            run.Do("wait 5");
-            Assert.Equal("ID: 100001", Label(run, Title + "Label"));
-            int from = GameRun.Server.Calls.Count;
-            run.Do("tap " + Title + "touch_start");
-            run.WaitUntil(() => run.PartManager.currentPart != PartManager.ePart.Title);
-            Assert.Null(run.Find(Terms));
-            var calls = GameRun.Server.Calls.Skip(from).ToList();
-            Assert.Contains("get_access_token", calls);
-            Assert.DoesNotContain("get_new_uuid", calls);
-            Assert.Equal(uuid, LocalSaveData.Instance.uuid_);
-        });
+        NewUserToOpening();
+        string uuid = LocalSaveData.Instance.uuid_;
+        var run = GameRun.Start();
+        run.Do("wait 5");
+        Assert.Equal("ID: 100001", Route.Label(run, Title + "Label"));
+        int from = GameRun.Server.Calls.Count;
+        run.Do("tap " + Title + "touch_start");
+        run.WaitUntil(() => run.PartManager.currentPart != PartManager.ePart.Title);
+        Assert.Null(run.Find(Terms));
+        var calls = GameRun.Server.Calls.Skip(from).ToList();
+        Assert.Contains("get_access_token", calls);
+        Assert.DoesNotContain("get_new_uuid", calls);
+        Assert.Equal(uuid, LocalSaveData.Instance.uuid_);
     }
 
     [Fact]
     public void DecliningTheTermsMakesNoUserAndTheNextTapAsksAgain()
     {
-        var run = Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         run.Do("wait 5\ntap " + Title + "touch_start\nwait 2");
         int from = GameRun.Server.Calls.Count;
         run.Do("tap " + Terms + "Button3\nwait 2");
@@ -102,13 +76,13 @@ public class TitleTests
     {
         const string support = "UI Root/Part_Title/Panel_Menu_window(Clone)";
         const string takeover = "UI Root/Part_Title/Panel_Menu_Window_Title(Clone)";
-        var run = Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         run.Do("wait 5\ntap " + Title + "Button_ContactUs\nwait 1");
         Assert.NotNull(run.Find(support + "/pos/Title_ContactUs/M_ContactUs"));
         run.Do("tap " + support + "/pos/Title_ContactUs/Button_04/Button4/Button4\nwait 1");
         Assert.Null(run.Find(support));
         run.Do("tap " + Title + "Button_ChangeMobil\nwait 1");
-        Assert.Equal("OK", Label(run, takeover + "/pos/BG_M/Button_02/Button2/back_text"));
+        Assert.Equal("OK", Route.Label(run, takeover + "/pos/BG_M/Button_02/Button2/back_text"));
         run.Do("tap " + takeover + "/pos/BG_M/Button_02/Button2/Button1\nwait 1");
         Assert.Null(run.Find(takeover));
         Assert.True(PlayerLoop.exceptions.Count == 0, string.Join("\n", PlayerLoop.exceptions));

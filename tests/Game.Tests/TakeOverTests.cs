@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The takeover code: made in the menu, taken on the title of another device.</summary>
+/// <summary>The takeover code: made in the menu, taken on the title of another device or in the menu's restore screen.</summary>
 public class TakeOverTests
 {
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
@@ -111,5 +111,56 @@ public class TakeOverTests
         Assert.Equal(-420002, WWWManager.Instance.getError());
         Assert.Equal("This data was taken over by another device. Start a new game on this device?", Label(run, Window + "text_label"));
         Assert.Equal(PartManager.ePart.Title, run.PartManager.currentPart);
+    }
+
+    /// <summary>A user in the menu: menu list > model change > restore, the code and password typed, sent, both asks answered Yes.</summary>
+    static void RestoreInTheMenu(GameRun run, string code, string pass)
+    {
+        run.Do("wait 5\ntap " + Title + "touch_start\nwait 2\ntap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        string w = Parts + "Panel_Menu_window/pos/", c = Parts + "Panel_common_window/common_window/";
+        run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
+            "tap " + Parts + "Panel_Menu/ScrollView/Draggable/09_ModelChange_tip\nwait 3\n" +
+            "tap " + Parts + "Panel_Menu_2nd_Category/ScrollView/Draggable/Menu_2nd_Category_Tip(Clone)#2\nwait 3\n" +
+            "type " + w + "M_TOCode_Input/Code/Input_01 " + code + "\ntype " + w + "M_TOCode_Input/Code/Input_02 " + pass + "\n" +
+            "tap " + w + "BG_M/Button_02/Button2/Button2\nwait 2\ntap " + c + "2Button/Button1\nwait 2\ntap " + c + "2Button/Button1\nwait 3");
+    }
+
+    [Fact]
+    public void TheMenusRestoreTakesTheCodeAndTheGameRestartsAsThatUser()
+    {
+        lock (GameRun.Server.Lock) { GameRun.Server.State.Data["inherit_code"] = "2147643916023966"; GameRun.Server.State.Data["inherit_password"] = "2677"; }
+        var run = TitleTests.Start(newUser: true);
+        int from = GameRun.Server.Calls.Count;
+        RestoreInTheMenu(run, "2147643916023966", "2677");
+        string oldUuid;
+        lock (GameRun.Server.Lock) oldUuid = (string)GameRun.Server.State.List("inherited_uuids").Single();
+        Assert.Equal("The data was taken over. The game starts again from the title.", Label(run, Parts + "Panel_common_window/common_window/text_label"));
+        Assert.Contains("execute_inherit", GameRun.Server.Calls.Skip(from));
+        run.Do("tap " + Parts + "Panel_common_window/common_window/1Button/Button1");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Title && Input.enable);
+        run.Do("wait 3\ntap " + Title + "touch_start");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
+        Assert.Empty(PlayerLoop.exceptions);
+        var save = LocalSaveData.Instance;
+        lock (GameRun.Server.Lock) Assert.Equal((string)GameRun.Server.State.Data["uuid"], save.uuid_);
+        Assert.NotEqual(oldUuid, save.uuid_);
+        Assert.True(save.inherited_flag_unit_book && save.inherited_flag_crane_book);
+        Assert.Equal("Player", Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
+    }
+
+    [Fact]
+    public void AWrongCodeInTheMenuGetsTheCodesMessageAndGoesBackToTheList()
+    {
+        lock (GameRun.Server.Lock) { GameRun.Server.State.Data["inherit_code"] = "1111222233334444"; GameRun.Server.State.Data["inherit_password"] = "1234"; }
+        var run = TitleTests.Start(newUser: true);
+        RestoreInTheMenu(run, "9999888877776666", "1234");
+        string uuid = LocalSaveData.Instance.uuid_;
+        Assert.Equal("The takeover code or password is wrong.", Label(run, Parts + "Panel_common_window/common_window/text_label"));
+        Assert.Equal("execute_inherit", GameRun.Server.Calls.Last());
+        run.Do("tap " + Parts + "Panel_common_window/common_window/1Button/Button1\nwait 3");
+        Assert.Equal("Restore data with a takeover code and password", Label(run, Parts + "Panel_Menu_2nd_Category/ScrollView/Draggable/Menu_2nd_Category_Tip(Clone)#2/pos/Label"));
+        Assert.Equal(uuid, LocalSaveData.Instance.uuid_);
+        lock (GameRun.Server.Lock) Assert.Empty(GameRun.Server.State.List("inherited_uuids"));
     }
 }

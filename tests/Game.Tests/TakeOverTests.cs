@@ -126,12 +126,12 @@ public class TakeOverTests
     public void TheMenusRestoreTakesTheCodeAndTheGameRestartsAsThatUser()
     {
         lock (GameRun.Server.Lock) { GameRun.Server.State.Data["inherit_code"] = "2147643916023966"; GameRun.Server.State.Data["inherit_password"] = "2677"; }
-        var run = TitleTests.Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         int from = GameRun.Server.Calls.Count;
         RestoreInTheMenu(run, "2147643916023966", "2677");
         string oldUuid;
         lock (GameRun.Server.Lock) oldUuid = (string)GameRun.Server.State.List("inherited_uuids").Single();
-        Assert.Equal("The data was taken over. The game starts again from the title.", Label(run, Parts + "Panel_common_window/common_window/text_label"));
+        Assert.Equal("The data was taken over. The game starts again from the title.", Route.Label(run, Parts + "Panel_common_window/common_window/text_label"));
         Assert.Contains("execute_inherit", GameRun.Server.Calls.Skip(from));
         run.Do("tap " + Parts + "Panel_common_window/common_window/1Button/Button1");
         run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Title && Input.enable);
@@ -142,20 +142,20 @@ public class TakeOverTests
         lock (GameRun.Server.Lock) Assert.Equal((string)GameRun.Server.State.Data["uuid"], save.uuid_);
         Assert.NotEqual(oldUuid, save.uuid_);
         Assert.True(save.inherited_flag_unit_book && save.inherited_flag_crane_book);
-        Assert.Equal("Player", Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
+        Assert.Equal("Player", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
     }
 
     [Fact]
     public void AWrongCodeInTheMenuGetsTheCodesMessageAndGoesBackToTheList()
     {
         lock (GameRun.Server.Lock) { GameRun.Server.State.Data["inherit_code"] = "1111222233334444"; GameRun.Server.State.Data["inherit_password"] = "1234"; }
-        var run = TitleTests.Start(newUser: true);
+        var run = GameRun.Start(newUser: true);
         RestoreInTheMenu(run, "9999888877776666", "1234");
         string uuid = LocalSaveData.Instance.uuid_;
-        Assert.Equal("The takeover code or password is wrong.", Label(run, Parts + "Panel_common_window/common_window/text_label"));
+        Assert.Equal("The takeover code or password is wrong.", Route.Label(run, Parts + "Panel_common_window/common_window/text_label"));
         Assert.Equal("execute_inherit", GameRun.Server.Calls.Last());
         run.Do("tap " + Parts + "Panel_common_window/common_window/1Button/Button1\nwait 3");
-        Assert.Equal("Restore data with a takeover code and password", Label(run, Parts + "Panel_Menu_2nd_Category/ScrollView/Draggable/Menu_2nd_Category_Tip(Clone)#2/pos/Label"));
+        Assert.Equal("Restore data with a takeover code and password", Route.Label(run, Parts + "Panel_Menu_2nd_Category/ScrollView/Draggable/Menu_2nd_Category_Tip(Clone)#2/pos/Label"));
         Assert.Equal(uuid, LocalSaveData.Instance.uuid_);
         lock (GameRun.Server.Lock) Assert.Empty(GameRun.Server.State.List("inherited_uuids"));
     }

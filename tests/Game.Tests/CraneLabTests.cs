@@ -148,4 +148,54 @@ public class CraneLabTests : IDisposable
         Assert.Equal(5, (int)GameRun.Server.State.Find("user_crane_preset", 1, "preset_num")["u_crane_id"]);
         Assert.Equal("Gold Arm", Text(run, Set + "Crane_select/Title_crane/Crane_Label"));
     }
+
+    const string Sort = Parts + "Panel_Crane_Sort/Sort/";
+
+    /// <summary>Runs the test, then puts back the sort settings that every crane list shares.</summary>
+    static void KeepingCraneSort(Action test)
+    {
+        var order = typeof(MenuParts_CraneSortPanel).GetField("orderIndex_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        object index = order.GetValue(null);
+        var type = MenuParts_CraneSortPanel.enumMaskType_;
+        var arm = MenuParts_CraneSortPanel.enumMaskArm_;
+        try { test(); }
+        finally
+        {
+            order.SetValue(null, index);
+            MenuParts_CraneSortPanel.enumMaskType_ = type;
+            MenuParts_CraneSortPanel.enumMaskArm_ = arm;
+        }
+    }
+
+    static MenuParts_CraneSelect Listed(GameRun run) { return run.Find(List.TrimEnd('/')).GetComponent<MenuParts_CraneSelect>(); }
+
+    [Fact]
+    public void SortByHPPutsThePresetCranesFirstThenTheStrongest()
+    {
+        KeepingCraneSort(() =>
+        {
+            var run = ToLab("04_List_tip");
+            run.Do("tap " + List + "UI/Top/Sort_Window/Button_Sort\nwait 3\ntap " + Sort + "sort_order/pos/Table/HP\nwait 1\n" +
+                   "tap " + Sort + "aplpy_Button\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            // cranes 1 and 2 are in presets; then Gold Arm (hp 2000), Basic Arm lv 2 (1050), lv 1 (1000)
+            var icons = Listed(run).getCraneIcons();
+            Assert.Equal(new[] { 1, 2, 5, 3, 4 }, icons.Select(i => i.getUserCrane().id));
+            Assert.Equal("HP", Text(run, List + "UI/Top/Sort_Window/SortOrder_Label"));
+        });
+    }
+
+    [Fact]
+    public void AnArmFilterNoCraneHasListsNone()
+    {
+        KeepingCraneSort(() =>
+        {
+            var run = ToLab("04_List_tip");
+            run.Do("tap " + List + "UI/Top/Sort_Window/Button_Sort\nwait 3\ntap " + Sort + "select_size/L/checkbox\nwait 1\n" +
+                   "tap " + Sort + "aplpy_Button\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Empty(Listed(run).getCraneIcons());
+            Assert.Equal("Cranes 0/20", Text(run, List + "UI/Under/Num/Info_Label"));
+        });
+    }
 }

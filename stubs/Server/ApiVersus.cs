@@ -139,13 +139,14 @@ public sealed partial class GameServer {
 			JsonObject team = new JsonObject();
 			if (p != null) AddTeam(team, p);
 			JsonArray party = new JsonArray(), units = p != null ? (JsonArray)team["u_unit_party_data"][0]["user_unit"] : new JsonArray();
+			if (p != null) foreach (JsonNode t in (JsonArray)p["team"]) units.Add(t.DeepClone());
 			if (p == null) {
 				JsonObject own = State.Find("user_unit_party", 1, "party_num");
 				for (int i = 1; i <= 5; i++) if (Unit(UserState.Int(own, "u_unit_id_" + i, -1)) is JsonObject u) units.Add(u.DeepClone());
 			}
 			for (int i = 0; i < units.Count; i++) party.Add(new JsonObject { ["unit_party_no"] = i + 1, ["user_unit"] = new JsonArray(units[i].DeepClone()) });
 			JsonObject crane = p != null
-				? new JsonObject { ["id"] = 0, ["m_crane_id"] = (int)p["crane"]["m_crane_id"], ["lv"] = (int)p["crane"]["lv"], ["create_reason_type"] = 0, ["is_lock"] = 0, ["extend_hp"] = 0, ["extend_def"] = 0, ["extend_recovery"] = 0, ["extend_catch"] = 0, ["extend_lift_power"] = 0, ["extend_weight"] = 0, ["status"] = 0 }
+				? new JsonObject { ["id"] = (int)p["crane"]["id"], ["m_crane_id"] = (int)p["crane"]["m_crane_id"], ["lv"] = (int)p["crane"]["lv"], ["create_reason_type"] = 0, ["is_lock"] = 0, ["extend_hp"] = 0, ["extend_def"] = 0, ["extend_recovery"] = 0, ["extend_catch"] = 0, ["extend_lift_power"] = 0, ["extend_weight"] = 0, ["status"] = 0 }
 				: (JsonObject)Crane(UserState.Int(State.Find("user_crane_preset", 1, "preset_num"), "u_crane_id", -1))?.DeepClone() ?? new JsonObject();
 			return Ok(("ranking_unit_party_data", party), ("u_crane_data", crane));
 		});

@@ -198,4 +198,27 @@ public class CraneLabTests : IDisposable
             Assert.Equal("Cranes 0/20", Text(run, List + "UI/Under/Num/Info_Label"));
         });
     }
+
+    [Fact]
+    public void ARankedPlayersCraneShowsInTheirDeckAndItsDetail()
+    {
+        var run = ColosseumTests.ToBaseMap("01_Ranking");
+        run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Ranking\nwait 5\n" +
+               "tap " + Parts + "Panel_Colosseum_Ranking_List_All/ScrollView/Draggable/Panel_Colosseum_Ranking_List(Clone)/ScrollView/Draggable/Ranking_List_Tip_01(Clone)\nwait 5");
+        Assert.Equal("get_ranking_user_data", GameRun.Server.Calls.Last());
+        // Carol (first by score) uses Gold Arm at its max lv 5: hp 2000 + 4 x 50
+        const string Deck = Parts + "Panel_deckselect/Select_Crane_Set_Root/Select_Crane_Set/";
+        Assert.Equal("Gold Arm", Text(run, Deck + "Crane_select/Title_crane/Crane_Label"));
+        Assert.Equal("2200", Text(run, Deck + "Crane_select/Crane_status/HP_param_Label"));
+        // holding the crane opens its detail
+        var crane = run.Find(Deck + "Crane_scroll/Grid/00");
+        UICamera.Press(crane, true);
+        run.Do("wait 4");
+        UICamera.Press(crane, false);
+        run.Do("wait 1");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Equal("Gold Arm", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/MonsterName_Label"));
+        Assert.Equal("No.0003", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/Number_Label"));
+        Assert.Equal("Lv 5/5", Text(run, Parts + "Panel_Crane_Detail/bottom_UI/Lv/Label_Lv_before"));
+    }
 }

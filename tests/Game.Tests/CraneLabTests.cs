@@ -221,4 +221,33 @@ public class CraneLabTests : IDisposable
         Assert.Equal("No.0003", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/Number_Label"));
         Assert.Equal("Lv 5/5", Text(run, Parts + "Panel_Crane_Detail/bottom_UI/Lv/Label_Lv_before"));
     }
+
+    [Fact]
+    public void BookAfterATakeOverMarksTheCranesTheServerCountsAsGot()
+    {
+        KeepingCraneSort(() =>
+        {
+            var run = GameRun.Start(true);
+            run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3\n" +
+                   "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 15");
+            // as a take-over leaves the device: the book is fetched from the server once
+            LocalSaveData.Instance.inherited_flag_crane_book = true;
+            run.Do("tap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
+                   "tap " + Parts + "Panel_Menu/ScrollView/Draggable/04_CraneBook_tip\nwait 5");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Contains("get_crane_list_progress", GameRun.Server.Calls);
+            Assert.False(LocalSaveData.Instance.inherited_flag_crane_book);
+            var icons = Listed(run).getCraneIcons();
+            Assert.Equal(MasterData.getCraneAllData().Select(c => c.id), icons.Select(i => i.getMCrane().id).OrderBy(i => i));
+            var held = GameRun.Server.State.Rows("user_crane").Select(c => (int)c["m_crane_id"]).Distinct().OrderBy(i => i);
+            var got = icons.Where(i => i.GetButtonObject().GetComponent<UnityEngine.Collider>().enabled).Select(i => i.getMCrane().id).OrderBy(i => i);
+            Assert.Equal(held, got);
+            Assert.Equal("No.4", icons.Single(i => i.getMCrane().id == 4).transform.Find("BG_Grid/Lv/Label_Lv").GetComponent<UILabel>().text);
+            // a crane not got stays dark and cannot be opened; a crane got opens its detail
+            run.Do("tap " + List + "ScrollCameraPanel/Draggable/" + icons.Single(i => i.getMCrane().id == 4).name + "/BG_Grid\nwait 4");
+            Assert.Null(run.Find(Parts + "Panel_Crane_Detail"));
+            run.Do("tap " + List + "ScrollCameraPanel/Draggable/" + icons.Single(i => i.getMCrane().id == 3).name + "/BG_Grid\nwait 4");
+            Assert.Equal("Gold Arm", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/MonsterName_Label"));
+        });
+    }
 }

@@ -148,4 +148,106 @@ public class CraneLabTests : IDisposable
         Assert.Equal(5, (int)GameRun.Server.State.Find("user_crane_preset", 1, "preset_num")["u_crane_id"]);
         Assert.Equal("Gold Arm", Text(run, Set + "Crane_select/Title_crane/Crane_Label"));
     }
+
+    const string Sort = Parts + "Panel_Crane_Sort/Sort/";
+
+    /// <summary>Runs the test, then puts back the sort settings that every crane list shares.</summary>
+    static void KeepingCraneSort(Action test)
+    {
+        var order = typeof(MenuParts_CraneSortPanel).GetField("orderIndex_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        object index = order.GetValue(null);
+        var type = MenuParts_CraneSortPanel.enumMaskType_;
+        var arm = MenuParts_CraneSortPanel.enumMaskArm_;
+        try { test(); }
+        finally
+        {
+            order.SetValue(null, index);
+            MenuParts_CraneSortPanel.enumMaskType_ = type;
+            MenuParts_CraneSortPanel.enumMaskArm_ = arm;
+        }
+    }
+
+    static MenuParts_CraneSelect Listed(GameRun run) { return run.Find(List.TrimEnd('/')).GetComponent<MenuParts_CraneSelect>(); }
+
+    [Fact]
+    public void SortByHPPutsThePresetCranesFirstThenTheStrongest()
+    {
+        KeepingCraneSort(() =>
+        {
+            var run = ToLab("04_List_tip");
+            run.Do("tap " + List + "UI/Top/Sort_Window/Button_Sort\nwait 3\ntap " + Sort + "sort_order/pos/Table/HP\nwait 1\n" +
+                   "tap " + Sort + "aplpy_Button\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            // cranes 1 and 2 are in presets; then Gold Arm (hp 2000), Basic Arm lv 2 (1050), lv 1 (1000)
+            var icons = Listed(run).getCraneIcons();
+            Assert.Equal(new[] { 1, 2, 5, 3, 4 }, icons.Select(i => i.getUserCrane().id));
+            Assert.Equal("HP", Text(run, List + "UI/Top/Sort_Window/SortOrder_Label"));
+        });
+    }
+
+    [Fact]
+    public void AnArmFilterNoCraneHasListsNone()
+    {
+        KeepingCraneSort(() =>
+        {
+            var run = ToLab("04_List_tip");
+            run.Do("tap " + List + "UI/Top/Sort_Window/Button_Sort\nwait 3\ntap " + Sort + "select_size/L/checkbox\nwait 1\n" +
+                   "tap " + Sort + "aplpy_Button\nwait 4");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Empty(Listed(run).getCraneIcons());
+            Assert.Equal("Cranes 0/20", Text(run, List + "UI/Under/Num/Info_Label"));
+        });
+    }
+
+    [Fact]
+    public void ARankedPlayersCraneShowsInTheirDeckAndItsDetail()
+    {
+        var run = ColosseumTests.ToBaseMap("01_Ranking");
+        run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Ranking\nwait 5\n" +
+               "tap " + Parts + "Panel_Colosseum_Ranking_List_All/ScrollView/Draggable/Panel_Colosseum_Ranking_List(Clone)/ScrollView/Draggable/Ranking_List_Tip_01(Clone)\nwait 5");
+        Assert.Equal("get_ranking_user_data", GameRun.Server.Calls.Last());
+        // Carol (first by score) uses Gold Arm at its max lv 5: hp 2000 + 4 x 50
+        const string Deck = Parts + "Panel_deckselect/Select_Crane_Set_Root/Select_Crane_Set/";
+        Assert.Equal("Gold Arm", Text(run, Deck + "Crane_select/Title_crane/Crane_Label"));
+        Assert.Equal("2200", Text(run, Deck + "Crane_select/Crane_status/HP_param_Label"));
+        // holding the crane opens its detail
+        var crane = run.Find(Deck + "Crane_scroll/Grid/00");
+        UICamera.Press(crane, true);
+        run.Do("wait 4");
+        UICamera.Press(crane, false);
+        run.Do("wait 1");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.Equal("Gold Arm", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/MonsterName_Label"));
+        Assert.Equal("No.0003", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/Number_Label"));
+        Assert.Equal("Lv 5/5", Text(run, Parts + "Panel_Crane_Detail/bottom_UI/Lv/Label_Lv_before"));
+    }
+
+    [Fact]
+    public void BookAfterATakeOverMarksTheCranesTheServerCountsAsGot()
+    {
+        KeepingCraneSort(() =>
+        {
+            var run = GameRun.Start(true);
+            run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 3\n" +
+                   "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 15");
+            // as a take-over leaves the device: the book is fetched from the server once
+            LocalSaveData.Instance.inherited_flag_crane_book = true;
+            run.Do("tap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\n" +
+                   "tap " + Parts + "Panel_Menu/ScrollView/Draggable/04_CraneBook_tip\nwait 5");
+            Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+            Assert.Contains("get_crane_list_progress", GameRun.Server.Calls);
+            Assert.False(LocalSaveData.Instance.inherited_flag_crane_book);
+            var icons = Listed(run).getCraneIcons();
+            Assert.Equal(MasterData.getCraneAllData().Select(c => c.id), icons.Select(i => i.getMCrane().id).OrderBy(i => i));
+            var held = GameRun.Server.State.Rows("user_crane").Select(c => (int)c["m_crane_id"]).Distinct().OrderBy(i => i);
+            var got = icons.Where(i => i.GetButtonObject().GetComponent<UnityEngine.Collider>().enabled).Select(i => i.getMCrane().id).OrderBy(i => i);
+            Assert.Equal(held, got);
+            Assert.Equal("No.4", icons.Single(i => i.getMCrane().id == 4).transform.Find("BG_Grid/Lv/Label_Lv").GetComponent<UILabel>().text);
+            // a crane not got stays dark and cannot be opened; a crane got opens its detail
+            run.Do("tap " + List + "ScrollCameraPanel/Draggable/" + icons.Single(i => i.getMCrane().id == 4).name + "/BG_Grid\nwait 4");
+            Assert.Null(run.Find(Parts + "Panel_Crane_Detail"));
+            run.Do("tap " + List + "ScrollCameraPanel/Draggable/" + icons.Single(i => i.getMCrane().id == 3).name + "/BG_Grid\nwait 4");
+            Assert.Equal("Gold Arm", Text(run, Parts + "Panel_Crane_Detail/top_UI/title/MonsterName_Label"));
+        });
+    }
 }

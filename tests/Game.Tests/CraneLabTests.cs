@@ -202,7 +202,7 @@ public class CraneLabTests : IDisposable
     [Fact]
     public void ARankedPlayersCraneShowsInTheirDeckAndItsDetail()
     {
-        var run = ColosseumTests.ToBaseMap("01_Ranking");
+        var run = Route.ToBaseMap("01_Ranking");
         run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Ranking\nwait 5\n" +
                "tap " + Parts + "Panel_Colosseum_Ranking_List_All/ScrollView/Draggable/Panel_Colosseum_Ranking_List(Clone)/ScrollView/Draggable/Ranking_List_Tip_01(Clone)\nwait 5");
         Assert.Equal("get_ranking_user_data", GameRun.Server.Calls.Last());

@@ -84,4 +84,73 @@ public class QuestTests
         Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 started, three drops: the enemies' turn fells it.</summary>
+    internal static GameRun ToGameOver()
+    {
+        foreach (System.Text.Json.Nodes.JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_hp"] = -999;
+        var run = ToDeck(2);
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12\n" +
+            "touch 400 250\nwait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 12");
+        Assert.Equal(0, Part_Battle.instance._selecter._controllCrane._crane.hp_current);
+        Assert.NotNull(run.Find("UI Root/Part_Battle/Panel_quest_go"));
+        return run;
+    }
+
+    const string Continue = "UI Root/Part_Battle/Panel_common_window_M_battle/common_window/";
+    const string BattleWindow = "UI Root/Part_Battle/Panel_common_window_battle/common_window/";
+
+    static string Text(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
+
+    [Fact]
+    public void AtGameOverAContinueSpendsACoreStoneAndTheBattleGoesOn()
+    {
+        var server = GameRun.Server;
+        var run = ToGameOver();
+        var crane = Part_Battle.instance._selecter._controllCrane._crane;
+        int stones = server.State["free_corestone_now"] + server.State["pay_corestone_now"];
+        run.Do("touch 320 480\nwait 3");
+        Assert.Equal("Spend a core stone to continue the battle? You hold " + stones + ".", Text(run, Continue + "Continue"));
+        run.Do("tap " + Continue + "3Button_Gacha/Button1\nwait 5");
+        Assert.Equal("battle_continue", server.Calls[server.Calls.Count - 1]);
+        Assert.Equal(stones - 1, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
+        Assert.Equal(1, crane.hp_current);
+        Assert.Null(run.Find("UI Root/Part_Battle/Panel_quest_go"));
+        run.Do("touch 400 250\nwait 0.5");
+        Assert.Equal(CraneController.eCraneState.CraneState_DOWN, crane.enumCraneState_);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void AtGameOverWithoutCoreStonesContinueOffersTheShopInstead()
+    {
+        var server = GameRun.Server;
+        server.State["free_corestone_now"] = 0;
+        server.State["pay_corestone_now"] = 0;
+        var run = ToGameOver();
+        run.Do("touch 320 480\nwait 3\ntap " + Continue + "3Button_Gacha/Button1\nwait 2");
+        Assert.Equal("You have no core stones to continue. Go to the shop?", Text(run, BattleWindow + "text_label_l"));
+        run.Do("tap " + BattleWindow + "2Button/Button2\nwait 3");
+        Assert.Equal("Spend a core stone to continue the battle? You hold 0.", Text(run, Continue + "Continue"));
+        Assert.DoesNotContain("battle_continue", server.Calls);
+        Assert.DoesNotContain("get_shop_buy_info", server.Calls);
+    }
+
+    [Fact]
+    public void AtGameOverGivingUpAsksFirstThenEndsTheQuestAsLost()
+    {
+        var server = GameRun.Server;
+        var run = ToGameOver();
+        int stones = server.State["free_corestone_now"] + server.State["pay_corestone_now"];
+        run.Do("touch 320 480\nwait 3\ntap " + Continue + "3Button_Gacha/Button2\nwait 2");
+        Assert.Equal("Give up this quest? The stamina used is not returned.", Text(run, BattleWindow + "text_label"));
+        run.Do("tap " + BattleWindow + "2Button/Button1\nwait 3");
+        Assert.Equal("Tip", Text(run, BattleWindow + "with_Title/Title_label"));
+        run.Do("tap " + BattleWindow + "1Button/Button1\nwait 8");
+        Assert.Contains("battle_gameover", server.Calls);
+        Assert.Null(server.State.Data["battle"]);
+        Assert.Equal(stones, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
+        Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

@@ -153,4 +153,24 @@ public class QuestTests
         Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void ABattleLeftUnfinishedIsOfferedAtTheNextStartAndCancelledOnTheServer()
+    {
+        var server = GameRun.Server;
+        ToDeck(2).Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        Assert.NotNull(server.State.Data["battle"]);
+        // The game stopped mid-battle; the next start keeps the device's save.
+        var run = GameRun.Start();
+        const string Window = "UI Root/Part_Title/Panel_common_window(Clone)/common_window/";
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 5");
+        Assert.Equal("A battle was left unfinished. Go back to it?", Text(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button2\nwait 2");
+        Assert.Equal("The unfinished battle will be given up. Is that all right?", Text(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 8");
+        Assert.Contains("battle_cancel", server.Calls);
+        Assert.Null(server.State.Data["battle"]);
+        Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

@@ -80,16 +80,16 @@ public class ShopTests
         var run = QuestTests.ToGameOver();
         const string Battle = "UI Root/Part_Battle/", Window = Battle + "Panel_common_window_battle/common_window/";
         run.Do("touch 320 480\nwait 3\ntap " + Battle + "Panel_common_window_M_battle/common_window/3Button_Gacha/Button1\nwait 2");
-        Assert.Equal("You have no core stones to continue. Go to the shop?", Text(run, Window + "text_label_l"));
+        Assert.Equal("You have no core stones to continue. Go to the shop?", Route.Label(run, Window + "text_label_l"));
         run.Do("tap " + Window + "2Button/Button1\nwait 5\ntap " + Battle + "Panel_Shop_Age(Clone)/Pos/Button_Set/Button3\nwait 3");
-        Assert.Equal("x500", Text(run, Battle + "Panel_Shop_Buy_Battle(Clone)/ScrollView/Draggable/01/BG/Label_01"));
+        Assert.Equal("x500", Route.Label(run, Battle + "Panel_Shop_Buy_Battle(Clone)/ScrollView/Draggable/01/BG/Label_01"));
         run.Do("tap " + Battle + "Panel_Shop_Buy_Battle(Clone)/ScrollView/Draggable/01/BG/Button_01\nwait 10");
-        Assert.Equal("The purchase did not go through. No core stones were added.", Text(run, Battle + "Panel_common_window(Clone)/common_window/text_label"));
+        Assert.Equal("The purchase did not go through. No core stones were added.", Route.Label(run, Battle + "Panel_common_window(Clone)/common_window/text_label"));
         Assert.Contains("begin_buy_corestone", server.Calls);
         Assert.DoesNotContain("end_buy_corestone", server.Calls);
         run.Do("tap " + Battle + "Panel_common_window(Clone)/common_window/1Button/Button1\nwait 2\n" +
             "tap " + Battle + "Panel_Shop_Buy_Battle(Clone)/Sub_Window/BackButton/BackButton\nwait 5");
-        Assert.Equal("Spend a core stone to continue the battle? You hold 0.", Text(run, Battle + "Panel_common_window_M_battle/common_window/Continue"));
+        Assert.Equal("Spend a core stone to continue the battle? You hold 0.", Route.Label(run, Battle + "Panel_common_window_M_battle/common_window/Continue"));
         Assert.Equal(0, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
         Assert.DoesNotContain("battle_continue", server.Calls);
         Assert.Empty(PlayerLoop.exceptions);

@@ -65,13 +65,10 @@ public sealed partial class GameServer {
 			int questId = r.I("m_quest_id");
 			JsonObject q = Master("m_quest", questId);
 			if (q == null || UserState.Int(State.Obj("quest_status"), questId.ToString()) == 0) return Err(-500001);
-			RecoverStamina();
-			int cost = UserState.Int(q, "consume_stamina");
-			if (State["stamina_now"] < cost) return Err(-300006);
-			SetStamina(State["stamina_now"] - cost);
+			if (!PayStamina(UserState.Int(q, "consume_stamina"))) return Err(-300006);
 			State["battle_start"] = State["battle_start"] + 1;
 			JsonObject lot = QuestLot(questId);
-			State.Data["battle"] = new JsonObject { ["m_quest_id"] = questId, ["helper_id"] = r.I("helper_id"), ["party_num"] = r.I("party_num", 1), ["u_crane_id"] = r.I("u_crane_id") };
+			State.Data["battle"] = new JsonObject { ["m_quest_id"] = questId };
 			QuestStatus(questId, 1);
 			return WithUser(("quest_data", lot));
 		});
@@ -80,7 +77,7 @@ public sealed partial class GameServer {
 		On("battle_clear", r => {
 			int questId = r.I("m_quest_id");
 			JsonObject before = UserData();
-			HashSet<int> wasClear = MissionData().Where(m => (int)m["is_clear"] == 1).Select(m => (int)m["m_mission_id"]).ToHashSet();
+			HashSet<int> wasClear = ClearedMissions().ToHashSet();
 			if (!EndBattle(r)) return Err(-500001);
 			AddUserExp(Math.Max(0, r.I("get_exp")));
 			State["bell_now"] = Math.Min(State["bell_max"], State["bell_now"] + Math.Max(0, r.I("get_bell")));
@@ -94,7 +91,7 @@ public sealed partial class GameServer {
 			if (r.I("helper_id") > 0) State["friend_point_now"] += UserState.Int(World, "helper_point", 10);
 			QuestStatus(questId, 3);
 			JsonArray cleared = new JsonArray();
-			foreach (JsonObject m in MissionData().Where(m => (int)m["is_clear"] == 1 && !wasClear.Contains((int)m["m_mission_id"]))) cleared.Add(new JsonObject { ["id"] = (int)m["m_mission_id"] });
+			foreach (int id in ClearedMissions().Where(id => !wasClear.Contains(id))) cleared.Add(new JsonObject { ["id"] = id });
 			return WithUser(("user_before_data", before), ("user_quest", UserQuest()), ("clear_mission_ids", cleared));
 		});
 		Func<Req, JsonObject> lose = r => {
@@ -126,8 +123,7 @@ public sealed partial class GameServer {
 			if (d == null) return Err(-500002);
 			int cost = UserState.Int(d, "play_consume_friend_point");
 			if (State["friend_point_now"] < cost) return Err(-300003);
-			JsonObject mine = new JsonObject { ["m_mine_detail_id"] = (int)d["id"], ["play_cost"] = cost, ["bell"] = State["bell_now"], ["scrap"] = State["scrap_now"] };
-			State.Data["mine"] = mine;
+			State.Data["mine"] = new JsonObject { ["m_mine_detail_id"] = (int)d["id"], ["play_cost"] = cost };
 			JsonObject data = new JsonObject { ["friend_point_now"] = State["friend_point_now"], ["play_cost"] = cost, ["m_gimmick_id"] = UserState.Int(World, "mine_gimmick_id", 1), ["gimmick_data"] = World["gimmick_data"].DeepClone() };
 			return WithUser(("mine_data", data));
 		});

@@ -9,7 +9,7 @@ public sealed partial class GameServer {
 	/// <summary>Ids joined with commas, as the book and scenario answers carry them.</summary>
 	static string Join(IEnumerable<int> ids) { return string.Join(",", ids.Distinct().OrderBy(i => i)); }
 
-	/// <summary>Whether a mission (m_mission row) is cleared: rank (7), total logins (3), quest clear (2), tutorial (1).</summary>
+	/// <summary>Whether a mission (m_mission row) is cleared: tutorial (1), quest clear (2), total logins (3), rank (7), base levels (8-12), takeover code (13).</summary>
 	bool MissionCleared(JsonObject m) {
 		int v = UserState.Int(m, "mission_value");
 		switch (UserState.Int(m, "mission_type")) {
@@ -38,6 +38,9 @@ public sealed partial class GameServer {
 		return a;
 	}
 
+	/// <summary>The ids of the missions in MissionData that are cleared.</summary>
+	IEnumerable<int> ClearedMissions() { return MissionData().Where(m => (int)m["is_clear"] == 1).Select(m => (int)m["m_mission_id"]); }
+
 	/// <summary>Receives a present mail's reward; false if it has none or it was received.</summary>
 	bool ReceivePresent(JsonObject mail) {
 		if ((int)mail["mail_type"] != 1 || (int)mail["mail_status"] == 4) return false;
@@ -49,7 +52,7 @@ public sealed partial class GameServer {
 	void HomeApis() {
 		On("get_home_info", r => {
 			JsonObject home = (JsonObject)World["home_info_data"].DeepClone();
-			int requests = State.Rows("friends").Count(f => (int)f["status"] == 1 && UserState.Int(f, "sent") == 0 && UserState.Int(f, "told") == 0);
+			int requests = Requests().Count(f => UserState.Int(f, "told") == 0);
 			foreach (JsonObject f in State.Rows("friends")) f["told"] = 1;
 			home["under_menu_data"] = new JsonArray(new JsonObject {
 				["quest_menu"] = 0, ["unit_menu_minutes"] = 0, ["base_menu"] = 0, ["base_menu_scrap_rate"] = 0, ["base_menu_bell_rate"] = 0,
@@ -57,17 +60,15 @@ public sealed partial class GameServer {
 			return Ok(("home_info_data", home));
 		});
 		On("news_data", r => Ok(("news_data", World["news_data"])));
-		On("user_present", r => {
+		Func<Req, JsonObject> presents = r => {
 			foreach (JsonObject m in State.Rows("user_mail").ToList()) ReceivePresent(m);
 			return WithUser(("user_mail", State.List("user_mail")));
-		});
+		};
+		On("user_present", presents);
 		On("get_user_mail_list", r => Ok(("user_mail", State.List("user_mail"))));
 		On("update_user_mail_status", r => {
 			int status = r.I("mail_status");
-			if (!r.F.ContainsKey("u_mailbox_id")) {    // without a mail: receive every present
-				foreach (JsonObject m in State.Rows("user_mail").ToList()) ReceivePresent(m);
-				return WithUser(("user_mail", State.List("user_mail")));
-			}
+			if (!r.F.ContainsKey("u_mailbox_id")) return presents(r);    // without a mail: receive every present
 			List<JsonObject> mails = State.Rows("user_mail").Where(m => (int)m["id"] == r.I("u_mailbox_id")).ToList();
 			if (mails.Count == 0) return Err(-310001);
 			foreach (JsonObject m in mails) {
@@ -80,7 +81,7 @@ public sealed partial class GameServer {
 		});
 		On("get_mission_progress", r => Ok(("mission_data", MissionData())));
 		On("receive_mission_incentive", r => {
-			List<int> ids = r.S("is_all") == "1" ? MissionData().Where(m => (int)m["is_clear"] == 1).Select(m => (int)m["m_mission_id"]).ToList() : r.IdList("mission_ids");
+			List<int> ids = r.S("is_all") == "1" ? ClearedMissions().ToList() : r.IdList("mission_ids");
 			JsonArray received = new JsonArray();
 			foreach (int id in ids) {
 				JsonObject m = Master("m_mission", id);

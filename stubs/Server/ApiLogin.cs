@@ -40,6 +40,14 @@ public sealed partial class GameServer {
 		State["stamina_now"] = Math.Max(0, value);
 	}
 
+	/// <summary>Spends stamina brought up to date; false if there is not enough.</summary>
+	bool PayStamina(int n) {
+		RecoverStamina();
+		if (State["stamina_now"] < n) return false;
+		SetStamina(State["stamina_now"] - n);
+		return true;
+	}
+
 	/// <summary>The user_data row as the client reads it (corestone_now and next_recovery_sec filled in).</summary>
 	JsonObject UserData() {
 		RecoverStamina();
@@ -96,8 +104,7 @@ public sealed partial class GameServer {
 	}
 
 	/// <summary>The quest tree of world.json with the user's status of each dungeon and quest
-	/// (quest_status: quest id to CommonDefine.Quest_Status; unlisted quests are Not_Open, the
-	/// first quest of each area New).</summary>
+	/// (quest_status: quest id to CommonDefine.Quest_Status; unlisted quests are Not_Open).</summary>
 	JsonArray UserQuest() {
 		JsonArray areas = (JsonArray)World["user_quest"].DeepClone();
 		JsonObject status = State.Obj("quest_status");

@@ -1,7 +1,6 @@
 // Stand-in for the game's server: gacha (normal and step-up draws from world.json lots) and the
 // shop (extensions and stamina for core stones; core stone purchases, whose receipts are never valid).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 

@@ -1,13 +1,17 @@
-// Stand-in for the game's server: friends, helpers, mail, missions, takeover, profile.
+// Stand-in for the game's server: friends, helpers, takeover, profile.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
 public sealed partial class GameServer {
 	/// <summary>Another player of world.json "players" by auid.</summary>
 	JsonObject Player(int auid) {
-		return ((JsonArray)World["players"]).Select(n => (JsonObject)n).FirstOrDefault(p => (int)p["auid"] == auid);
+		return Players().FirstOrDefault(p => (int)p["auid"] == auid);
 	}
+
+	/// <summary>The friend requests the user has received and not answered.</summary>
+	IEnumerable<JsonObject> Requests() { return State.Rows("friends").Where(f => (int)f["status"] == 1 && UserState.Int(f, "sent") == 0); }
 
 	/// <summary>A FriendData / HelperList row for a player (friend: the user's row in "friends", or null).</summary>
 	JsonObject FriendRow(JsonObject p, JsonObject friend) {
@@ -57,7 +61,7 @@ public sealed partial class GameServer {
 		});
 		On("battle_helper_list", r => {
 			JsonArray list = new JsonArray();
-			foreach (JsonObject p in ((JsonArray)World["players"]).Select(n => (JsonObject)n)) {
+			foreach (JsonObject p in Players()) {
 				JsonObject f = State.Find("friends", (int)p["auid"], "auid");
 				JsonObject row = FriendRow(p, f != null && (int)f["status"] == 2 ? f : null);
 				row["helper_point"] = UserState.Int(World, "helper_point", 10);
@@ -67,13 +71,13 @@ public sealed partial class GameServer {
 		});
 		On("get_friend_wait_list", r => {
 			JsonArray a = new JsonArray();
-			foreach (JsonObject f in State.Rows("friends").Where(f => (int)f["status"] == 1 && UserState.Int(f, "sent") == 0))
+			foreach (JsonObject f in Requests())
 				if (Player((int)f["auid"]) is JsonObject p) a.Add(FriendRow(p, f));
 			return Ok(("friend_data", a));
 		});
 		On("friend_search", r => {
 			int id = r.I("friend_user_id");
-			JsonObject p = ((JsonArray)World["players"]).Select(n => (JsonObject)n).FirstOrDefault(x => (int)x["auid"] == id || (int)x["user_id"] == id);
+			JsonObject p = Players().FirstOrDefault(x => (int)x["auid"] == id || (int)x["user_id"] == id);
 			if (p == null) return Err(-330004);
 			JsonObject f = State.Find("friends", (int)p["auid"], "auid");
 			return Ok(("friend_data", new JsonArray(FriendRow(p, f != null && (int)f["status"] == 2 ? f : null))));
@@ -107,7 +111,7 @@ public sealed partial class GameServer {
 			return Ok(("friend_data", Friends(2)));
 		});
 		On("friend_wait_list_all_deny", r => {
-			foreach (JsonObject f in State.Rows("friends").Where(f => (int)f["status"] == 1 && UserState.Int(f, "sent") == 0).ToList()) State.List("friends").Remove(f);
+			foreach (JsonObject f in Requests().ToList()) State.List("friends").Remove(f);
 			return Ok(("friend_data", Friends(2)));
 		});
 		On("update_user_profile", r => {

@@ -41,13 +41,18 @@ public sealed partial class GameServer {
 		u["sale_price"] = SalePrice(u);
 	}
 
+	/// <summary>Puts unit to (-1: none) in every party slot that holds unit from.</summary>
+	void Reslot(int from, int to) {
+		foreach (JsonObject p in State.Rows("user_unit_party"))
+			for (int i = 1; i <= 5; i++) if (UserState.Int(p, "u_unit_id_" + i, -1) == from) p["u_unit_id_" + i] = to;
+	}
+
 	/// <summary>Removes units (and their party slots); answers del_u_unit_ids.</summary>
 	JsonArray DeleteUnits(IEnumerable<int> ids) {
 		JsonArray del = new JsonArray();
 		foreach (int id in ids) {
 			State.Remove("user_unit", id);
-			foreach (JsonObject p in State.Rows("user_unit_party"))
-				for (int i = 1; i <= 5; i++) if (UserState.Int(p, "u_unit_id_" + i, -1) == id) p["u_unit_id_" + i] = -1;
+			Reslot(id, -1);
 			del.Add(new JsonObject { ["id"] = id });
 		}
 		return del;
@@ -102,8 +107,7 @@ public sealed partial class GameServer {
 			foreach (JsonObject e in stones) AddEvoItem((int)e["m_evolution_stone_id"], -(int)e["num"]);
 			JsonObject nu = NewUnit(next, 1, 3);
 			nu["is_lock"] = UserState.Int(u, "is_lock");
-			foreach (JsonObject p in State.Rows("user_unit_party"))    // the evolved unit keeps its party slots
-				for (int i = 1; i <= 5; i++) if (UserState.Int(p, "u_unit_id_" + i, -1) == (int)u["id"]) p["u_unit_id_" + i] = (int)nu["id"];
+			Reslot((int)u["id"], (int)nu["id"]);    // the evolved unit keeps its party slots
 			JsonArray del = DeleteUnits(new[] { (int)u["id"] });
 			return WithUser(("del_u_unit_ids", del), ("user_unit", new JsonArray(nu.DeepClone())), ("u_evolution_item", State.List("u_evolution_item")));
 		});

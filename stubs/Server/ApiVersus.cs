@@ -32,11 +32,7 @@ public sealed partial class GameServer {
 		if (ev) {
 			JsonObject group = Master("m_colosseum_ev_group").FirstOrDefault();
 			if (group == null) return Err(-510002);
-			if (State["ev_play_count"] >= UserState.Int(group, "free_play_max_count")) {
-				RecoverStamina();
-				if (State["stamina_now"] < UserState.Int(group, "consume_cost_value")) return Err(-300006);
-				SetStamina(State["stamina_now"] - UserState.Int(group, "consume_cost_value"));
-			}
+			if (State["ev_play_count"] >= UserState.Int(group, "free_play_max_count") && !PayStamina(UserState.Int(group, "consume_cost_value"))) return Err(-300006);
 			State["ev_play_count"] = State["ev_play_count"] + 1;
 		}
 		JsonObject p = Opponent(r.I("enemy_u_user_auid"));
@@ -63,7 +59,7 @@ public sealed partial class GameServer {
 			AddTeam(row, p);
 			partners.Add(row);
 		}
-		State.Data["versus"] = new JsonObject { ["auid"] = 0, ["ev"] = ev, ["group"] = true };
+		State.Data["versus"] = new JsonObject { ["auid"] = 0, ["ev"] = ev };
 		JsonObject res = WithUser((table, partners));
 		res["m_group_battle_enemy_id"] = (int)enemy["id"];
 		return res;

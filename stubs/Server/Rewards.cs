@@ -108,7 +108,7 @@ public sealed partial class GameServer {
 		return true;
 	}
 
-	/// <summary>Pays from a user_data counter (bell_now, scrap_now, friend_point_now); false if short.</summary>
+	/// <summary>Pays from a user_data counter (bell_now, scrap_now, item_point_now); false if short.</summary>
 	bool Pay(string key, int n) {
 		if (State[key] < n) return false;
 		State[key] -= n;

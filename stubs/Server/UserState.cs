@@ -1,6 +1,5 @@
 // Stand-in for the game's server: the one user's state, kept in memory as the JSON tables the
 // client parses (user_data, user_unit, user_crane, ...), seeded from data/user.json.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;

@@ -8,8 +8,6 @@ public class UISpriteData
 {
     public string name = "Sprite";
     public int x, y, width, height;
-    public int borderLeft, borderRight, borderTop, borderBottom;
-    public int paddingLeft, paddingRight, paddingTop, paddingBottom;
 }
 
 public class UIAtlas : MonoBehaviour
@@ -32,7 +30,7 @@ public class UIAtlas : MonoBehaviour
 [System.Serializable]
 public class BMGlyph
 {
-    public int index, x, y, width, height, offsetX, offsetY, advance, channel;
+    public int index, x, y, width, height;
 }
 
 [System.Serializable]
@@ -56,7 +54,6 @@ public class UIFont : MonoBehaviour
 {
     [SerializeField] BMFont mFont = new BMFont();
     public BMFont bmFont { get { return mFont; } set { mFont = value; } }
-    public int defaultSize = 16;
 }
 
 public static class NGUIText

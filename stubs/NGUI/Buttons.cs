@@ -157,7 +157,6 @@ public class UIToggle : MonoBehaviour
     public UIWidget activeSprite { get; set; }
     public bool startsActive;
     public bool optionCanBeNone;
-    public bool instantTween;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     bool mIsActive = true;
@@ -167,12 +166,6 @@ public class UIToggle : MonoBehaviour
     {
         get { return mStarted ? mIsActive : startsActive; }
         set { if (!mStarted) startsActive = value; else Set(value); }
-    }
-
-    public static UIToggle GetActiveToggle(int group)
-    {
-        foreach (var t in list) if (t != null && t.group == group && t.mIsActive) return t;
-        return null;
     }
 
     void OnEnable() { list.Add(this); }
@@ -203,10 +196,9 @@ public class UIToggle : MonoBehaviour
         mIsActive = state;
         if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
         if (current != null) return;   // a change made by an onChange handler notifies no one
-        var prev = current;
         current = this;
         try { EventDelegate.Execute(onChange); }
-        finally { current = prev; }
+        finally { current = null; }
     }
 }
 

@@ -84,7 +84,6 @@ public class UIInput : MonoBehaviour
     public Validation validation = Validation.None;
     public int characterLimit;
     public List<EventDelegate> onChange = new List<EventDelegate>();
-    public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
     [SerializeField] protected string mValue = "";
 

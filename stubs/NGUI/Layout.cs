@@ -141,7 +141,6 @@ public class UIWrapContent : MonoBehaviour
     public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
 
     public int itemSize = 100;
-    public bool cullContent = true;
     public OnInitializeItem onInitializeItem;
 
     bool Horizontal()

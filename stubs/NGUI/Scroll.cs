@@ -9,7 +9,6 @@ public class UIScrollView : MonoBehaviour
 {
     public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
     public enum DragEffect { None, Momentum, MomentumAndSpring }
-    public enum ShowCondition { Always, OnlyIfNeeded, WhenDragging }
     public delegate void OnDragNotification();
 
     public Movement movement = Movement.Horizontal;
@@ -21,7 +20,6 @@ public class UIScrollView : MonoBehaviour
     public Vector2 customMovement = new Vector2(1f, 0f);
     public UIProgressBar horizontalScrollBar { get; set; }
     public UIProgressBar verticalScrollBar { get; set; }
-    public ShowCondition showScrollBars = ShowCondition.OnlyIfNeeded;
     public OnDragNotification onDragStarted;
     public OnDragNotification onDragFinished;
     public OnDragNotification onStoppedMoving;
@@ -32,7 +30,6 @@ public class UIScrollView : MonoBehaviour
 
     public UIPanel panel { get { return GetComponent<UIPanel>(); } }
     public bool isDragging { get { return mPressed && mDragStarted; } }
-    public Vector3 currentMomentum { get { return mMomentum; } set { mMomentum = value; } }
     public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted || (movement == Movement.Custom && customMovement.x != 0f); } }
     public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted || (movement == Movement.Custom && customMovement.y != 0f); } }
 
@@ -72,10 +69,6 @@ public class UIScrollView : MonoBehaviour
         p.clipOffset -= new Vector2(relative.x, relative.y);
         UpdateScrollbars(false);
     }
-    public void MoveAbsolute(Vector3 absolute)
-    {
-        MoveRelative(transform.InverseTransformPoint(absolute) - transform.InverseTransformPoint(Vector3.zero));
-    }
 
     /// <summary>Moves the view over the content: x 0 shows its left edge, 1 its right; y 0 its top, 1 its bottom.</summary>
     public virtual void SetDragAmount(float x, float y, bool updateScrollbars)
@@ -103,7 +96,6 @@ public class UIScrollView : MonoBehaviour
         SetDragAmount(pv.x, 1f - pv.y, false);
         UpdateScrollbars(true);
     }
-    public void UpdatePosition() { ResetPosition(); }
 
     public bool RestrictWithinBounds(bool instant) { return RestrictWithinBounds(instant, true, true); }
     public bool RestrictWithinBounds(bool instant, bool horizontal, bool vertical)
@@ -286,8 +278,6 @@ public class UIDraggableCamera : MonoBehaviour
     protected float mScroll;
     protected UIRoot mRoot;
     protected bool mDragStarted;
-
-    public Vector2 currentMomentum { get { return mMomentum; } set { mMomentum = value; } }
 
     void Start()
     {

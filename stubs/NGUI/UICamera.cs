@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UICamera (NGUI plugin): the touch events and their global delegates. The
-// console's touches come in through Tap (not NGUI's API): OnPress(true), OnPress(false) and OnClick
-// go to the touched object as a finger's touch sends them.
+// console's touches come in through Press and Drag (not NGUI's API): OnPress(true), OnPress(false)
+// and OnClick, or OnDrag, go to the touched object as a finger's touch sends them.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,10 +28,8 @@ public class UICamera : MonoBehaviour
     public static int currentTouchID = -100;
     public static GameObject hoveredObject;
     public static GameObject selectedObject;
-    public static Vector2 lastTouchPosition = Vector2.zero;
 
     public float touchDragThreshold = 40f;
-    public float touchClickThreshold = 40f;
 
     static readonly List<UICamera> list = new List<UICamera>();
     void OnEnable() { list.Add(this); }
@@ -46,53 +44,43 @@ public class UICamera : MonoBehaviour
     /// <summary>Whether touches reach the game; the start points it at the game's own input switch.</summary>
     public static System.Func<bool> inputEnabled = () => true;
 
-    /// <summary>The console's touch (a stand-in API): a press, then its release and click, as one
-    /// finger's tap. An inactive object, or one whose collider is off, gets nothing.</summary>
-    public static void Tap(GameObject go)
-    {
-        Press(go, true);
-        Press(go, false);
-    }
-
     /// <summary>The console's swipe (a stand-in API): one drag of the touch by delta (onDrag, then
     /// OnDrag to the object), as a finger moved across the screen sends it.</summary>
     public static void Drag(GameObject go, Vector2 delta)
     {
         if (go == null || !go.activeInHierarchy || !inputEnabled()) return;
-        current = list.Count > 0 ? list[0] : null;
-        currentTouch = new MouseOrTouch { current = go, pressed = go, dragged = go, delta = delta, totalDelta = delta, dragStarted = true, pressTime = RealTime.time };
-        currentTouchID = 0;
-        try
+        Touch(new MouseOrTouch { current = go, pressed = go, dragged = go, delta = delta, totalDelta = delta, dragStarted = true, pressTime = RealTime.time }, () =>
         {
             if (onDrag != null) onDrag(go, delta);
             Notify(go, "OnDrag", delta);
-        }
-        finally
-        {
-            currentTouch = null;
-            currentTouchID = -100;
-            current = null;
-        }
+        });
     }
 
-    /// <summary>One half of a tap: OnPress(true), or OnPress(false) then OnClick.</summary>
+    /// <summary>The console's touch (a stand-in API), one half of a tap: OnPress(true), or OnPress(false)
+    /// then OnClick. An inactive object, or one whose collider is off, gets nothing.</summary>
     public static void Press(GameObject go, bool pressed)
     {
         if (go == null || !go.activeInHierarchy || !inputEnabled()) return;
         var col = go.GetComponent<Collider>();
         if (col != null && !col.enabled) return;
-        current = list.Count > 0 ? list[0] : null;
-        currentTouch = new MouseOrTouch { current = go, pressed = go, pressTime = RealTime.time, clickTime = RealTime.time };
-        currentTouchID = 0;
         hoveredObject = go;
-        try
+        Touch(new MouseOrTouch { current = go, pressed = go, pressTime = RealTime.time, clickTime = RealTime.time }, () =>
         {
             if (onPress != null) onPress(go, pressed);
             Notify(go, "OnPress", pressed);
             if (pressed) { selectedObject = go; return; }
             if (onClick != null) onClick(go);
             Notify(go, "OnClick", null);
-        }
+        });
+    }
+
+    /// <summary>Sends a touch's events with current, currentTouch and currentTouchID set for it.</summary>
+    static void Touch(MouseOrTouch touch, System.Action send)
+    {
+        current = list.Count > 0 ? list[0] : null;
+        currentTouch = touch;
+        currentTouchID = 0;
+        try { send(); }
         finally
         {
             currentTouch = null;

@@ -18,7 +18,6 @@ public class UIPanel : UIRect
     public int depth { get { return mDepth; } set { mDepth = value; } }
     public int sortingOrder { get { return mSortingOrder; } set { mSortingOrder = value; } }
     public Clipping clipping { get { return mClipping; } set { mClipping = value; } }
-    public bool hasClipping { get { return mClipping == Clipping.SoftClip || mClipping == Clipping.TextureMask; } }
     public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
     public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
     public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
@@ -68,7 +67,6 @@ public class UIPanel : UIRect
     }
 
     public void SetDirty() { }
-    public void Refresh() { }
 }
 
 public class UIRoot : MonoBehaviour
@@ -112,5 +110,4 @@ public class UIViewport : MonoBehaviour
     public Camera sourceCamera;
     public Transform topLeft;
     public Transform bottomRight;
-    public float fullSize = 1f;
 }

@@ -17,8 +17,6 @@ public abstract class UIRect : MonoBehaviour
         public void Set(Transform target, float relative, float absolute) { this.target = target; Set(relative, absolute); }
     }
 
-    public AnchorPoint leftAnchor = new AnchorPoint(0f);
-    public AnchorPoint rightAnchor = new AnchorPoint(1f);
     public AnchorPoint bottomAnchor = new AnchorPoint(0f);
     public AnchorPoint topAnchor = new AnchorPoint(1f);
 
@@ -33,7 +31,6 @@ public abstract class UIRect : MonoBehaviour
             return c;
         }
     }
-    public GameObject cachedGameObject { get { return gameObject; } }
     public Transform cachedTransform { get { return transform; } }
 
     /// <summary>The alpha with the parents' alphas multiplied in.</summary>
@@ -86,25 +83,19 @@ public class UIWidget : UIRect
     public void SetDimensions(int w, int h) { width = w; height = h; }
     public virtual void MakePixelPerfect() { }
     public void ResizeCollider() { }
-    public void MarkAsChanged() { }
 }
 
 public abstract class UIBasicSprite : UIWidget
 {
     public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-    public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
     public enum Flip { Nothing, Horizontally, Vertically, Both }
 
     [SerializeField] protected Type mType = Type.Simple;
-    [SerializeField] protected FillDirection mFillDirection = FillDirection.Radial360;
     [SerializeField] protected float mFillAmount = 1f;
-    [SerializeField] protected bool mInvert;
     [SerializeField] protected Flip mFlip = Flip.Nothing;
 
     public Type type { get { return mType; } set { mType = value; } }
-    public FillDirection fillDirection { get { return mFillDirection; } set { mFillDirection = value; } }
     public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
-    public bool invert { get { return mInvert; } set { mInvert = value; } }
     public Flip flip { get { return mFlip; } set { mFlip = value; } }
 }
 
@@ -128,7 +119,6 @@ public class UISprite : UIBasicSprite
 
 public class UI2DSprite : UIBasicSprite
 {
-    public Sprite sprite2D { get; set; }
 }
 
 public class UITexture : UIBasicSprite
@@ -148,12 +138,10 @@ public class UITexture : UIBasicSprite
 public class UILabel : UIWidget
 {
     public enum Effect { None, Shadow, Outline, Outline8 }
-    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
 
     [SerializeField] string mText = "";
     [SerializeField] int mFontSize = 16;
     UIFont mFont;
-    Font mTrueTypeFont;
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
     public int fontSize { get { return mFontSize; } set { mFontSize = Mathf.Clamp(value, 0, 256); } }
@@ -168,12 +156,9 @@ public class UILabel : UIWidget
         }
         set { mFont = value; }
     }
-    public Font trueTypeFont { get { return mTrueTypeFont; } set { mTrueTypeFont = value; } }
-    public Overflow overflowMethod = Overflow.ShrinkContent;
     public NGUIText.Alignment alignment = NGUIText.Alignment.Automatic;
     public Effect effectStyle = Effect.None;
     public Color effectColor = Color.black;
-    public Vector2 effectDistance = Vector2.one;
     public bool applyGradient;
     public Color gradientTop = Color.white;
     public Color gradientBottom = new Color(0.7f, 0.7f, 0.7f);

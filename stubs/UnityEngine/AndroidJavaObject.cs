@@ -1,23 +1,6 @@
-// Stand-in for UnityEngine.AndroidJavaObject and AndroidJavaClass (Unity engine): the phone's Java
-// side is not here; every call does nothing and returns the default.
-using System;
-
+// Stand-in for UnityEngine.AndroidJavaObject (Unity engine): the phone's Java side is not here; the
+// game only declares a field of this type.
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
-    {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
-        public T GetStatic<T>(string fieldName) { return default(T); }
-        public void Dispose() { }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
-    }
+    public class AndroidJavaObject { }
 }

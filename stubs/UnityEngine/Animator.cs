@@ -23,9 +23,7 @@ namespace UnityEngine
             stateStart = Time.time - normalizedTime * stateLength;
         }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
         public void StartPlayback() { isPlayingBack = true; }
         public void StopPlayback() { isPlayingBack = false; }
 

@@ -81,15 +81,13 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<PlayerLoop.Invocation> invocations = new List<PlayerLoop.Invocation>();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var c = new Coroutine(this, routine);
             coroutines.Add(c);
             // As in Unity, a routine that throws is logged and stopped; its starter goes on.
             try { c.Step(); }
-            catch (Exception e) { c.Fail(); PlayerLoop.Report(e); }
+            catch (Exception e) { c.Stop(); PlayerLoop.Report(e); }
             return c;
         }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -101,19 +99,13 @@ namespace UnityEngine
             c.methodName = methodName;
             return c;
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToArray()) if (c.Is(routine)) c.Stop(); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
 
-        public void Invoke(string methodName, float time) { invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, repeatRate)); }
+        public void Invoke(string methodName, float time) { invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time)); }
         public void CancelInvoke() { invocations.Clear(); }
         public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking() { return invocations.Count > 0; }
-        public bool IsInvoking(string methodName) { return invocations.Exists(i => i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

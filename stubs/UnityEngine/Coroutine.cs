@@ -44,8 +44,6 @@ namespace UnityEngine
 
         internal bool Is(IEnumerator e) { return root == e || stack.Contains(e); }
 
-        internal void Fail() { Stop(); }
-
         internal void Stop()
         {
             finished = true;

@@ -13,21 +13,16 @@ namespace UnityEngine
         static void Write(string kind, object message) { if (logEnabled || kind != "") output.WriteLine(kind + message); }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("", message); }
         public static void LogWarning(object message, Object context) { Write("", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogError(object message) { Write("[error] ", message); }
         public static void LogError(object message, Object context) { Write("[error] ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("[error] ", string.Format(format, args)); }
         public static void LogException(Exception e) { Write("[exception] ", e); }
         public static void LogException(Exception e, Object context) { Write("[exception] ", e); }
         public static void Assert(bool condition) { if (!condition) Write("[error] ", "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write("[error] ", message); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
         public static void Break() { }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return buttons[button] && buttonFrames[button] == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return !buttons[button] && buttonFrames[button] == Time.frameCount; }
         static bool Changed(KeyCode key) { return keyFrames.TryGetValue(key, out var f) && f == Time.frameCount; }
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && Changed(key); }
         public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && Changed(key); }
     }

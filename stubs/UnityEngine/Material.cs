@@ -30,7 +30,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return properties.TryGetValue(name, out var v) ? (float)v : 0f; }
         public void SetTexture(string name, Texture value) { properties[name] = value; }
         public Texture GetTexture(string name) { return properties.TryGetValue(name, out var v) ? (Texture)v : null; }
-        public bool HasProperty(string name) { return properties.ContainsKey(name); }
     }
 
     public class Shader : Object

@@ -23,8 +23,8 @@ namespace UnityEngine
 
         internal sealed class Invocation
         {
-            internal readonly string method; internal float at; internal readonly float repeat;
-            internal Invocation(string method, float at, float repeat) { this.method = method; this.at = at; this.repeat = repeat; }
+            internal readonly string method; internal float at;
+            internal Invocation(string method, float at) { this.method = method; this.at = at; }
         }
 
         internal static MethodInfo FindMethod(Type type, string name, int parameters = 0)
@@ -144,17 +144,13 @@ namespace UnityEngine
                 foreach (var c in mb.coroutines.ToArray())
                 {
                     try { c.Step(); }
-                    catch (Exception e) { c.Fail(); Report(e); }
+                    catch (Exception e) { c.Stop(); Report(e); }
                 }
                 foreach (var inv in mb.invocations.ToArray())
                 {
                     if (inv.at > Time.time || !mb.invocations.Contains(inv)) continue;
-                    if (inv.repeat > 0f) inv.at += inv.repeat; else mb.invocations.Remove(inv);
-                    if (mb.isActiveAndEnabled || inv.repeat <= 0f)
-                    {
-                        var m = FindMethod(mb.GetType(), inv.method);
-                        if (m != null) Call(mb, inv.method);
-                    }
+                    mb.invocations.Remove(inv);
+                    Call(mb, inv.method);
                 }
             }
             foreach (var mb in live) if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");

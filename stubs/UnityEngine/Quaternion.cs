@@ -26,19 +26,8 @@ namespace UnityEngine
             return U(System.Numerics.Quaternion.CreateFromAxisAngle(new N.Vector3(a.x, a.y, a.z), angle * Mathf.Deg2Rad));
         }
         public static Quaternion Inverse(Quaternion q) { return U(System.Numerics.Quaternion.Inverse(q.N())); }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return U(System.Numerics.Quaternion.Slerp(a.N(), b.N(), Mathf.Clamp01(t))); }
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return U(System.Numerics.Quaternion.Lerp(a.N(), b.N(), Mathf.Clamp01(t))); }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : Slerp(from, to, Math.Min(1f, maxDegrees / angle));
-        }
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             var axis = Vector3.Cross(from, to);
@@ -72,13 +61,6 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
         static float Norm(float a) { a %= 360f; if (a < 0f) a += 360f; return a; }
-        public void SetFromToRotation(Vector3 from, Vector3 to) { this = FromToRotation(from, to); }
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            angle = 2f * (float)Math.Acos(Mathf.Clamp(w, -1f, 1f)) * Mathf.Rad2Deg;
-            float s = (float)Math.Sqrt(1f - w * w);
-            axis = s < 1e-4f ? Vector3.right : new Vector3(x / s, y / s, z / s);
-        }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) { return U(a.N() * b.N()); }
         public static Vector3 operator *(Quaternion q, Vector3 v)
@@ -103,10 +85,8 @@ namespace UnityEngine
         {
             return new Matrix4x4(N.Matrix4x4.CreateScale(s.x, s.y, s.z) * N.Matrix4x4.CreateFromQuaternion(new N.Quaternion(q.x, q.y, q.z, q.w)) * N.Matrix4x4.CreateTranslation(pos.x, pos.y, pos.z));
         }
-        public Matrix4x4 inverse { get { N.Matrix4x4.Invert(m, out var r); return new Matrix4x4(r); } }
         public Vector3 MultiplyPoint(Vector3 p) { var r = N.Vector3.Transform(new N.Vector3(p.x, p.y, p.z), m); return new Vector3(r.X, r.Y, r.Z); }
         public Vector3 MultiplyPoint3x4(Vector3 p) { return MultiplyPoint(p); }
-        public Vector3 MultiplyVector(Vector3 v) { var r = N.Vector3.TransformNormal(new N.Vector3(v.x, v.y, v.z), m); return new Vector3(r.X, r.Y, r.Z); }
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) { return new Matrix4x4(b.m * a.m); }
     }
 }

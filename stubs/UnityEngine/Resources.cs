@@ -104,7 +104,6 @@ namespace UnityEngine
         public static Object[] LoadAll(string path) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static Object[] LoadAll(string path, Type type) { return new Object[0]; }
-        public static void UnloadAsset(Object asset) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 

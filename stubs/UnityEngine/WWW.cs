@@ -86,33 +86,18 @@ namespace UnityEngine
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
     }
 
     public class WWWForm
     {
-        const string boundary = "WWWFormBoundary7e1a";
         readonly List<KeyValuePair<string, byte[]>> fields = new List<KeyValuePair<string, byte[]>>();
-        readonly List<string> fileNames = new List<string>(), mimeTypes = new List<string>();
-        bool multipart;
 
-        public void AddField(string fieldName, string value) { Add(fieldName, Encoding.UTF8.GetBytes(value), null, null); }
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value))); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-        {
-            multipart = true;
-            Add(fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream");
-        }
-        void Add(string name, byte[] value, string fileName, string mimeType)
-        {
-            fields.Add(new KeyValuePair<string, byte[]>(name, value));
-            fileNames.Add(fileName);
-            mimeTypes.Add(mimeType);
-        }
 
         public Dictionary<string, string> headers
         {
-            get { return new Dictionary<string, string> { { "Content-Type", multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded" } }; }
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
         }
 
         public byte[] data
@@ -122,19 +107,7 @@ namespace UnityEngine
                 var ms = new MemoryStream();
                 void Write(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
                 for (int i = 0; i < fields.Count; i++)
-                {
-                    var f = fields[i];
-                    if (!multipart)
-                    {
-                        Write((i > 0 ? "&" : "") + WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(f.Value)));
-                        continue;
-                    }
-                    Write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"");
-                    Write(fileNames[i] != null ? "; filename=\"" + fileNames[i] + "\"\r\nContent-Type: " + mimeTypes[i] + "\r\n\r\n" : "\r\n\r\n");
-                    ms.Write(f.Value, 0, f.Value.Length);
-                    Write("\r\n");
-                }
-                if (multipart) Write("--" + boundary + "--\r\n");
+                    Write((i > 0 ? "&" : "") + WWW.EscapeURL(fields[i].Key) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(fields[i].Value)));
                 return ms.ToArray();
             }
         }

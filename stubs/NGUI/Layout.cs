@@ -196,7 +196,6 @@ public class UICenterOnChild : MonoBehaviour
     public OnCenterCallback onCenter;
 
     GameObject mCenteredObject;
-    public GameObject centeredObject { get { return mCenteredObject; } }
 
     void Start() { Recenter(); }
 

@@ -32,8 +32,6 @@ public static class NGUITools
     public static T FindInParents<T>(Transform t) where T : Component { return t == null ? null : t.gameObject.GetComponentInParent<T>(); }
 
     public static bool GetActive(Behaviour mb) { return mb != null && mb.enabled && mb.gameObject.activeInHierarchy; }
-    public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
-    public static void SetActive(GameObject go, bool state) { if (go != null) go.SetActive(state); }
 
     public static GameObject GetRoot(GameObject go) { return go == null ? null : go.transform.root.gameObject; }
 

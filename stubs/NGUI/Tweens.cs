@@ -87,7 +87,6 @@ public class UITweener : MonoBehaviour
     }
 
     public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-    public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
 
     /// <summary>Applies the value at the factor, shaped by the method.</summary>
     public void Sample(float factor, bool isFinished)
@@ -115,7 +114,6 @@ public class UITweener : MonoBehaviour
         return 1f - r;
     }
 
-    public void Play() { Play(true); }
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }
     public void Play(bool forward)
@@ -202,7 +200,6 @@ public class TweenPosition : UITweener
     }
     protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
     {
         var c = Begin<TweenPosition>(go, duration);

@@ -16,7 +16,6 @@ public class UIPanel : UIRect
 
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
-    public int sortingOrder { get { return mSortingOrder; } set { mSortingOrder = value; } }
     public Clipping clipping { get { return mClipping; } set { mClipping = value; } }
     public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
     public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
@@ -25,7 +24,6 @@ public class UIPanel : UIRect
     public Vector4 finalClipRegion { get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); } }
 
     public float width { get { return GetViewSize().x; } }
-    public float height { get { return GetViewSize().y; } }
 
     public Vector2 GetViewSize()
     {

@@ -13,8 +13,6 @@ public abstract class UIRect : MonoBehaviour
         public int absolute;
         public AnchorPoint() { }
         public AnchorPoint(float relative) { this.relative = relative; }
-        public void Set(float relative, float absolute) { this.relative = relative; this.absolute = Mathf.FloorToInt(absolute + 0.5f); }
-        public void Set(Transform target, float relative, float absolute) { this.target = target; Set(relative, absolute); }
     }
 
     public AnchorPoint bottomAnchor = new AnchorPoint(0f);

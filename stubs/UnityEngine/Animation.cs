@@ -16,7 +16,6 @@ namespace UnityEngine
             endsAt = Time.time + clip_.length;
             return true;
         }
-        public void Stop() { endsAt = -1f; }
     }
 
     public class AnimationClip : Object

@@ -15,8 +15,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool isPlayingBack { get; private set; }
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;

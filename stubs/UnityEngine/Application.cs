@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public static int targetFrameRate { get { return PlayerLoop.targetFrameRate; } set { PlayerLoop.targetFrameRate = value; } }
         public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string persistentDataPath
         {

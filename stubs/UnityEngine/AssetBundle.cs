@@ -14,8 +14,6 @@ namespace UnityEngine
         public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle { name = "AssetBundle" }; }
         public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { return new AssetBundleCreateRequest(LoadFromMemory(binary)); }
 
-        public T LoadAsset<T>(string assetName) where T : Object { return (T)LoadAsset(assetName, typeof(T)); }
-        public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(GameObject)); }
         public Object LoadAsset(string assetName, Type type)
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))

@@ -11,14 +11,12 @@ namespace UnityEngine
         {
             get { foreach (var c in allCameras) if (c.CompareTag("MainCamera")) return c; return null; }
         }
-        public static Camera current { get { return null; } }
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public Rect pixelRect { get { var r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); } }
         public float aspect { get { return aspect_ > 0f ? aspect_ : pixelRect.width / pixelRect.height; } set { aspect_ = value; } }

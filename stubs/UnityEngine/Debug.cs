@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
         /// <summary>Where the log goes; standard error unless a test sets it.</summary>
         public static System.IO.TextWriter output = Console.Error;
         public static bool logEnabled = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
@@ -18,9 +17,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write("[error] ", message); }
         public static void LogError(object message, Object context) { Write("[error] ", message); }
         public static void LogException(Exception e) { Write("[exception] ", e); }
-        public static void LogException(Exception e, Object context) { Write("[exception] ", e); }
-        public static void Assert(bool condition) { if (!condition) Write("[error] ", "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("[error] ", message); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
         public static void Break() { }

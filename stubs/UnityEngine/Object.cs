@@ -30,7 +30,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             var o = Cloner.Clone(original, null);
@@ -39,7 +38,6 @@ namespace UnityEngine
             return o;
         }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
         static Transform TransformOf(Object o)
         {
             if (o is GameObject g) return g.transform;

@@ -26,7 +26,6 @@ namespace UnityEngine
             return U(System.Numerics.Quaternion.CreateFromAxisAngle(new N.Vector3(a.x, a.y, a.z), angle * Mathf.Deg2Rad));
         }
         public static Quaternion Inverse(Quaternion q) { return U(System.Numerics.Quaternion.Inverse(q.N())); }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return U(System.Numerics.Quaternion.Lerp(a.N(), b.N(), Mathf.Clamp01(t))); }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
             if (axis.sqrMagnitude < 1e-12f) return angle < 90f ? identity : AngleAxis(180f, Math.Abs(from.x) < 0.9f ? Vector3.Cross(from, Vector3.right) : Vector3.Cross(from, Vector3.up));
             return AngleAxis(angle, axis);
         }
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
             var f = forward.normalized;
@@ -80,7 +78,6 @@ namespace UnityEngine
     {
         N.Matrix4x4 m; // row-vector convention of System.Numerics
         Matrix4x4(N.Matrix4x4 m) { this.m = m; }
-        public static Matrix4x4 identity { get { return new Matrix4x4(N.Matrix4x4.Identity); } }
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             return new Matrix4x4(N.Matrix4x4.CreateScale(s.x, s.y, s.z) * N.Matrix4x4.CreateFromQuaternion(new N.Quaternion(q.x, q.y, q.z, q.w)) * N.Matrix4x4.CreateTranslation(pos.x, pos.y, pos.z));

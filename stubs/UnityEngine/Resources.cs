@@ -17,7 +17,6 @@ namespace UnityEngine
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 
@@ -101,15 +100,10 @@ namespace UnityEngine
             object v = type == typeof(GameObject) ? (object)o : o.GetComponent(type);
             if (p != null) p.SetValue(c, v); else Serialized.Set(c, name, v);
         }
-        public static Object[] LoadAll(string path) { return new Object[0]; }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-        public static Object[] LoadAll(string path, Type type) { return new Object[0]; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
     }
 }

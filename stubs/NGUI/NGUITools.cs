@@ -21,12 +21,6 @@ public static class NGUITools
         }
         return go;
     }
-    public static T AddChild<T>(GameObject parent) where T : Component
-    {
-        var go = AddChild(parent);
-        go.name = typeof(T).Name;
-        return go.AddComponent<T>();
-    }
 
     public static T FindInParents<T>(GameObject go) where T : Component { return go == null ? null : go.GetComponentInParent<T>(); }
     public static T FindInParents<T>(Transform t) where T : Component { return t == null ? null : t.gameObject.GetComponentInParent<T>(); }

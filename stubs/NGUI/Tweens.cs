@@ -176,15 +176,6 @@ public class TweenAlpha : UITweener
         set { if (target != null) target.alpha = value; }
     }
     protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
-
-    public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-    {
-        var c = Begin<TweenAlpha>(go, duration);
-        c.from = c.value;
-        c.to = alpha;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
 }
 
 public class TweenPosition : UITweener

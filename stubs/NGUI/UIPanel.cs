@@ -58,11 +58,6 @@ public class UIPanel : UIRect
         }
         return maxX >= lc[0].x && minX <= lc[2].x && maxY >= lc[0].y && minY <= lc[2].y;
     }
-    public bool IsVisible(UIWidget w)
-    {
-        var c = w.worldCorners;
-        return IsVisible(c[0], c[1], c[2], c[3]);
-    }
 
     public void SetDirty() { }
 }

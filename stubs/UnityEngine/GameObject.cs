@@ -133,13 +133,6 @@ namespace UnityEngine
                 foreach (var c in t.gameObject.components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform_; t != null; t = t.parent)
-                foreach (var c in t.gameObject.components) if (!c.destroyed && c is T tc) list.Add(tc);
-            return list.ToArray();
-        }
 
         public static GameObject Find(string name)
         {
@@ -178,16 +171,6 @@ namespace UnityEngine
             bool any = Messages.Send(this, methodName, value);
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (var t = transform_; t != null; t = t.parent) Messages.Send(t.gameObject, methodName, value);
-        }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            Messages.Send(this, methodName, value);
-            foreach (Transform c in transform_) c.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         internal override void DestroyNow()

@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) { properties[name] = value; }
         public Color GetColor(string name) { return properties.TryGetValue(name, out var v) ? (Color)v : Color.white; }
-        public void SetFloat(string name, float value) { properties[name] = value; }
-        public float GetFloat(string name) { return properties.TryGetValue(name, out var v) ? (float)v : 0f; }
         public void SetTexture(string name, Texture value) { properties[name] = value; }
         public Texture GetTexture(string name) { return properties.TryGetValue(name, out var v) ? (Texture)v : null; }
     }

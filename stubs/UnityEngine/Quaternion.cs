@@ -27,23 +27,6 @@ namespace UnityEngine
         }
         public static Quaternion Inverse(Quaternion q) { return U(System.Numerics.Quaternion.Inverse(q.N())); }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
-        {
-            var axis = Vector3.Cross(from, to);
-            float angle = Vector3.Angle(from, to);
-            if (axis.sqrMagnitude < 1e-12f) return angle < 90f ? identity : AngleAxis(180f, Math.Abs(from.x) < 0.9f ? Vector3.Cross(from, Vector3.right) : Vector3.Cross(from, Vector3.up));
-            return AngleAxis(angle, axis);
-        }
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
-        {
-            var f = forward.normalized;
-            if (f.sqrMagnitude == 0f) return identity;
-            var r = Vector3.Cross(up, f).normalized;
-            if (r.sqrMagnitude == 0f) return FromToRotation(Vector3.forward, f);
-            var u = Vector3.Cross(f, r);
-            var m = new N.Matrix4x4(r.x, r.y, r.z, 0, u.x, u.y, u.z, 0, f.x, f.y, f.z, 0, 0, 0, 0, 1);
-            return U(System.Numerics.Quaternion.CreateFromRotationMatrix(m));
-        }
 
         public Vector3 eulerAngles
         {

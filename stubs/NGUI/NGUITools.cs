@@ -21,19 +21,11 @@ public static class NGUITools
         }
         return go;
     }
-    public static T AddChild<T>(GameObject parent) where T : Component
-    {
-        var go = AddChild(parent);
-        go.name = typeof(T).Name;
-        return go.AddComponent<T>();
-    }
 
     public static T FindInParents<T>(GameObject go) where T : Component { return go == null ? null : go.GetComponentInParent<T>(); }
     public static T FindInParents<T>(Transform t) where T : Component { return t == null ? null : t.gameObject.GetComponentInParent<T>(); }
 
     public static bool GetActive(Behaviour mb) { return mb != null && mb.enabled && mb.gameObject.activeInHierarchy; }
-    public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
-    public static void SetActive(GameObject go, bool state) { if (go != null) go.SetActive(state); }
 
     public static GameObject GetRoot(GameObject go) { return go == null ? null : go.transform.root.gameObject; }
 

@@ -86,11 +86,7 @@ public class UITweener : MonoBehaviour
         else Sample(mFactor, false);
     }
 
-    public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-    public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
     public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-    public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-    public void RemoveOnFinished(EventDelegate del) { EventDelegate.Remove(onFinished, del); }
 
     /// <summary>Applies the value at the factor, shaped by the method.</summary>
     public void Sample(float factor, bool isFinished)
@@ -118,7 +114,6 @@ public class UITweener : MonoBehaviour
         return 1f - r;
     }
 
-    public void Play() { Play(true); }
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }
     public void Play(bool forward)
@@ -181,15 +176,6 @@ public class TweenAlpha : UITweener
         set { if (target != null) target.alpha = value; }
     }
     protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
-
-    public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-    {
-        var c = Begin<TweenAlpha>(go, duration);
-        c.from = c.value;
-        c.to = alpha;
-        if (duration <= 0f) { c.Sample(1f, true); c.enabled = false; }
-        return c;
-    }
 }
 
 public class TweenPosition : UITweener
@@ -205,7 +191,6 @@ public class TweenPosition : UITweener
     }
     protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
     {
         var c = Begin<TweenPosition>(go, duration);

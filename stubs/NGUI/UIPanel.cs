@@ -16,9 +16,7 @@ public class UIPanel : UIRect
 
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
-    public int sortingOrder { get { return mSortingOrder; } set { mSortingOrder = value; } }
     public Clipping clipping { get { return mClipping; } set { mClipping = value; } }
-    public bool hasClipping { get { return mClipping == Clipping.SoftClip || mClipping == Clipping.TextureMask; } }
     public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
     public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
     public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
@@ -26,7 +24,6 @@ public class UIPanel : UIRect
     public Vector4 finalClipRegion { get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); } }
 
     public float width { get { return GetViewSize().x; } }
-    public float height { get { return GetViewSize().y; } }
 
     public Vector2 GetViewSize()
     {
@@ -61,14 +58,8 @@ public class UIPanel : UIRect
         }
         return maxX >= lc[0].x && minX <= lc[2].x && maxY >= lc[0].y && minY <= lc[2].y;
     }
-    public bool IsVisible(UIWidget w)
-    {
-        var c = w.worldCorners;
-        return IsVisible(c[0], c[1], c[2], c[3]);
-    }
 
     public void SetDirty() { }
-    public void Refresh() { }
 }
 
 public class UIRoot : MonoBehaviour
@@ -112,5 +103,4 @@ public class UIViewport : MonoBehaviour
     public Camera sourceCamera;
     public Transform topLeft;
     public Transform bottomRight;
-    public float fullSize = 1f;
 }

@@ -15,17 +15,13 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool isPlayingBack { get; private set; }
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
             stateStart = Time.time - normalizedTime * stateLength;
         }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
         public void StartPlayback() { isPlayingBack = true; }
         public void StopPlayback() { isPlayingBack = false; }
 

@@ -11,7 +11,7 @@ namespace UnityEngine
     internal static class Cloner
     {
         static readonly HashSet<string> engineFields = new HashSet<string> {
-            "gameObject_", "destroyed", "instanceId", "coroutines", "invocations", "awoken", "started",
+            "gameObject_", "destroyed", "instanceId", "coroutines", "awoken", "started",
             "parent_", "children", "components", "transform_", "assetRoot", "name_" };
 
         internal static Object Clone(Object original, Transform parent)

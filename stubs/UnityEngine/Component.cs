@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (Unity engine): a part of a
 // GameObject; behaviours are enabled or not; MonoBehaviours get Unity's messages from the
-// PlayerLoop, run coroutines and Invoke.
+// PlayerLoop and run coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,7 +66,6 @@ namespace UnityEngine
     {
         internal bool awoken, started;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<PlayerLoop.Invocation> invocations = new List<PlayerLoop.Invocation>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -90,8 +89,5 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
 
-        public void Invoke(string methodName, float time) { invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time)); }
-        public void CancelInvoke() { invocations.Clear(); }
-        public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.method == methodName); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop (Unity engine): steps frames in game time and sends
-// Awake, OnEnable, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, OnDisable and
+// Awake, OnEnable, Start, FixedUpdate, Update, coroutines, LateUpdate, OnDisable and
 // OnDestroy to MonoBehaviours as Unity does; destruction happens at the frame's end.
 using System;
 using System.Collections.Generic;
@@ -20,12 +20,6 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by the game's messages, logged and kept as Unity's console would.</summary>
         public static readonly List<Exception> exceptions = new List<Exception>();
         public static int targetFrameRate = 60;
-
-        internal sealed class Invocation
-        {
-            internal readonly string method; internal float at;
-            internal Invocation(string method, float at) { this.method = method; this.at = at; }
-        }
 
         internal static MethodInfo FindMethod(Type type, string name, int parameters = 0)
         {
@@ -105,7 +99,6 @@ namespace UnityEngine
             if (wasActive && mb.enabled && mb.awoken) Call(mb, "OnDisable");
             if (mb.awoken) Call(mb, "OnDestroy");
             mb.StopAllCoroutines();
-            mb.CancelInvoke();
         }
 
         internal static void ScheduleDestroy(Object obj, float t)
@@ -145,12 +138,6 @@ namespace UnityEngine
                 {
                     try { c.Step(); }
                     catch (Exception e) { c.Stop(); Report(e); }
-                }
-                foreach (var inv in mb.invocations.ToArray())
-                {
-                    if (inv.at > Time.time || !mb.invocations.Contains(inv)) continue;
-                    mb.invocations.Remove(inv);
-                    Call(mb, inv.method);
                 }
             }
             foreach (var mb in live) if (!mb.destroyed && mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");

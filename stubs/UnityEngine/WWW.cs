@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW and WWWForm (Unity engine): real HTTP with HttpClient. SERVER_URL
+// Stand-in for UnityEngine.WWW (Unity engine): real HTTP with HttpClient. SERVER_URL
 // (default http://127.0.0.1:8080) takes the place of the scheme and host of every request URL,
 // the path and query kept; file:// URLs read local files. The request is in PlayerLoop.inFlight,
 // so the frame that started it does not end before it is answered.
@@ -22,7 +22,6 @@ namespace UnityEngine
         string error_;
 
         public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
         public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDictionary(headers)) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
@@ -86,30 +85,5 @@ namespace UnityEngine
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-    }
-
-    public class WWWForm
-    {
-        readonly List<KeyValuePair<string, byte[]>> fields = new List<KeyValuePair<string, byte[]>>();
-
-        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value))); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-        }
-
-        public byte[] data
-        {
-            get
-            {
-                var ms = new MemoryStream();
-                void Write(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
-                for (int i = 0; i < fields.Count; i++)
-                    Write((i > 0 ? "&" : "") + WWW.EscapeURL(fields[i].Key) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(fields[i].Value)));
-                return ms.ToArray();
-            }
-        }
     }
 }

@@ -131,7 +131,8 @@ public sealed partial class GameServer {
 			if (!(State.Data["mine"] is JsonObject mine) || UserState.Int(mine, "m_mine_detail_id") != r.I("m_mine_detail_id")) return Err(-500002);
 			State.Data.Remove("mine");
 			int bell = State["bell_now"], scrap = State["scrap_now"];
-			State["friend_point_now"] = Math.Max(0, State["friend_point_now"] - UserState.Int(mine, "play_cost") * Math.Max(1, r.I("play_count", 1)));
+			// the plays made, at least the setting's minimum, which the game counts as paid from the start
+			State["friend_point_now"] = Math.Max(0, State["friend_point_now"] - UserState.Int(mine, "play_cost") * Math.Max(Setting("mine_minimum_playcount"), r.I("play_count")));
 			foreach (int inc in PostedIncentives(r, "m_mine_item_datas")) Grant(inc, 8);
 			JsonObject res = new JsonObject { ["friend_point_now"] = State["friend_point_now"], ["bell_now"] = State["bell_now"], ["bell_before"] = bell, ["scrap_now"] = State["scrap_now"], ["scrap_before"] = scrap };
 			return WithUser(("mine_result", res));

@@ -23,10 +23,10 @@ public sealed partial class GameServer {
 		return (b + a * ((int)c["lv"] - from), (b + a * (maxLv - from)) * UserState.Int(m, "extend_max_rate") / 100);
 	}
 
-	/// <summary>crane_mix_same_type_rate of the client's setting file (client_avairable_setting).</summary>
-	int SameTypeMixRate() {
+	/// <summary>A value of the client's setting file (client_avairable_setting), -1 when absent.</summary>
+	int Setting(string key) {
 		string f = FindPath("Resources/_Outside/Text/Parameter/client_avairable_setting.json");
-		JsonNode row = f == null ? null : ((JsonArray)JsonNode.Parse(System.IO.File.ReadAllText(f))["client_avairable_setting"]).FirstOrDefault(r => (string)r["key"] == "crane_mix_same_type_rate");
+		JsonNode row = f == null ? null : ((JsonArray)JsonNode.Parse(System.IO.File.ReadAllText(f))["client_avairable_setting"]).FirstOrDefault(r => (string)r["key"] == key);
 		return row == null ? -1 : int.Parse((string)row["val"]);
 	}
 
@@ -111,7 +111,7 @@ public sealed partial class GameServer {
 			foreach (JsonObject m in mats) {
 				JsonObject mm = Master("m_crane", (int)m["m_crane_id"]);
 				// as the material list computes it: the material's stat * the base's rate * the material's rate * (same type ? the setting's rate : 100), in millionths, at least 1
-				long rate = UserState.Int(Master("m_crane_rarity", CraneRarity(m)), "material_mix_add_rate") * (UserState.Int(mm, "crane_type") == UserState.Int(mb, "crane_type") ? SameTypeMixRate() : 100);
+				long rate = UserState.Int(Master("m_crane_rarity", CraneRarity(m)), "material_mix_add_rate") * (UserState.Int(mm, "crane_type") == UserState.Int(mb, "crane_type") ? Setting("crane_mix_same_type_rate") : 100);
 				foreach (string k in Stats) {
 					int add = Math.Max(1, (int)(CraneStat(m, k).val * baseRate * rate / 1000000));
 					b["extend_" + k] = Math.Min(CraneStat(b, k).max, UserState.Int(b, "extend_" + k) + add);

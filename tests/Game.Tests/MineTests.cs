@@ -51,4 +51,38 @@ public class MineTests
         Assert.DoesNotContain("get_mine_item_list", server.Calls.Skip(calls));
         Assert.DoesNotContain("mine_start", server.Calls.Skip(calls));
     }
+
+    const string Window = "UI Root/Part_Battle/Panel_common_window_battle/common_window/";
+
+    /// <summary>The Copper Mine (10 friend points a play) started from the list and its three free drops made with the crane.</summary>
+    static GameRun ToDrawsUsedUp()
+    {
+        var run = ToMine();
+        run.Do("tap " + Tips + "Dig_list_tip_01#3\nwait 3\ntap " + Parts + "Panel_ClaneSelect/UI/Challenge_Button\nwait 12\n" +
+            "touch 400 250\nwait 6\ntouch 300 250\nwait 6\ntouch 200 250\nwait 6");
+        Assert.Equal(3, Part_Battle.instance._codedData.play_count.Value);
+        return run;
+    }
+
+    [Fact]
+    public void WhenTheDrawsAreUsedUpTheDigEndsOnRequestAndItsResultIsShown()
+    {
+        var server = GameRun.Server;
+        var run = ToDrawsUsedUp();
+        Assert.Equal("Play on with friend points? One play costs 10; you have 170.", Route.Label(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button2\nwait 2");
+        Assert.Equal("End the dig here?", Route.Label(run, Window + "text_label"));
+        Assert.DoesNotContain("get_mine_result", server.Calls);
+        // Yes; the end panel waits for a touch, then the tip window.
+        run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3\ntap " + Window + "1Button/Button1\nwait 10");
+        Assert.Contains("get_mine_result", server.Calls);
+        Assert.Equal(170, server.State["friend_point_now"]);
+        Assert.NotNull(run.Find("UI Root/Part_Menu/Menu_Manager_UI/MenuManager_ResultMine"));
+        Assert.Equal("0", Route.Label(run, Parts + "Panel_quest_result/01_Points/Value_Money"));
+        Assert.Equal("5000", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label"));
+        // A touch counts the points and the result goes back to the mine list.
+        run.Do("touch 320 480\nwait 10");
+        Assert.Equal("Friend points: 170", Route.Label(run, Parts + "Panel_Dig_List/UI/Top/Point_Window/SortOrder_Label"));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

@@ -85,4 +85,36 @@ public class MineTests
         Assert.Equal("Friend points: 170", Route.Label(run, Parts + "Panel_Dig_List/UI/Top/Point_Window/SortOrder_Label"));
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void PlayingOnTakesFriendPointsForEachDrawAndTheDigEndsWhenTheyRunOut()
+    {
+        var server = GameRun.Server;
+        server.State["friend_point_now"] = 40;
+        var run = ToDrawsUsedUp();
+        Assert.Equal("Play on with friend points? One play costs 10; you have 10.", Route.Label(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 3\ntouch 400 250\nwait 8");
+        Assert.Equal(0, Part_Battle.instance._codedData.rest_friend_point.Value);
+        Assert.Equal("Friend points", Route.Label(run, Window + "with_Title/Title_label"));
+        Assert.Equal("No friend points left for another play. The dig ends here.", Route.Label(run, Window + "with_Title/text_label"));
+        run.Do("tap " + Window + "1Button/Button1\nwait 5\ntouch 320 480\nwait 3\ntap " + Window + "1Button/Button1\nwait 10");
+        Assert.Contains("get_mine_result", server.Calls);
+        Assert.Equal(0, server.State["friend_point_now"]);
+        Assert.NotNull(run.Find("UI Root/Part_Menu/Menu_Manager_UI/MenuManager_ResultMine"));
+    }
+
+    [Fact]
+    public void ADigLeftUnfinishedIsCancelledAtTheNextStartWithMineCancel()
+    {
+        var server = GameRun.Server;
+        ToMine().Do("tap " + Tips + "Dig_list_tip_01#3\nwait 3\ntap " + Parts + "Panel_ClaneSelect/UI/Challenge_Button\nwait 12");
+        Assert.NotNull(server.State.Data["mine"]);
+        var run = GameRun.Start();
+        const string Title = "UI Root/Part_Title/Panel_common_window(Clone)/common_window/";
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 5\ntap " + Title + "2Button/Button2\nwait 2\ntap " + Title + "2Button/Button1\nwait 8");
+        Assert.Contains("mine_cancel", server.Calls);
+        Assert.DoesNotContain("battle_cancel", server.Calls);
+        Assert.Null(server.State.Data["mine"]);
+        Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
+    }
 }

@@ -59,14 +59,14 @@ public sealed partial class GameServer {
 			AddTeam(row, p);
 			partners.Add(row);
 		}
-		State.Data["versus"] = new JsonObject { ["auid"] = 0, ["ev"] = ev };
+		State.Data["versus"] = new JsonObject { ["auid"] = 0, ["ev"] = ev, ["enemy"] = (int)enemy["id"] };
 		JsonObject res = WithUser((table, partners));
 		res["m_group_battle_enemy_id"] = (int)enemy["id"];
 		return res;
 	}
 
 	/// <summary>The result of a colosseum or group battle: friend points by the colosseum level,
-	/// battle points for a win streak, item points and score in events.</summary>
+	/// battle points for a win streak, item points and score in events; a group battle's boss, beaten, adds its bonuses.</summary>
 	JsonObject VersusResult(Req r) {
 		int result = r.I("battle_result");
 		bool win = result == 1 || result == 4 || (result >= 101 && result <= 103);
@@ -76,8 +76,9 @@ public sealed partial class GameServer {
 		JsonObject res = new JsonObject { ["friend_point_before"] = State["friend_point_now"], ["battle_point_before"] = State["battle_point_now"], ["item_point_before"] = State["item_point_now"] };
 		if (v != null && result >= 0) {    // a battle that was started; -1 reports one left over
 			int fp = UserState.Int(Master("m_colosseum", UserState.Int(State.Obj("user_base"), "colosseum_lv", 1), "lv"), "reward_friend_point", 10);
-			State["friend_point_now"] += win ? fp : fp / 2;
-			State["battle_point_now"] = win ? State["battle_point_now"] + 1 : 0;
+			JsonObject boss = win ? Master("m_group_battle_enemy", UserState.Int(v, "enemy")) : null;
+			State["friend_point_now"] += win ? fp + UserState.Int(boss, "friend_point_bonus") : fp / 2;
+			State["battle_point_now"] = win ? State["battle_point_now"] + 1 + UserState.Int(boss, "battle_point_bonus") : 0;
 			State["win_count"] = win ? State["win_count"] + 1 : 0;
 			if (ev && win) {
 				State["item_point_now"] += UserState.Int(World, "ev_item_point", 5);

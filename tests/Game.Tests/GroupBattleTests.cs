@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 public class GroupBattleTests
@@ -52,7 +53,7 @@ public class GroupBattleTests
             Assert.Equal(2, friends.Count);
             Assert.All(friends, f => Assert.Equal(players[f._auid], f._userName));
             Assert.NotEqual(friends[0]._auid, friends[1]._auid);
-            // The battle stops in its setup; the room it played in stays saved, and the next start
+            // Left in the middle of the battle, the room it played in stays saved, and the next start
             // reports that battle to the server as left over (-1): no points for it.
             Assert.Equal(47, LocalSaveData.Instance.photon_battle_result_type);
             LocalSaveData.Instance.pre_battle_ = null;
@@ -68,6 +69,38 @@ public class GroupBattleTests
             Assert.Equal(0, LocalSaveData.Instance.photon_room_id);
         }
         finally { PhotonNetwork.Disconnect(); }     // Photon is not new with each test
+    }
+
+    [Fact]
+    public void TheFriendsAIBeatsTheBossAndTheResultShowsThePlaceAndThePointsTheServerGave()
+    {
+        var server = GameRun.Server;
+        ColosseumTests.FillFirstParty();
+        try
+        {
+            var run = ToDeckSelect();
+            int friendPoints = server.State["friend_point_now"];
+            run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button");
+            // The partners' AI throws at the boss until its HP is gone, within the play time.
+            run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true, 200);
+            var data = GroupBattleDataManager.instance;
+            Assert.Equal(0, data._this_side._traffic.enemy.curr_hp);
+            Assert.True(data._this_side._traffic.time_display > 0);
+            int place = data.battle_rank;
+            run.Do("wait 5\ntouch 320 300\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            Assert.Contains("get_group_battle_result", server.Calls);
+            // A win's friend points: the colosseum level's reward and the boss's bonus.
+            Assert.Equal(friendPoints + 10 + 10, server.State["friend_point_now"]);
+            Assert.Equal("Shade Bat is beaten! You placed " + place + ".\nFriend points +20",
+                run.Find(Window + "text_label").GetComponent<UILabel>().text);
+            run.Do("tap " + Window + "1Button/Button1\nwait 3");
+            const string Partner = Parts + "Panel_friend_request_window/common_window/";
+            Assert.Equal(data._friend_stationals[0]._userName, run.Find(Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName").GetComponent<UILabel>().text);
+            run.Do("tap " + Partner + "Button2\nwait 3");
+            Assert.Equal(data._friend_stationals[1]._userName, run.Find(Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName").GetComponent<UILabel>().text);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
     }
 
     [Fact]

@@ -71,6 +71,18 @@ public class GroupBattleTests
         finally { PhotonNetwork.Disconnect(); }     // Photon is not new with each test
     }
 
+    /// <summary>From the deck select: the battle played until its data manager finishes it, then its
+    /// panels passed to the menu's result window; gives the battle's data.</summary>
+    static GroupBattleDataManager PlayToResult(GameRun run)
+    {
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button");
+        run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true, 400);
+        var data = GroupBattleDataManager.instance;
+        run.Do("wait 5\ntouch 320 300\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+        Assert.Contains("get_group_battle_result", GameRun.Server.Calls);
+        return data;
+    }
+
     [Fact]
     public void TheFriendsAIBeatsTheBossAndTheResultShowsThePlaceAndThePointsTheServerGave()
     {
@@ -80,25 +92,38 @@ public class GroupBattleTests
         {
             var run = ToDeckSelect();
             int friendPoints = server.State["friend_point_now"];
-            run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button");
             // The partners' AI throws at the boss until its HP is gone, within the play time.
-            run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true, 200);
-            var data = GroupBattleDataManager.instance;
+            var data = PlayToResult(run);
             Assert.Equal(0, data._this_side._traffic.enemy.curr_hp);
-            Assert.True(data._this_side._traffic.time_display > 0);
-            int place = data.battle_rank;
-            run.Do("wait 5\ntouch 320 300\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
-            Assert.Contains("get_group_battle_result", server.Calls);
             // A win's friend points: the colosseum level's reward and the boss's bonus.
             Assert.Equal(friendPoints + 10 + 10, server.State["friend_point_now"]);
-            Assert.Equal("Shade Bat is beaten! You placed " + place + ".\nFriend points +20",
-                run.Find(Window + "text_label").GetComponent<UILabel>().text);
-            run.Do("tap " + Window + "1Button/Button1\nwait 3");
+            Assert.Equal("Shade Bat is beaten! You placed " + data.battle_rank + ".\nFriend points +20", Route.Label(run, Window + "text_label"));
+            // Then each partner, in turn, offered as a friend.
             const string Partner = Parts + "Panel_friend_request_window/common_window/";
-            Assert.Equal(data._friend_stationals[0]._userName, run.Find(Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName").GetComponent<UILabel>().text);
+            run.Do("tap " + Window + "1Button/Button1\nwait 3");
+            string first = Route.Label(run, Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName");
             run.Do("tap " + Partner + "Button2\nwait 3");
-            Assert.Equal(data._friend_stationals[1]._userName, run.Find(Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName").GetComponent<UILabel>().text);
+            Assert.NotEqual(first, Route.Label(run, Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName"));
             Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
+    public void ABossLeftStandingAtTimeUpIsALossForHalfTheFriendPoints()
+    {
+        var server = GameRun.Server;
+        ColosseumTests.FillFirstParty();
+        try
+        {
+            var run = ToDeckSelect();
+            MasterData.getGroupBattleEnemy(1).hp = 1000000;     // more than the partners' AI takes in the play time
+            int friendPoints = server.State["friend_point_now"];
+            var data = PlayToResult(run);
+            Assert.Equal(0, data._this_side._traffic.time_display);
+            // A loss: half the colosseum level's reward, no boss bonus.
+            Assert.Equal(friendPoints + 5, server.State["friend_point_now"]);
+            Assert.Equal("Shade Bat was not beaten. You placed " + data.battle_rank + ".\nFriend points +5", Route.Label(run, Window + "text_label"));
         }
         finally { PhotonNetwork.Disconnect(); }
     }

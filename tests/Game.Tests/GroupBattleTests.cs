@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 public class GroupBattleTests
@@ -52,7 +53,7 @@ public class GroupBattleTests
             Assert.Equal(2, friends.Count);
             Assert.All(friends, f => Assert.Equal(players[f._auid], f._userName));
             Assert.NotEqual(friends[0]._auid, friends[1]._auid);
-            // The battle stops in its setup; the room it played in stays saved, and the next start
+            // Left in the middle of the battle, the room it played in stays saved, and the next start
             // reports that battle to the server as left over (-1): no points for it.
             Assert.Equal(47, LocalSaveData.Instance.photon_battle_result_type);
             LocalSaveData.Instance.pre_battle_ = null;
@@ -68,6 +69,63 @@ public class GroupBattleTests
             Assert.Equal(0, LocalSaveData.Instance.photon_room_id);
         }
         finally { PhotonNetwork.Disconnect(); }     // Photon is not new with each test
+    }
+
+    /// <summary>From the deck select: the battle played until its data manager finishes it, then its
+    /// panels passed to the menu's result window; gives the battle's data.</summary>
+    static GroupBattleDataManager PlayToResult(GameRun run)
+    {
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button");
+        run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true, 400);
+        var data = GroupBattleDataManager.instance;
+        run.Do("wait 5\ntouch 320 300\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+        Assert.Contains("get_group_battle_result", GameRun.Server.Calls);
+        return data;
+    }
+
+    [Fact]
+    public void TheFriendsAIBeatsTheBossAndTheResultShowsThePlaceAndThePointsTheServerGave()
+    {
+        var server = GameRun.Server;
+        ColosseumTests.FillFirstParty();
+        try
+        {
+            var run = ToDeckSelect();
+            int friendPoints = server.State["friend_point_now"];
+            // The partners' AI throws at the boss until its HP is gone, within the play time.
+            var data = PlayToResult(run);
+            Assert.Equal(0, data._this_side._traffic.enemy.curr_hp);
+            // A win's friend points: the colosseum level's reward and the boss's bonus.
+            Assert.Equal(friendPoints + 10 + 10, server.State["friend_point_now"]);
+            Assert.Equal("Shade Bat is beaten! You placed " + data.battle_rank + ".\nFriend points +20", Route.Label(run, Window + "text_label"));
+            // Then each partner, in turn, offered as a friend.
+            const string Partner = Parts + "Panel_friend_request_window/common_window/";
+            run.Do("tap " + Window + "1Button/Button1\nwait 3");
+            string first = Route.Label(run, Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName");
+            run.Do("tap " + Partner + "Button2\nwait 3");
+            Assert.NotEqual(first, Route.Label(run, Partner + "friend_root/Quest_friend_list_tip_02/Line_01/Label_FriendName"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
+    public void ABossLeftStandingAtTimeUpIsALossForHalfTheFriendPoints()
+    {
+        var server = GameRun.Server;
+        ColosseumTests.FillFirstParty();
+        try
+        {
+            var run = ToDeckSelect();
+            MasterData.getGroupBattleEnemy(1).hp = 1000000;     // more than the partners' AI takes in the play time
+            int friendPoints = server.State["friend_point_now"];
+            var data = PlayToResult(run);
+            Assert.Equal(0, data._this_side._traffic.time_display);
+            // A loss: half the colosseum level's reward, no boss bonus.
+            Assert.Equal(friendPoints + 5, server.State["friend_point_now"]);
+            Assert.Equal("Shade Bat was not beaten. You placed " + data.battle_rank + ".\nFriend points +5", Route.Label(run, Window + "text_label"));
+        }
+        finally { PhotonNetwork.Disconnect(); }
     }
 
     [Fact]

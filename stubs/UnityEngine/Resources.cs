@@ -2,10 +2,12 @@
 // Resources/ folder beside the program (path.txt, .json, .bytes or .csv); a missing text asset is
 // null; any other asset that is not there is a blank placeholder, the same one for each path,
 // except the paths listed in Resources/absent.txt (the ends of numbered series), which are null.
-// A prefab that a job needs the inside of is written as text (path.prefab, see MakeChildren).
+// A prefab that a job needs the inside of is written as text (path.prefab, see MakeChildren), its
+// path matched regardless of case, as Unity's.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -71,7 +73,8 @@ namespace UnityEngine
         static void MakeChildren(GameObject go, string path)
         {
             var file = Path.Combine(root, path + ".prefab");
-            if (!File.Exists(file)) return;
+            if (!File.Exists(file)) file = Directory.EnumerateFiles(root, "*.prefab", SearchOption.AllDirectories).FirstOrDefault(f => string.Equals(f, file, StringComparison.OrdinalIgnoreCase));
+            if (file == null) return;
             foreach (var line in File.ReadAllLines(file))
             {
                 var parts = line.Split(':', 2);

@@ -53,6 +53,34 @@ public class ColosseumTests
     }
 
     [Fact]
+    public void TheOpponentPlaysAloneUntilTimeUpAndTheLossIsReportedForHalfTheFriendPoints()
+    {
+        var server = GameRun.Server;
+        int points = server.State["friend_point_now"];
+        FillFirstParty();
+        try
+        {
+            var run = Route.ToBaseMap("Transform/Icon_02");
+            run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
+                + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
+                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+            // No drop of the player's reaches the opponent; its throws wear the player's crane down for the play time (180 s).
+            var data = ColosseumDataManager.instance;
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 300);
+            Assert.Equal(0, data._thisTraffic.time_display);
+            Assert.True(data._thisTraffic.hp_real < data._oppositeTraffic.hp_real);
+            Assert.DoesNotContain("get_colosseum_result", server.Calls);
+            run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            Assert.Contains("get_colosseum_result", server.Calls);
+            // m_colosseum lv 1 rewards 10 friend points; a loss gets half.
+            Assert.Equal(points + 5, server.State["friend_point_now"]);
+            Assert.Equal("You got 5 friend points.", Route.Label(run, Parts + "Panel_friend_request_window/common_window/title_label"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
     public void ARankingBattleSpendsAFreePlayNotStamina()
     {
         var server = GameRun.Server;

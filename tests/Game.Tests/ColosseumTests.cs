@@ -81,7 +81,28 @@ public class ColosseumTests
     }
 
     [Fact]
-    public void ARankingBattleSpendsAFreePlayNotStamina()
+    public void ACraneFelledBeforeTimeUpLosesAtOnce()
+    {
+        FillFirstParty();
+        foreach (JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_hp"] = -999;
+        try
+        {
+            var run = Route.ToBaseMap("Transform/Icon_02");
+            run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
+                + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
+                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+            var data = ColosseumDataManager.instance;
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 60);
+            // The opponent's first hit takes the one HP; the loss is marked with its time, the play time not run out.
+            Assert.True(data._thisTraffic.lose_time > 0 && data._oppositeTraffic.lose_time == 0);
+            Assert.True(data._thisTraffic.time_display > 100);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
+    public void ARankingBattleSpendsAFreePlayNotStaminaAndEndsInTheEventResult()
     {
         var server = GameRun.Server;
         int plays = server.State["ev_play_count"], stamina = server.State["stamina_now"];
@@ -100,6 +121,12 @@ public class ColosseumTests
             Assert.Equal(stamina, server.State["stamina_now"]);
             Assert.True((bool)server.State.Data["versus"]["ev"]);
             Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
+            // Lost at time up: the event's result gives no score or item points, half the friend points.
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 300);
+            run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            Assert.Contains("get_colosseum_result_ev", server.Calls.Skip(calls));
+            Assert.Equal("You lost. Battle points: 0\nFriend points: +5", Route.Label(run, Window + "text_label"));
+            Assert.Equal(0, server.State["ev_score"]);
         }
         finally { PhotonNetwork.Disconnect(); }
     }

@@ -175,6 +175,18 @@ public class ColosseumTests
         Assert.Equal(new[] { "Carol 1 300 pt", "Alice 2 120 pt", "Bob 3 60 pt", "Dave 4 40 pt", "Player 5 0 pt" }, rows);
     }
 
+    [Fact]
+    public void TheRewardListShowsWhatEachRankRangeGets()
+    {
+        var run = Route.ToBaseMap("01_Ranking");
+        run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/03_Reward\nwait 5");
+        // m_colosseum_ev_incentive: ranks 1-10 get incentives 1 and 3, ranks 11-100 incentive 3 (m_incentive).
+        var tips = run.Find(Parts + "Panel_Colosseum_Reward_List_All/ScrollView/Draggable/Panel_Colosseum_Reward_List(Clone)/ScrollView/Draggable").transform;
+        var rows = Enumerable.Range(0, tips.childCount).Select(i => tips.GetChild(i).Find("Background")).Select(b => Text(b, "Label_01") + ": "
+            + string.Join(", ", Enumerable.Range(0, b.Find("Grid").childCount).Select(i => Text(b.Find("Grid").GetChild(i), "Label_01_ItemName")))).ToArray();
+        Assert.Equal(new[] { "Ranks 1 to 10: 5 dynamic cards, 500 bells", "Ranks 11 to 100: 500 bells" }, rows);
+    }
+
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
 
     [Fact]

@@ -53,7 +53,56 @@ public class ColosseumTests
     }
 
     [Fact]
-    public void ARankingBattleSpendsAFreePlayNotStamina()
+    public void TheOpponentPlaysAloneUntilTimeUpAndTheLossIsReportedForHalfTheFriendPoints()
+    {
+        var server = GameRun.Server;
+        int points = server.State["friend_point_now"];
+        FillFirstParty();
+        try
+        {
+            var run = Route.ToBaseMap("Transform/Icon_02");
+            run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
+                + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
+                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+            // No drop of the player's reaches the opponent; its throws wear the player's crane down for the play time (180 s).
+            var data = ColosseumDataManager.instance;
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 300);
+            Assert.Equal(0, data._thisTraffic.time_display);
+            Assert.True(data._thisTraffic.hp_real < data._oppositeTraffic.hp_real);
+            Assert.DoesNotContain("get_colosseum_result", server.Calls);
+            run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            Assert.Contains("get_colosseum_result", server.Calls);
+            // m_colosseum lv 1 rewards 10 friend points; a loss gets half.
+            Assert.Equal(points + 5, server.State["friend_point_now"]);
+            Assert.Equal("You got 5 friend points.", Route.Label(run, Parts + "Panel_friend_request_window/common_window/title_label"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
+    public void ACraneFelledBeforeTimeUpLosesAtOnce()
+    {
+        FillFirstParty();
+        foreach (JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_hp"] = -999;
+        try
+        {
+            var run = Route.ToBaseMap("Transform/Icon_02");
+            run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
+                + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
+                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+            var data = ColosseumDataManager.instance;
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 60);
+            // The opponent's first hit takes the one HP; the loss is marked with its time, the play time not run out.
+            Assert.True(data._thisTraffic.lose_time > 0 && data._oppositeTraffic.lose_time == 0);
+            Assert.True(data._thisTraffic.time_display > 100);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
+    public void ARankingBattleSpendsAFreePlayNotStaminaAndEndsInTheEventResult()
     {
         var server = GameRun.Server;
         int plays = server.State["ev_play_count"], stamina = server.State["stamina_now"];
@@ -72,6 +121,12 @@ public class ColosseumTests
             Assert.Equal(stamina, server.State["stamina_now"]);
             Assert.True((bool)server.State.Data["versus"]["ev"]);
             Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
+            // Lost at time up: the event's result gives no score or item points, half the friend points.
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 300);
+            run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            Assert.Contains("get_colosseum_result_ev", server.Calls.Skip(calls));
+            Assert.Equal("You lost. Battle points: 0\nFriend points: +5", Route.Label(run, Window + "text_label"));
+            Assert.Equal(0, server.State["ev_score"]);
         }
         finally { PhotonNetwork.Disconnect(); }
     }
@@ -118,6 +173,18 @@ public class ColosseumTests
         var rows = Enumerable.Range(0, tips.childCount).Select(i => tips.GetChild(i).Find("Background"))
             .Select(b => Text(b, "Line_01/Label_UseName") + " " + Text(b, "Line_01/Conne_Icon/Label_Ranking") + " " + Text(b, "Line_02/Label_Point")).ToArray();
         Assert.Equal(new[] { "Carol 1 300 pt", "Alice 2 120 pt", "Bob 3 60 pt", "Dave 4 40 pt", "Player 5 0 pt" }, rows);
+    }
+
+    [Fact]
+    public void TheRewardListShowsWhatEachRankRangeGets()
+    {
+        var run = Route.ToBaseMap("01_Ranking");
+        run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/03_Reward\nwait 5");
+        // m_colosseum_ev_incentive: ranks 1-10 get incentives 1 and 3, ranks 11-100 incentive 3 (m_incentive).
+        var tips = run.Find(Parts + "Panel_Colosseum_Reward_List_All/ScrollView/Draggable/Panel_Colosseum_Reward_List(Clone)/ScrollView/Draggable").transform;
+        var rows = Enumerable.Range(0, tips.childCount).Select(i => tips.GetChild(i).Find("Background")).Select(b => Text(b, "Label_01") + ": "
+            + string.Join(", ", Enumerable.Range(0, b.Find("Grid").childCount).Select(i => Text(b.Find("Grid").GetChild(i), "Label_01_ItemName")))).ToArray();
+        Assert.Equal(new[] { "Ranks 1 to 10: 5 dynamic cards, 500 bells", "Ranks 11 to 100: 500 bells" }, rows);
     }
 
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }

@@ -123,7 +123,7 @@ public class GroupBattleTests
             Assert.Equal(0, data._this_side._traffic.time_display);
             // A loss: half the colosseum level's reward, no boss bonus.
             Assert.Equal(friendPoints + 5, server.State["friend_point_now"]);
-            Assert.Equal("Shade Bat was not beaten. You placed " + data.battle_rank + ".\nFriend points +5", Route.Label(run, Window + "text_label"));
+            Assert.Equal("Shade Bat was not beaten. You placed " + data.battle_rank + ".\nFriend points: +5", Route.Label(run, Window + "text_label"));
         }
         finally { PhotonNetwork.Disconnect(); }
     }

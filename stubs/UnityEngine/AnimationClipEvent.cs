@@ -1,6 +1,7 @@
-// Stand-in for an event of the animation clip that an Animator plays as its object starts (Unity
-// engine): the clip's art is not here, so a prefab names the event, and `time` seconds after the
-// start the message `function` goes to the object, as Unity sends it to the Animator's object.
+// Stand-in for an event of the animation clip that an Animator plays as its object is enabled
+// (Unity engine; an Animator starts its clip again each time its object comes back): the clip's art
+// is not here, so a prefab names the event, and `time` seconds after the object is enabled the
+// message `function` goes to the object, as Unity sends it to the Animator's object.
 using System.Collections;
 
 namespace UnityEngine
@@ -10,7 +11,9 @@ namespace UnityEngine
         public string function = "";
         public float time;
 
-        IEnumerator Start()
+        void OnEnable() { StartCoroutine(Fire()); }
+
+        IEnumerator Fire()
         {
             yield return new WaitForSeconds(time);
             SendMessage(function, SendMessageOptions.DontRequireReceiver);

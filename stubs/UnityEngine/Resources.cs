@@ -88,12 +88,13 @@ namespace UnityEngine
                 for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); SetMember(go, c, kv[0], kv[1]); }
             }
         }
-        /// <summary>A serialized field of c; "@path" is the child at path (from the prefab's root) or
-        /// its component of the member's type, also for a reference the stand-in keeps as a property.</summary>
+        /// <summary>A serialized field of c, or a setting the stand-in keeps as a property (tag,
+        /// isTrigger, localPosition as "x,y,z"); "@path" is the child at path (from the prefab's root)
+        /// or its component of the member's type.</summary>
         static void SetMember(GameObject root, Component c, string name, string value)
         {
             var p = c.GetType().GetProperty(name);
-            if (!value.StartsWith("@")) { Serialized.Set(c, name, value); return; }
+            if (!value.StartsWith("@")) { if (p != null) p.SetValue(c, Serialized.Convert(value, p.PropertyType)); else Serialized.Set(c, name, value); return; }
             Type type = p?.PropertyType;
             for (var t = c.GetType(); type == null && t != null; t = t.BaseType) type = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)?.FieldType;
             var o = root.transform.Find(value.Substring(1)).gameObject;

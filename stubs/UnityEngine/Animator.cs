@@ -22,6 +22,7 @@ namespace UnityEngine
         }
         public void SetTrigger(string name) { parameters[name] = true; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
+        internal bool Bool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
         public void StartPlayback() { isPlayingBack = true; }
         public void StopPlayback() { isPlayingBack = false; }
 

@@ -85,6 +85,32 @@ public class QuestTests
         Assert.Empty(PlayerLoop.exceptions);
     }
 
+    [Fact]
+    public void DropsCatchAndThrowUnitsStageByStageUntilTheClearThenTheResultShowsExpAndDrops()
+    {
+        var server = GameRun.Server;
+        int exp = server.State["exp_now"], stones = (int)server.State.Find("u_evolution_item", 1)["num"];
+        var run = ToDeck(2);
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        var battle = Part_Battle.instance;
+        // Drops across the box: the units caught are thrown at the enemies until both stages are felled.
+        int drop = 0;
+        run.WaitUntil(() => battle._saveData.clear_state == Part_Battle.eClearState.Clear || run.Do("touch " + (160 + 80 * (drop++ % 5)) + " 250\nwait 6") == null, 900);
+        Assert.Equal(3, battle._codedData.current_stage.Value);
+        // m_quest_enemy's reward_exp: stage 1 enemies 1 and 2, stage 2 enemy 2.
+        Assert.Equal(10 + 15 + 15, battle._saveData.get_exp);
+        run.Do("wait 3\ntouch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 15");
+        Assert.Contains("battle_clear", server.Calls);
+        Assert.Equal(exp + 40, server.State["exp_now"]);
+        Assert.Equal("40", Text(run, Parts + "Panel_quest_result/01_Points/Value_EXP"));
+        Assert.Equal("80", Text(run, Parts + "Panel_quest_result/01_Points/Value_Money"));
+        // A tap counts the points over and shows the drop of the server's lot: enemy 1's evolution stone.
+        run.Do("touch 320 480\nwait 5");
+        Assert.Equal(1, run.Find(Parts + "Panel_quest_result/03_GetItems/Table").transform.childCount);
+        Assert.Equal(stones + 1, (int)server.State.Find("u_evolution_item", 1)["num"]);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
     /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 started, three drops: the enemies' turn fells it.</summary>
     internal static GameRun ToGameOver()
     {

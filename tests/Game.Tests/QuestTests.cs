@@ -6,9 +6,11 @@ public class QuestTests
 {
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
 
-    /// <summary>From the title to the deck of the quest at the list's tip (1: Meadow 3, 2: Meadow 2).</summary>
-    static GameRun ToDeck(int tip)
+    /// <summary>From the title to the deck of the quest at the list's tip (1: Meadow 3, 2: Meadow 2); with sturdy,
+    /// the server's lot for quest 2 is enemy 3 in both stages (1200 HP: the units thrown do not fell it before its turn).</summary>
+    static GameRun ToDeck(int tip, bool sturdy = false)
     {
+        if (sturdy) GameRun.Server.World["quest_data"]["2"] = System.Text.Json.Nodes.JsonNode.Parse("{\"stages\": [[3], [3]]}");
         var run = GameRun.Start(true);
         run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n" +
             "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 2\n" +
@@ -50,7 +52,7 @@ public class QuestTests
     [Fact]
     public void TapsInTheLowerBandMoveAndDropTheCraneAndTheEnemiesStrikeBack()
     {
-        var run = ToDeck(2);
+        var run = ToDeck(2, true);
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
         var battle = Part_Battle.instance;
         var crane = battle._selecter._controllCrane._crane;
@@ -60,9 +62,9 @@ public class QuestTests
         run.Do("touch 400 250\nwait 0.5");
         Assert.Equal(CraneController.eCraneState.CraneState_DOWN, crane.enumCraneState_);
         Assert.InRange(crane.craneTransform.position.x, 0.8f, 0.84f);
-        run.Do("wait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 8");
-        Assert.Equal(3, battle._codedData.play_count.Value);
-        // The enemies' turn came after the third drop: their attack took the crane's HP.
+        run.Do("wait 4\ntouch 300 250\nwait 8");
+        Assert.Equal(2, battle._codedData.play_count.Value);
+        // The enemies' turn came after the second drop: their attack took the crane's HP.
         Assert.True(crane.hp_current < hp);
         Assert.Empty(PlayerLoop.exceptions);
     }
@@ -111,13 +113,13 @@ public class QuestTests
         Assert.Empty(PlayerLoop.exceptions);
     }
 
-    /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 started, three drops: the enemies' turn fells it.</summary>
+    /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 with sturdy enemies started, two drops: the enemies' turn fells it.</summary>
     internal static GameRun ToGameOver()
     {
         foreach (System.Text.Json.Nodes.JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_hp"] = -999;
-        var run = ToDeck(2);
+        var run = ToDeck(2, true);
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12\n" +
-            "touch 400 250\nwait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 12");
+            "touch 400 250\nwait 4\ntouch 300 250\nwait 12");
         Assert.Equal(0, Part_Battle.instance._selecter._controllCrane._crane.hp_current);
         Assert.NotNull(run.Find("UI Root/Part_Battle/Panel_quest_go"));
         return run;

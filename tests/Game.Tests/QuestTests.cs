@@ -6,9 +6,11 @@ public class QuestTests
 {
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";
 
-    /// <summary>From the title to the deck of the quest at the list's tip (1: Meadow 3, 2: Meadow 2).</summary>
-    static GameRun ToDeck(int tip)
+    /// <summary>From the title to the deck of the quest at the list's tip (1: Meadow 3, 2: Meadow 2); with sturdy,
+    /// the server's lot for quest 2 is enemy 3 in both stages (1200 HP: the units thrown do not fell it before its turn).</summary>
+    static GameRun ToDeck(int tip, bool sturdy = false)
     {
+        if (sturdy) GameRun.Server.World["quest_data"]["2"] = System.Text.Json.Nodes.JsonNode.Parse("{\"stages\": [[3], [3]]}");
         var run = GameRun.Start(true);
         run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n" +
             "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 2\n" +
@@ -50,7 +52,7 @@ public class QuestTests
     [Fact]
     public void TapsInTheLowerBandMoveAndDropTheCraneAndTheEnemiesStrikeBack()
     {
-        var run = ToDeck(2);
+        var run = ToDeck(2, true);
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
         var battle = Part_Battle.instance;
         var crane = battle._selecter._controllCrane._crane;
@@ -60,9 +62,9 @@ public class QuestTests
         run.Do("touch 400 250\nwait 0.5");
         Assert.Equal(CraneController.eCraneState.CraneState_DOWN, crane.enumCraneState_);
         Assert.InRange(crane.craneTransform.position.x, 0.8f, 0.84f);
-        run.Do("wait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 8");
-        Assert.Equal(3, battle._codedData.play_count.Value);
-        // The enemies' turn came after the third drop: their attack took the crane's HP.
+        run.Do("wait 4\ntouch 300 250\nwait 8");
+        Assert.Equal(2, battle._codedData.play_count.Value);
+        // The enemies' turn came after the second drop: their attack took the crane's HP.
         Assert.True(crane.hp_current < hp);
         Assert.Empty(PlayerLoop.exceptions);
     }
@@ -85,13 +87,39 @@ public class QuestTests
         Assert.Empty(PlayerLoop.exceptions);
     }
 
-    /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 started, three drops: the enemies' turn fells it.</summary>
+    [Fact]
+    public void DropsCatchAndThrowUnitsStageByStageUntilTheClearThenTheResultShowsExpAndDrops()
+    {
+        var server = GameRun.Server;
+        int exp = server.State["exp_now"], stones = (int)server.State.Find("u_evolution_item", 1)["num"];
+        var run = ToDeck(2);
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        var battle = Part_Battle.instance;
+        // Drops across the box: the units caught are thrown at the enemies until both stages are felled.
+        int drop = 0;
+        run.WaitUntil(() => battle._saveData.clear_state == Part_Battle.eClearState.Clear || run.Do("touch " + (160 + 80 * (drop++ % 5)) + " 250\nwait 6") == null, 900);
+        Assert.Equal(3, battle._codedData.current_stage.Value);
+        // m_quest_enemy's reward_exp: stage 1 enemies 1 and 2, stage 2 enemy 2.
+        Assert.Equal(10 + 15 + 15, battle._saveData.get_exp);
+        run.Do("wait 3\ntouch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 15");
+        Assert.Contains("battle_clear", server.Calls);
+        Assert.Equal(exp + 40, server.State["exp_now"]);
+        Assert.Equal("40", Text(run, Parts + "Panel_quest_result/01_Points/Value_EXP"));
+        Assert.Equal("80", Text(run, Parts + "Panel_quest_result/01_Points/Value_Money"));
+        // A tap counts the points over and shows the drop of the server's lot: enemy 1's evolution stone.
+        run.Do("touch 320 480\nwait 5");
+        Assert.Equal(1, run.Find(Parts + "Panel_quest_result/03_GetItems/Table").transform.childCount);
+        Assert.Equal(stones + 1, (int)server.State.Find("u_evolution_item", 1)["num"]);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 with sturdy enemies started, two drops: the enemies' turn fells it.</summary>
     internal static GameRun ToGameOver()
     {
         foreach (System.Text.Json.Nodes.JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_hp"] = -999;
-        var run = ToDeck(2);
+        var run = ToDeck(2, true);
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12\n" +
-            "touch 400 250\nwait 4\ntouch 300 250\nwait 4\ntouch 200 250\nwait 12");
+            "touch 400 250\nwait 4\ntouch 300 250\nwait 12");
         Assert.Equal(0, Part_Battle.instance._selecter._controllCrane._crane.hp_current);
         Assert.NotNull(run.Find("UI Root/Part_Battle/Panel_quest_go"));
         return run;

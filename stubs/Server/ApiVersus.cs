@@ -27,18 +27,31 @@ public sealed partial class GameServer {
 
 	int Score(int auid) { return auid == State["auid"] ? State["ev_score"] : UserState.Int(Player(auid), "score"); }
 
+	/// <summary>The ranking event that the home events hold open (the first of type 61 in its time), and its group.</summary>
+	JsonObject OpenEv() {
+		int now = Now();
+		JsonNode e = ((JsonArray)World["home_info_data"]["event_data"]).FirstOrDefault(x => (int)x["event_type"] == 61 && (int)x["event_start"] <= now && now <= (int)x["event_end"]);
+		return e == null ? null : Master("m_colosseum_ev", (int)e["event_target_id"]);
+	}
+
+	JsonObject EvGroup() { return Master("m_colosseum_ev_group", UserState.Int(OpenEv(), "id", -1), "m_colosseum_ev_id"); }
+
+	/// <summary>An event battle's play: one of the day's free plays, else the group's stamina; an error, or null to go on.</summary>
+	JsonObject PayEvPlay() {
+		JsonObject group = EvGroup();
+		if (group == null) return Err(-510002);
+		if (State["ev_play_count"] >= UserState.Int(group, "free_play_max_count") && !PayStamina(UserState.Int(group, "consume_cost_value"))) return Err(-300006);
+		State["ev_play_count"] = State["ev_play_count"] + 1;
+		return null;
+	}
+
 	JsonObject VersusStart(Req r, string table, bool ev) {
 		if (State.Find("user_unit_party", r.I("u_unit_party_id", 1), "party_num") == null || Crane(r.I("u_crane_id")) == null) return Err(-500003);
-		if (ev) {
-			JsonObject group = Master("m_colosseum_ev_group").FirstOrDefault();
-			if (group == null) return Err(-510002);
-			if (State["ev_play_count"] >= UserState.Int(group, "free_play_max_count") && !PayStamina(UserState.Int(group, "consume_cost_value"))) return Err(-300006);
-			State["ev_play_count"] = State["ev_play_count"] + 1;
-		}
+		if (ev && PayEvPlay() is JsonObject err) return err;
 		JsonObject p = Opponent(r.I("enemy_u_user_auid"));
 		JsonObject enemy = new JsonObject { ["name"] = (string)p["name"], ["auid"] = (int)p["auid"] };
 		if (ev) {
-			enemy["m_colosseum_ev_group_id"] = UserState.Int(Master("m_colosseum_ev_group").FirstOrDefault(), "id", 1);
+			enemy["m_colosseum_ev_group_id"] = UserState.Int(EvGroup(), "id", 1);
 			enemy["disp_ranking"] = RankOf((int)p["auid"]);
 		}
 		AddTeam(enemy, p);
@@ -49,6 +62,7 @@ public sealed partial class GameServer {
 	JsonObject GroupStart(Req r, string table, bool ev) {
 		JsonObject enemy = Master("m_group_battle_enemy").FirstOrDefault();
 		if (enemy == null || Crane(r.I("u_crane_id")) == null) return Err(-500003);
+		if (ev && PayEvPlay() is JsonObject err) return err;
 		JsonArray partners = new JsonArray();
 		foreach (int i in new[] { 1, 2 }) {
 			// A partner that nobody played (auid 0) is a player drawn for the friends' AI.
@@ -93,7 +107,7 @@ public sealed partial class GameServer {
 	}
 
 	JsonObject RankingRow(int auid) {
-		JsonObject row = new JsonObject { ["m_colosseum_ev_id"] = 1, ["m_colosseum_ev_group_id"] = 1, ["score"] = Score(auid), ["disp_score"] = Score(auid), ["disp_ranking"] = RankOf(auid) };
+		JsonObject row = new JsonObject { ["m_colosseum_ev_id"] = UserState.Int(OpenEv(), "id", 1), ["m_colosseum_ev_group_id"] = UserState.Int(EvGroup(), "id", 1), ["score"] = Score(auid), ["disp_score"] = Score(auid), ["disp_ranking"] = RankOf(auid) };
 		JsonObject p = Player(auid);
 		JsonObject u = p == null ? State.Find("user_unit", UserState.Int(State.Find("user_unit_party", 1, "party_num"), "u_unit_id_1", -1)) : (JsonObject)p["unit"];
 		row["name"] = p == null ? (string)State.User["name"] : (string)p["name"];
@@ -116,7 +130,7 @@ public sealed partial class GameServer {
 		On("group_battle_start_ev", r => GroupStart(r, "partner_user_data_ev", true));
 		foreach (string n in new[] { "get_colosseum_result", "get_colosseum_result_ev", "get_group_battle_result", "get_group_battle_result_ev" }) On(n, VersusResult);
 		On("get_ranking_info", r => {
-			JsonObject ev = Master("m_colosseum_ev").FirstOrDefault(), group = Master("m_colosseum_ev_group").FirstOrDefault();
+			JsonObject ev = OpenEv(), group = EvGroup();
 			if (ev == null) return Ok(("ev_ranking_info", new JsonArray()));
 			return Ok(("ev_ranking_info", new JsonObject { ["m_colosseum_ev_id"] = (int)ev["id"], ["m_colosseum_ev_group_id"] = UserState.Int(group, "id", 1),
 				["score"] = State["ev_score"], ["disp_score"] = State["ev_score"], ["disp_ranking"] = RankOf(State["auid"]),
@@ -126,8 +140,8 @@ public sealed partial class GameServer {
 		On("get_ranking_data", r => {
 			JsonArray rows = new JsonArray();
 			foreach (int a in Players().Select(p => (int)p["auid"]).Prepend(State["auid"]).OrderBy(RankOf)) rows.Add(RankingRow(a));
-			JsonObject group = new JsonObject { ["group_id"] = 1, ["group_name"] = (string)Master("m_colosseum_ev_group").FirstOrDefault()?["name"] ?? "", ["group_ranking_data"] = rows };
-			return Ok(("ev_ranking_data", new JsonObject { ["event_id"] = 1, ["last_ranking_updated"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["group_data"] = new JsonArray(group) }));
+			JsonObject group = new JsonObject { ["group_id"] = UserState.Int(EvGroup(), "id", 1), ["group_name"] = (string)EvGroup()?["name"] ?? "", ["group_ranking_data"] = rows };
+			return Ok(("ev_ranking_data", new JsonObject { ["event_id"] = UserState.Int(OpenEv(), "id", 1), ["last_ranking_updated"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), ["group_data"] = new JsonArray(group) }));
 		});
 		On("get_ranking_user_data", r => {
 			int auid = r.I("auid");

@@ -71,15 +71,16 @@ public class GroupBattleTests
         finally { PhotonNetwork.Disconnect(); }     // Photon is not new with each test
     }
 
-    /// <summary>From the deck select: the battle played until its data manager finishes it, then its
+    /// <summary>From the deck select (of the ranking event's battle if ranking): the battle played until its data manager finishes it, then its
     /// panels passed to the menu's result window; gives the battle's data.</summary>
-    static GroupBattleDataManager PlayToResult(GameRun run)
+    static GroupBattleDataManager PlayToResult(GameRun run, bool ranking = false)
     {
-        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button");
+        // A ranking event's battle first asks to use one of the day's free plays.
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button" + (ranking ? "\nwait 2\ntap " + Window + "2Button/Button1" : ""));
         run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true, 400);
         var data = GroupBattleDataManager.instance;
         run.Do("wait 5\ntouch 320 300\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
-        Assert.Contains("get_group_battle_result", GameRun.Server.Calls);
+        Assert.Contains(ranking ? "get_group_battle_result_ev" : "get_group_battle_result", GameRun.Server.Calls);
         return data;
     }
 
@@ -124,6 +125,38 @@ public class GroupBattleTests
             // A loss: half the colosseum level's reward, no boss bonus.
             Assert.Equal(friendPoints + 5, server.State["friend_point_now"]);
             Assert.Equal("Shade Bat was not beaten. You placed " + data.battle_rank + ".\nFriend points: +5", Route.Label(run, Window + "text_label"));
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
+    public void TheRankingEventsGroupBattleAddsItsScoreAndAClosedEntryIsRefused()
+    {
+        var server = GameRun.Server;
+        ColosseumTests.FillFirstParty();
+        // The home events hold the group battle ranking event (m_colosseum_ev 2, ranking type 2) open.
+        ((JsonArray)server.World["home_info_data"]["event_data"]).First(e => (int)e["event_type"] == 61)["event_target_id"] = 2;
+        int plays = server.State["ev_play_count"], stamina = server.State["stamina_now"], score = server.State["ev_score"];
+        try
+        {
+            var run = Route.ToBaseMap("01_Ranking");
+            // Past its entry time, its ranking still shown, the event is not joined.
+            var ev = MasterData.getColosseumEvDataFromId(2);
+            string end = ev.event_end_stamp;
+            ev.event_end_stamp = "2015-01-02 00:00:00";
+            run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/01_Competition\nwait 3");
+            Assert.Equal("Entry has closed. The ranking is still shown.", Route.Label(run, Window + "text_label"));
+            ev.event_end_stamp = end;
+            run.Do("tap " + Window + "1Button/Button1\nwait 2\ntap " + Parts + "Panel_Colosseum_SelectRanking/Grid/01_Competition\nwait 3\n"
+                + "tap " + Parts + "Panel_Colosseum_CooperationSelect#2/Grid/01_Random\nwait 5");
+            var data = PlayToResult(run, true);
+            Assert.Contains("group_battle_start_ev", server.Calls);
+            Assert.Equal(plays + 1, server.State["ev_play_count"]);
+            Assert.Equal(stamina, server.State["stamina_now"]);
+            // The win adds world.json's event score and item points; the boss's bonus adds 5 battle points to the streak's 1.
+            Assert.Equal(score + 10, server.State["ev_score"]);
+            Assert.Equal(score + 10, GetServer_RankingInfoMng.GetRankingInfo().score);
+            Assert.Equal("Shade Bat is beaten! You placed " + data.battle_rank + ".\nBattle points +6\nItem points +5\nFriend points +20", Route.Label(run, Window + "text_label"));
         }
         finally { PhotonNetwork.Disconnect(); }
     }

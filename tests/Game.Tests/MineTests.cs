@@ -54,7 +54,8 @@ public class MineTests
 
     const string Window = "UI Root/Part_Battle/Panel_common_window_battle/common_window/";
 
-    /// <summary>The Copper Mine (10 friend points a play) started from the list and its three free drops made with the crane.</summary>
+    /// <summary>The Copper Mine (10 friend points a play) started from the list and its three free drops made with the crane:
+    /// the first and second catch Gimmick_01's prizes 1 and 3 (world.json gimmick_data: 500 bells, an evolution stone).</summary>
     static GameRun ToDrawsUsedUp()
     {
         var run = ToMine();
@@ -68,7 +69,9 @@ public class MineTests
     public void WhenTheDrawsAreUsedUpTheDigEndsOnRequestAndItsResultIsShown()
     {
         var server = GameRun.Server;
+        int stones = (int)server.State.Find("u_evolution_item", 1)["num"];
         var run = ToDrawsUsedUp();
+        Assert.Equal(new[] { 3, 2 }, Part_Battle.instance._saveData.get_drops.Select(d => d.incentive.id));
         Assert.Equal("Play on with friend points? One play costs 10; you have 170.", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "2Button/Button2\nwait 2");
         Assert.Equal("End the dig here?", Route.Label(run, Window + "text_label"));
@@ -77,10 +80,15 @@ public class MineTests
         run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3\ntap " + Window + "1Button/Button1\nwait 10");
         Assert.Contains("get_mine_result", server.Calls);
         Assert.Equal(170, server.State["friend_point_now"]);
+        Assert.Equal(5500, server.State["bell_now"]);
+        Assert.Equal(stones + 1, (int)server.State.Find("u_evolution_item", 1)["num"]);
         Assert.NotNull(run.Find("UI Root/Part_Menu/Menu_Manager_UI/MenuManager_ResultMine"));
-        Assert.Equal("0", Route.Label(run, Parts + "Panel_quest_result/01_Points/Value_Money"));
+        Assert.Equal("500", Route.Label(run, Parts + "Panel_quest_result/01_Points/Value_Money"));
         Assert.Equal("5000", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label"));
-        // A touch counts the points and the result goes back to the mine list.
+        // A touch counts the points over and shows the stone; another goes back to the mine list.
+        run.Do("touch 320 480\nwait 3");
+        Assert.Equal("5500", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Coin_Label"));
+        Assert.Equal(1, run.Find(Parts + "Panel_quest_result/03_GetItems/Table").transform.childCount);
         run.Do("touch 320 480\nwait 10");
         Assert.Equal("Friend points: 170", Route.Label(run, Parts + "Panel_Dig_List/UI/Top/Point_Window/SortOrder_Label"));
         Assert.Empty(PlayerLoop.exceptions);

@@ -21,6 +21,22 @@ public class ColosseumTests
         }
     }
 
+    /// <summary>A random match with the first party, through the matching wait into the battle.</summary>
+    static GameRun ToRandomBattle()
+    {
+        var run = Route.ToBaseMap("Transform/Icon_02");
+        run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
+            + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
+            + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+        return run;
+    }
+
+    /// <summary>The player's cranes so well armoured (extend_def) that each of the opponent's hits takes only 1 HP.</summary>
+    static void ArmourCranes()
+    {
+        foreach (JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_def"] = 999;
+    }
+
     [Fact]
     public void RandomMatchFindsNoPlayerSoTheServersOpponentIsFought()
     {
@@ -58,12 +74,10 @@ public class ColosseumTests
         var server = GameRun.Server;
         int points = server.State["friend_point_now"];
         FillFirstParty();
+        ArmourCranes();
         try
         {
-            var run = Route.ToBaseMap("Transform/Icon_02");
-            run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
-                + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
-                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+            var run = ToRandomBattle();
             // No drop of the player's reaches the opponent; its throws wear the player's crane down for the play time (180 s).
             var data = ColosseumDataManager.instance;
             run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 300);
@@ -81,16 +95,41 @@ public class ColosseumTests
     }
 
     [Fact]
+    public void DropsCatchAndThrowUnitsAtTheOpponentUntilTheGameDecidesAWinForTheFullFriendPoints()
+    {
+        var server = GameRun.Server;
+        int points = server.State["friend_point_now"], battlePoints = server.State["battle_point_now"];
+        FillFirstParty();
+        ArmourCranes();
+        try
+        {
+            var run = ToRandomBattle();
+            var data = ColosseumDataManager.instance;
+            // The units caught fly at the opponent's crane till it falls or time is up: attack 100, 225 by the leader skills,
+            // a tenth taken off by the opponent's crane skill (m_crane_skill 1), less its defence 70: 132 a hit.
+            int drop = 0;
+            run.WaitUntil(() => data._isFinished || run.Do("touch " + (160 + 80 * (drop++ % 5)) + " 250\nwait 6") == null, 300);
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_win") != null, 10);
+            Assert.True(data._oppositeTraffic.hp_real < data._thisTraffic.hp_real);
+            run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            Assert.Contains("get_colosseum_result", server.Calls);
+            // m_colosseum lv 1 rewards 10 friend points, all of them for a win, and a battle point for the streak.
+            Assert.Equal(points + 10, server.State["friend_point_now"]);
+            Assert.Equal(battlePoints + 1, server.State["battle_point_now"]);
+            Assert.Equal("You got 10 friend points.", Route.Label(run, Parts + "Panel_friend_request_window/common_window/title_label"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
     public void ACraneFelledBeforeTimeUpLosesAtOnce()
     {
         FillFirstParty();
         foreach (JsonObject crane in GameRun.Server.State.Rows("user_crane")) crane["extend_hp"] = -999;
         try
         {
-            var run = Route.ToBaseMap("Transform/Icon_02");
-            run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
-                + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5\n"
-                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 14");
+            var run = ToRandomBattle();
             var data = ColosseumDataManager.instance;
             run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 60);
             // The opponent's first hit takes the one HP; the loss is marked with its time, the play time not run out.
@@ -121,7 +160,7 @@ public class ColosseumTests
             Assert.Equal(stamina, server.State["stamina_now"]);
             Assert.True((bool)server.State.Data["versus"]["ev"]);
             Assert.Equal(PartManager.ePart.Battle, run.PartManager.currentPart);
-            // Lost at time up: the event's result gives no score or item points, half the friend points.
+            // Lost: the event's result gives no score or item points, half the friend points.
             run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_loss") != null, 300);
             run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
             Assert.Contains("get_colosseum_result_ev", server.Calls.Skip(calls));

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Random (Unity engine): a seedable generator; Range(int, int) excludes
+// Stand-in for UnityEngine.Random (Unity engine): a generator seeded by the clock; Range(int, int) excludes
 // its max, Range(float, float) includes it, as Unity's.
 namespace UnityEngine
 {

@@ -107,8 +107,7 @@ public class ColosseumTests
             var data = ColosseumDataManager.instance;
             // The units caught fly at the opponent's crane till it falls or time is up: attack 100, 225 by the leader skills,
             // a tenth taken off by the opponent's crane skill (m_crane_skill 1), less its defence 70: 132 a hit.
-            int drop = 0;
-            run.WaitUntil(() => data._isFinished || run.Do("touch " + (160 + 80 * (drop++ % 5)) + " 250\nwait 6") == null, 300);
+            Route.DropUntil(run, () => data._isFinished, 300);
             run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_win") != null, 10);
             Assert.True(data._oppositeTraffic.hp_real < data._thisTraffic.hp_real);
             run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");

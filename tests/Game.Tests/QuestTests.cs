@@ -74,14 +74,13 @@ public class QuestTests
     {
         var server = GameRun.Server;
         var run = ToDeck(2);
-        const string Window = "UI Root/Part_Battle/Panel_common_window_battle/common_window/";
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12\n" +
             "tap UI Root/Part_Battle/Panel_battletop/menu\nwait 2\ntap UI Root/Part_Battle/Panel_battlemenu/Button_Continue\nwait 2");
-        Assert.Equal("Give up this quest? The stamina used is not returned.", run.Find(Window + "text_label").GetComponent<UILabel>().text);
+        Assert.Equal("Give up this quest? The stamina used is not returned.", run.Find(BattleWindow + "text_label").GetComponent<UILabel>().text);
         Assert.DoesNotContain("battle_giveup", server.Calls);
-        run.Do("tap " + Window + "2Button/Button1\nwait 5");
-        Assert.Equal("Tip", run.Find(Window + "with_Title/Title_label").GetComponent<UILabel>().text);
-        run.Do("tap " + Window + "1Button/Button1\nwait 8");
+        run.Do("tap " + BattleWindow + "2Button/Button1\nwait 5");
+        Assert.Equal("Tip", run.Find(BattleWindow + "with_Title/Title_label").GetComponent<UILabel>().text);
+        run.Do("tap " + BattleWindow + "1Button/Button1\nwait 8");
         Assert.Contains("battle_giveup", server.Calls);
         Assert.Equal(PartManager.ePart.Menu, run.PartManager.currentPart);
         Assert.Empty(PlayerLoop.exceptions);
@@ -96,8 +95,7 @@ public class QuestTests
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
         var battle = Part_Battle.instance;
         // Drops across the box: the units caught are thrown at the enemies until both stages are felled.
-        int drop = 0;
-        run.WaitUntil(() => battle._saveData.clear_state == Part_Battle.eClearState.Clear || run.Do("touch " + (160 + 80 * (drop++ % 5)) + " 250\nwait 6") == null, 900);
+        Route.DropUntil(run, () => battle._saveData.clear_state == Part_Battle.eClearState.Clear, 900);
         Assert.Equal(3, battle._codedData.current_stage.Value);
         // m_quest_enemy's reward_exp: stage 1 enemies 1 and 2, stage 2 enemy 2.
         Assert.Equal(10 + 15 + 15, battle._saveData.get_exp);

@@ -22,5 +22,12 @@ static class Route
         return run;
     }
 
+    /// <summary>Drops the crane across the box, a touch in the battle's lower band every 6 seconds, until done holds.</summary>
+    public static void DropUntil(GameRun run, System.Func<bool> done, float maxSeconds)
+    {
+        int drop = 0;
+        run.WaitUntil(() => done() || run.Do("touch " + (160 + 80 * (drop++ % 5)) + " 250\nwait 6") == null, maxSeconds);
+    }
+
     public static string Label(GameRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 }

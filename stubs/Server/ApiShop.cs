@@ -1,4 +1,4 @@
-// Stand-in for the game's server: gacha (normal and step-up draws from world.json lots) and the
+// Stand-in for the game's server: gacha (normal draws from world.json lots, step-up draws from each step's ids) and the
 // shop (extensions and stamina for core stones; core stone purchases, whose receipts are never valid).
 using System;
 using System.Linq;
@@ -13,21 +13,32 @@ public sealed partial class GameServer {
 
 	int NowStep(int gachaId) { return UserState.Int(State.Obj("step_gacha"), gachaId.ToString(), 1); }
 
-	/// <summary>Draws n from the gacha's lot (unit types odd, crane types even); answers the new rows.</summary>
-	JsonObject Draw(JsonObject g, int n) {
+	static int[] Ids(JsonNode list) { return ((string)list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray(); }
+
+	/// <summary>One id of a step-up step: its first promise_num draws from its promise_ids, the others from its ids by its rate.</summary>
+	int StepDraw(JsonNode step, int i) {
+		if (i < UserState.Int(step, "promise_num")) { int[] promised = Ids(step["promise_ids"]); return promised[rng_.Next(promised.Length)]; }
+		int[] ids = Ids(step["ids"]), rate = Ids(step["rate"]);
+		int r = rng_.Next(rate.Sum()), k = 0;
+		while ((r -= rate[k]) >= 0) k++;
+		return ids[k];
+	}
+
+	/// <summary>Draws n from the gacha's lot, or from a step-up step (unit types odd, crane types even); answers the new rows.</summary>
+	JsonObject Draw(JsonObject g, int n, JsonNode step = null) {
 		JsonArray lot = (JsonArray)g["lot"];
 		bool crane = (int)g["gacha_type"] % 2 == 0;
 		JsonArray units = new JsonArray(), cranes = new JsonArray();
 		for (int i = 0; i < n; i++) {
-			int id = (int)lot[rng_.Next(lot.Count)];
+			int id = step != null ? StepDraw(step, i) : (int)lot[rng_.Next(lot.Count)];
 			if (crane) cranes.Add(NewCrane(id, 1, 4).DeepClone()); else units.Add(NewUnit(id, 1, 4).DeepClone());
 		}
 		return WithUser(("user_unit", units), ("user_crane", cranes));
 	}
 
-	/// <summary>A shop extension: pays its price (world.json shop_prices) and raises a user_data limit.</summary>
+	/// <summary>A shop extension: pays its price (world.json shop_prices: one stone, as the game checks) and raises a user_data limit.</summary>
 	JsonObject Extend(string api, string limitKey, Action more = null) {
-		if (!PayCorestone(UserState.Int(World["shop_prices"], api, 10))) return Err(-300005);
+		if (!PayCorestone(UserState.Int(World["shop_prices"], api, 1))) return Err(-300005);
 		if (limitKey != null) State[limitKey] += UserState.Int(World["shop_extend"], limitKey, 1);
 		more?.Invoke();
 		return WithUser();
@@ -68,7 +79,7 @@ public sealed partial class GameServer {
 			if (!PayCorestone(UserState.Int(step, "use_corestone_num"))) return Err(-300005);
 			int next = (int)step["step"] + 1;
 			State.Obj("step_gacha")[g["id"].ToString()] = next > UserState.Int(step, "max_step", steps.Count) ? 1 : next;
-			return Draw(g, UserState.Int(step, "draw_num", 1));
+			return Draw(g, UserState.Int(step, "draw_num", 1), step);
 		});
 		On("get_shop_buy_info", r => {
 			JsonArray list = (JsonArray)World["shop_buy_data"].DeepClone();

@@ -8,12 +8,16 @@ using System.Text.Json.Nodes;
 public sealed partial class GameServer {
 	IEnumerable<JsonObject> Players() { return ((JsonArray)World["players"]).Select(n => (JsonObject)n); }
 
-	/// <summary>A player's party (u_unit_party_data) and crane (u_crane_data) as the battle answers carry them.</summary>
+	/// <summary>A player's party (u_unit_party_data, an entry a party slot: the leader, then the team) and crane (u_crane_data) as the battle answers carry them.</summary>
 	void AddTeam(JsonObject row, JsonObject p) {
-		JsonObject u = (JsonObject)p["unit"], c = (JsonObject)p["crane"];
-		JsonObject unit = new JsonObject { ["id"] = (int)u["id"], ["m_unit_id"] = (int)u["m_unit_id"], ["exp"] = 0, ["level"] = (int)u["level"], ["is_lock"] = 0,
-			["gauge_lvup"] = UserState.Int(u, "gauge_lvup"), ["gauge_bonus"] = UserState.Int(u, "gauge_bonus"), ["gauge_over"] = UserState.Int(u, "gauge_over"), ["sale_price"] = 0, ["create_reason_type"] = UserState.Int(u, "create_reason_type") };
-		row["u_unit_party_data"] = new JsonArray(new JsonObject { ["party_num"] = 1, ["user_unit"] = new JsonArray(unit) });
+		JsonObject c = (JsonObject)p["crane"];
+		JsonArray party = new JsonArray();
+		foreach (JsonNode u in ((JsonArray)p["team"]).Prepend(p["unit"])) {
+			JsonObject unit = new JsonObject { ["id"] = (int)u["id"], ["m_unit_id"] = (int)u["m_unit_id"], ["exp"] = 0, ["level"] = (int)u["level"], ["is_lock"] = 0,
+				["gauge_lvup"] = UserState.Int(u, "gauge_lvup"), ["gauge_bonus"] = UserState.Int(u, "gauge_bonus"), ["gauge_over"] = UserState.Int(u, "gauge_over"), ["sale_price"] = 0, ["create_reason_type"] = UserState.Int(u, "create_reason_type") };
+			party.Add(new JsonObject { ["party_num"] = party.Count + 1, ["user_unit"] = new JsonArray(unit) });
+		}
+		row["u_unit_party_data"] = party;
 		row["u_crane_data"] = new JsonArray(new JsonObject { ["m_crane_id"] = (int)c["m_crane_id"], ["lv"] = (int)c["lv"], ["extend_hp"] = 0, ["extend_def"] = 0,
 			["extend_recovery"] = 0, ["extend_catch"] = 0, ["extend_lift_power"] = 0, ["extend_weight"] = 0 });
 	}
@@ -116,7 +120,9 @@ public sealed partial class GameServer {
 		row["leader_u_unit_id"] = UserState.Int(u, "id");
 		row["leader_m_unit_id"] = UserState.Int(u, "m_unit_id");
 		row["leader_unit_level"] = UserState.Int(u, "level", 1);
-		foreach (string k in new[] { "base_attack", "gauge_lvup", "gauge_bonus", "lvup_buffer", "gauge_over", "gauge_over_buffer", "create_reason_type" })
+		// The game shows base_attack + gauge_lvup + gauge_bonus (MenuParts_ColosseumRankingList): the base is the leader's m_unit.
+		row["leader_unit_base_attack"] = UserState.Int(Master("m_unit", UserState.Int(u, "m_unit_id")), "base_attack");
+		foreach (string k in new[] { "gauge_lvup", "gauge_bonus", "lvup_buffer", "gauge_over", "gauge_over_buffer", "create_reason_type" })
 			row["leader_unit_" + k] = UserState.Int(u, k);
 		return row;
 	}

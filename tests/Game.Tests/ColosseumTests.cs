@@ -61,7 +61,9 @@ public class ColosseumTests
             var opponent = ((JsonArray)server.World["players"]).First(p => (int)p["auid"] == (int)versus["auid"]);
             var opposite = ColosseumDataManager.instance._oppositeStational;
             Assert.Equal((string)opponent["name"], opposite._userName);
-            Assert.Equal((int)opponent["unit"]["m_unit_id"], opposite._party[0].m_unit_id);
+            // One u_unit_party_data entry a party slot: the leader, the team, and the leader again (Part_Battle).
+            var team = ((JsonArray)opponent["team"]).Select(u => (int)u["m_unit_id"]).Prepend((int)opponent["unit"]["m_unit_id"]);
+            Assert.Equal(team.Append((int)opponent["unit"]["m_unit_id"]), opposite._party.Select(u => u.m_unit_id));
             Assert.Equal((int)opponent["crane"]["m_crane_id"], opposite._craneData.m_crane_id);
             Assert.NotNull(Part_Battle.instance._colosseumEnemy.GetComponent<ColosseumOppositeUnitManager>());
         }
@@ -206,11 +208,11 @@ public class ColosseumTests
         int calls = server.Calls.Count;
         run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Ranking\nwait 5");
         Assert.Contains("get_ranking_data", server.Calls.Skip(calls));
-        // world.json scores: Carol 300, Alice 120, Bob 60; the player's event score 0.
+        // world.json scores: Carol 300, Alice 120, Bob 60; the player's event score 0. Attack: the leader's m_unit base_attack and gauges.
         var tips = run.Find(Parts + "Panel_Colosseum_Ranking_List_All/ScrollView/Draggable/Panel_Colosseum_Ranking_List(Clone)/ScrollView/Draggable").transform;
         var rows = Enumerable.Range(0, tips.childCount).Select(i => tips.GetChild(i).Find("Background"))
-            .Select(b => Text(b, "Line_01/Label_UseName") + " " + Text(b, "Line_01/Conne_Icon/Label_Ranking") + " " + Text(b, "Line_02/Label_Point")).ToArray();
-        Assert.Equal(new[] { "Carol 1 300 pt", "Alice 2 120 pt", "Bob 3 60 pt", "Dave 4 40 pt", "Player 5 0 pt" }, rows);
+            .Select(b => Text(b, "Line_01/Label_UseName") + " " + Text(b, "Line_01/Conne_Icon/Label_Ranking") + " " + Text(b, "Line_02/Label_Point") + " " + Text(b, "Line_02/Label_Attack")).ToArray();
+        Assert.Equal(new[] { "Carol 1 300 pt Attack 150", "Alice 2 120 pt Attack 100", "Bob 3 60 pt Attack 100", "Dave 4 40 pt Attack 150", "Player 5 0 pt Attack 100" }, rows);
     }
 
     [Fact]

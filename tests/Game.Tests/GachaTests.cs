@@ -54,8 +54,10 @@ public class GachaTests
     public void StepUpGachaShowsItsStepsDrawsTheCurrentStepAndRevealsTheNewUnit()
     {
         var server = GameRun.Server;
-        var gacha = (System.Text.Json.Nodes.JsonObject)((System.Text.Json.Nodes.JsonArray)server.World["gacha"]).Single(g => (int)g["id"] == 3);
-        gacha["lot"] = new System.Text.Json.Nodes.JsonArray(6);    // a unit the seed user never had
+        // Step 1 draws from its own ids by its rate: 5 at 0, 6 (a unit the seed user never had) at 100.
+        var step = server.World["step_gacha"]["3"][0];
+        step["ids"] = "5,6";
+        step["rate"] = "0,100";
         int units = server.State.List("user_unit").Count;
         const string Step = Parts + "Panel_Gacha/ScrollView/Draggable/tip_0003_9996/";
         var run = Route.ToMenu();

@@ -52,6 +52,10 @@ public class GroupBattleTests
             var friends = data._friend_stationals;
             Assert.Equal(2, friends.Count);
             Assert.All(friends, f => Assert.Equal(players[f._auid], f._userName));
+            // Each partner's whole team, an entry a party slot, and its leader again (GroupBattleDataManager.initialize).
+            var teams = ((JsonArray)server.World["players"]).ToDictionary(p => (int)p["auid"],
+                p => ((JsonArray)p["team"]).Select(u => (int)u["m_unit_id"]).Prepend((int)p["unit"]["m_unit_id"]).Append((int)p["unit"]["m_unit_id"]));
+            Assert.All(friends, f => Assert.Equal(teams[f._auid], f._party.Select(u => u.m_unit_id)));
             Assert.NotEqual(friends[0]._auid, friends[1]._auid);
             // Left in the middle of the battle, the room it played in stays saved, and the next start
             // reports that battle to the server as left over (-1): no points for it.

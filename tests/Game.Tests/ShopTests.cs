@@ -17,18 +17,21 @@ public class ShopTests
     }
 
     [Fact]
-    public void MonsterBoxExtensionSpendsStonesAndRaisesTheLimit()
+    public void MonsterBoxExtensionSpendsAStoneAndRaisesTheLimit()
     {
         var server = GameRun.Server;
-        int stones = server.State["free_corestone_now"] + server.State["pay_corestone_now"], box = server.State["unit_max"];
+        // The game checks each exchange against one stone (MenuScreen_ShopListSelect): one is enough, and the server charges that.
+        server.State["free_corestone_now"] = 1;
+        server.State["pay_corestone_now"] = 0;
+        int box = server.State["unit_max"];
         var run = ToShop();
         run.Do("tap " + Parts + "Panel_Shop/ScrollView/Draggable/03_MonsBox_tip\nwait 2");
-        Assert.Equal("Raise the monster box from " + box + " to " + (box + 5) + " for core stones?", Route.Label(run, Window + "text_label"));
+        Assert.Equal("Raise the monster box from " + box + " to " + (box + 5) + " for a core stone?", Route.Label(run, Window + "text_label"));
         run.Do("tap " + Window + "2Button/Button1\nwait 5");
         Assert.Equal("The monster box now holds " + (box + 5) + ".", Route.Label(run, Window + "text_label"));
         Assert.Equal(box + 5, server.State["unit_max"]);
-        Assert.Equal(stones - 5, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
-        Assert.Equal((stones - 5).ToString(), Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Stone_Label"));
+        Assert.Equal(0, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
+        Assert.Equal("0", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Stone_Label"));
     }
 
     [Fact]

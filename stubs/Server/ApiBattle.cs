@@ -35,6 +35,12 @@ public sealed partial class GameServer {
 		return new JsonObject { ["enemy_data"] = enemies, ["bonus_data"] = bonus };
 	}
 
+	/// <summary>A mine's event (world.json mine_events: ev_type, ev_value, ev_end), or null.</summary>
+	JsonNode MineEvent(int mineId) { return World["mine_events"]?[mineId.ToString()]; }
+
+	/// <summary>The m_incentive ids that can be dug in a mine (world.json mine_items).</summary>
+	IEnumerable<int> MineItems(int mineId) { return ((JsonArray)World["mine_items"][mineId.ToString()] ?? new JsonArray()).Select(n => (int)n); }
+
 	/// <summary>Sets a quest's status (CommonDefine.Quest_Status) if higher; a clear opens the quests after it.</summary>
 	void QuestStatus(int questId, int status) {
 		JsonObject qs = State.Obj("quest_status");
@@ -113,26 +119,34 @@ public sealed partial class GameServer {
 		});
 		On("get_mine_point_list", r => {
 			JsonArray a = new JsonArray();
-			foreach (JsonObject d in Master("m_mine_detail"))
-				a.Add(new JsonObject { ["m_mine_detail_id"] = (int)d["id"], ["ev_type"] = 1, ["ev_value"] = 0, ["ev_end"] = UserState.Int(World, "far_future", 1924991999) });
+			foreach (JsonObject d in Master("m_mine_detail")) {
+				JsonNode ev = MineEvent((int)d["id"]);
+				a.Add(new JsonObject { ["m_mine_detail_id"] = (int)d["id"], ["ev_type"] = UserState.Int(ev, "ev_type"), ["ev_value"] = UserState.Int(ev, "ev_value"), ["ev_end"] = UserState.Int(ev, "ev_end") });
+			}
 			return Ok(("mine_point_list", a));
 		});
-		On("get_mine_item_list", r => Ok(("m_incentive_ids", Join(((JsonArray)(World["mine_items"][r.S("m_mine_detail_id")] ?? new JsonArray())).Select(n => (int)n)))));
+		On("get_mine_item_list", r => Ok(("m_incentive_ids", Join(MineItems(r.I("m_mine_detail_id"))))));
 		On("mine_start", r => {
 			JsonObject d = Master("m_mine_detail", r.I("m_mine_detail_id"));
 			if (d == null) return Err(-500002);
-			int cost = UserState.Int(d, "play_consume_friend_point");
-			if (State["friend_point_now"] < cost) return Err(-300003);
+			// a play costs the mine's friend points, or an event's (ev_type 3) value, as the list shows (MenuParts_MineList)
+			JsonNode ev = MineEvent((int)d["id"]);
+			int cost = UserState.Int(ev, "ev_type") == 3 ? UserState.Int(ev, "ev_value") : UserState.Int(d, "play_consume_friend_point");
+			int points = State["friend_point_now"], paid = cost * Setting("mine_minimum_playcount");
+			if (points < paid) return Err(-300003);
+			State["friend_point_now"] = points - paid;    // the minimum plays, paid here; the game takes them off the friend_point_now answered
 			State.Data["mine"] = new JsonObject { ["m_mine_detail_id"] = (int)d["id"], ["play_cost"] = cost };
-			JsonObject data = new JsonObject { ["friend_point_now"] = State["friend_point_now"], ["play_cost"] = cost, ["m_gimmick_id"] = UserState.Int(World, "mine_gimmick_id", 1), ["gimmick_data"] = World["gimmick_data"].DeepClone() };
+			JsonArray gimmick = new JsonArray();    // the mine's items at the gimmick's positions 1, 2, ...
+			foreach (int inc in MineItems((int)d["id"])) gimmick.Add(new JsonObject { ["pos_id"] = gimmick.Count + 1, ["m_incentive_id"] = inc });
+			JsonObject data = new JsonObject { ["friend_point_now"] = points, ["play_cost"] = cost, ["m_gimmick_id"] = UserState.Int(World, "mine_gimmick_id", 1), ["gimmick_data"] = gimmick };
 			return WithUser(("mine_data", data));
 		});
 		On("get_mine_result", r => {
 			if (!(State.Data["mine"] is JsonObject mine) || UserState.Int(mine, "m_mine_detail_id") != r.I("m_mine_detail_id")) return Err(-500002);
 			State.Data.Remove("mine");
 			int bell = State["bell_now"], scrap = State["scrap_now"];
-			// the plays made, at least the setting's minimum, which the game counts as paid from the start
-			State["friend_point_now"] = Math.Max(0, State["friend_point_now"] - UserState.Int(mine, "play_cost") * Math.Max(Setting("mine_minimum_playcount"), r.I("play_count")));
+			// the plays made past the minimum, which mine_start was paid for
+			State["friend_point_now"] = Math.Max(0, State["friend_point_now"] - UserState.Int(mine, "play_cost") * Math.Max(0, r.I("play_count") - Setting("mine_minimum_playcount")));
 			foreach (int inc in PostedIncentives(r, "m_mine_item_datas")) Grant(inc, 8);
 			JsonObject res = new JsonObject { ["friend_point_now"] = State["friend_point_now"], ["bell_now"] = State["bell_now"], ["bell_before"] = bell, ["scrap_now"] = State["scrap_now"], ["scrap_before"] = scrap };
 			return WithUser(("mine_result", res));

@@ -53,6 +53,7 @@ public sealed partial class GameServer {
 		On("get_helper_info", r => {
 			JsonObject h = State.Obj("helper_data");
 			JsonObject res = Ok(("helper_data", h));
+			State["friend_point_now"] += UserState.Int(h, "helper_point");    // the home then reports the new total
 			h["helper_num"] = 0;    // reported once
 			h["helper_point"] = 0;
 			h["helper_user_unit"] = new JsonArray();
@@ -125,12 +126,13 @@ public sealed partial class GameServer {
 			string pass = r.S("password") != "" ? r.S("password") : string.Concat(Enumerable.Range(0, 4).Select(i => (char)('0' + rng_.Next(10))));    // the game sends none: 4 digits made here
 			State.Data["inherit_code"] = code;
 			State.Data["inherit_password"] = pass;
+			State.Data["inherit_uuid"] = r.H["uuid"] ?? "";    // the device that made it: its data moves
 			State.Data["inherit_made"] = true;
 			return Ok(("password", pass), ("inherit_code", code));
 		});
 		Func<GameServer.Req, JsonObject> inherit = r => {
 			if ((string)State.Data["inherit_code"] != r.S("inherit_code") || (string)State.Data["inherit_password"] != r.S("password") || r.S("inherit_code") == "") return Err(-420001);
-			State.List("inherited_uuids").Add((string)State.Data["uuid"]);
+			State.List("inherited_uuids").Add((string)State.Data["inherit_uuid"]);
 			State.Data["uuid"] = Guid.NewGuid().ToString();
 			State.Data.Remove("inherit_code");
 			return Ok(("uuid", State.Data["uuid"]));

@@ -12,7 +12,7 @@ public sealed partial class GameServer {
 		return State.Rows("user_unit_party").Any(p => Enumerable.Range(1, 5).Any(i => UserState.Int(p, "u_unit_id_" + i, -1) == uUnitId));
 	}
 
-	/// <summary>Sale price as the client shows it (GetServer_UserUnitMng.CalcUnitSalePrice).</summary>
+	/// <summary>A unit's sale_price after a power-up, worked out as GetServer_UserUnitMng.CalcUnitSalePrice does.</summary>
 	int SalePrice(JsonObject u) {
 		JsonObject m = Master("m_unit", (int)u["m_unit_id"]);
 		if (m == null) return UserState.Int(u, "sale_price");
@@ -114,7 +114,7 @@ public sealed partial class GameServer {
 		On("sale_user_unit", r => {
 			List<JsonObject> units = r.Numbered("sale_u_unit_id_").Select(Unit).ToList();
 			if (units.Count == 0 || units.Any(u => u == null || UserState.Int(u, "is_lock") == 1 || InParty((int)u["id"]))) return Err(-100002);
-			int total = units.Sum(SalePrice);
+			int total = units.Sum(u => UserState.Int(u, "sale_price"));    // each unit's price, as the sale list and its confirm show
 			State["bell_now"] = Math.Min(State["bell_max"], State["bell_now"] + total);
 			return WithUser(("del_u_unit_ids", DeleteUnits(units.Select(u => (int)u["id"]).ToList())));
 		});

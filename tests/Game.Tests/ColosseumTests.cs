@@ -72,7 +72,7 @@ public class ColosseumTests
     public void TheOpponentPlaysAloneUntilTimeUpAndTheLossIsReportedForHalfTheFriendPoints()
     {
         var server = GameRun.Server;
-        int points = server.State["friend_point_now"];
+        int points = server.State["friend_point_now"] + UserState.Int(server.State.Obj("helper_data"), "helper_point");    // the helpers' points come at the login
         FillFirstParty();
         ArmourCranes();
         try
@@ -98,7 +98,7 @@ public class ColosseumTests
     public void DropsCatchAndThrowUnitsAtTheOpponentUntilTheGameDecidesAWinForTheFullFriendPoints()
     {
         var server = GameRun.Server;
-        int points = server.State["friend_point_now"], battlePoints = server.State["battle_point_now"];
+        int points = server.State["friend_point_now"] + UserState.Int(server.State.Obj("helper_data"), "helper_point"), battlePoints = server.State["battle_point_now"];
         FillFirstParty();
         ArmourCranes();
         try

@@ -35,8 +35,8 @@ public class HomeTests
         Assert.Equal("42", Route.Label(run, Top + "/Stone_Label"));
         Assert.Equal("1234", Route.Label(run, Top + "/Coin_Label"));
         Assert.Equal("20/20", Route.Label(run, Top + "/Stamina_Label"));
-        // Helpers' names come Base64-encoded; the home decodes them, last first, and fills in the points.
-        Assert.Equal("\nBob\nAlice\nFriends took your monsters along: you got 20 friend points (now 220).",
+        // Helpers' names come Base64-encoded; the home decodes them, last first, and fills in the points, added to the 220.
+        Assert.Equal("\nBob\nAlice\nFriends took your monsters along: you got 20 friend points (now 240).",
             Route.Label(run, Parts + "/Panel_common_window_M/common_window/Gacha/Text_label"));
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
     }

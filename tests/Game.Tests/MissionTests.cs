@@ -61,8 +61,8 @@ public class MissionTests
         run.Do("tap " + List + "/Receive_Button\nwait 5");
         Assert.Equal("Mission rewards received.", Route.Label(run, Window + "/text_label"));
         Assert.Equal(new[] { 1, 4 }, Received());
-        lock (GameRun.Server.Lock) Assert.Equal(250, GameRun.Server.State["friend_point_now"]);
-        Assert.Equal(250, GetServer_UserDataMng.GetUserData().friend_point_now);
+        lock (GameRun.Server.Lock) Assert.Equal(270, GameRun.Server.State["friend_point_now"]);    // 200, 20 from the helpers at the login, 50
+        Assert.Equal(270, GetServer_UserDataMng.GetUserData().friend_point_now);
         run.Do("tap " + Window + "/1Button/Button1\nwait 5");
         Assert.Equal(2, run.Find(Rows.TrimEnd('/')).transform.childCount);
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));

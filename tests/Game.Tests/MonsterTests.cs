@@ -69,7 +69,8 @@ public class MonsterTests
         int bell = GameRun.Server.State["bell_now"];
         run.Do("tap " + Icon(run, Sale, free[0]) + "\nwait 1\ntap " + Icon(run, Sale, free[1]) + "\nwait 1");
         Assert.Equal(2, sale.GetSelectedUserUnit().Length);
-        int price = sale.GetSelectedUserUnit().Sum(u => GetServer_UserUnitMng.CalcUnitSalePrice(u));
+        int price = sale.GetSaleTotalBell();    // the units' sale_price, as the list and the confirm show it
+        Assert.Equal(200, price);
         run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2\n" +
                "tap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));

@@ -57,6 +57,14 @@ public class TakeOverTests
         Assert.Equal("100001", save.auid_);
         Assert.True(save.isTermsAgreed() && save.inherited_flag_unit_book && save.inherited_flag_crane_book);
         Assert.Equal("Player", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
+
+        // The device that made the code, started again: its data has moved, so it is offered a new game.
+        LocalSaveData.Instance.uuid_ = oldUuid;
+        LocalSaveData.Instance.save();
+        run = GameRun.Start();
+        run.Do("wait 5\ntap " + Title + "touch_start\nwait 2");
+        Assert.Equal(-420002, WWWManager.Instance.getError());
+        Assert.Equal("This data was taken over by another device. Start a new game on this device?", Route.Label(run, Window + "text_label"));
     }
 
     [Fact]
@@ -125,12 +133,16 @@ public class TakeOverTests
     [Fact]
     public void TheMenusRestoreTakesTheCodeAndTheGameRestartsAsThatUser()
     {
-        lock (GameRun.Server.Lock) { GameRun.Server.State.Data["inherit_code"] = "2147643916023966"; GameRun.Server.State.Data["inherit_password"] = "2677"; }
+        lock (GameRun.Server.Lock)
+        {
+            GameRun.Server.State.Data["inherit_code"] = "2147643916023966"; GameRun.Server.State.Data["inherit_password"] = "2677";
+            GameRun.Server.State.Data["inherit_uuid"] = "code-maker";    // the device that made the code
+        }
         var run = GameRun.Start(newUser: true);
         int from = GameRun.Server.Calls.Count;
         RestoreInTheMenu(run, "2147643916023966", "2677");
-        string oldUuid;
-        lock (GameRun.Server.Lock) oldUuid = (string)GameRun.Server.State.List("inherited_uuids").Single();
+        // The code's maker is cut off; this device, signed in before, goes on with a new uuid.
+        lock (GameRun.Server.Lock) Assert.Equal("code-maker", (string)GameRun.Server.State.List("inherited_uuids").Single());
         Assert.Equal("The data was taken over. The game starts again from the title.", Route.Label(run, Parts + "Panel_common_window/common_window/text_label"));
         Assert.Contains("execute_inherit", GameRun.Server.Calls.Skip(from));
         run.Do("tap " + Parts + "Panel_common_window/common_window/1Button/Button1");
@@ -140,7 +152,6 @@ public class TakeOverTests
         Assert.Empty(PlayerLoop.exceptions);
         var save = LocalSaveData.Instance;
         lock (GameRun.Server.Lock) Assert.Equal((string)GameRun.Server.State.Data["uuid"], save.uuid_);
-        Assert.NotEqual(oldUuid, save.uuid_);
         Assert.True(save.inherited_flag_unit_book && save.inherited_flag_crane_book);
         Assert.Equal("Player", Route.Label(run, Parts + "Menu_MainUI/panel_MainMenu/Top/Name_Label"));
     }

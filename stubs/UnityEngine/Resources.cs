@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -67,7 +68,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab written as text (path.prefab), in the plainest form of a view: each line names a
         /// child path (empty for the root) and, after a colon, a component with serialized fields, e.g.
-        /// "Tip : TweenPosition tweenGroupName=slide_in"; "path !" ends a numbered series of children.
+        /// "Tip : TweenPosition tweenGroupName=slide_in", a value with spaces in quotes (mText="Lv %CTRL01%");
+        /// "path !" ends a numbered series of children; "path -": that object starts inactive.
         /// All else stays a placeholder.
         /// </summary>
         static void MakeChildren(GameObject go, string path)
@@ -80,10 +82,12 @@ namespace UnityEngine
                 var parts = line.Split(':', 2);
                 var at = parts[0].Trim();
                 bool written = at.EndsWith("!");    // "path !": that object holds only the children listed before
-                if (written) at = at.TrimEnd('!').Trim();
+                bool off = at.EndsWith("-");        // "path -": that object starts inactive
+                if (written || off) at = at.TrimEnd('!', '-').Trim();
                 var t = at == "" ? go.transform : go.transform.Find(at);
                 if (written) t.gameObject.placeholder = false;
-                var words = parts.Length < 2 ? new string[0] : parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (off) t.gameObject.SetActiveRaw(false);
+                var words = parts.Length < 2 ? new string[0] : Regex.Matches(parts[1], "[^ \"]*\"[^\"]*\"|[^ ]+").Select(m => m.Value.Replace("\"", "")).ToArray();
                 if (words.Length == 0) continue;
                 Type type = null;
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? a.GetType(words[0]) ?? a.GetType("UnityEngine." + words[0]);

@@ -92,6 +92,8 @@ public class HomeTests
         // The prefab joins Rebuild_Button to OnClick_Rebuild_Button; the console reaches that handler
         // through the child that setupButton made for it.
         run.Do("tap " + Rebuild + "/Scroll_Collider/Team_left_Button/Rebuild_Button\nwait 5");
+        // LevelUp_Rebuild's clip event refreshes the panel at once: the next level's cost.
+        Assert.Equal("Cost: 3000 bells", Route.Label(run, Rebuild + "/Caption/BG_01/BG_03/Label_Cost"));
 
         Assert.Contains("upgrade_mine", GameRun.Server.Calls);
         Assert.Equal(2, GetServer_UserBaseMng.GetUserBase().mine_lv);

@@ -77,5 +77,6 @@ public class MaterialLabTests
         Assert.Equal("Stone 1", Route.Label(run, Parts + "Panel_Material_List/Tourmaline/BG_Grid/Item_Name"));
         Assert.Equal(Stones(1).ToString(), Route.Label(run, Parts + "Panel_Material_List/Tourmaline/BG_Grid/Lv/Label_Lv"));
         Assert.Equal(Stones(2).ToString(), Route.Label(run, Parts + "Panel_Material_List/Fluorite/BG_Grid/Lv/Label_Lv"));
+        Assert.Equal(Stones(3).ToString(), Route.Label(run, Parts + "Panel_Material_List/Quartz/Grid/01/BG_Grid/Lv/Label_Lv"));
     }
 }

@@ -36,8 +36,9 @@ public class MonsterTests
         var icon = icons.Last();
         int id = icon.GetUserUnitdata().id;
         int before = (int)GameRun.Server.State.Find("user_unit", id)["is_lock"];
-        run.Do("tap " + List + icon.name + "/BG_Grid\nwait 3\n" +
-               "tap " + Parts + "Panel_monster_detail/top_UI/Lock_Button/Lock_Button\nwait 3\n" +
+        run.Do("tap " + List + icon.name + "/BG_Grid\nwait 3");
+        Assert.Equal("Lv 1/10", Route.Label(run, Parts + "Panel_monster_detail/bottom_UI/status/LV_Label"));
+        run.Do("tap " + Parts + "Panel_monster_detail/top_UI/Lock_Button/Lock_Button\nwait 3\n" +
                "tap " + Parts + "Panel_monster_detail/top_UI/title/BackButton/BackButton\nwait 4");
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
         Assert.Equal("set_user_unit_is_lock", GameRun.Server.Calls.Last());

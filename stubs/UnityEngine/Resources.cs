@@ -67,7 +67,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab written as text (path.prefab), in the plainest form of a view: each line names a
         /// child path (empty for the root) and, after a colon, a component with serialized fields, e.g.
-        /// "Tip : TweenPosition tweenGroupName=slide_in"; "path !" ends a numbered series of children.
+        /// "Tip : TweenPosition tweenGroupName=slide_in" or "Num/Label : UILabel mText=Rank %CTRL01%" (a value
+        /// runs to the next name=); "path !" ends a numbered series of children.
         /// All else stays a placeholder.
         /// </summary>
         static void MakeChildren(GameObject go, string path)
@@ -88,7 +89,12 @@ namespace UnityEngine
                 Type type = null;
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? a.GetType(words[0]) ?? a.GetType("UnityEngine." + words[0]);
                 var c = t.gameObject.AddComponent(type);
-                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); SetMember(go, c, kv[0], kv[1]); }
+                for (int i = 1; i < words.Length; i++)
+                {
+                    var kv = words[i].Split('=', 2);
+                    while (i + 1 < words.Length && !words[i + 1].Contains('=')) kv[1] += " " + words[++i];   // a text with spaces runs to the next name=
+                    SetMember(go, c, kv[0], kv[1]);
+                }
             }
         }
         /// <summary>A serialized field of c, or a setting the stand-in keeps as a property (tag,

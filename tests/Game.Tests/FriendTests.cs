@@ -115,6 +115,8 @@ public class FriendTests
         var server = GameRun.Server;
         var run = ToHub("01_List_tip");
         Assert.Equal("Alice", Route.Label(run, List + "ScrollView/Draggable/000" + Name));
+        Assert.Equal("Friends 1/20", Route.Label(run, List + "UI/Under/Num/Info_Label"));
+        Assert.Equal("Rank 12", Route.Label(run, List + "ScrollView/Draggable/000/Background/Line_01/Label_FriendLank"));
         run.Do("tap " + List + "ScrollView/Draggable/000\nwait 2\ntap " + Window + "4Button/Button3\nwait 1");
         Assert.Equal("Remove this friend?", Route.Label(run, Window + "02_Approval/text_label"));
         run.Do("tap " + Window + "2Button/Button1\nwait 5");

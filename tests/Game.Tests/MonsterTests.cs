@@ -33,6 +33,7 @@ public class MonsterTests
         run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/05_List_tip/05_List_tip\nwait 5");
         var icons = run.Find(List.TrimEnd('/')).GetComponentsInChildren<MenuParts_IconUnit>();
         Assert.Equal(GameRun.Server.State.List("user_unit").Count, icons.Length);
+        Assert.Equal("Monsters " + icons.Length + "/50", Route.Label(run, Parts + "Panel_monster_list_camera_scroll/UI/Under/Num/Info_Label"));
         var icon = icons.Last();
         int id = icon.GetUserUnitdata().id;
         int before = (int)GameRun.Server.State.Find("user_unit", id)["is_lock"];
@@ -202,6 +203,7 @@ public class MonsterTests
         Assert.Equal("set_user_unit_party", GameRun.Server.Calls.Last());
         Assert.Equal(new[] { 1, 2, 3, 8, -1 }, Party1());
         Assert.Equal(8, run.Find(Team + "04_Member").GetComponentInChildren<MenuParts_IconUnit>().GetUserUnitdata().id);
+        Assert.Equal("1/3", Route.Label(run, Parts + "Panel_Team_Edit/UI/Front/Team_page/Page_Label"));
     }
 
     [Fact]

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -68,8 +67,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab written as text (path.prefab), in the plainest form of a view: each line names a
         /// child path (empty for the root) and, after a colon, a component with serialized fields, e.g.
-        /// "Tip : TweenPosition tweenGroupName=slide_in", a value with spaces in quotes (mText="Lv %CTRL01%");
-        /// "path !" ends a numbered series of children; "path -": that object starts inactive.
+        /// "Tip : TweenPosition tweenGroupName=slide_in" or "Num/Label : UILabel mText=Rank %CTRL01%" (a value
+        /// runs to the next name=); "path !" ends a numbered series of children; "path -": that object starts inactive.
         /// All else stays a placeholder.
         /// </summary>
         static void MakeChildren(GameObject go, string path)
@@ -87,12 +86,17 @@ namespace UnityEngine
                 var t = at == "" ? go.transform : go.transform.Find(at);
                 if (written) t.gameObject.placeholder = false;
                 if (off) t.gameObject.SetActiveRaw(false);
-                var words = parts.Length < 2 ? new string[0] : Regex.Matches(parts[1], "[^ \"]*\"[^\"]*\"|[^ ]+").Select(m => m.Value.Replace("\"", "")).ToArray();
+                var words = parts.Length < 2 ? new string[0] : parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;
                 Type type = null;
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? a.GetType(words[0]) ?? a.GetType("UnityEngine." + words[0]);
                 var c = t.gameObject.AddComponent(type);
-                for (int i = 1; i < words.Length; i++) { var kv = words[i].Split('=', 2); SetMember(go, c, kv[0], kv[1]); }
+                for (int i = 1; i < words.Length; i++)
+                {
+                    var kv = words[i].Split('=', 2);
+                    while (i + 1 < words.Length && !words[i + 1].Contains('=')) kv[1] += " " + words[++i];   // a text with spaces runs to the next name=
+                    SetMember(go, c, kv[0], kv[1]);
+                }
             }
         }
         /// <summary>A serialized field of c, or a setting the stand-in keeps as a property (tag,

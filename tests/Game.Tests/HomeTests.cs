@@ -26,7 +26,8 @@ public class HomeTests
         {
             var s = GameRun.Server.State;
             s["rank_now"] = 7; s["bell_now"] = 1234; s["free_corestone_now"] = 30; s["pay_corestone_now"] = 12; s["friend_point_now"] = 220;
-            s.Data["helper_data"] = JsonNode.Parse("{\"helper_num\": 2, \"helper_point\": 20, \"helper_user_unit\": [], \"helper_names\": \"QWxpY2U=,Qm9i\"}");
+            s.Data["helper_data"] = JsonNode.Parse("{\"helper_num\": 2, \"helper_point\": 20, \"helper_user_unit\": [{\"m_unit_id\": 1, \"lvup_before\": 3, \"lvup_after\": 5, \"exp\": 40}], \"helper_names\": \"QWxpY2U=,Qm9i\"}");
+            s["total_login_count"] = 3;   // mission 3 (log in 3 times, 50 friend points) cleared
         }
         var run = ToHome();
         run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3");
@@ -36,8 +37,23 @@ public class HomeTests
         Assert.Equal("1234", Route.Label(run, Top + "/Coin_Label"));
         Assert.Equal("20/20", Route.Label(run, Top + "/Stamina_Label"));
         // Helpers' names come Base64-encoded; the home decodes them, last first, and fills in the points.
-        Assert.Equal("\nBob\nAlice\nFriends took your monsters along: you got 20 friend points (now 220).",
+        Assert.Equal("\nBob\nAlice\nFriends took your monsters along: they gained exp, and you got 20 friend points (now 220).",
             Route.Label(run, Parts + "/Panel_common_window_M/common_window/Gacha/Text_label"));
+        // Then the helper that levelled up, the login mission's bonus and the open ranking event, one popup each.
+        const string L = Parts + "/Panel_common_window_L/common_window/";
+        run.Do("tap " + Parts + "/Panel_common_window_M/common_window/1Button/Button1\nwait 3");
+        Assert.Equal("Level up!", Route.Label(run, L + "title_label"));
+        Assert.Equal("Flame Pup grew stronger while helping friends.\nLv 3 -> Lv 5", Route.Label(run, L + "ScrollView/Draggable/text_label"));
+        run.Do("tap " + L + "1Button/Button1\nwait 3");
+        Assert.Equal("Login bonus", Route.Label(run, L + "title_label"));
+        Assert.Equal("Login bonus for 3 logins!\nReward: [ffff00]50[-] friend points\n\nLogins in all: 3\n\nThe reward is yours.",
+            Route.Label(run, L + "ScrollView/Draggable/text_label"));
+        run.Do("tap " + L + "1Button/Button1\nwait 3");
+        Assert.Equal("Spring Cup is open", Route.Label(run, L + "title_label"));
+        Assert.Equal("Spring Cup has begun! You play in the Rookie League.", Route.Label(run, L + "ScrollView/Draggable/text_label"));
+        Assert.Equal("To the ranking", Route.Label(run, L + "2Button/Button1/back_text"));
+        Assert.Equal("Close", Route.Label(run, L + "2Button/Button2/back_text"));
+        lock (GameRun.Server.Lock) Assert.Equal(270, GameRun.Server.State["friend_point_now"]);
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
     }
 
@@ -53,6 +69,25 @@ public class HomeTests
         Assert.Equal("This function is not open yet.", Route.Label(run, "UI Root/Panel_common_window(Clone)/common_window/text_label"));
         Assert.Null(run.Find(Parts + "/Panel_mail_list"));
         Assert.Equal(calls, GameRun.Server.Calls.Count);
+    }
+
+    [Fact]
+    public void BackKeyAtHomeAsksAndGoesBackToTheTitle()
+    {
+        var run = ToHome();
+        run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3\ntap " + Parts + "/Panel_common_window_M/common_window/1Button/Button1\nwait 3\n" +
+               "tap " + Parts + "/Panel_common_window_L/common_window/2Button/Button2\nwait 3");
+        // The phone's back key, pressed and let go.
+        UnityEngine.Input.SetKey(UnityEngine.KeyCode.Escape, true);
+        run.Do("wait 0.1");
+        UnityEngine.Input.SetKey(UnityEngine.KeyCode.Escape, false);
+        run.Do("wait 2");
+        const string W = Parts + "/Panel_common_window/common_window/";
+        Assert.Equal("Leave the game and go back to the title screen?", Route.Label(run, W + "text_label"));
+        Assert.Equal("Yes", Route.Label(run, W + "2Button/Button1/back_text"));
+        Assert.Equal("No", Route.Label(run, W + "2Button/Button2/back_text"));
+        run.Do("tap " + W + "2Button/Button1\nwait 5");
+        Assert.Equal(PartManager.ePart.Title, run.PartManager.currentPart);
     }
 
     [Fact]

@@ -71,6 +71,22 @@ public class MailTests
     }
 
     [Fact]
+    public void AProtectedNoticeIsNotDeleted()
+    {
+        lock (GameRun.Server.Lock) GameRun.Server.State.Find("user_mail", 2)["mail_status"] = 6;
+        var run = ToMailList();
+        int calls = GameRun.Server.Calls.Count;
+        run.Do("tap " + List + "/ScrollView/Draggable/Mail_list_tip_01#2\nwait 2");
+        Assert.Equal("Unprotect", Route.Label(run, Window + "/3Button/Button2/back_text"));
+        run.Do("tap " + Window + "/3Button/Button3\nwait 3");
+
+        Assert.Equal("This mail is protected and cannot be deleted. Unprotect it first.", Route.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
+        Assert.Equal("OK", Route.Label(run, Parts + "/Panel_common_window/common_window/1Button/Button1/back_text"));
+        Assert.Equal(6, Status(2));
+        Assert.DoesNotContain("update_user_mail_status", GameRun.Server.Calls.Skip(calls));
+    }
+
+    [Fact]
     public void ServerRefusesAPresentReceivedTwice()
     {
         var server = GameRun.Server;

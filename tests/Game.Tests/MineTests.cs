@@ -76,8 +76,11 @@ public class MineTests
         run.Do("tap " + Window + "2Button/Button2\nwait 2");
         Assert.Equal("End the dig here?", Route.Label(run, Window + "text_label"));
         Assert.DoesNotContain("get_mine_result", server.Calls);
-        // Yes; the end panel waits for a touch, then the tip window.
-        run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3\ntap " + Window + "1Button/Button1\nwait 10");
+        // Yes; the end panel waits for a touch, then the tip window with one of the mine's tips (200 on).
+        run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3");
+        Assert.Equal("Tip", Route.Label(run, Window + "with_Title/Title_label"));
+        Assert.Contains(Route.Label(run, Window + "with_Title/text_label"), new[] { 200, 201, 202 }.Select(TextMessage.Instance.getMessage).Where(t => t != ""));
+        run.Do("tap " + Window + "1Button/Button1\nwait 10");
         Assert.Contains("get_mine_result", server.Calls);
         Assert.Equal(170, server.State["friend_point_now"]);
         Assert.Equal(5500, server.State["bell_now"]);
@@ -92,6 +95,21 @@ public class MineTests
         run.Do("touch 320 480\nwait 10");
         Assert.Equal("Friend points: 170", Route.Label(run, Parts + "Panel_Dig_List/UI/Top/Point_Window/SortOrder_Label"));
         Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void TheEndButtonAsksFirstThenEndsTheDigWithItsResult()
+    {
+        var server = GameRun.Server;
+        var run = ToMine();
+        run.Do("tap " + Tips + "Dig_list_tip_01#3\nwait 3\ntap " + Parts + "Panel_ClaneSelect/UI/Challenge_Button\nwait 12\n" +
+            "tap UI Root/Part_Battle/Panel_miningtop/End_Button\nwait 2");
+        Assert.Equal("Leave the mine now? The dig ends and you keep what you have found.", Route.Label(run, Window + "text_label"));
+        Assert.Equal("Yes", Route.Label(run, Window + "2Button/Button1/back_text"));
+        Assert.Equal("No", Route.Label(run, Window + "2Button/Button2/back_text"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3\ntap " + Window + "1Button/Button1\nwait 10");
+        Assert.Contains("get_mine_result", server.Calls);
+        Assert.NotNull(run.Find("UI Root/Part_Menu/Menu_Manager_UI/MenuManager_ResultMine"));
     }
 
     [Fact]

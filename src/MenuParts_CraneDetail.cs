@@ -902,7 +902,7 @@ public class MenuParts_CraneDetailMini : MonoBehaviour
 					}
 					else{
 						labelHP_.text = colorCode_hp + calcedParam.calced_hp.ToString();
-						labelHP_Title_.text = textMsg.getMessage( 4452 );
+						labelHP_Title_.text = textMsg.getMessage( 4352 );
 					}
 
 					if(deff_slayer != null){

@@ -170,6 +170,27 @@ public class ColosseumTests
     }
 
     [Fact]
+    public void ARankingBattleWonShowsTheBattlePointsWon()
+    {
+        FillFirstParty();
+        ArmourCranes();
+        try
+        {
+            var run = Route.ToBaseMap("01_Ranking");
+            run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/01_Competition\nwait 5\n"
+                + "tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 2\ntap " + Window + "2Button/Button1\nwait 15");
+            var data = ColosseumDataManager.instance;
+            Route.DropUntil(run, () => data._isFinished, 300);
+            run.WaitUntil(() => run.Find("UI Root/Part_Battle/Panel_coliseum_win") != null, 10);
+            run.Do("touch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
+            // The player, with no score, ranks below the opponent: a win over a higher rank, one battle point,
+            // the event's item points and all the friend points.
+            Assert.Equal("You beat a higher-ranked player! Battle points: 1\nItem points +5\nFriend points +10", Route.Label(run, Window + "text_label"));
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
     public void ATeamWithAnEmptySlotCannotChallenge()
     {
         var server = GameRun.Server;

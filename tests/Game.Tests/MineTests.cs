@@ -25,6 +25,8 @@ public class MineTests
         Assert.Equal("Copper Mine", Route.Label(run, Tips + "Dig_list_tip_01#3/Background/Label_DigTitle"));
         Assert.Equal("30", Route.Label(run, Tips + "Dig_list_tip_01#3/Background/Point/Point_Label_01"));
         Assert.Equal("60", Route.Label(run, Tips + "Dig_list_tip_01#2/Background/Point/Point_Label_01"));
+        // The server's mine points carry event type 1: its name shows on the tip.
+        Assert.Equal("Special points!", Route.Label(run, Tips + "Dig_list_tip_01#3/Background/Event_Type"));
         int calls = server.Calls.Count;
         run.Do("tap " + Tips + "Dig_list_tip_01#3\nwait 3");
         Assert.Contains("get_mine_item_list", server.Calls.Skip(calls));
@@ -76,8 +78,11 @@ public class MineTests
         run.Do("tap " + Window + "2Button/Button2\nwait 2");
         Assert.Equal("End the dig here?", Route.Label(run, Window + "text_label"));
         Assert.DoesNotContain("get_mine_result", server.Calls);
-        // Yes; the end panel waits for a touch, then the tip window.
-        run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3\ntap " + Window + "1Button/Button1\nwait 10");
+        // Yes; the end panel waits for a touch, then the tip window with one of the mine's tips (200 on).
+        run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3");
+        Assert.Equal("Tip", Route.Label(run, Window + "with_Title/Title_label"));
+        Assert.InRange(TextMessage.Instance.getMessageID(Route.Label(run, Window + "with_Title/text_label")), 200, 202);
+        run.Do("tap " + Window + "1Button/Button1\nwait 10");
         Assert.Contains("get_mine_result", server.Calls);
         Assert.Equal(170, server.State["friend_point_now"]);
         Assert.Equal(5500, server.State["bell_now"]);

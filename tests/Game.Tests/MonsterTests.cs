@@ -70,8 +70,13 @@ public class MonsterTests
         run.Do("tap " + Icon(run, Sale, free[0]) + "\nwait 1\ntap " + Icon(run, Sale, free[1]) + "\nwait 1");
         Assert.Equal(2, sale.GetSelectedUserUnit().Length);
         int price = sale.GetSelectedUserUnit().Sum(u => GetServer_UserUnitMng.CalcUnitSalePrice(u));
-        run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2\n" +
-               "tap " + Parts + "Panel_common_window/common_window/2Button/Button1\nwait 4");
+        run.Do("tap " + Sale + "UI/Under/Change/OKButton/OKButton\nwait 2");
+        const string Window = Parts + "Panel_common_window/common_window/";
+        // The confirm sums the units' sale_price as the server sent them.
+        int shown = free.Sum(id => (int)GameRun.Server.State.Find("user_unit", id)["sale_price"]);
+        Assert.Equal("Sell them for " + shown + " bells?", run.Find(Window + "text_label").GetComponent<UILabel>().text);
+        Assert.Equal("Sell Cancel", run.Find(Window + "2Button/Button1/back_text").GetComponent<UILabel>().text + " " + run.Find(Window + "2Button/Button2/back_text").GetComponent<UILabel>().text);
+        run.Do("tap " + Window + "2Button/Button1\nwait 4");
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
         Assert.Equal("sale_user_unit", GameRun.Server.Calls.Last());
         Assert.Equal(bell + price, GameRun.Server.State["bell_now"]);
@@ -290,6 +295,7 @@ public class MonsterTests
             Assert.Equal(fire.OrderBy(i => i), listed.OrderBy(i => i));
             // Outside the parties, seed unit 9 (level 10) comes before unit 5 (level 1).
             Assert.True(System.Array.IndexOf(listed, 9) < System.Array.IndexOf(listed, 5));
+            Assert.Equal("Level", run.Find(Parts + "Panel_monster_list_camera_scroll/UI/Top/Sort_Window/SortOrder_Label").GetComponent<UILabel>().text);
         });
     }
 

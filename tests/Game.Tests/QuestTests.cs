@@ -11,6 +11,14 @@ public class QuestTests
     static GameRun ToDeck(int tip, bool sturdy = false)
     {
         if (sturdy) GameRun.Server.World["quest_data"]["2"] = System.Text.Json.Nodes.JsonNode.Parse("{\"stages\": [[3], [3]]}");
+        var run = ToQuest(tip);
+        run.Do("tap " + Parts + "Panel_quest_friend_list/ScrollView/Draggable/Quest_friend_list_tip_01\nwait 5");
+        return run;
+    }
+
+    /// <summary>From the title to the tap on the quest at the list's tip.</summary>
+    static GameRun ToQuest(int tip)
+    {
         var run = GameRun.Start(true);
         run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n" +
             "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 2\n" +
@@ -18,9 +26,25 @@ public class QuestTests
             "tap " + Parts + "Menu_MainUI/panel_MainMenu/Under/QuestButton/QuestButton\nwait 5\n" +
             "tap " + Parts + "Panel_map_area_select/ScrollView/Draggable/Map_01(Clone)/Icon_01/Icon_01\nwait 5\n" +
             "tap " + Parts + "Panel_map_area_01_d02/point_01/map_icon_dungeon_01/map_icon_dungeon_01\nwait 5\n" +
-            "tap " + Parts + "Panel_quest_list/ScrollView/Draggable/Quest_list_tip_01#" + tip + "\nwait 5\n" +
-            "tap " + Parts + "Panel_quest_friend_list/ScrollView/Draggable/Quest_friend_list_tip_01\nwait 5");
+            "tap " + Parts + "Panel_quest_list/ScrollView/Draggable/Quest_list_tip_01#" + tip + "\nwait 5");
         return run;
+    }
+
+    [Fact]
+    public void TooLittleStaminaForTheQuestOffersARefillForCoreStones()
+    {
+        var server = GameRun.Server;
+        server.State["stamina_now"] = 0;
+        int stones = server.State["free_corestone_now"] + server.State["pay_corestone_now"];
+        var run = ToQuest(2);
+        const string Window = Parts + "Panel_common_window/common_window/";
+        Assert.Equal("You do not have enough stamina. Refill it for core stones?", Text(run, Window + "text_label"));
+        run.Do("tap " + Window + "2Button/Button1\nwait 5");
+        Assert.Equal("shop_stamina_recovery", server.Calls[server.Calls.Count - 1]);
+        // world.json shop_prices: a refill costs 5 core stones.
+        Assert.Equal(stones - 5, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
+        Assert.Equal(server.State["stamina_max"], server.State["stamina_now"]);
+        Assert.Equal("Your stamina is full again.", Text(run, Window + "text_label"));
     }
 
     [Fact]

@@ -27,7 +27,7 @@ public class MineTests
         Assert.Equal("30", Route.Label(run, Tips + "Dig_list_tip_01#3/Background/Point/Point_Label_01"));
         Assert.Equal("Training Ground", Route.Label(run, Tips + "Dig_list_tip_01#2/Background/Label_DigTitle"));
         Assert.Equal("45", Route.Label(run, Tips + "Dig_list_tip_01#2/Background/Point/Point_Label_01"));
-        Assert.NotNull(run.Find(Tips + "Dig_list_tip_01#2/Background/Event_Type"));
+        Assert.Equal(TextMessage.Instance.getMessage(4113), Route.Label(run, Tips + "Dig_list_tip_01#2/Background/Event_Type"));
         Assert.Null(run.Find(Tips + "Dig_list_tip_01#3/Background/Event_Type"));
         int calls = server.Calls.Count;
         run.Do("tap " + Tips + "Dig_list_tip_01#2\nwait 3");
@@ -90,7 +90,7 @@ public class MineTests
         // Yes; the end panel waits for a touch, then the tip window with one of the mine's tips (200 on).
         run.Do("tap " + Window + "2Button/Button1\nwait 5\ntouch 320 480\nwait 3");
         Assert.Equal("Tip", Route.Label(run, Window + "with_Title/Title_label"));
-        Assert.Contains(Route.Label(run, Window + "with_Title/text_label"), new[] { 200, 201, 202 }.Select(TextMessage.Instance.getMessage).Where(t => t != ""));
+        Assert.InRange(TextMessage.Instance.getMessageID(Route.Label(run, Window + "with_Title/text_label")), 200, 202);
         run.Do("tap " + Window + "1Button/Button1\nwait 10");
         Assert.Contains("get_mine_result", server.Calls);
         Assert.Equal(190, server.State["friend_point_now"]);

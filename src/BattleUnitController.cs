@@ -806,9 +806,6 @@ public class BattleUnitController : MonoBehaviour
     //----------------------------------------------------------------------
 
     /// <summary>
-    /// ポーズ状態の指定
-    /// </summary>
-    /// <summary>
     /// 敵スキル「スキルリセット」: the skills of the given slots go back to their full charge turns.
     /// </summary>
     public IEnumerator SkillReset( List<int> slots )
@@ -820,6 +817,9 @@ public class BattleUnitController : MonoBehaviour
         yield break;
     }
 
+    /// <summary>
+    /// ポーズ状態の指定
+    /// </summary>
     public void SetPause( bool isPause )
     {
         // Repeated calls with the same state do nothing.

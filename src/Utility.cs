@@ -64,15 +64,15 @@ public static class Utility
 	}
 
 	/// <summary>
-	/// As setupButton, with the one handler MyOnClick/MyOnPress/MyOnRelease for every object, given
-	/// arg, or the object itself when arg is null (a handler without a parameter gets nothing).
+	/// As setupButton, with the one handler methodName (MyOnClick/MyOnPress/MyOnRelease when null) for
+	/// every object, given the object itself (a handler without a parameter gets nothing).
 	/// </summary>
-	public static UIEventTrigger[] setupButtonWithArgument(GameObject root, bool includeInactive, eButtonTrigger trigger, MonoBehaviour target, object arg = null)
+	public static UIEventTrigger[] setupButtonWithArgument(GameObject root, bool includeInactive, eButtonTrigger trigger, MonoBehaviour target, string methodName = null)
 	{
-		return join(root, includeInactive, trigger, target, true, arg);
+		return join(root, includeInactive, trigger, target, true, methodName ?? "MyOn" + trigger);
 	}
 
-	private static UIEventTrigger[] join(GameObject root, bool includeInactive, eButtonTrigger trigger, MonoBehaviour target, bool withArgument, object arg)
+	private static UIEventTrigger[] join(GameObject root, bool includeInactive, eButtonTrigger trigger, MonoBehaviour target, bool withArgument, string handler)
 	{
 		List<UIEventTrigger> joined = new List<UIEventTrigger>();
 		// A button that is a direct child is looked up by its handler's name first.
@@ -86,7 +86,7 @@ public static class Utility
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(includeInactive))
 		{
 			GameObject button = t.gameObject;
-			string methodName = withArgument ? "MyOn" + trigger : "On" + trigger + "_" + button.name;
+			string methodName = withArgument ? handler : "On" + trigger + "_" + button.name;
 			if (!hasMethod(target.GetType(), methodName))
 				continue;
 
@@ -95,7 +95,7 @@ public static class Utility
 				eventTrigger = button.AddComponent<UIEventTrigger>();
 			EventDelegate del = new EventDelegate(target, methodName);
 			if (del.parameters.Length == 1)
-				del.parameters[0].value = arg ?? button;
+				del.parameters[0].value = button;
 			switch (trigger)
 			{
 			case eButtonTrigger.Click: EventDelegate.Add(eventTrigger.onClick, del); break;

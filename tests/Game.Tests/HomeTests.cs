@@ -56,6 +56,18 @@ public class HomeTests
     }
 
     [Fact]
+    public void GachaBannerOpensTheGachaListWithItsGachaOpen()
+    {
+        var run = ToHome();
+        run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3\ntap " + Parts + "/Panel_common_window_M/common_window/1Button/Button1\nwait 2\n" +
+               "tap " + Parts + "/Panel_home/bottom/Buttons/Button_Event_A\nwait 6");
+
+        // world.json's first banner: type 1 with value 1, the unit gacha 1, whose tip opens on its status.
+        Assert.Equal("Gacha", Route.Label(run, Top + "/Sub_Window/SubTitle_Label"));
+        Assert.NotNull(run.Find(Parts + "/Panel_Gacha/ScrollView/Draggable/tip_0001_9998/Tween_01/Scroll_Area/Draggable/Gacha_List_Status_Tip_01(Clone)"));
+    }
+
+    [Fact]
     public void StaminaRecoversWithGameTime()
     {
         lock (GameRun.Server.Lock)

@@ -170,13 +170,16 @@ public class ColosseumTests
     }
 
     [Fact]
-    public void ATeamWithAnEmptySlotCannotChallenge()
+    public void ATeamWithAnEmptySlotTurnsTheChallengeButtonOff()
     {
         var server = GameRun.Server;
         server.State.Find("user_unit_party", 1, "party_num")["u_unit_id_5"] = -1;
         var run = Route.ToBaseMap("Transform/Icon_02");
         run.Do("tap " + Parts + "Panel_Colosseum_select/Grid/03_VsBattle\nwait 2\n"
             + "tap " + Parts + "Panel_Colosseum_CooperationSelect/Grid/01_Random\nwait 5");
+        // The deck select turns the button off: its collider takes no touch, its glow (Eff) is gone.
+        Assert.False(run.Find(Parts + "Panel_deckselect/Challenge_Button").GetComponent<BoxCollider>().enabled);
+        Assert.Null(run.Find(Parts + "Panel_deckselect/Challenge_Button/Eff"));
         int calls = server.Calls.Count;
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button\nwait 3");
         Assert.False(PhotonNetwork.connected);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -60,11 +61,16 @@ public sealed class GameRun
         return run;
     }
 
-    /// <summary>Runs console commands, one a line; gives what they printed.</summary>
-    public string Do(string commands)
+    /// <summary>
+    /// Runs console commands, one a line; gives what they printed. Fails the test when a command
+    /// finds no object at its path, unless mayMiss (a test that means to miss).
+    /// </summary>
+    public string Do(string commands, bool mayMiss = false)
     {
         output.GetStringBuilder().Clear();
         foreach (var line in commands.Split('\n')) console.Execute(line);
+        var miss = Regex.Match(output.ToString(), "^(tap|drag|tree): no active object at .*|^type: no input field at .*|^slide: no slider at .*", RegexOptions.Multiline);
+        Assert.False(miss.Success && !mayMiss, miss.Value);
         return output.ToString();
     }
 

@@ -71,13 +71,19 @@ public class MailTests
     }
 
     [Fact]
-    public void ServerRefusesAPresentReceivedTwice()
+    public void AReceivedPresentIsListedLastAndOpensNoReceiveWindow()
     {
         var server = GameRun.Server;
         lock (server.Lock) server.State.Find("user_mail", 1)["mail_status"] = 4;
         var run = ToMailList();
-        run.Do("tap " + List + "/ScrollView/Draggable/Mail_list_tip_01\nwait 2");
-        // A received present opens no receive window.
-        Assert.Null(run.Find(Window + "/1Button/Button1"));
+        // Mail 1, the newest, is the first row made; received, it is placed below the three not yet read or received.
+        const string Row = List + "/ScrollView/Draggable/Mail_list_tip_01";
+        Assert.Equal("Welcome", Route.Label(run, Row + "/Background/Line_01/Label_Title"));
+        float y = run.Find(Row).transform.localPosition.y;
+        Assert.Equal(3, run.Find(List + "/ScrollView/Draggable").transform.Cast<UnityEngine.Transform>().Count(r => r.localPosition.y > y));
+        int calls = server.Calls.Count;
+        run.Do("tap " + Row + "\nwait 2");
+        Assert.Null(run.Find(Window));
+        Assert.DoesNotContain("update_user_mail_status", server.Calls.Skip(calls));
     }
 }

@@ -81,13 +81,15 @@ public class MenuListTests
         Assert.NotNull(run.Find(List + "05_Option_tip"));
 
         LocalSaveData.CreateInstance();     // the app ends: only the device's save is left
-        run = ToMenuList();
+        run = GameRun.Start();              // the terms agreed: the title goes on to the menu
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start");
+        run.WaitUntil(() => run.PartManager.currentPart == PartManager.ePart.Menu && Input.enable);
         Assert.Equal(0.25f, Sound.Instance.getBgmMasterVolume());
         Assert.Equal(0.5f, Sound.Instance.getSeMasterVolume());
         Assert.Equal(CraneCtrlOption.eCtrlType.ButtonOnly, LocalSaveData.Instance.craneCtrlOption_.getSideCtrlType());
         Assert.Equal(CraneCtrlOption.eBtnPlace.Normal, LocalSaveData.Instance.craneCtrlOption_.getButtonPlacement());
         Assert.False(LocalSaveData.Instance.disp_element_relations_flag);
-        run.Do("tap " + List + "05_Option_tip\nwait 3");
+        run.Do("wait 3\ntap " + Parts + "Menu_MainUI/panel_MainMenu/Top/HomeButton/HomeButton\nwait 3\ntap " + List + "05_Option_tip\nwait 3");
         Assert.Equal(0.25f, run.Find(Option + "S_Option/BGM_Gauge").GetComponent<UISlider>().value);
         Assert.Equal("Buttons", Route.Label(run, Option + "S_Option/CC_01/CraneCtrl_Text_01"));
     }

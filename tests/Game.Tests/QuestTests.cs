@@ -13,8 +13,7 @@ public class QuestTests
         if (sturdy) GameRun.Server.World["quest_data"]["2"] = System.Text.Json.Nodes.JsonNode.Parse("{\"stages\": [[3], [3]]}");
         var run = GameRun.Start(true);
         run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n" +
-            "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 2\n" +
-            "tap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 10\n" +
+            "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 12\n" +
             "tap " + Parts + "Menu_MainUI/panel_MainMenu/Under/QuestButton/QuestButton\nwait 5\n" +
             "tap " + Parts + "Panel_map_area_select/ScrollView/Draggable/Map_01(Clone)/Icon_01/Icon_01\nwait 5\n" +
             "tap " + Parts + "Panel_map_area_01_d02/point_01/map_icon_dungeon_01/map_icon_dungeon_01\nwait 5\n" +

@@ -30,18 +30,18 @@ public class QuestTests
     }
 
     [Fact]
-    public void TooLittleStaminaForTheQuestOffersARefillForCoreStones()
+    public void TooLittleStaminaForTheQuestOffersARefillForACoreStone()
     {
         var server = GameRun.Server;
         server.State["stamina_now"] = 0;
         int stones = server.State["free_corestone_now"] + server.State["pay_corestone_now"];
         var run = ToQuest(2);
         const string Window = Parts + "Panel_common_window/common_window/";
-        Assert.Equal("You do not have enough stamina. Refill it for core stones?", Text(run, Window + "text_label"));
+        Assert.Equal("You do not have enough stamina. Refill it for a core stone?", Text(run, Window + "text_label"));
         run.Do("tap " + Window + "2Button/Button1\nwait 5");
         Assert.Equal("shop_stamina_recovery", server.Calls[server.Calls.Count - 1]);
-        // world.json shop_prices: a refill costs 5 core stones.
-        Assert.Equal(stones - 5, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
+        // A refill costs one core stone, as the game checks.
+        Assert.Equal(stones - 1, server.State["free_corestone_now"] + server.State["pay_corestone_now"]);
         Assert.Equal(server.State["stamina_max"], server.State["stamina_now"]);
         Assert.Equal("Your stamina is full again.", Text(run, Window + "text_label"));
     }

@@ -138,7 +138,7 @@ public class GameConsole
     void Print(Transform t, int depth)
     {
         if (!t.gameObject.activeInHierarchy) return;
-        var label = t.GetComponent<UILabel>();
+        var label = (UILabel)t.GetComponent("UILabel");     // by name: looking makes no label on a placeholder, as GetComponent<T> would
         output.WriteLine(new string(' ', depth * 2) + t.name + (label != null && !string.IsNullOrEmpty(label.text) ? "  \"" + label.text.Replace("\n", "\\n") + "\"" : ""));
         foreach (Transform c in t) Print(c, depth + 1);
     }

@@ -77,7 +77,8 @@ public class GroupBattleTests
     {
         // A ranking event's battle first asks to use one of the day's free plays.
         run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button" + (ranking ? "\nwait 2\ntap " + Window + "2Button/Button1" : ""));
-        run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true, 400);
+        // The screen looked at (tree) every 2 seconds, as a player watches it: looking changes nothing.
+        run.WaitUntil(() => GroupBattleDataManager.instance?._isFinished == true || run.Do("tree\nwait 2") == null, 400);
         var data = GroupBattleDataManager.instance;
         run.Do("wait 5\ntouch 320 300\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 10");
         Assert.Contains(ranking ? "get_group_battle_result_ev" : "get_group_battle_result", GameRun.Server.Calls);

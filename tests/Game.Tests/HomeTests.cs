@@ -91,20 +91,19 @@ public class HomeTests
     }
 
     [Fact]
-    public void BannersOpenTheirGachaAndTheirEventQuests()
+    public void BannersOpenTheirEventQuestsAndTheirGacha()
     {
         var run = ToHome();
         run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3\ntap " + Parts + "/Panel_common_window_M/common_window/1Button/Button1\nwait 2\n" +
-               "tap " + Parts + "/Panel_home/bottom/Buttons/Button_Event_A\nwait 6");
-
-        // world.json's first banner: type 1 with value 1, the unit gacha 1, whose tip opens on its status.
-        Assert.Equal("Gacha", Route.Label(run, Top + "/Sub_Window/SubTitle_Label"));
-        Assert.NotNull(run.Find(Parts + "/Panel_Gacha/ScrollView/Draggable/tip_0001_9998/Tween_01/Scroll_Area/Draggable/Gacha_List_Status_Tip_01(Clone)"));
-
-        // The second: type 4 with value 2, the event area's Weekend Cave opened on its quests.
-        run.Do("tap " + Parts + "/Menu_MainUI/panel_MainMenu/Top/HomeButton\nwait 6\ntap " + Parts + "/Panel_home/bottom/Buttons/Button_Event_B\nwait 6");
+               "tap " + Parts + "/Panel_home/bottom/Buttons/Button_Event_B\nwait 6");
+        // world.json's second banner: type 4 with value 2, the event area's Weekend Cave opened on its quests.
         Assert.Equal("Weekend Cave", Route.Label(run, Top + "/Sub_Quest_Window/SubTitle_Label"));
         Assert.Equal("Weekend Cave 1", Route.Label(run, Parts + "/Panel_quest_list/ScrollView/Draggable/Quest_list_tip_01/Background/Label_QuestTitle"));
+
+        // Home again, and the first: type 1 with value 1, the unit gacha 1, whose tip opens on its status.
+        run.Do("tap " + Parts + "/Menu_MainUI/panel_MainMenu/Top/HomeButton\nwait 6\ntap " + Parts + "/Panel_home/bottom/Buttons/Button_Event_A\nwait 6");
+        Assert.Equal("Gacha", Route.Label(run, Top + "/Sub_Window/SubTitle_Label"));
+        Assert.NotNull(run.Find(Parts + "/Panel_Gacha/ScrollView/Draggable/tip_0001_9998/Tween_01/Scroll_Area/Draggable/Gacha_List_Status_Tip_01(Clone)"));
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
     }
 

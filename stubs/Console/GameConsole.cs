@@ -4,6 +4,8 @@
 //                 path is the N-th active child of that name
 //   touch X Y     presses the screen at pixel X, Y (from the bottom left; 640 x 960) for a frame and
 //                 lets go, as Input sees it: for a screen area that no object covers
+//   key NAME      presses the phone's key NAME (a KeyCode name: Escape for back, Menu) for a frame
+//                 and lets go for a frame, as Input sees it
 //   wait SECONDS  runs the game that many seconds of game time
 //   drag PATH DX DY  swipes the touch on the object at PATH by DX, DY screen pixels (y up)
 //   type PATH TEXT  types TEXT into the input field (UIInput) at PATH, as the phone's keyboard
@@ -58,6 +60,14 @@ public class GameConsole
                 UnityEngine.Input.SetMouseButton(0, true);
                 PlayerLoop.Step();
                 UnityEngine.Input.SetMouseButton(0, false);
+                PlayerLoop.Step();
+                break;
+            case "key":
+                KeyCode key;
+                if (!Enum.TryParse(arg, out key)) { output.WriteLine("key: no key " + arg); break; }
+                UnityEngine.Input.SetKey(key, true);
+                PlayerLoop.Step();
+                UnityEngine.Input.SetKey(key, false);
                 PlayerLoop.Step();
                 break;
             case "drag":

@@ -72,6 +72,19 @@ public class TitleTests
     }
 
     [Fact]
+    public void BackKeyOnTheTitleAsksToQuitAndCancelCloses()
+    {
+        const string window = "UI Root/Part_Title/Panel_common_window(Clone)/common_window/";
+        var run = GameRun.Start(newUser: true);
+        run.Do("wait 5\nkey Escape\nwait 2");
+        Assert.Equal("Quit the game?", Route.Label(run, window + "text_label"));
+        Assert.Equal("Cancel", Route.Label(run, window + "2Button/Button2/back_text"));
+        run.Do("tap " + window + "2Button/Button2\nwait 2");
+        Assert.Null(run.Find(window));
+        Assert.Equal(PartManager.ePart.Title, run.PartManager.currentPart);
+    }
+
+    [Fact]
     public void SupportAndTakeoverWindowsOpenAndClose()
     {
         const string support = "UI Root/Part_Title/Panel_Menu_window(Clone)";

@@ -78,10 +78,7 @@ public class HomeTests
         run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3\ntap " + Parts + "/Panel_common_window_M/common_window/1Button/Button1\nwait 3\n" +
                "tap " + Parts + "/Panel_common_window_L/common_window/2Button/Button2\nwait 3");
         // The phone's back key, pressed and let go.
-        UnityEngine.Input.SetKey(UnityEngine.KeyCode.Escape, true);
-        run.Do("wait 0.1");
-        UnityEngine.Input.SetKey(UnityEngine.KeyCode.Escape, false);
-        run.Do("wait 2");
+        run.Do("key Escape\nwait 2");
         const string W = Parts + "/Panel_common_window/common_window/";
         Assert.Equal("Leave the game and go back to the title screen?", Route.Label(run, W + "text_label"));
         Assert.Equal("Yes", Route.Label(run, W + "2Button/Button1/back_text"));

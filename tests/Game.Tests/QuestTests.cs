@@ -81,6 +81,11 @@ public class QuestTests
         var crane = battle._selecter._controllCrane._crane;
         Assert.Equal(CraneController.eCraneState.CraneState_NORMAL, crane.enumCraneState_);
         int hp = crane.hp_current;
+        // The phone's menu key opens the pause menu, as its button does; its back button closes it and the battle goes on.
+        run.Do("key Menu\nwait 2");
+        Assert.NotNull(run.Find("UI Root/Part_Battle/Panel_battlemenu/Button_Back"));
+        run.Do("tap UI Root/Part_Battle/Panel_battlemenu/Button_Back\nwait 2");
+        Assert.Null(run.Find("UI Root/Part_Battle/Panel_battlemenu"));
         // A touch 26% up the screen at x 400 of 640: the crane goes to x 0.82 (of -2..2) and drops.
         run.Do("touch 400 250\nwait 0.5");
         Assert.Equal(CraneController.eCraneState.CraneState_DOWN, crane.enumCraneState_);

@@ -58,6 +58,19 @@ public class HomeTests
     }
 
     [Fact]
+    public void MoreThanThreeHelpersPutMessage1509OnItsOwnLine()
+    {
+        // Issue 43: four helpers, no exp gained (1508); 1509 goes in front on a line of its own.
+        lock (GameRun.Server.Lock)
+            GameRun.Server.State.Data["helper_data"] = JsonNode.Parse("{\"helper_num\": 4, \"helper_point\": 20, \"helper_user_unit\": [], \"helper_names\": \"QWxpY2U=,Qm9i,Q2Fyb2w=,RGF2ZQ==\"}");
+        var run = ToHome();
+        run.Do("tap " + Parts + "/Panel_Information/OK_Button\nwait 3");
+
+        Assert.Equal("\nDave\nCarol\nBob\nAlice\nA crowd of friends came by!\nFriends took your monsters along: you got 20 friend points (now 220).",
+            Route.Label(run, Parts + "/Panel_common_window_M/common_window/Gacha/Text_label"));
+    }
+
+    [Fact]
     public void ClosedFunctionShowsClosedFuncWindow()
     {
         lock (GameRun.Server.Lock) GameRun.Server.World["invalid_ui_ids"] = JsonNode.Parse("[{\"id\": 40000}]");

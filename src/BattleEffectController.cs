@@ -77,10 +77,11 @@ public class BattleEffectController : MonoBehaviour {
 
 	GameObject duplicateEffect( CommonDefine.Effect id )
 	{
-		// Clones the first pooled instance and keeps its parent, so copies land in the same 2D or
-		// 3D cache.
+		// Clones the first pooled instance into the 2D or 3D cache by its layer, as createEffect
+		// does, even while the first instance plays under another parent.
 		GameObject gameObject = ( GameObject )GameObject.Instantiate( effectDictionary_[id][0] );
-		gameObject.transform.parent = effectDictionary_[id][0].transform.parent;
+		gameObject.transform.parent = gameObject.layer != _2dLayer ? _3dCacheTrans : _2dCacheTrans;
+		gameObject.GetComponent<BattleEffect>().Initialize(gameObject.transform.parent);
 		effectDictionary_[id].Add( gameObject );
 		return gameObject;
 	}

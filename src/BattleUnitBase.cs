@@ -554,7 +554,7 @@ public class BattleUnitBase : MonoBehaviour {
         if(_tobeScale.x > 1)
         {
          // 巨大ボ:乗算修正
-         tu.attack = Mathf.RoundToInt(2f * _manager._craneSelecter._craneSkill.GetGradeupRateGiantBall()) ;
+         tu.attack = Mathf.RoundToInt(tu.attack * 2f * _manager._craneSelecter._craneSkill.GetGradeupRateGiantBall()) ;
         }
         if (_manager._part_battle._codedData.is_fever) {
         	tu.attack = (int)(tu.attack * 1f);

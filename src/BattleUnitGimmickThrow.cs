@@ -30,7 +30,7 @@ public class BattleUnitGimmickThrow : BattleUnitBase {
 	void Start () {
 		// Non-garbage items wait for the throw manager to finish initializing unless _allow_init
 		// is set; garbage always proceeds.
-		if (throwType != eThrowType.garbage && !_allow_init && !_throwManager._isInitialized) {
+		if (throwType != eThrowType.garbage && !_allow_init && _throwManager != null && !_throwManager._isInitialized) {
 			return;
 		}
 		

@@ -238,10 +238,10 @@ public class BattleUnitSkillManager : MonoBehaviour
 	public List<int> getEnableSkillsSlots()
 	{
 		List<int> result = new List<int>();
-		// Every slot is read here, so this needs all six slots filled.
+		// Every slot is read here; empty slots are skipped.
 		for ( int i = 0; i < _skills.Length; i++)
 		{
-			if ( _skills[ i ]._restTurn.Value <= 0 )
+			if ( _skills[ i ] != null && _skills[ i ]._restTurn.Value <= 0 )
 			{
 				result.Add( i );
 			}

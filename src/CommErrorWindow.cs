@@ -315,7 +315,7 @@ public class CommErrorWindow : MonoBehaviour{
 			   || _error_act == Error_Setting.eErrorAnswer.CloseFunction){
 				return false;
 			}
-			if(isBattleStart && _error_act == Error_Setting.eErrorAnswer.VirsionUpdate){
+			if(!isBattleStart && _error_act == Error_Setting.eErrorAnswer.VirsionUpdate){
 				return false;
 			}
 		}
@@ -416,16 +416,15 @@ public class CommErrorWindow : MonoBehaviour{
 	public IEnumerator PhotonNetworkDisconnectedError(Hashtable arg, int msg_id){
 		string msg = textMsg_.getMessage(msg_id);
 
-		Input.forceEnable();
+		int count = Input.forceEnable();
 		open(msg);
 		yield return StartCoroutine(closeWait());
 		_part_manager.ForceTransit(PartManager.ePart.Menu, arg);
 		while(_part_manager.is_in_transitioning){
 			yield return 0;
 		}
-		// This releases only one count, matching the single forceEnable above rather than a saved
-		// count.
-		Input.revertForceEnable(1);
+		// This restores the count saved by the forceEnable above.
+		Input.revertForceEnable(count);
 	
 	}
 }

@@ -258,7 +258,7 @@ public class CraneArm : MonoBehaviour
 		_rigidbody.isKinematic = true;
 		_joint.useMotor = false;
 		_isRolling = true;
-		_keep_angle_enable = true;
+		_keep_angle_enable = false;
 	}
 
 	/// <summary>

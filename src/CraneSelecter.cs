@@ -89,7 +89,7 @@ public class CraneSelecter : MonoBehaviour
 		_part_battle = part_battle;
 
 		_leaderSkills = new BattleUnitLeaderSkills ();
-		if (_part_battle._user_units != null && _part_battle._user_units.Length > 1) {
+		if (_part_battle._user_units != null && _part_battle._user_units.Length > 0) {
 			Param_m_unit mLeaderUnit = MasterData.getUnitData (_part_battle._user_units [0].m_unit_id);
 			_leaderSkills.AddSkill (mLeaderUnit.leader_skill_no);
 		}

@@ -181,6 +181,7 @@ public class CraneSkill
 				_shield_flag = -1;
 			}
 		}
+		if (seach_shield == 0) return _shield_flag > 0;
 		// Reads one decimal digit of the summed value. Example: sum 120 with seach_shield 10 gives
 		// 12 % 10 = 2, so true.
 		int shield = _shield_flag / seach_shield;

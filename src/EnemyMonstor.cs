@@ -262,7 +262,10 @@ public class EnemyMonstor : MonoBehaviour
         {
             _isDamaging = false;
             isEnable_ = false;
-            _turnLabel.enabled = false;
+            if(_turnLabel != null)
+            {
+                _turnLabel.enabled = false;
+            }
             _anim.enabled = false;
             UILabel[] labels = GetComponentsInChildren<UILabel>();
             foreach(UILabel lb in labels)
@@ -944,7 +947,7 @@ public class EnemyMonstor : MonoBehaviour
         if(fptn.actionTime == 0)
         {
             fptn.actionTime++;
-            _old_action_ptn_id = fptn.action.id;
+            _old_action_ptn_id = fptn.id;
             yield return StartCoroutine(EnemyActionBase.GetAction(fptn.action.id, this).Action());
         }
     }

@@ -256,9 +256,9 @@ public class EnemyMonstorManager : MonoBehaviour {
 
         if (_currentEnemies != null) {
             foreach (EnemyMonstor monster in _currentEnemies) {
-                // This test is != 0, not > 0, so an enemy whose booked HP is negative still counts
-                // as alive here.
-                if (monster._hp_tobe.Value != 0) {
+                // This test is > 0, so an enemy whose booked HP is zero or negative counts as
+                // dead here.
+                if (monster._hp_tobe.Value > 0) {
                     this._leastOneIsLive = true;
                     
                 }
@@ -811,9 +811,9 @@ public class EnemyMonstorManager : MonoBehaviour {
     /// </summary>
     public void SetPause(bool isPause)
     {
-        // The first branch applies only before the last stage. On the last stage only the
-        // group-battle branch pauses an enemy.
-        if (this._stageEnemyNum != null && this._currentEnemies != null && _part_battle._codedData.current_stage.Value < _stageMax) {
+        // The first branch applies up to and including the last stage. Past the last stage only
+        // the group-battle branch pauses an enemy.
+        if (this._stageEnemyNum != null && this._currentEnemies != null && _part_battle._codedData.current_stage.Value <= _stageMax) {
             
             // The loop bound is the current stage's enemy count.
             for (int i = 0; i < this._stageEnemyNum[_part_battle._codedData.current_stage.Value - 1]; i++) {

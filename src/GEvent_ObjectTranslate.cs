@@ -43,7 +43,7 @@ public class GEvent_ObjectTranslate : GEvent {
 		}
 		// Waits a frame so iTween has attached its component.
 		yield return 0;
-		var using_itween = _tagetObject.GetComponent<iTween>();
+		var using_itween = _tagetObject != null ? _tagetObject.GetComponent<iTween>() : null;
 		// The component is read only once, so this loop runs as long as it was present at that
 		// read.
 		while (using_itween != null) {

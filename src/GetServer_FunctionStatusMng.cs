@@ -44,7 +44,7 @@ public class GetServer_FunctionStatusMng : MonoBehaviour {
 		{
 			if(func_id % i != 0)
 			{
-				int parent_func_id = (func_id / (i * 10)) * (i * 10);
+				int parent_func_id = (func_id / i) * i;
 				if(System.Array.Exists(invailedUiIds,(a)=>a.id == parent_func_id))
 				{
 					return true;

@@ -260,8 +260,8 @@ public class GetServer_UserCraneMng : MonoBehaviour
 		{
 			int errCode = 0;
 			// Retries until the request succeeds. In battle, the loop stops after the error window
-			// when AtBattle_NoError reports the error as acceptable; the response body is still
-			// parsed after that.
+			// when AtBattle_NoError reports the error as acceptable; the response body is then
+			// not parsed.
 			do{
 				partManager_.showLoadingIcon( true );
 			wwwMng.initRequest();
@@ -287,7 +287,7 @@ public class GetServer_UserCraneMng : MonoBehaviour
 			}while( roop );
 			partManager_.showLoadingIcon( false );
 			// Replaces the whole cached crane list with the server response.
-			JsonParamBase.parce_basic( out userCranes_ , wwwMng.getResponseBody() , "user_crane");
+			if( errCode >= 0 ) JsonParamBase.parce_basic( out userCranes_ , wwwMng.getResponseBody() , "user_crane");
 		}
 		
 		// ユーザクレーンプリセット
@@ -318,7 +318,7 @@ public class GetServer_UserCraneMng : MonoBehaviour
 				}
 			}while( roop );
 			partManager_.showLoadingIcon( false );
-				JsonParamBase.parce_basic( out userCranePreset_ , wwwMng.getResponseBody() , "user_crane_preset" );
+				if( errCode >= 0 ) JsonParamBase.parce_basic( out userCranePreset_ , wwwMng.getResponseBody() , "user_crane_preset" );
 			}
 		}
 

@@ -953,6 +953,7 @@ public class GetServer_UserUnitMng : MonoBehaviour
 			Param_m_unit_rarity_lv[] mUnitRarityLvDatas_ = MasterData.getUnitRarityLevelDataLevelArray(baseMUnit_.rarity, baseUnit.level);
 			// 突っ込んだ経験値（合体後のユーザーの所持経験値）
 			int inExp_ = totalGetExp;
+			totalAfterLevel_ = baseUnit.level;
 			// 合体前の所持経験値も足し合わせる
 			inExp_ += baseUnit.exp;
 

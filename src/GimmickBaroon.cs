@@ -44,7 +44,7 @@ public class GimmickBaroon : MonoBehaviour {
 			_rigidbody.mass = _joint.connectedBody.mass;
 		}
 		
-		_connectedBub = _joint.connectedBody.GetComponent<BattleUnitGimmickThrow>();
+		_connectedBub = _joint.connectedBody != null ? _joint.connectedBody.GetComponent<BattleUnitGimmickThrow>() : null;
 		_joint.anchor = new Vector2 (0f, -0.3f);
 		// The joint is turned on a frame later, presumably so it starts only after the first
 		// frame.

@@ -34,8 +34,8 @@ public class GimmickLoader : MonoBehaviour
 		if ( _throwGimmick != null ) {
 			yield return StartCoroutine(_throwGimmick.Initialize( posdata, units, unitSave, effectManager ));
 		}
-		// Throws if the prefab has no ThrowGimmickManager, because _throwGimmick is null here.
-		while ( !_throwGimmick._isInitialized ) {
+		// Waits only when the prefab has a ThrowGimmickManager.
+		while ( _throwGimmick != null && !_throwGimmick._isInitialized ) {
 			yield return 0;
 		}
 
@@ -60,7 +60,7 @@ public class GimmickLoader : MonoBehaviour
 		for( int df = 0; df < _colliders.Length; df++ ) {
 			if( _colliders[df] != null ){_colliders[df].enabled = false;}
 		}
-		_throwGimmick.	SetMoveFalse();
+		if ( _throwGimmick != null ) _throwGimmick.	SetMoveFalse();
 		
 	}
 	public void SetRigidbodyisntKinematic()
@@ -68,14 +68,14 @@ public class GimmickLoader : MonoBehaviour
 		for( int df = 0; df < _rigidbodies.Length; df++ ) {
 			if( _rigidbodies[df] != null && !_isKinematics[df]){_rigidbodies[df].isKinematic = false;}
 		}
-		_throwGimmick.	SetRigidbodyIsntKinematic();
+		if ( _throwGimmick != null ) _throwGimmick.	SetRigidbodyIsntKinematic();
 	}
 	public void SetColliderEnable()
 	{
 		for( int df = 0; df < _colliders.Length; df++ ) {
 			if( _colliders[df] != null ){	_colliders[df].enabled	= true;}
 		}
-		_throwGimmick.	SetColliderEnable();
+		if ( _throwGimmick != null ) _throwGimmick.	SetColliderEnable();
 	}
 	public void SetMove( bool isMove ) {
 		for( int df = 0; df < _rigidbodies.Length; df++ ) {
@@ -84,7 +84,7 @@ public class GimmickLoader : MonoBehaviour
 		for( int df = 0; df < _colliders.Length; df++ ) {
 			if( _colliders[df] != null ){_colliders[df].enabled = isMove;}
 		}
-		_throwGimmick.	SetMove( isMove );
+		if ( _throwGimmick != null ) _throwGimmick.	SetMove( isMove );
 	}
 	public bool IsComplete()
 	{
@@ -96,6 +96,6 @@ public class GimmickLoader : MonoBehaviour
 	}
 	public void SetPause( bool isPause )
 	{
-		_throwGimmick.SetPause( isPause );
+		if ( _throwGimmick != null ) _throwGimmick.SetPause( isPause );
 	}
 }

@@ -47,6 +47,7 @@ public class GroupBattleDataManager : MonoBehaviour {
 	void Awake () {
 		if (instance != null) {
 			Destroy( gameObject );
+			return;
 		}
 		instance = this;
 
@@ -249,6 +250,7 @@ public class GroupBattleDataManager : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		if( instance != this ) return;
 		instance = null;
 
 		//二人同時に居なくなり、OnLeavedRoom,OnPhotonPlayerDisconnectedが呼ばれない場合を想定

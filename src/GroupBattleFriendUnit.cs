@@ -63,8 +63,8 @@ public class GroupBattleFriendUnit : MonoBehaviour
         }
 
         // Renderers are gathered after the child destroy call; Destroy is deferred to the end of
-        // the frame, so these may still include child renderers.
-        _renderers = _transform.GetComponentsInChildren<Renderer>();
+        // the frame, so only the root's own renderers are taken.
+        _renderers = _transform.GetComponents<Renderer>();
         foreach (var r in _renderers)
         {
             r.enabled = false;

@@ -20,7 +20,7 @@ public class GroupBattleTrafficTransciever : Photon.MonoBehaviour
         set;
     }
 
-    private double rcv_time;
+    private static double rcv_time;
     private List<double> delta_time;
 
     public float _time_rag_av;
@@ -44,6 +44,9 @@ public class GroupBattleTrafficTransciever : Photon.MonoBehaviour
 
             delta_time = new List<double>();
         }
+        // rcv_time is shared by every view, so this battle's own view clears the last battle's.
+        if (photonView.isMine)
+            rcv_time = 0;
         name += photonView.viewID;
     }
 

@@ -72,6 +72,7 @@ public abstract class JsonParamBase{
 	public static bool parce_basic(ref JsonParamBase[] dat,Type t,JsonList table)
 	{
 		if (table == null) return false;
+		if (!t.IsSubclassOf(typeof(JsonParamBase))) return false;
 		
 		FieldInfo[] members;
 		// DeclaredOnly reads only the fields of the class that derives directly from
@@ -204,7 +205,7 @@ public abstract class JsonParamBase{
 							}
 
 							oneResult = JsonParamBase.parce_basic(ref subT,array_check,obj);
-							response = subT;
+							response = (subT != null && subT.Length > 0) ? subT[0] : null;
 				}
 
 				if(oneResult){

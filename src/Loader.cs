@@ -98,7 +98,7 @@ public class Loader : MonoBehaviour
 		{
 			Debug.Log(string.Concat(" path = ",path));
 			TextAsset ta = Resources.Load<TextAsset>(path);
-			action(new TextResource(ta.text) as T);
+			action(new TextResource((ta != null) ? ta.text : string.Empty) as T);
 		}
 		else
 		{

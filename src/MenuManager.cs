@@ -113,10 +113,10 @@ public class MenuManager : MonoBehaviour
 
         // ユニットアトラス管理
         UnitAtlasManager unitAtlasMng = this.GetComponent<UnitAtlasManager>();
-        // The static field is only set when this object had no UnitAtlasManager; if one already
-        // exists, unitAtlasManager_ keeps whatever it held before.
+        // The static field takes this object's UnitAtlasManager, adding one when none exists.
         if (unitAtlasMng == null)
-            unitAtlasManager_ = gameObject.AddComponent<UnitAtlasManager>();
+            unitAtlasMng = gameObject.AddComponent<UnitAtlasManager>();
+        unitAtlasManager_ = unitAtlasMng;
 
         menuMainUi_.AddComponent<MenuParts_MainUI>().Initialize(this);
         yield return StartCoroutine(menuMainUi_.AddComponent<MenuParts_MainUITopStatus>().Initialize(this));
@@ -191,8 +191,7 @@ public class MenuManager : MonoBehaviour
     void OnDestroy()
     {
         craneAtlas_ = null;
-        // Throws if unitAtlasManager_ was never assigned, which Initialize allows when the
-        // component already existed.
+        // Throws if unitAtlasManager_ was never assigned, as when Initialize has not run.
         unitAtlasManager_.DestroyAtlas();
 
         // 遷移中に遷移先が破棄された時

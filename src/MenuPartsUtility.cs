@@ -544,9 +544,15 @@ public class MenuPartsUtility
 				// The null test is always true, because the list is created above.
 				if(showRateList != null && showRateList.Count > 0)
 				{
-					// Compares descending, case-insensitively, as strings, not numbers, so "9"
-					// ranks above "10". The first entry after sorting is the one shown.
-					showRateList.Sort( delegate(string a, string b){ return string.Compare(b, a, true); } );
+					// Compares descending as numbers when both parse, otherwise case-insensitively
+					// as strings. The first entry after sorting is the one shown.
+					showRateList.Sort( delegate(string a, string b){
+						float fa, fb;
+						if(float.TryParse(a, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fa) &&
+						   float.TryParse(b, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fb))
+							return fb.CompareTo(fa);
+						return string.Compare(b, a, true);
+					} );
 					show_rate = showRateList[0].ToString();
 				}
 			}

@@ -125,8 +125,8 @@ public class MenuParts_AreaSelect : MenuPartsBase
 
 		Param_m_area mArea = MasterData.getAreaData(icon.areaId_);
 		if(mArea != null){icon.labelAreaName_.text = mArea.name;}
-		// mArea is used here even when the lookup above returned null.
-		Debug.Log("エリアID:"+ mArea.id +" エリアネーム:"+ mArea.name);
+		// The log is written only when the lookup above found the area.
+		if(mArea != null){Debug.Log("エリアID:"+ mArea.id +" エリアネーム:"+ mArea.name);}
 		return icon;
 	}
 

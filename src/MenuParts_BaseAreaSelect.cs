@@ -328,7 +328,7 @@ public class MenuParts_BaseAreaSelect : MenuPartsBase
 			Param.HomeInfoData homeData = GetServer_EventInfoMng.GetEventInfoData();
 			if (homeData != null)
 			{
-				Param.EventData[] eventData = homeData.event_data;
+				Param.EventData[] eventData = homeData.event_data ?? new Param.EventData[0];
 
 				// クレーン系のイベント
 				if (Array.Exists(eventData,  (Param.EventData a) => (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Scrapdown || 
@@ -370,12 +370,12 @@ public class MenuParts_BaseAreaSelect : MenuPartsBase
 				{
 					Param.EvRankingInfo rankingInfo = GetServer_RankingInfoMng.GetRankingInfo();
 					
-					if(rankingInfo != null && rankingInfo.m_colosseum_ev_id > 0)
+					if(rankingInfo != null && rankingInfo.m_colosseum_ev_id > 0 && rankingGuerrillaIconTrans_ != null)
 					{
 						rankingGuerrillaIconTrans_.gameObject.SetActive(true);
 					}
 				}
-				else
+				else if (rankingGuerrillaIconTrans_ != null)
 				{
 					rankingGuerrillaIconTrans_.gameObject.SetActive(false);
 				}

@@ -90,6 +90,7 @@ public class MenuParts_ClearBonusWindow : MenuPartsBase
 		Param_m_mission mMission = null;
 		Param_m_mission_incentive mMissionIncentive = null;
 		isGoMission_ = false;
+		isButtonClick_ = false;
 		if( mission_id == 0 ) yield break;
 		foreach ( Param.MissionData mission in missions)
 		{

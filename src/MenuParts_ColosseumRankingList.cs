@@ -186,7 +186,7 @@ public class MenuParts_ColosseumRankingList : MenuPartsBase
 		
 		if (!string.IsNullOrEmpty(rankingInfo_.last_ranking_updated))
 		{
-			DateTime rankingUpdateTime = DateTime.Parse(evrankingdata_.last_ranking_updated);
+			DateTime rankingUpdateTime = DateTime.Parse(rankingInfo_.last_ranking_updated);
 			updateTimeStr = rankingUpdateTime.Hour.ToString() + ":" + rankingUpdateTime.Minute.ToString("00");
 			RankingLabel_.text = TextMessage.Instance.castCtrlCode( TextMessage.Instance.getMessage( 4258 ),1,updateTimeStr);
 		}
@@ -335,6 +335,11 @@ public class MenuParts_ColosseumRankingList : MenuPartsBase
 			
 			count = RanKingList_[i].mRank_.Length;
 			
+			for(int j = count; j < RanKingList_[i].RanKingMenbarList_.Count; j++)
+			{
+				RanKingList_[i].RanKingMenbarList_[j].tipRoot_.SetActive(false);
+			}
+			
 			for(int j = 0; j < count;j++)
 			{
 				CreateRanKingMenbarPanel(i,j,RanKingList_[i].mRank_[j]);
@@ -379,7 +384,7 @@ public class MenuParts_ColosseumRankingList : MenuPartsBase
 		if (pageNow_ <= 0 && pageMax_ >= 1)
 		{
 			Arrow_Prev_.SetActive (false);
-			Arrow_Next_.SetActive (true);
+			Arrow_Next_.SetActive (pageMax_ > 1);
 		} 
 		else
 		{

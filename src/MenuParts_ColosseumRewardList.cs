@@ -26,7 +26,7 @@ public class MenuParts_ColosseumRewardList : MenuPartsBase
 
 	/// <summary>
 	/// One entry per unit or crane icon that can be held. flag_ 0 means unit, 1 means crane;
-	/// unitNo_ holds the unit id or the incentive object id accordingly.
+	/// unitNo_ holds the unit id or the crane id accordingly.
 	/// </summary>
 	private class IconList
 	{
@@ -191,7 +191,7 @@ public class MenuParts_ColosseumRewardList : MenuPartsBase
 		if(pageNow_ <= 0 && pageMax_ >= 1)
 		{
 			Arrow_Prev_.SetActive( false );
-			Arrow_Next_.SetActive( true );
+			Arrow_Next_.SetActive( pageMax_ > 1 );
 		}
 		else
 		{
@@ -533,7 +533,7 @@ public class MenuParts_ColosseumRewardList : MenuPartsBase
 					Num.text		= TextMessage.Instance.castCtrlCode(Num.text, (int)TextMessage.CastCtrlCodeDefine.MY_NUM, mIncentive.num.ToString());
 					icon			= Crane_obj.transform.GetComponent<UISprite>();
 					icon.atlas		= MenuManager.craneAtlas_;
-					icon.spriteName = string.Format("CraneIcon{0:D3}", mIncentive.object_id);
+					icon.spriteName = string.Format("CraneIcon{0:D3}", mCraneCapsule.m_crane_id);
 					
 					List<Param_m_crane_slayer> mCraneSlayerList = MasterData.getCraneSlayerData(mCraneCapsule.m_crane_id);
 					if (mCraneSlayerList.Count > 0)
@@ -553,9 +553,9 @@ public class MenuParts_ColosseumRewardList : MenuPartsBase
 					IconList Icon = new IconList();
 					Icon.Icon_ = Iconobj;
 					Icon.flag_ = 1;
-					// Crane entries store the capsule object id here, not m_crane_id; the hold
+					// Crane entries store the crane id of the capsule here; the hold
 					// handler passes it on as m_crane_id.
-					Icon.unitNo_ = mIncentive.object_id;
+					Icon.unitNo_ = mCraneCapsule.m_crane_id;
 					Icon.unuitLv_ = mCraneCapsule.lv;
 					IconListDatas_.Add(Icon);
 					Iconobj.name = "Icon_transform";

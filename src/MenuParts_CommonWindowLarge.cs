@@ -133,8 +133,8 @@ public class MenuParts_CommonWindowLarge : MenuParts_CommonWindow
     public IEnumerator AppearCommonWindowPopUpPibotSelect(bool isScrollpibotCenter = false , bool isLabelAlignCenter = false)
     {
         gameObject.SetActive(true);
-        // Text is centered only when it is shorter than the visible area. Longer text keeps the
-        // current pivot so it can still scroll from the top.
+        // Text is centered only when it is shorter than the visible area. Longer text uses the
+        // default pivot so it can still scroll from the top.
         if (isScrollpibotCenter)
         {
             float TextH = labelWindowMainText_.height;
@@ -142,6 +142,10 @@ public class MenuParts_CommonWindowLarge : MenuParts_CommonWindow
             if (TextH < scrViewSize.y)
             {
                 scrollWondowMainText_.contentPivot = UIWidget.Pivot.Center;
+            }
+            else
+            {
+                scrollWondowMainText_.contentPivot = pivotScrollViewDef_;
             }
         }
         else

@@ -141,6 +141,7 @@ public class MenuParts_CraneAndDeckSelect : MenuParts_CranePresetBase
 		icon.SetLabelUnitLevel(units[slot].level.ToString());
 		icon.SetUserUnitData(units[slot]);
 		icon.SetDrawIcon(true);
+		icon.SetDrawLevel(true);
 		SetButtonIcon(icon.GetButtonObject(), isRegisterButtonClick);
 		// Only the leader slot drives the leader skill text; when slot 0 is empty the placeholder
 		// written by ChangeDeckUnitData stays.

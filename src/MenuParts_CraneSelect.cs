@@ -855,9 +855,8 @@ public class MenuParts_CraneSelect : MenuPartsBase
 				yield return null;
 		}
 
-		// The possession label counts only the first batch of up to 30 icons, not every crane
-		// loaded later.
-		int craneNum = craneIcons_.Count;
+		// The possession label counts every crane in the list, including those loaded later.
+		int craneNum = userCranes_.Length;
 		maxCranePossessionNum_ = GetServer_UserDataMng.GetUserData().crane_max;
 
 		SetIconNum( craneNum );

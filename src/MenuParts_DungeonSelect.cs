@@ -179,9 +179,9 @@ public class MenuParts_DungeonSelect : MenuPartsBase
                 opendDungeonIds.Add(dungeonId);
             }
         }
-        // opendDungeonIds is now the saved list itself, so the IDs added below are also saved by
-        // save().
-        LocalSaveData.Instance.checkerDungeonIdList = opendDungeonIds;
+        // The saved list gets a copy, so the IDs added below stay local until openNewDungeons
+        // records them.
+        LocalSaveData.Instance.checkerDungeonIdList = new List<int>(opendDungeonIds);
 
         //--OPENしているダンジョンを確認
         foreach (Param.Dungeon dungeon in param_userQuest_.dungeon)
@@ -255,7 +255,8 @@ public class MenuParts_DungeonSelect : MenuPartsBase
         List<int> oldDungeonIds = LocalSaveData.Instance.checkerDungeonIdList;
         foreach (Param_m_dungeon dungeon in Array.FindAll(dungeons, 
             a => !oldDungeonIds.Contains(a.id) 
-            && Array.Exists(param_userQuest_.dungeon,b => b.dungeon_id == a.id)))
+            && Array.Exists(param_userQuest_.dungeon,b => b.dungeon_id == a.id
+                && Array.Exists(b.quest, q => q.status != (int)CommonDefine.Quest_Status.Quest_Status_Not_Open))))
         {
             // Input stays blocked while each effect plays; if no icon matches, input is still
             // turned off and nothing turns it back on.

@@ -432,8 +432,11 @@ public class MenuParts_EventGenreList : MenuPartsBase
         }));
 
         // The slide-out starts with index 0 and starts the last index last. That last entry's
-        // finish sets isTweenSlideOutAllFinish_. With an empty list this index throws.
-        genreListData_[genreListData_.Count - 1].SlideOutTweenPosition.AddOnFinished(OnTweenSlideOutFinish);
+        // finish sets isTweenSlideOutAllFinish_. With an empty list no callback is added.
+        if (genreListData_.Count > 0)
+        {
+            genreListData_[genreListData_.Count - 1].SlideOutTweenPosition.AddOnFinished(OnTweenSlideOutFinish);
+        }
         foreach(EventGenreData list in genreListData_)
         {
             Utility.setupButtonWithArgument(list.tipRootTrans_.gameObject, true,
@@ -622,7 +625,8 @@ public class MenuParts_EventGenreList : MenuPartsBase
                 rootTrans.localPosition.y, 0.0f);
         }
 
-        isTweenSlideOutAllFinish_ = false;
+        // With no entries no tween sets the flag, so it starts set.
+        isTweenSlideOutAllFinish_ = drawQuestListNum_ <= 0;
 
         //リストの番号の小さい順にスライドアニメーション
         for (int i = 0; i < drawQuestListNum_; ++i)

@@ -444,7 +444,7 @@ public class MenuParts_GachaList : MenuPartsBase
 	{
 		if(gachaTipData == null) return;
 
-		if(!gachaTipData.isStepUp_) return;
+		if(!gachaTipData.isStepUp_ || gachaTipData.gachaUserStepData_ == null) return;
 
 		if(gachaTipData.statusTipList_ == null || gachaTipData.statusTipList_.Count == 0) return;
 		// The arrow object is created once per tip and then reused, being re-parented whenever the

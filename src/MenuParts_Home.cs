@@ -418,7 +418,7 @@ public class MenuParts_Home : MenuPartsBase
 					craneHoldCB_(currentCrane_);
 				}
 			}
-		}else{
+		}else if(isPressCrane_ == false){
 			craneOnPressCurrentTime_ = 0.0f;
 		}
 		
@@ -430,7 +430,7 @@ public class MenuParts_Home : MenuPartsBase
 					iconHoldCB_(userCurrentUnits_[choiceUnitIdx_]);
 				}
 			}
-		}else{
+		}else if(isPressUnitImage_ == false){
 			unitImageOnPressCurrentTime_ = 0.0f;
 		}
 		

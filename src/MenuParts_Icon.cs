@@ -71,7 +71,7 @@ public class MenuParts_Icon : MonoBehaviour
 
 	public virtual void SetDrawBack( bool flg )
 	{
-		objBackGround_.SetActive( false );
+		objBackGround_.SetActive( flg );
 	}
 
 	public void SetDrawLevel( bool flg )

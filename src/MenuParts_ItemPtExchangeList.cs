@@ -281,10 +281,12 @@ public class MenuParts_ItemPtExchangeList : MenuPartsBase
 							{
 								exchangeList.objSlayerIcon_.SetActive(true);
 
-								// This adds a new NGUISpriteSyncChanger each time a reused row is
-								// filled with a slayer unit. The first sprite name goes to
-								// initialize with a 0.2 interval, and the rest are appended in
-								// order.
+								// Any NGUISpriteSyncChanger left from an earlier fill of a reused
+								// row is removed before a new one is added. The first sprite name
+								// goes to initialize with a 0.2 interval, and the rest are
+								// appended in order.
+								NGUISpriteSyncChanger old_icon = exchangeList.objSlayerIcon_.GetComponent<NGUISpriteSyncChanger>();
+								if (old_icon != null) DestroyImmediate(old_icon);
 								NGUISpriteSyncChanger slayer_icon = exchangeList.objSlayerIcon_.AddComponent<NGUISpriteSyncChanger>();
 								slayer_icon.initialize(GetServer_UserUnitMng.getSlayerIconName(mUnitSlayer[0].slayer_type, true), 0.2f);
 								for (int sprite_idx = 1; sprite_idx < mUnitSlayer.Count; ++sprite_idx)
@@ -320,6 +322,8 @@ public class MenuParts_ItemPtExchangeList : MenuPartsBase
 						{
 							exchangeList.objSlayerIcon_.SetActive(true);
 
+							NGUISpriteSyncChanger old_icon = exchangeList.objSlayerIcon_.GetComponent<NGUISpriteSyncChanger>();
+							if (old_icon != null) DestroyImmediate(old_icon);
 							NGUISpriteSyncChanger slayer_icon = exchangeList.objSlayerIcon_.AddComponent<NGUISpriteSyncChanger>();
 							slayer_icon.initialize(GetServer_UserCraneMng.getSlayerIconName(m_crane_slayer[0].slayer_type, true), 0.2f);
 							for (int sprite_idx = 1; sprite_idx < m_crane_slayer.Count; ++sprite_idx)

@@ -417,6 +417,7 @@ public class MenuParts_MailList : MenuPartsBase
 		if (userMailData_.Count > 0) {
 			for (int i = 0; i < userMailData_.Count; i++) {
 				if (userMailData_ [i].mail.id == mail_id) {
+					userMailData_ [i].transTipRoot_.parent = null;
 					Destroy (userMailData_ [i].objTipRoot_);
 					// The loop breaks right after removing the row, so the shifted indices are
 					// never visited. Only the first row with this id is removed.

@@ -112,7 +112,7 @@ public class MenuParts_MaterialLabLevelList : MenuPartsBase {
 			// on every open.
 			Param_m_material_combine_list[] matlist = MasterData.getMatLabCombineList();
 			UnityEngine.Transform grid_trans = gridScrollDraggable_.transform;
-			matCreateTipData_ = new MatLevelTipData[matlist.Length];
+			matCreateTipData_ = new MatLevelTipData[Mathf.Min(matlist.Length, grid_trans.childCount)];
 			// リストのレベルTIPでマスタの個数と見た目の個数が合わなかった時の調整
 			for( int i = 0; i < grid_trans.childCount; ++i ){
 				if( matCreateTipData_.Length > i ){

@@ -125,6 +125,7 @@ public class MenuParts_MenuSecondList : MenuPartsBase {
         
 
         //リストすべてを一気に表示する.
+		if (listTipData_ != null)
 		for (int i = 0; i < listTipData_.Length; ++i){
 			listTipData_[i].objFriendTipRoot_.SetActive (true);
 		}

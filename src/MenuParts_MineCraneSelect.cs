@@ -281,13 +281,13 @@ public class MenuParts_MineCraneSelect : MenuParts_CranePresetBase
 	{
 		base.MyOnClick(arg);
 		int detailIndex = getItemDetailIndex(arg);
-		if(detailIndex < 0) {
+		if(detailIndex < 0 || !itemDetails_[detailIndex].sprite.enabled) {
 			return;
 		}
 		ItemDetail itemDetail = itemDetails_[detailIndex];
 
-		// The incentive is read without a null check, so a click on a slot beyond the id list uses
-		// whatever incentive it held before, or null.
+		// Hidden slots beyond the id list are ignored above, so the incentive is the one set up
+		// for this slot.
 		if(itemDetail.incentive.object_type == IncentiveType_Monster) {
 			Param.UserUnit unit = new Param.UserUnit();
 			Param_m_unit_egg mUnitEgg = MasterData.getUnitEgg(itemDetail.incentive.object_id);
@@ -319,6 +319,9 @@ public class MenuParts_MineCraneSelect : MenuParts_CranePresetBase
 
 	bool checkDetail(ItemDetail itemDetail)
 	{
+		if(itemDetail.incentive == null) {
+			return false;
+		}
 		if(itemDetail.incentive.object_type == IncentiveType_Monster) {
 			return true;
 		}

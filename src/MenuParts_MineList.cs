@@ -311,8 +311,11 @@ public class MenuParts_MineList : MenuPartsBase
 		
 		// Only the last active entry's slide-out end is hooked; because entries slide out in index
 		// order at fixed intervals, its finish stands for all of them. An empty filtered list
-		// makes this index -1 and throws here.
-		mineListData_[questArrayLength - 1].SlideOutTweenPosition.AddOnFinished( OnTweenSlideOutFinish );
+		// hooks nothing.
+		if (questArrayLength > 0)
+		{
+			mineListData_[questArrayLength - 1].SlideOutTweenPosition.AddOnFinished( OnTweenSlideOutFinish );
+		}
 
 		// スクロールパネルのリセット
 		listScrollView_.transform.localPosition = Vector3.zero;
@@ -491,7 +494,7 @@ public class MenuParts_MineList : MenuPartsBase
 			mineListData_[i].SlideOutTweenPosition.PlayForward();
 			yield return new WaitForSeconds( LIST_SLIDE_IN_INTERVAL_TIME );
 		}
-		while( isTweenSlideOutAllFinish_ == false )
+		while( isTweenSlideOutAllFinish_ == false && drawMineListNum_ > 0 )
 		{
 			yield return null;
 		}

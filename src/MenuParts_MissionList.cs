@@ -77,7 +77,7 @@ public class MenuParts_MissionList : MenuPartsBase
     //==========================================================================
     {
         // Builds one list row from an instantiated tip. Returns null when master data is missing,
-        // the mission is the multi-party play-days type, or the reward cannot be resolved; the
+        // the mission is the multi-party play-days type during store review, or the reward cannot be resolved; the
         // caller then destroys the tip. Every path that continues expects the child objects looked
         // up below to exist.
         MissionData result = new MissionData();
@@ -100,9 +100,9 @@ public class MenuParts_MissionList : MenuPartsBase
 
         result.transTipRoot_ = result.objTipRoot_.transform;
         result.mMission_ = MasterData.getMissionFromId(result.mission_.m_mission_id);
-        // Multi-party play-days missions are rejected here as well as being filtered by the
-        // caller, so none reaches the list.
-        if(result.mMission_ == null || result.mMission_.mission_type == (int)CommonDefine.Mission_Define.Mission_Type_MultiPartyPlayDays)
+        // During store review, multi-party play-days missions are rejected here as well as being
+        // filtered by the caller, so none reaches the list.
+        if(result.mMission_ == null || (result.mMission_.mission_type == (int)CommonDefine.Mission_Define.Mission_Type_MultiPartyPlayDays && GetServer_FunctionStatusMng.iOSReview()))
         {
             return null;
         }

@@ -462,9 +462,9 @@ public class MenuParts_MonsterDetail : MenuPartsBase {
 			int[] overAttackRarityArray = MasterData.getUnitCanAddOverAttackRarityArray(m_unit.id);
 			if( ( overAttackRarityArray != null )
 			&&	( overAttackRarityArray.Length > 0 ) ) {
-				// Label slot i is filled by rarity entry i, so a rarity array longer than the six
-				// labels would index past rest_over_attack_label_.
-				for( int i=0; i<overAttackRarityArray.Length; ++i ) {
+				// Label slot i+1 is filled by rarity entry i, below the header in slot 0. Entries
+				// beyond the remaining labels are not shown.
+				for( int i=0; i<overAttackRarityArray.Length && i+1<rest_over_attack_label_.Length; ++i ) {
 					Param_m_unit_rarity m_rarity = MasterData.getUnitRarityData(overAttackRarityArray[i]);
 					if( m_rarity == null ) {
 						continue;
@@ -478,7 +478,7 @@ public class MenuParts_MonsterDetail : MenuPartsBase {
 					string disp_str = TextMessage.Instance.getMessage(3163);
 					disp_str = TextMessage.Instance.castCtrlCode( disp_str, 1, overAttackRarityArray[i].ToString() );
 					disp_str = TextMessage.Instance.castCtrlCode( disp_str, 2, rest_num.ToString() );
-					rest_over_attack_label_[i].text = disp_str;
+					rest_over_attack_label_[i+1].text = disp_str;
 				}
 			}
 		}
@@ -635,9 +635,11 @@ public class MenuParts_MonsterDetail : MenuPartsBase {
 			isLockChange_ = true;
 			SetLockIcon( unit_.is_lock );
 
-			// The change is reserved in the menu manager right away, and cleared only after a
-			// successful server save in UpdateUnitLock.
-			menuManager_.SetUnitLockUpdateReserve( unit_ );
+			// When a menu manager is present, the change is reserved there right away, and cleared
+			// only after a successful server save in UpdateUnitLock.
+			if( menuManager_ != null ) {
+				menuManager_.SetUnitLockUpdateReserve( unit_ );
+			}
 
 			yield return StartCoroutine( menuParts_CommonWindowS_.AppearCommonWindowPopUp() );
 			StartCoroutine( "LockIconClickMessageWindowWait" );
@@ -687,7 +689,7 @@ public class MenuParts_MonsterDetail : MenuPartsBase {
 			if( WWWManager.Instance.getError() < 0 ) {
 				unit_.is_lock = unitBeforeIsLock_;
 			}
-			else {
+			else if( menuManager_ != null ) {
 				menuManager_.SetUnitLockUpdateReserve( null );
 			}
 			isLockChange_ = false;

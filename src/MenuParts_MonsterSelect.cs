@@ -547,11 +547,9 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 		}
 		SortCategoryInfo cateInfo = null;
 		bool isLastSkipIcon = false;
-		// Resumes past the last index handled by InitializeUnitIcon plus each icon loaded so far,
-		// so re-entering from OnEnable continues rather than reloads. This assumes no skipped
-		// entries were counted after the last icon, since skips do not raise
-		// deferredIconLoadedNum_.
-		int i = deferredIconLoadedNum_ + lastLoadidx_ + 1;
+		// Resumes past the last sort index that produced an icon, so re-entering from OnEnable
+		// continues rather than reloads.
+		int i = lastLoadidx_ + 1;
 		while (i < userUnits_.Length)
 		{
 			if (menuParts_Icons_ == null)
@@ -580,6 +578,12 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 				{
 					cateInfo = GetCategoryInfoFromCategoryNum(sortInfo_[i].CategoryNum_);
 				}
+				if (MenuParts_MonsterSortPanel.isCategorySort_ && cateInfo == null)
+				{
+					i++;
+					isLastSkipIcon = true;
+					continue;
+				}
 				if (!MenuParts_MonsterSortPanel.isCategorySort_)
 				{
 					icon = CreateIcon();
@@ -589,9 +593,8 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 					icon = CreateIconEnableCategory(cateInfo.uiTableTrans_);
 					cateInfo.iconList_.Add(icon);
 				}
-				// In category mode with no matching category, icon still holds the previous pass's
-				// icon and is not null, so that icon is set up again with this entry's data and i
-				// still advances.
+				// Entries with no matching category are skipped above, so icon here is the one
+				// just created.
 				if (!(icon == null))
 				{
 					icon.SetUnitIcon(sortInfo_[idx].userUnit_.m_unit_id, true);
@@ -630,6 +633,7 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 					}
 					deferredIconLoadedNum_++;
 					menuParts_Icons_.Add(icon);
+					lastLoadidx_ = idx;
 					i++;
 				}
 			}
@@ -1156,36 +1160,35 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 	{
 		if (usingUnits == null)
 		{
-			// Assumes icon i matches userUnits_[i], which holds only when every unit has an icon
-			// in unsorted order; icons are created in sort order and may be fewer.
-			for (int i = 0; i < userUnits_.Length; i++)
+			// Each loaded icon's own unit is checked against every party slot.
+			for (int i = 0; i < menuParts_Icons_.Count; i++)
 			{
 				for (int j = 0; j < userParty_.Length; j++)
 				{
-					if (userParty_[j].u_unit_id_1 == userUnits_[i].id)
+					if (userParty_[j].u_unit_id_1 == menuParts_Icons_[i].GetUserUnitdata().id)
 					{
 						menuParts_Icons_[i].SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_Using);
-						unitData_UsingUnits_.Add(userUnits_[i]);
+						unitData_UsingUnits_.Add(menuParts_Icons_[i].GetUserUnitdata());
 					}
-					if (userParty_[j].u_unit_id_2 == userUnits_[i].id)
+					if (userParty_[j].u_unit_id_2 == menuParts_Icons_[i].GetUserUnitdata().id)
 					{
 						menuParts_Icons_[i].SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_Using);
-						unitData_UsingUnits_.Add(userUnits_[i]);
+						unitData_UsingUnits_.Add(menuParts_Icons_[i].GetUserUnitdata());
 					}
-					if (userParty_[j].u_unit_id_3 == userUnits_[i].id)
+					if (userParty_[j].u_unit_id_3 == menuParts_Icons_[i].GetUserUnitdata().id)
 					{
 						menuParts_Icons_[i].SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_Using);
-						unitData_UsingUnits_.Add(userUnits_[i]);
+						unitData_UsingUnits_.Add(menuParts_Icons_[i].GetUserUnitdata());
 					}
-					if (userParty_[j].u_unit_id_4 == userUnits_[i].id)
+					if (userParty_[j].u_unit_id_4 == menuParts_Icons_[i].GetUserUnitdata().id)
 					{
 						menuParts_Icons_[i].SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_Using);
-						unitData_UsingUnits_.Add(userUnits_[i]);
+						unitData_UsingUnits_.Add(menuParts_Icons_[i].GetUserUnitdata());
 					}
-					if (userParty_[j].u_unit_id_5 == userUnits_[i].id)
+					if (userParty_[j].u_unit_id_5 == menuParts_Icons_[i].GetUserUnitdata().id)
 					{
 						menuParts_Icons_[i].SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_Using);
-						unitData_UsingUnits_.Add(userUnits_[i]);
+						unitData_UsingUnits_.Add(menuParts_Icons_[i].GetUserUnitdata());
 					}
 				}
 			}
@@ -1402,10 +1405,8 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 				}
 			}
 			SelectedUnitInfo selectedUnitInfo = new SelectedUnitInfo();
-			// Index from GetIdxFromUserUnit is the position in sortInfo_, which equals the icon
-			// index only if no earlier entry was skipped; -1 for an unknown unit would throw here.
-			int idxFromUserUnit = GetIdxFromUserUnit(unit);
-			selectedUnitInfo.selectIcon_ = menuParts_Icons_[idxFromUserUnit];
+			// The icon is found by unit ID; it is null if not loaded yet and is linked when created.
+			selectedUnitInfo.selectIcon_ = GetIconFromUserUnit(unit);
 			selectedUnitInfo.selectUnit_ = unit;
 			selectedUnitInfo.selectNum_ = selectedUnitInfoList_.Count + 1;
 			SwitchUnitSelect(selectedUnitInfo.selectIcon_, true);

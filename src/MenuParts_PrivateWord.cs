@@ -37,8 +37,8 @@ public class MenuParts_PrivateWord : MenuParts_CommonWindow
 
     public string getPrivateWord()
     {
-        // Reads the label text, not inputPrivateWord_.value, and stores it for the next window.
-        privateWord_ = this.inputPrivateWord_.label.text;
+        // Reads inputPrivateWord_.value and stores it for the next window.
+        privateWord_ = this.inputPrivateWord_.value;
 
         return privateWord_;
     }

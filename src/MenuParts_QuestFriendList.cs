@@ -243,6 +243,7 @@ public class MenuParts_QuestFriendList : MenuPartsBase
 		// このパーツはホームへ戻っても残存するため表示
 		this.gameObject.SetActive(true);
 
+		StopCoroutine("CoroutineUpdate");
 		StartCoroutine("CoroutineUpdate");
 
 		// もしフレンドデータが存在すれば表示を消す
@@ -277,8 +278,11 @@ public class MenuParts_QuestFriendList : MenuPartsBase
 
 		// Only the last list entry's slide-out tween sets the all-finished flag; its slide-out
 		// starts last because slide-out runs forward through the list. If every helper was skipped
-		// for missing master data, the list is empty and this index is -1, which throws.
-		friendListData_[friendListData_.Count-1].tweenSlideOutPos_.AddOnFinished(OnTweenSlideOutFinish);
+		// for missing master data, the list is empty and no callback is registered.
+		if(friendListData_.Count > 0)
+		{
+			friendListData_[friendListData_.Count-1].tweenSlideOutPos_.AddOnFinished(OnTweenSlideOutFinish);
+		}
 
 		foreach(FriendListData wkData in friendListData_)
 		{
@@ -421,7 +425,7 @@ public class MenuParts_QuestFriendList : MenuPartsBase
 		}
 
 		// リスト終了開始
-		isTweenSlideOutAllFinish_ = false;
+		isTweenSlideOutAllFinish_ = (friendListData_.Count == 0);
 		for(int cnt = 0; cnt < friendListData_.Count; cnt++)
 		{
 			// スライドアウト

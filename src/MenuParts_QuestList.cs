@@ -528,8 +528,11 @@ public class MenuParts_QuestList : MenuPartsBase
 			(QuestData a, QuestData b) =>
 			{
 				// When both entries are active, they are ordered by ascending order_num.
-				return (a.objQuestDataRoot_.activeSelf &&
-						b.objQuestDataRoot_.activeSelf) ? a.orderNum_ - b.orderNum_ : -9999;
+				if (a.objQuestDataRoot_.activeSelf != b.objQuestDataRoot_.activeSelf)
+				{
+					return a.objQuestDataRoot_.activeSelf ? -1 : 1;
+				}
+				return a.objQuestDataRoot_.activeSelf ? a.orderNum_ - b.orderNum_ : 0;
 			});
 
 		// 一番下のリストにスライドアウト終了のデリゲートを登録

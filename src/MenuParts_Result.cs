@@ -591,8 +591,11 @@ public class MenuParts_Result : MenuPartsBase
 
 		// ステータスのスタミナと行動力回復時間を更新。
 		currentData_.next_recovery_sec = statusParts_.GetStaminaHealIntervalCurremtTime();
-		currentData_.stamina_now = beforeData_.stamina_now;
-		currentData_.stamina_max = beforeData_.stamina_max;
+		if (!bRankup)
+		{
+			currentData_.stamina_now = beforeData_.stamina_now;
+			currentData_.stamina_max = beforeData_.stamina_max;
+		}
 		statusParts_.SetUserParameter(currentData_);
 		
 		if (bRankup)

@@ -52,7 +52,7 @@ public class MenuParts_ResultFriend : MenuPartsBase
 		}
 		else
 		{
-			bFriend_ = false;
+			bFriend_ = true;
 		}
 		int exp = 0;
 		if( args.ContainsKey("Exp") )

@@ -69,15 +69,16 @@ public class MenuParts_TutoRefArea : MonoBehaviour
 		}
 
 		// Texture centre is 256; pos.y 100 and size.y 100 give 256+50-25 = 281 as the stamp's
-		// bottom row. A stamp reaching past the 512 edge overruns the array or wraps into the next
-		// row.
+		// bottom row. Parts of a stamp reaching past the 512 edge are skipped.
 		int pivotPosY = 256 + (int)(pos.y * 0.5f) - (int)(size.y * 0.25f);
 		int pivotPosX = 256 + (int)(pos.x * 0.5f) - (int)(size.x * 0.25f);
 		for( int y = 0; y < tex.height; ++y ){
+			if( pivotPosY + y < 0 || pivotPosY + y >= 512 ) continue;
 			int setHeight = ( pivotPosY + y ) * 512;
 			
 			for( int x = 0; x < tex.width; ++x ){
 				int setPosX = pivotPosX + x;
+				if( setPosX < 0 || setPosX >= 512 ) continue;
 				
 				Setpixels[ setHeight + setPosX ] = srcPixels[ y * tex.width + x ];
 			}
@@ -114,10 +115,12 @@ public class MenuParts_TutoRefArea : MonoBehaviour
 		int pivotPosY = 256 + (int)(pos.y * 0.5f) - (int)(size.y * 0.25f);
 		int pivotPosX = 256 + (int)(pos.x * 0.5f) - (int)(size.x * 0.25f);
 		for( int y = 0; y < tex.height; ++y ){
+			if( pivotPosY + y < 0 || pivotPosY + y >= 512 ) continue;
 			int setHeight = ( pivotPosY + y ) * 512;
 			
 			for( int x = 0; x < tex.width; ++x ){
 				int setPosX = pivotPosX + x;
+				if( setPosX < 0 || setPosX >= 512 ) continue;
 				
 				Setpixels[ setHeight + setPosX ] = srcPixels[ y * tex.width + x ];
 			}

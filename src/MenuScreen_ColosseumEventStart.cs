@@ -296,7 +296,7 @@ public class MenuScreen_ColosseumEventStart : MenuScreenBase
     {
         
         //Photonに接続開始。接続したらOnJoinedLobby()が呼ばれる
-        bPhotonConnected_ = false;
+        bPhotonConnected_ = PhotonNetwork.connected;
         bPhotonConnectFailed_ = false;
         // The connection is made asynchronously; OnJoinedLobby or OnFailedToConnectToPhoton set
         // the flags that the loop below polls.

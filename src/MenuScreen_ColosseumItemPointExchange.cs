@@ -669,6 +669,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 				Sound.Instance.playSe(eSe.c_se2, false, 1f);
 				enableExtensionRoutine = false;
 				ClosedFuncWindow.Instance.openAndCloseWait();
+				return;
 			}
 
 			StartCoroutine(commWindowParts_.DisapperCommonWindowPopUp("out"));

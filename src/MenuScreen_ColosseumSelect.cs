@@ -118,7 +118,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 		isChoiceCooperation_ = false;
 
 		//Cmn_FriendRequestUI
-		if (args.Contains("FriendPoint") && args.Contains("friend_unit"))
+		if (args != null && args.Contains("FriendPoint") && args.Contains("friend_unit"))
 		{
 			if(args.ContainsKey("disableParts"))
 			{

@@ -583,6 +583,9 @@ public class MenuScreen_CraneLabMix : MenuScreen_CraneLabBase
 
         Hashtable args1 = new Hashtable();
         yield return StartCoroutine(craneMaterialParts_.InitializeParts(args1));
+        craneMaterialParts_.OnButtonCB_SortButton(OnButton_CraneSelectSortButton);
+        craneMaterialParts_.SetButtonCB_CraneHolding(OnSelect_MaterialCraneHold);
+        craneMaterialParts_.SetButtonCB_MaterialCraneSelect(OnButtonCB_SelectedMaterial);
 
         craneSelectParts_.gameObject.SetActive(true);
         yield return StartCoroutine(craneSelectParts_.InitializeParts(args1));

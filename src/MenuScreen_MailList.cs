@@ -510,11 +510,11 @@ public class MenuScreen_MailList : MenuScreenBase
         Param_m_incentive mIncentive = null;
         int addCorestone = 0;
         int addBell = 0;
-        // The totals cover every type 1 mail in the list loaded at initialisation. Example: two
-        // mails with 50 and 30 core stone play one animation for 80.
+        // The totals cover every unclaimed type 1 mail in the list loaded at initialisation.
+        // Example: two mails with 50 and 30 core stone play one animation for 80.
         foreach(Param.UserMail mail in userMailData_)
         {
-            if (mail.mail_type == 1)
+            if (mail.mail_type == 1 && mail.mail_status == 3)
             {
                 mIncentive = MasterData.getIncentiveFromId(mail.m_incentive_id);
                 if (mIncentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Core_Stone)
@@ -612,13 +612,13 @@ public class MenuScreen_MailList : MenuScreenBase
         // Reset before the scan so that a failure from an earlier claim does not block this one.
         isReceiveItemFailed_ = false;
 
-        // The totals build up across all gift mails in the loop. Each check counts every earlier
-        // gift of the same type, so the first mail that pushes a total past its limit stops the
-        // whole claim.
+        // The totals build up across all unclaimed gift mails in the loop. Each check counts every
+        // earlier gift of the same type, so the first mail that pushes a total past its limit stops
+        // the whole claim.
         InitOverCalcValue();
         foreach (Param.UserMail mail in userMailData_)
         {
-            if (mail.mail_type == 1)
+            if (mail.mail_type == 1 && mail.mail_status == 3)
             {
 
                 Param_m_incentive mIncentive = MasterData.getIncentiveFromId(mail.m_incentive_id);

@@ -137,7 +137,7 @@ public class MenuScreen_MenuMonsterBook : MenuScreenBase
 
         // 初期化をし、選択画面に移る
         yield return StartCoroutine(menuParts_MenuMonsterList_.StartMonsterSelect(1, 0, true, null, null, 
-            MenuParts_MonsterSortPanel.eSortType.Attack, 
+            MenuParts_MonsterSortPanel.eSortType.MasterId, 
             MenuParts_MonsterSortPanel.eMaskElement.DrawMaskAll,
             MenuParts_MonsterSortPanel.eMaskSize.DrawMaskAll));
         // Set after StartMonsterSelect, so the select part does not clear NEW marks itself;

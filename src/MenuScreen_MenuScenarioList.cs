@@ -191,7 +191,7 @@ public class MenuScreen_MenuScenarioList : MenuScreenBase
 			menuManager_.showLoadingIcon(false);
 			if (wwwmng.getError() < 0)
 			{
-				CommErrorWindow.Instance.errorCheck(wwwmng.getError());
+				yield return CommErrorWindow.Instance.errorCheck(wwwmng.getError());
 			}
 		} while (wwwmng.getError() < 0);
 

@@ -354,9 +354,10 @@ public class MenuScreen_Mine : MenuScreenBase
 		UIBattleAreaInfoController.SetQuestName (mineName_);
 		PreBattleSaveData preBattleSvData = LocalSaveData.Instance.pre_battle_;
 
-		// Replaces the instance read from LocalSaveData one line above, so the fields set below go
-		// to a new object, not to LocalSaveData.Instance.pre_battle_.
+		// Replaces the instance read from LocalSaveData one line above with a new object, which is
+		// stored back into LocalSaveData.Instance.pre_battle_ before the fields below are set.
 		preBattleSvData = new PreBattleSaveData();
+		LocalSaveData.Instance.pre_battle_ = preBattleSvData;
 		System.Collections.Hashtable Parameters = new System.Collections.Hashtable () ;
 		// quest_id is always 0 here; the battle is identified by mine_id and the Mine scene state.
 		Parameters.Add("quest_id", (int)0) ;
@@ -672,13 +673,14 @@ public class MenuScreen_Mine : MenuScreenBase
 
 	private void OnButton_CommonWindow_NotEnoughCoreStone( MenuParts_CommonWindow.eCommonWindowButtonType buttonType ){
 		if (buttonType == MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes) {
-			// In the locked-shop branch the notice is started without waiting, and the code then
-			// goes on to the shop transition below anyway.
+			// In the locked-shop branch the notice is started without waiting, and the shop
+			// transition below is skipped.
 			if( ClosedFuncWindow.Instance.isClosedFunc( CommonDefine.Function_Manage_Define.Ui_Btn_Shop ) ){
 				StartCoroutine(commonWindow_.DisapperCommonWindowPopUp("out"));
 				Sound.Instance.playSe(eSe.c_se2);
 				enableExtensionRoutine = false;
 				ClosedFuncWindow.Instance.openAndCloseWait();
+				return;
 			}
 			StartCoroutine(commonWindow_.DisapperCommonWindowPopUp("out"));
 				Sound.Instance.playSe(eSe.c_se1);

@@ -83,8 +83,8 @@ public class MenuScreen_MonsterEditTeam : MenuScreenBase
 		menuParts_TeamEdit_.SetButtonCB_UnitChoice(OnButton_UnitChoice);
 		menuParts_TeamEdit_.SetButtonCB_AllAtOneSelectButton (OnButton_AllAtOneSelect);
 
-		menuParts_MonsterChange_.SetOnButtonCB_BackButton(OnButton_MonsterChangeConfirm_Ok);
-		menuParts_MonsterChange_.SetOnButtonCB_OkButton(OnButton_MonsterChangeConfirm_Back);
+		menuParts_MonsterChange_.SetOnButtonCB_BackButton(OnButton_MonsterChangeConfirm_Back);
+		menuParts_MonsterChange_.SetOnButtonCB_OkButton(OnButton_MonsterChangeConfirm_Ok);
 		menuParts_MonsterChange_.SetCB_IconUnit (OnHoldCB_UnitDetail_EditConfirm);
 
 		menuParts_MonsterSort_.SetButtonCB_ApplyButton(OnButton_MonsterSortApplyButton);

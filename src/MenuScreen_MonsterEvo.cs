@@ -812,7 +812,10 @@ public class MenuScreen_MonsterEvo : MenuScreenBase
 		}
 		
 		// The New mark is cleared once the unit's details have been seen.
-		icon.SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_New, false);
+		if(icon != null)
+		{
+			icon.SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_New, false);
+		}
 		
 		yield return StartCoroutine(this.menuManager_.RequestFadeIn(FadeMng.eType.AllMask));
 		

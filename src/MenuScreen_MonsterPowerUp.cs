@@ -254,7 +254,7 @@ public class MenuScreen_MonsterPowerUp : MenuScreenBase
 			// the player cannot act on a stale unit list.
 			yield return Tutorial.Instance.StartCoroutine(NetworkUtility.PostTutorialStep(mTutorial.bit_flag, false));
 
-			yield return StartCoroutine(GetServer_UserUnitMng.GetServer_UserUnits(false));
+			yield return Tutorial.Instance.StartCoroutine(GetServer_UserUnitMng.GetServer_UserUnits(false));
 
 			Input.enable = true;
 		}

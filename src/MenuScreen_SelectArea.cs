@@ -547,8 +547,8 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 		
 		// はいの場合
 		if( buttonType == MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes ){
-			// When the shop is locked, this branch does not return, so the code below still hides
-			// the window and moves to the shop.
+			// When the shop is locked, this branch hides the window, shows the closed-function
+			// notice and returns without moving to the shop.
 			if( ClosedFuncWindow.Instance.isClosedFunc( CommonDefine.Function_Manage_Define.Ui_Btn_Shop ) ){ // ショップ機能が開放されていないとき
 				
 				StartCoroutine( menuParts_CommonWindow_.DisapperCommonWindowPopUp( "out" ) );
@@ -556,7 +556,7 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 				Sound.Instance.playSe( eSe.c_se2 );
 				enableExtensionRoutine = false;
 				ClosedFuncWindow.Instance.openAndCloseWait();
-				
+				return;
 			}
 			
 			// ショップへ

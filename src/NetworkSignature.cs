@@ -105,7 +105,7 @@ public class NetworkSignature {
 	}
 	public static int Str2Unixtime(string tmstr){
 		
-		DateTime nnddtt = DateTime.ParseExact(tmstr, "yyyy/MM/dd HH:mm:ss", null);
+		DateTime nnddtt = DateTime.ParseExact(tmstr, "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 		int unix = datetime2unixtime(nnddtt);
 		return unix;
 	}

@@ -1662,7 +1662,7 @@ public class NetworkUtility {
 	 * @param dt 変換する時刻の値
 	 */
 	public static int GetUnixTime(System.DateTime datetime) {
-		datetime.ToUniversalTime();
+		datetime = datetime.ToUniversalTime();
 		// Seconds since the epoch are truncated to int. For example, one day after the epoch gives
 		// 86400.
 		return (int)(datetime - new System.DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;

@@ -186,6 +186,9 @@ public class NoahHandler : MonoBehaviour, NoahHandlerInterface
 	//GameObjectが消される前の手筈
 	private void OnDestroy(){
 		// Suspend runs before Close, in the same order as the pause path.
+		if (noahHandlerInstance_ != this) {
+			return;
+		}
 		Noah.Instance.Suspend ();
 		Noah.Instance.Close ();
 	}
@@ -224,10 +227,7 @@ public class NoahHandler : MonoBehaviour, NoahHandlerInterface
 		switch(LastNoahResultState){
 		//Wifiもしくは電波が無い状態を通知
 		case Noah.ResultState.ERR_StartProcess:
-			// With no signal this reconnects from scratch, which also resets the retry counter.
-			NoahConnect();
-			break;
-
+			// With no signal the commit is retried as on a server error below.
 		//API通信自体には成功している場合でも、サーバー側でエラーを返している場合はリトライを行います。
 		case Noah.ResultState.ERR_APIErrorBase:
 			AddSendCount();

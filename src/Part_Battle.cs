@@ -3010,6 +3010,7 @@ public class Part_Battle : PartBase
 		else
 		{
 			Sound.Instance.playSe(eSe.b_jg1_gameover);
+			_colosseumResult = 3;
 			resultObj = UITweenPanel.CreateTweenPanel(uiRoot, "Prefabs/GUI/Battle/Panel_coliseum_draw");	
 		}
 		
@@ -3980,7 +3981,7 @@ public class Part_Battle : PartBase
 			ed.m_incentive_id = 0;
 		}
 		
-		if(questData.bonus_data.Length <= 0)
+		if(questData.bonus_data == null || questData.bonus_data.Length <= 0)
 			return;
 		
 		List<GimmickData> result = new List<GimmickData>();

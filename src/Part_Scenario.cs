@@ -545,6 +545,7 @@ public class Part_Scenario : PartBase
     private IEnumerator CreateCharacter()
     {
         string path = "_Outside/AssetBundle/Scenario/r_chara_" + currentData_.character.ToString("D2");
+        Param_ScenarioData current = currentData_;
         GameObject baseObj = null;
         yield return Loader.Instance.load<GameObject>(path, delegate (GameObject obj) { baseObj = obj; });
         if (baseObj == null)
@@ -554,19 +555,19 @@ public class Part_Scenario : PartBase
         GameObject charaObj = Instantiate(baseObj) as GameObject;
 
         ScenarioCharacter chara = charaObj.AddComponent<ScenarioCharacter>();
-        characters_[currentData_.character] = chara;
+        characters_[current.character] = chara;
 
         // posX(UI上の座標) posY 0f
-        Vector3 pos = new Vector3(currentData_.array_args[0], currentData_.array_args[1], 0f);
+        Vector3 pos = new Vector3(current.array_args[0], current.array_args[1], 0f);
 
-        float scaleRate = currentData_.array_args[2];
+        float scaleRate = current.array_args[2];
         Vector3 scale = new Vector3(scaleRate, scaleRate, 1f);
 
         // alpha (0.0 ~ 1.0)
-        float alpha = currentData_.array_args[3];
+        float alpha = current.array_args[3];
 
         // 優先度 0 ~
-        float priority = currentData_.array_args[4];
+        float priority = current.array_args[4];
 
         // 使用する表情の列挙
         List<int> useFaceList = new List<int>();
@@ -576,7 +577,7 @@ public class Part_Scenario : PartBase
         foreach (var data in scenarioData_)
         {
             if (data.command != (int)eScenarioCommand.ChangeMien) continue;
-            if (data.character != currentData_.character) continue;
+            if (data.character != current.character) continue;
 
             useFaceList.Add(Mathf.RoundToInt(data.array_args[0]));
         }
@@ -767,6 +768,7 @@ public class Part_Scenario : PartBase
         float priority = currentData_.array_args[4];
 
         string imagePath = "_Outside/Texture/MonsterImage/" + currentData_.args_str;
+        int character = currentData_.character;
         Loader loader = Loader.Instance;
 
         Texture2D texture2d = null;
@@ -805,11 +807,11 @@ public class Part_Scenario : PartBase
         ScenarioCharacter chara = charaObj.AddComponent<ScenarioCharacter>();
         // Creating an enemy or image under an existing character id destroys the old object before
         // replacing it.
-        if (characters_.ContainsKey(currentData_.character))
+        if (characters_.ContainsKey(character))
         {
-            Destroy(characters_[currentData_.character].gameObject);
+            Destroy(characters_[character].gameObject);
         }
-        characters_[currentData_.character] = chara;
+        characters_[character] = chara;
 
         chara.initialize(uiTransform_, pos, scale, alpha, priority);
         yield break;

@@ -312,6 +312,7 @@ public class ResourceManager : MonoBehaviour {
 		if (ResourceManager.bin == null)
 		{
 			Debug.Log("file decrypt failed!!filepath=" + filepath);
+			System.IO.File.Delete(filepath);
 			return null;
 		}
 		int filesize = file.getInt("size");

@@ -192,7 +192,7 @@ public class ScenarioCharacter : FadeBase
         int depth = 1000 - (int)(priority * 20);
         // The offset is added to every widget's own depth. Example: priority 0 adds 1000, priority
         // 5 adds 900. The int cast truncates, so 0.04 still adds 1000.
-        UIWidget[] widgets = GetComponentsInChildren<UIWidget>(true);
+        UIWidget[] widgets = scaleObj_.GetComponentsInChildren<UIWidget>(true);
         foreach (UIWidget widget in widgets)
         {
             widget.depth += depth;

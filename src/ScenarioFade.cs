@@ -23,10 +23,12 @@ public class ScenarioFade : FadeBase
 
         while (Time.time - startTime_ < fadeDuration_)
         {
+            color = sprite_.color;
             color.a = Mathf.Lerp(fromAlpha_, toAlpha_, (Time.time - startTime_) / fadeDuration_);
             sprite_.color = color;
             yield return null;
         }
+        color = sprite_.color;
         color.a = toAlpha_;
         sprite_.color = color;
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using MiniJSON;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security.Cryptography;
 using UnityEngine;
 
@@ -92,14 +93,14 @@ public class SettingData {
     }
 
     /// <summary>
-    /// Returns -1 when the key is missing; float.Parse follows the current culture's decimal
-    /// separator.
+    /// Returns -1 when the key is missing; float.Parse uses the invariant culture, so the decimal
+    /// separator is a dot.
     /// </summary>
     public static float getFloat(string key) {
         if (_setting_data != null) {
             foreach (IDictionary row in _setting_data) {
                 if ((string)row["key"] == key) {
-                    return float.Parse((string)row["val"]);
+                    return float.Parse((string)row["val"], CultureInfo.InvariantCulture);
                 }
             }
         }

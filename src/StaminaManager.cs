@@ -166,6 +166,7 @@ public class StaminaManager : MonoBehaviour
         // time counted while full.
         if (currentStamina_ == currentStaminaMax_)
         {
+            currentStaminaIntervalSec_ = staminaHealIntervalSec_;
             StopCoroutine("UpdateRoutine");
             StartCoroutine("UpdateRoutine");
             nowTime_ = (float)staminaHealIntervalSec_;

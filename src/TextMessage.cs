@@ -94,7 +94,10 @@ public class TextMessage : MonoBehaviour
 
     void OnDestroy()
     {
-        instance_ = null;
+        if (instance_ == this)
+        {
+            instance_ = null;
+        }
     }
 
     /// <summary>

@@ -366,9 +366,9 @@ public class UIDraggableCameraExtend : UIDraggableCamera {
         {
             return;
         }
-        // The insets and view edges are left untouched while the corners are unset. Only
-        // InitMovingRangeCorner sets them.
-        if (movingRangeWorldCorners_ == null)
+        // While the moving range is on, the insets and view edges are left untouched until the
+        // corners are set. Only InitMovingRangeCorner sets them.
+        if (enableMovingRange && scrollMovingRange != null && movingRangeWorldCorners_ == null)
             return;
 
         // Divides world y by the root scale to get the root's local units.
@@ -547,6 +547,11 @@ public class UIDraggableCameraExtend : UIDraggableCamera {
             }
             for (int i = 0; i < widgets_.Length; ++i)
             {
+                if (widgets_[i] == null)
+                {
+                    widgetsWorldCorner_.Add(null);
+                    continue;
+                }
                 widgets_[i].hideIfOffScreen = true;
                 // Corners are stored by index, in step with widgets_.
                 widgetsWorldCorner_.Add(widgets_[i].worldCorners);

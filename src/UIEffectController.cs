@@ -40,6 +40,7 @@ public class UIEffectController : MonoBehaviour {
 		GameObject gameObject = ( GameObject )GameObject.Instantiate( effectDictionary_[id][0] );
 		// Copies always go under this controller's transform.
 		gameObject.transform.parent = cacheTransform_;
+		gameObject.transform.localScale = Vector3.one;
 		effectDictionary_[id].Add( gameObject );
 		return gameObject;
 	}

@@ -72,8 +72,8 @@ public class UnitAtlasManager : MonoBehaviour
 				}
 			}
 			loadAtlasIdx++;
-			// This reads atlas.name even when the loaded object had no UIAtlas component.
-			Debug.Log("読み込みAtlas名=" + atlas.name);
+			// This reads the loaded object's name, which exists even without a UIAtlas component.
+			Debug.Log("読み込みAtlas名=" + loadAtlasObj.name);
 		}
 		yield break;
 	}

@@ -82,9 +82,9 @@ public class UnitConnectionManager : MonoBehaviour {
 
         b1.SetConnection(b2._rigidbody2d, b2._transform, b2);
         GetConnection().SetConnection(b1, b2);
-        // Cleared after SetConnection; RemoveConnection uses _connectedIdx to find which units to
+        // Set after SetConnection; RemoveConnection uses _connectedIdx to find which units to
         // unlink.
-        b1._connectedIdx = -1;
+        b1._connectedIdx = b2._index;
     }
 
     public void CheckSingleGrouped(int chainId) {

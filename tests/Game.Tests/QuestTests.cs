@@ -60,6 +60,24 @@ public class QuestTests
     }
 
     [Fact]
+    public void ATutorialWhoseScriptIsNotThereEndsAndTheNextQuestStillGetsItsCrane()
+    {
+        // Tutorial 23 (bit_flag 4194304) not yet played: the login goes straight to the first area's dungeons, which
+        // start it; Resources holds the scripts of tutorials 1 and 2 only.
+        GameRun.Server.State["tutorial_step"] = GameRun.Server.State["tutorial_step"] & ~4194304;
+        var run = GameRun.Start(true);
+        run.Do("wait 5\ntap UI Root/Part_Title/Panel_Title(Clone)/touch_start\nwait 2\n" +
+            "tap UI Root/Part_Title/Panel_Term_window(Clone)/common_window/3Button_Triangle/Button2\nwait 12\n" +
+            "tap " + Parts + "Panel_map_area_01_d02/point_01/map_icon_dungeon_01/map_icon_dungeon_01\nwait 5\n" +
+            "tap " + Parts + "Panel_quest_list/ScrollView/Draggable/Quest_list_tip_01#2\nwait 5\n" +
+            "tap " + Parts + "Panel_quest_friend_list/ScrollView/Draggable/Quest_friend_list_tip_01\nwait 5\n" +
+            "tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        // The crane comes through the same loader, which the tutorial's load must leave free.
+        Assert.NotNull(Part_Battle.instance._selecter._controllCrane?._crane);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
     public void QuestNotOpenIsRefusedWithTheErrorWindow()
     {
         var server = GameRun.Server;

@@ -205,7 +205,8 @@ public class MenuScreen_Result : MenuScreenBase
 				,delegate(Param.Dungeon a) {
 					// Only dungeon ids below 10000 are checked for being newly opened; when one is
 					// new, SelectDungeon opens without quest_id.
-					return a.dungeon_id < 10000 && openedDungeons.Contains(a.dungeon_id)==false;
+					return a.dungeon_id < 10000 && openedDungeons.Contains(a.dungeon_id)==false
+						&& Array.Exists(a.quest, q => q.status != (int)CommonDefine.Quest_Status.Quest_Status_Not_Open);
 				})){
 				menuManager_.MenuRequestTransition( MenuManager.eMenuType.SelectDungeon, args, FadeMng.eType.AllMask, false );
 				return;

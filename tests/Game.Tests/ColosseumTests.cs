@@ -251,6 +251,21 @@ public class ColosseumTests
         Assert.Equal(new[] { "Ranks 1 to 10: 5 dynamic cards, 500 bells", "Ranks 11 to 100: 500 bells" }, rows);
     }
 
+    [Fact]
+    public void AnEventOfOneGroupOffersNoNextPageInItsRankingOrRewardList()
+    {
+        // m_colosseum_ev_group: the running event has one group, so each list has one page.
+        var run = Route.ToBaseMap("01_Ranking");
+        run.Do("tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/02_Ranking\nwait 5");
+        Assert.NotNull(run.Find(Parts + "Panel_Colosseum_Ranking_List_All"));
+        Assert.Null(run.Find(Parts + "Panel_Colosseum_Ranking_List_All/Arrow_Next"));
+        run.Do("tap " + Parts + "Menu_MainUI/panel_MainMenu/Top/Sub_Window/BackButton\nwait 4\n" +
+            "tap " + Parts + "Panel_Colosseum_SelectRanking/Grid/03_Reward\nwait 5");
+        Assert.NotNull(run.Find(Parts + "Panel_Colosseum_Reward_List_All"));
+        Assert.Null(run.Find(Parts + "Panel_Colosseum_Reward_List_All/Arrow_Next"));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
 
     [Fact]

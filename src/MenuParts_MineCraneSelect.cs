@@ -179,8 +179,10 @@ public class MenuParts_MineCraneSelect : MenuParts_CranePresetBase
 				if(mUnitSlayer.Count > 0 && itemDetail.slayerIcon != null)
 				{
 					itemDetail.slayerIcon.SetActive(true);
-					// A new sync changer is added each time this runs, so setting up again stacks
-					// components on the same icon.
+					// Any sync changer left from an earlier setup is removed before a new one is
+					// added, so setting up again does not stack components on the same icon.
+					NGUISpriteSyncChanger old_icon = itemDetail.slayerIcon.GetComponent<NGUISpriteSyncChanger>();
+					if(old_icon != null) DestroyImmediate(old_icon);
 					NGUISpriteSyncChanger slayer_icon = itemDetail.slayerIcon.AddComponent<NGUISpriteSyncChanger>();
 					// The slayer icon cycles through every slayer type of the unit, starting with
 					// the first one, at the 0.2 interval.

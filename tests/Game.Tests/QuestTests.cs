@@ -157,6 +157,25 @@ public class QuestTests
         Assert.Empty(PlayerLoop.exceptions);
     }
 
+    [Fact]
+    public void AClearThatRaisesTheRankKeepsTheNewStaminaOfTheServer()
+    {
+        // 70 exp and the clear's 40 cross rank 2's 100: the server raises stamina_max to 21 and fills stamina.
+        var server = GameRun.Server;
+        server.State["exp_now"] = 70;
+        var run = ToDeck(2);
+        run.Do("tap " + Parts + "Panel_deckselect/Challenge_Button/Challenge_Button\nwait 12");
+        var battle = Part_Battle.instance;
+        Route.DropUntil(run, () => battle._saveData.clear_state == Part_Battle.eClearState.Clear, 900);
+        run.Do("wait 3\ntouch 320 480\nwait 3\ntap UI Root/Part_Battle/Panel_common_window_battle/common_window/1Button/Button1\nwait 15\n" +
+            "touch 320 480\nwait 5");
+        Assert.Equal(2, server.State["rank_now"]);
+        Param.UserData user = GetServer_UserDataMng.GetUserData();
+        Assert.Equal(server.State["stamina_max"], user.stamina_max);
+        Assert.Equal(server.State["stamina_now"], user.stamina_now);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
     /// <summary>The deck's crane with 1 HP (a negative HP extension on the server), quest 2 with sturdy enemies started, two drops: the enemies' turn fells it.</summary>
     internal static GameRun ToGameOver()
     {

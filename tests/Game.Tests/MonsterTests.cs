@@ -194,7 +194,7 @@ public class MonsterTests
         run.Do("tap " + Parts + "Panel_monster/ScrollView/Draggable/01_Team_tip/01_Team_tip\nwait 5\n" +
                "tap " + Team + "04_Member/hang_item_01(Clone)/BG_Grid\nwait 4");
         run.Do("tap " + Icon(run, Parts + "Panel_monster_list_camera_scroll/", uUnitId) + "\nwait 4\n" +
-               "tap " + Parts + "Panel_monster_change/2Button/Button1\nwait 5");
+               "tap " + Parts + "Panel_monster_change/2Button/Button2\nwait 5");
         Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
         return run;
     }

@@ -307,7 +307,7 @@ public class MenuScreen_MenuMonsterBook : MenuScreenBase
             // エラー内容に対する表示
             if (wwwmng.getError() < 0)
             {
-                CommErrorWindow.Instance.errorCheck(wwwmng.getError());
+                yield return CommErrorWindow.Instance.errorCheck(wwwmng.getError());
             }
         } while (wwwmng.getError() < 0);
 

@@ -285,7 +285,7 @@ public class MenuScreen_MenuCraneBook : MenuScreenBase
 
 			if (wwwmng.getError() < 0)
 			{
-				CommErrorWindow.Instance.errorCheck(wwwmng.getError());
+				yield return CommErrorWindow.Instance.errorCheck(wwwmng.getError());
 			}
 		}
 		while (wwwmng.getError() < 0);

@@ -602,7 +602,9 @@ public class MenuScreen_MonsterEditTeam : MenuScreenBase
 		}
 
 		// After details have been viewed, the unit no longer shows as new.
-		icon.SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_New, false);
+		if (icon != null) {
+			icon.SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_New, false);
+		}
 		
 		yield return StartCoroutine(menuManager_.RequestFadeIn(FadeMng.eType.AllMask));
 	}

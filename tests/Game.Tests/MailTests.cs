@@ -71,6 +71,17 @@ public class MailTests
     }
 
     [Fact]
+    public void ReceiveAllNearTheLimitIsNotRefusedForAPresentReceivedBefore()
+    {
+        // Present 1's 5 core stones were received before: they would pass the limit, but are not claimed again.
+        lock (GameRun.Server.Lock) { GameRun.Server.State["free_corestone_now"] = 998; GameRun.Server.State.Find("user_mail", 1)["mail_status"] = 4; }
+        var run = ToMailList();
+        run.Do("tap " + List + "/UI/Under/Receive_Button\nwait 3");
+        Assert.Equal("All presents received.", Route.Label(run, Parts + "/Panel_common_window/common_window/text_label"));
+        Assert.Equal(new[] { 4, 1, 4, 4 }, new[] { 1, 2, 3, 4 }.Select(Status));
+    }
+
+    [Fact]
     public void AProtectedNoticeIsNotDeleted()
     {
         lock (GameRun.Server.Lock) GameRun.Server.State.Find("user_mail", 2)["mail_status"] = 6;

@@ -114,6 +114,20 @@ public class CraneLabTests : IDisposable
     }
 
     [Fact]
+    public void AfterAMixTheMaterialListsSortButtonStillOpensTheSortPanel()
+    {
+        const string Mix = Parts + "Panel_CraneMix_Base/", Materials = Parts + "Panel_CraneMix_parts_list_camera_scroll/";
+        var run = ToLab("021_Mix_tip");
+        run.Do("tap " + Icon(run, List, 1) + "\nwait 3\ntap " + Mix + "Anchor/CraneMix_parts_01/Crane_Root/hang_item_01/BG_Grid\nwait 3");
+        run.Do("tap " + Icon(run, Materials, 3) + "\nwait 1\ntap " + Materials + "UI/Under/Change/OKButton/OKButton\nwait 3\ntap " + Mix + "UI/Button1\nwait 5\n" +
+               "tap " + Parts + "Panel_CraneCombinScene\nwait 5\ntap " + Parts + "Panel_Crane_Detail/top_UI/title/BackButton/BackButton\nwait 5");
+        // The material list, built anew after the mix, and its sort button.
+        run.Do("tap " + Mix + "Anchor/CraneMix_parts_01/Crane_Root/hang_item_01/BG_Grid\nwait 3\ntap " + Materials + "UI/Top/Sort_Window/Button_Sort\nwait 3");
+        Assert.Equal("", string.Join("\n", UnityEngine.PlayerLoop.exceptions));
+        Assert.True(run.Find(Sort.TrimEnd('/')) != null && run.Find(Sort.TrimEnd('/')).activeInHierarchy);
+    }
+
+    [Fact]
     public void ScrappingTwoCranesPaysScrapAndAPresetCraneIsRefused()
     {
         var server = GameRun.Server;

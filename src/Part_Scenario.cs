@@ -459,7 +459,7 @@ public class Part_Scenario : PartBase
         if (!string.IsNullOrEmpty(currentData_.args_str))
         {
             // args_str is read as a scale on 28. For example, "1.5" gives size 42.
-            fontSize = Mathf.RoundToInt(28 * float.Parse(currentData_.args_str));
+            fontSize = Mathf.RoundToInt(28 * float.Parse(currentData_.args_str, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         // A negative message number hides the text instead of setting it.

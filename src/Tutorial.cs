@@ -512,7 +512,7 @@ public class Tutorial : MonoBehaviour {
 		if (!string.IsNullOrEmpty (currentData_.args_str)) {
 			// args_str is a scale factor on the base size 28, e.g. "1.5" gives 42; a non-numeric
 			// string throws.
-			fontSize = Mathf.RoundToInt (28.0f * float.Parse(currentData_.args_str));
+			fontSize = Mathf.RoundToInt (28.0f * float.Parse(currentData_.args_str, System.Globalization.CultureInfo.InvariantCulture));
 		}
 		
 		// A negative message number hides the caption instead of showing text.

@@ -81,6 +81,7 @@ public class BattleEffectController : MonoBehaviour {
 		// does, even while the first instance plays under another parent.
 		GameObject gameObject = ( GameObject )GameObject.Instantiate( effectDictionary_[id][0] );
 		gameObject.transform.parent = gameObject.layer != _2dLayer ? _3dCacheTrans : _2dCacheTrans;
+		if (gameObject.layer == _2dLayer) gameObject.transform.localScale = Vector3.one;
 		gameObject.GetComponent<BattleEffect>().Initialize(gameObject.transform.parent);
 		effectDictionary_[id].Add( gameObject );
 		return gameObject;

@@ -179,8 +179,10 @@ public class MenuParts_MineCraneSelect : MenuParts_CranePresetBase
 				if(mUnitSlayer.Count > 0 && itemDetail.slayerIcon != null)
 				{
 					itemDetail.slayerIcon.SetActive(true);
-					// A new sync changer is added each time this runs, so setting up again stacks
-					// components on the same icon.
+					// Any sync changer left from an earlier setup is removed before a new one is
+					// added, so setting up again does not stack components on the same icon.
+					NGUISpriteSyncChanger old_icon = itemDetail.slayerIcon.GetComponent<NGUISpriteSyncChanger>();
+					if(old_icon != null) DestroyImmediate(old_icon);
 					NGUISpriteSyncChanger slayer_icon = itemDetail.slayerIcon.AddComponent<NGUISpriteSyncChanger>();
 					// The slayer icon cycles through every slayer type of the unit, starting with
 					// the first one, at the 0.2 interval.
@@ -281,13 +283,13 @@ public class MenuParts_MineCraneSelect : MenuParts_CranePresetBase
 	{
 		base.MyOnClick(arg);
 		int detailIndex = getItemDetailIndex(arg);
-		if(detailIndex < 0) {
+		if(detailIndex < 0 || !itemDetails_[detailIndex].sprite.enabled) {
 			return;
 		}
 		ItemDetail itemDetail = itemDetails_[detailIndex];
 
-		// The incentive is read without a null check, so a click on a slot beyond the id list uses
-		// whatever incentive it held before, or null.
+		// Hidden slots beyond the id list are ignored above, so the incentive is the one set up
+		// for this slot.
 		if(itemDetail.incentive.object_type == IncentiveType_Monster) {
 			Param.UserUnit unit = new Param.UserUnit();
 			Param_m_unit_egg mUnitEgg = MasterData.getUnitEgg(itemDetail.incentive.object_id);
@@ -319,6 +321,9 @@ public class MenuParts_MineCraneSelect : MenuParts_CranePresetBase
 
 	bool checkDetail(ItemDetail itemDetail)
 	{
+		if(itemDetail.incentive == null) {
+			return false;
+		}
 		if(itemDetail.incentive.object_type == IncentiveType_Monster) {
 			return true;
 		}

@@ -83,8 +83,8 @@ public class MenuScreen_MonsterEditTeam : MenuScreenBase
 		menuParts_TeamEdit_.SetButtonCB_UnitChoice(OnButton_UnitChoice);
 		menuParts_TeamEdit_.SetButtonCB_AllAtOneSelectButton (OnButton_AllAtOneSelect);
 
-		menuParts_MonsterChange_.SetOnButtonCB_BackButton(OnButton_MonsterChangeConfirm_Ok);
-		menuParts_MonsterChange_.SetOnButtonCB_OkButton(OnButton_MonsterChangeConfirm_Back);
+		menuParts_MonsterChange_.SetOnButtonCB_BackButton(OnButton_MonsterChangeConfirm_Back);
+		menuParts_MonsterChange_.SetOnButtonCB_OkButton(OnButton_MonsterChangeConfirm_Ok);
 		menuParts_MonsterChange_.SetCB_IconUnit (OnHoldCB_UnitDetail_EditConfirm);
 
 		menuParts_MonsterSort_.SetButtonCB_ApplyButton(OnButton_MonsterSortApplyButton);
@@ -602,7 +602,9 @@ public class MenuScreen_MonsterEditTeam : MenuScreenBase
 		}
 
 		// After details have been viewed, the unit no longer shows as new.
-		icon.SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_New, false);
+		if (icon != null) {
+			icon.SetStateIcon(MenuParts_IconUnit.eIconUnit_State.State_New, false);
+		}
 		
 		yield return StartCoroutine(menuManager_.RequestFadeIn(FadeMng.eType.AllMask));
 	}

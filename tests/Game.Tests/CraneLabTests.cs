@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>Issue 24: the crane lab, from the monster menu's crane button.</summary>
+/// <summary>The crane lab, from the monster menu's crane button.</summary>
 public class CraneLabTests : IDisposable
 {
     const string Parts = MonsterTests.Parts;

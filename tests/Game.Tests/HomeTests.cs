@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>Issue 18: the menu's home with the user's status, the helper reward popup, closed functions and stamina.</summary>
+/// <summary>The menu's home with the user's status, the helper reward popup, closed functions and stamina.</summary>
 public class HomeTests
 {
     public const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts";
@@ -60,7 +60,7 @@ public class HomeTests
     [Fact]
     public void MoreThanThreeHelpersPutMessage1509OnItsOwnLine()
     {
-        // Issue 43: four helpers, no exp gained (1508); 1509 goes in front on a line of its own.
+        // Four helpers, no exp gained (1508); 1509 goes in front on a line of its own.
         lock (GameRun.Server.Lock)
             GameRun.Server.State.Data["helper_data"] = JsonNode.Parse("{\"helper_num\": 4, \"helper_point\": 20, \"helper_user_unit\": [], \"helper_names\": \"QWxpY2U=,Qm9i,Q2Fyb2w=,RGF2ZQ==\"}");
         var run = ToHome();

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>Issue 29: the mail list and present box: one present received, then all.</summary>
+/// <summary>The mail list and present box: one present received, then all.</summary>
 public class MailTests
 {
     const string Parts = HomeTests.Parts;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Issue 25: the material lab, from the title through the menu's base map.</summary>
+/// <summary>The material lab, from the title through the menu's base map.</summary>
 public class MaterialLabTests
 {
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 31: the menu list and its screens (options, player info and rename, help, web pages, serial code).</summary>
+/// <summary>The menu list and its screens (options, player info and rename, help, web pages, serial code).</summary>
 public class MenuListTests
 {
     const string Parts = "UI Root/Part_Menu/Menu_Manager_UI/Menu_Parts/";

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Issue 30: the mission list: a cleared mission's reward received, then all.</summary>
+/// <summary>The mission list: a cleared mission's reward received, then all.</summary>
 public class MissionTests
 {
     const string Parts = HomeTests.Parts;

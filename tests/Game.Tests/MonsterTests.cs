@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>Issue 23: the monster screens, from the title through the menu's monster button.</summary>
+/// <summary>The monster screens, from the title through the menu's monster button.</summary>
 public class MonsterTests
 {
     /// <summary>These tests take units 4 and 5 out of the first party, so that it has free slots.</summary>

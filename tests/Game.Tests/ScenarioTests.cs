@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 17: the opening scenario, the opening tutorial (name, first monster) and the way to the menu.</summary>
+/// <summary>The opening scenario, the opening tutorial (name, first monster) and the way to the menu.</summary>
 public class ScenarioTests
 {
     const string Scenario = "UI Root/Part_Scenario/Panel_scenario_common";

@@ -19,7 +19,7 @@ public class MenuParts_PrivateWord : MenuParts_CommonWindow
 
         base.Initialize();
 
-        SetButtonText(eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage(28));
+        SetButtonText(eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 
         UnityEngine.Transform commonWindowTransform_ = transform_.Find("common_window");
         commonWindowTransform_.Find("text_label").gameObject.SetActive(false);

@@ -123,7 +123,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 			//-- 交換ポイントが足りない
 			commWindowParts_.ChangePatten_1Button("common_button_02");
 			commWindowParts_.SetButtonCB(null);
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage(28));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 			commWindowParts_.SetWindowMainText(textMsg.getMessage(4288), string.Empty);
 			yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
@@ -205,8 +205,8 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 
 		commWindowParts_.ChangePatten_2Button();
 		commWindowParts_.SetButtonCB(null);
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		commWindowParts_.SetWindowMainText(mainText, string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
@@ -267,7 +267,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 
 		commWindowParts_.ChangePatten_1Button("common_button_02");
 		commWindowParts_.SetButtonCB(null);
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		commWindowParts_.SetWindowMainText(textMsg.castCtrlCode(textMsg.getMessage(4292), 1, (mExchangeItem.name + addText)), string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
@@ -296,7 +296,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 		// cap notice below only has to set its text.
 		commWindowParts_.SetButtonCB(null);
 		commWindowParts_.ChangePatten_1Button("common_button_02");
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 
 		//-- 所持制限値の確認
 		switch( (CommonDefine.Object_Type_Data)mIncentive.object_type) {
@@ -588,8 +588,8 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 			commWindowParts_.SetWindowMainText(dialogMsg, string.Empty);
 			commWindowParts_.ChangePatten_2Button();
 			commWindowParts_.SetButtonCB(new MenuParts_CommonWindow.ButtonCB(OnButton_ShopLimit_YesNo));
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
 			StartCoroutine(commWindowParts_.AppearCommonWindowPopUp());
 		} else {
 			string limitMsg = string.Empty;
@@ -601,7 +601,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 			commWindowParts_.SetWindowMainText(limitMsg, string.Empty);
 			commWindowParts_.ChangePatten_1Button("common_button_02");
 			commWindowParts_.SetButtonCB(null);
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(28));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 			StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
 			while(commWindowParts_.isWindowPopUp_ == true)
@@ -654,8 +654,8 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 			commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage(6006), string.Empty);
 			commWindowParts_.ChangePatten_2Button();
 			commWindowParts_.SetButtonCB(new MenuParts_CommonWindow.ButtonCB(OnButton_CommonWindow_NotEnoughCoreStone));
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage(1));
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage(2));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no));
 			StartCoroutine(commWindowParts_.AppearCommonWindowPopUp());
 
 		return true;
@@ -702,7 +702,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 		if (WWWManager.Instance.getError() >= 0) {
 			commWindowParts_.ChangePatten_1Button("common_button_02");
 			commWindowParts_.SetButtonCB(new MenuParts_CommonWindow.ButtonCB(OnButton_CommonWindowCloceShop));
-			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage(28));
+			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 
 			int diff = 0;
 

@@ -310,7 +310,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 		}
 		//ウィンドウ表示
 		commWindowParts_.SetButtonCB(null);
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		commWindowParts_.SetWindowMainText(result_message ,string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 		while(commWindowParts_.isWindowPopUp_ == true)
@@ -523,7 +523,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 		}
 		//ウィンドウ表示
 		commWindowParts_.SetButtonCB(null);
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		commWindowParts_.SetWindowMainText(result_message ,string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 		while(commWindowParts_.isWindowPopUp_ == true)
@@ -643,7 +643,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 				//未開催ウィンドウ表示
 				commWindowParts_.SetButtonCB(null);
 				commWindowParts_.ChangePatten_1Button("common_button_02");
-				commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage(28));
+				commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 				commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage(4217), string.Empty);
 				yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
@@ -665,7 +665,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 				//参加できない旨のウィンドウ表示
 				commWindowParts_.SetButtonCB(null);
 				commWindowParts_.ChangePatten_1Button("common_button_02");
-				commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage(28));
+				commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 
 				string disp_str = TextMessage.Instance.getMessage(4958);//闘技場_参加可能条件を満たしておりません
 
@@ -822,7 +822,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 		// ウィンドウ表示
 		commWindowParts_.SetButtonCB(null);
 		commWindowParts_.ChangePatten_1Button("common_button_02");
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage(4930) ,string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
@@ -840,7 +840,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 		//参加できない旨のウィンドウ表示
 		commWindowParts_.SetButtonCB(null);
 		commWindowParts_.ChangePatten_1Button("common_button_02");
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 
 		string disp_str = TextMessage.Instance.getMessage(4958);//闘技場_参加可能条件を満たしておりません
 
@@ -1042,7 +1042,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 		// ウィンドウ表示
 		commWindowParts_.SetButtonCB(null);
 		commWindowParts_.ChangePatten_1Button("common_button_02");
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage(4935) ,string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 
@@ -1057,7 +1057,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 	{
 		commWindowParts_.SetButtonCB(null);
 		commWindowParts_.ChangePatten_1Button("common_button_02");
-		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage(28));
+		commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok ,TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage(4936) ,string.Empty);
 		yield return StartCoroutine(commWindowParts_.AppearCommonWindowPopUp(true));
 

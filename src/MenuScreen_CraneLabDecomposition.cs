@@ -126,8 +126,8 @@ public class MenuScreen_CraneLabDecomposition : MenuScreen_CraneLabBase
 			
 			commonWindow_.ChangePatten_2Button();
 			commonWindow_.SetButtonCB(OnButton_CommonWindow_RareCheck);
-			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage(1));
-			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage(2));
+			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_no));
 			StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 		}
 		else
@@ -169,8 +169,8 @@ public class MenuScreen_CraneLabDecomposition : MenuScreen_CraneLabBase
 
 		commonWindow_.ChangePatten_2Button();
 		commonWindow_.SetButtonCB(OnButton_CommonWIndow_usualCheck);
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage(1));
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage(2));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 		
 	}

@@ -310,7 +310,7 @@ public class MenuScreen_CraneLabPresetEdit : MenuScreen_CraneLabBase
 		{
 			commonWindow_.ChangePatten_1Button("common_button_02");
 			commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(4391), string.Empty);
-			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage(28));
+			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_ok));
  			StartCoroutine(commonWindow_.AppearCommonWindowPopUp(true));
 
 			return;

@@ -267,7 +267,7 @@ public class MenuScreen_GachaListSelect : MenuScreen_ShopBase
 		commonWindow_.SetWindowMainText(textMsg_.getMessage(6010), string.Empty);
 		commonWindow_.ChangePatten_1Button("common_button_02");
 		commonWindow_.SetButtonCB(OnButton_CommonWindow_ResourceDL);
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage(28));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 		StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 	}
 	// チュートリアル終了 02
@@ -698,7 +698,7 @@ public class MenuScreen_GachaListSelect : MenuScreen_ShopBase
 								+ "\n\n" + textMsg_.getMessage(nextStepUpSetting.gust_message_id) + "\n" +  MenuPartsUtility.MakeStepUpGachaDetailText(nextStepUpSetting.info_message_id, nextStepUpSetting, (CommonDefine.Gacha_Type)currentGachaStepData_.gacha_type);
 				commWindowLParts_.SetButtonCB(OnButton_CloseCommWindowL);
 				commWindowLParts_.ChangePatten_1Button("common_button_02");
-				commWindowLParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage(28));
+				commWindowLParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 				commWindowLParts_.SetWindowMainText(mainText, string.Empty);
 				commWindowLParts_.SetWindowTitleText(currentGachaData_.gacha_name);
 				yield return StartCoroutine(commWindowLParts_.AppearCommonWindowPopUpPibotSelect(true, true));
@@ -927,8 +927,8 @@ public class MenuScreen_GachaListSelect : MenuScreen_ShopBase
             commonWindow_.SetWindowMainText(dialogMsg, string.Empty);
             commonWindow_.ChangePatten_2Button();
 			commonWindow_.SetButtonCB(OnButton_ShopLimit_YesNo);
-	        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+	        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
             StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
         }
         else
@@ -948,7 +948,7 @@ public class MenuScreen_GachaListSelect : MenuScreen_ShopBase
 			commonWindow_.SetWindowMainText(limitMsg, string.Empty);
             commonWindow_.ChangePatten_1Button("common_button_02");
 			commonWindow_.SetButtonCB(null);
-	        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(28));
+	        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
             StartCoroutine(commonWindow_.AppearCommonWindowPopUp(true));
             while (commonWindow_.isWindowPopUp_)
             {
@@ -1000,7 +1000,7 @@ public class MenuScreen_GachaListSelect : MenuScreen_ShopBase
             // ポップアップを出す.
             commonWindow_.ChangePatten_1Button("common_button_02");
 			commonWindow_.SetButtonCB(OnButton_CommonWindowCloceShop);
-	        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage(28));
+	        commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 
 			// The local limits are moved forward by the same step so the next offer is right
 			// without fetching again. For example, with before 100 and after 110, diff is 10 and

@@ -937,8 +937,8 @@ public class MenuScreen_GroupBattleEventStart : MenuScreenBase
 		commonWindow_.SetWindowMainText(dialogMsg, string.Empty);
 		commonWindow_.ChangePatten_2Button();
 		commonWindow_.SetButtonCB(OnButton_ShopLimit_YesNo);
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 	}
 	
@@ -986,8 +986,8 @@ public class MenuScreen_GroupBattleEventStart : MenuScreenBase
 		commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(6006), string.Empty);
 		commonWindow_.ChangePatten_2Button();
 		commonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage(1));
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage(2));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 		return true;
 	}
@@ -1036,7 +1036,7 @@ public class MenuScreen_GroupBattleEventStart : MenuScreenBase
         {
         	commonWindow_.ChangePatten_1Button("common_button_02");
         	commonWindow_.SetButtonCB(OnButton_CommonWindowCloceShop);
-			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage(28));
+			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
         	commonWindow_.SetWindowMainText(textMsg.getMessage(5041), string.Empty);
 			
 			// ステータスを更新

@@ -267,8 +267,8 @@ public class MenuScreen_Home : MenuScreenBase
 				menuParts_CommonWindow_.SetWindowMainText( textMsg.getMessage(1000), string.Empty );
 				menuParts_CommonWindow_.ChangePatten_2Button();
 				menuParts_CommonWindow_.SetButtonCB( new MenuParts_CommonWindow.ButtonCB(OnButton_CommonWindow) );
-				menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-				menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+				menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+				menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
 				// The window is pushed toward the camera so it draws in front of the other parts;
 				// FinalizeMenu resets it to zero.
 				menuParts_CommonWindow_.transform.localPosition = Vector3.back * 100.0f;
@@ -1196,7 +1196,7 @@ public class MenuScreen_Home : MenuScreenBase
 			TextMessage textMsg = TextMessage.Instance;
 			menuParts_CommonWindow_.SetWindowMainText( LocalSaveData.Instance.getShopItemText( receipt ), textMsg.getMessage( 1511 ) );
 			menuParts_CommonWindow_.ChangePatten_1Button("common_button_02");
-			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage( 28 ) );
+			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage( (int)TextMessage.eID.eID_menu_common_ok ) );
 			menuParts_CommonWindow_.transform.localPosition = Vector3.back * 100.0f;
 			yield return StartCoroutine( menuParts_CommonWindow_.AppearCommonWindowPopUp(true) );
 			while (menuParts_CommonWindow_.gameObject.activeSelf)

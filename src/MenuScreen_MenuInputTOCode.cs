@@ -117,8 +117,8 @@ public class MenuScreen_MenuInputTOCode : MenuScreenBase
 		this.menuParts_CommonWindow_.SetButtonCB(new MenuParts_CommonWindow.ButtonCB(this.OnButton_CodeConfirm_Window_1));
 		this.menuParts_CommonWindow_.ChangePatten_2Button();
 		this.menuParts_CommonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(1392), string.Empty);
-		this.menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage(1));
-		this.menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage(2));
+		this.menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		this.menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		base.StartCoroutine(this.menuParts_CommonWindow_.AppearCommonWindowPopUp());
 	}
 

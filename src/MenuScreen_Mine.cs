@@ -186,7 +186,7 @@ public class MenuScreen_Mine : MenuScreenBase
 		if( friend_point_ < need_point ) {
 			commonWindow_.SetWindowMainText( TextMessage.Instance.getMessage( 4115 ), "" );
 			commonWindow_.ChangePatten_1Button( "common_button_02" );
-			commonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage( 28 ) );
+			commonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage( (int)TextMessage.eID.eID_menu_common_ok ) );
 			StartCoroutine(commonWindow_.AppearCommonWindowPopUp( true ));
 			return;
 		}
@@ -539,8 +539,8 @@ public class MenuScreen_Mine : MenuScreenBase
 			commonWindow_.SetWindowMainText (dialog_msg, "");
 			commonWindow_.ChangePatten_2Button ();
 			commonWindow_.SetButtonCB (OnButton_ShopLimit_YesNo);
-			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage (1)  );
-			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_No , textMsg.getMessage (2)  );
+			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage ((int)TextMessage.eID.eID_menu_common_yes)  );
+			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_No , textMsg.getMessage ((int)TextMessage.eID.eID_menu_common_no)  );
 			//ウインドウ開始待ち
 			StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 			
@@ -556,7 +556,7 @@ public class MenuScreen_Mine : MenuScreenBase
 			commonWindow_.SetWindowMainText (limit_msg, "");
 			commonWindow_.ChangePatten_1Button ("common_button_02");
 			commonWindow_.SetButtonCB (null);
-			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage (28) );
+			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage ((int)TextMessage.eID.eID_menu_common_ok) );
 			//ウインドウ開始待ち
 			StartCoroutine(commonWindow_.AppearCommonWindowPopUp(true));
 			//ウインドウ終わるまで待つ
@@ -606,7 +606,7 @@ public class MenuScreen_Mine : MenuScreenBase
 		if (WWWManager.Instance.getError () >= 0) {
 			commonWindow_.ChangePatten_1Button ("common_button_02");
 			commonWindow_.SetButtonCB (OnButton_CommonWindowCloceShop);
-			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage (28));
+			commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage ((int)TextMessage.eID.eID_menu_common_ok));
 			int diff = 0;
 			if (isUnitLimitExtend_) {
 				// Advances the cached limits by one step so a later purchase screen shows the next
@@ -663,8 +663,8 @@ public class MenuScreen_Mine : MenuScreenBase
 		commonWindow_.SetWindowMainText (TextMessage.Instance.getMessage (6006), "");
 		commonWindow_.ChangePatten_2Button ();
 		commonWindow_.SetButtonCB (OnButton_CommonWindow_NotEnoughCoreStone);
-		commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage (1));
-		commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage (2));
+		commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage ((int)TextMessage.eID.eID_menu_common_yes));
+		commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage ((int)TextMessage.eID.eID_menu_common_no));
 		//ウインドウ開始待ち
 		StartCoroutine(commonWindow_.AppearCommonWindowPopUp());
 		

@@ -435,8 +435,8 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 			menuParts_CommonWindow_.SetWindowMainText( dialogMsg, string.Empty );
 			menuParts_CommonWindow_.ChangePatten_2Button();
 			menuParts_CommonWindow_.SetButtonCB( OnButton_ShopLimit_YesNo );
-			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage( 1 ) );
-			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage( 2 ));
+			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage( (int)TextMessage.eID.eID_menu_common_yes ) );
+			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage( (int)TextMessage.eID.eID_menu_common_no ));
 			
 			StartCoroutine( menuParts_CommonWindow_.AppearCommonWindowPopUp() );
 		
@@ -455,7 +455,7 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 			// A null callback leaves closing to the window; this routine polls isWindowPopUp_ and
 			// then releases the outer wait loop itself.
 			menuParts_CommonWindow_.SetButtonCB( null );
-			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage( 28 ) );
+			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage( (int)TextMessage.eID.eID_menu_common_ok ) );
 			StartCoroutine( menuParts_CommonWindow_.AppearCommonWindowPopUp( true ) );
 			
 			while( menuParts_CommonWindow_.isWindowPopUp_ ){
@@ -531,8 +531,8 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 		menuParts_CommonWindow_.SetWindowMainText( TextMessage.Instance.getMessage( 6006 ), string.Empty );
 		menuParts_CommonWindow_.ChangePatten_2Button();
 		menuParts_CommonWindow_.SetButtonCB( OnButton_CommonWindow_NotEnoughCoreStone );
-		menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage( 1 ) );
-		menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage( 2 ) );
+		menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage( (int)TextMessage.eID.eID_menu_common_yes ) );
+		menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage( (int)TextMessage.eID.eID_menu_common_no ) );
 		StartCoroutine( menuParts_CommonWindow_.AppearCommonWindowPopUp() );
 		
 		return true;
@@ -601,7 +601,7 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 			
 			menuParts_CommonWindow_.ChangePatten_1Button("common_button_02");
 			menuParts_CommonWindow_.SetButtonCB( OnButton_CommonWindowCloceShop );
-			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage( 28 ) );
+			menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage( (int)TextMessage.eID.eID_menu_common_ok ) );
 			
 			// Updates the cached info locally so it tells the next offer without another request.
 			// Example: before 100 and after 110 give diff 10; the cache becomes 110 and 120, and

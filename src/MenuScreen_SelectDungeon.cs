@@ -1470,7 +1470,7 @@ public class MenuScreen_SelectDungeon : MenuScreenBase {
 			menuParts_CommonWindow_.SetWindowMainText(limitMsg, string.Empty);
 			menuParts_CommonWindow_.ChangePatten_1Button("common_button_02");
 			menuParts_CommonWindow_.SetButtonCB(null);
-			menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes,textMsg.getMessage(28));
+			menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes,textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 			StartCoroutine(menuParts_CommonWindow_.AppearCommonWindowPopUp( true ));
 			
 			// Waits for the popup to close before clearing the flag, so the overflow window does
@@ -1487,8 +1487,8 @@ public class MenuScreen_SelectDungeon : MenuScreenBase {
 		menuParts_CommonWindow_.SetWindowMainText(dialogMsg, string.Empty);
 		menuParts_CommonWindow_.ChangePatten_2Button();
 		menuParts_CommonWindow_.SetButtonCB(OnButton_ShopLimit_YesNo);
-		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		StartCoroutine(menuParts_CommonWindow_.AppearCommonWindowPopUp());
 	}
 	
@@ -1532,8 +1532,8 @@ public class MenuScreen_SelectDungeon : MenuScreenBase {
 		menuParts_CommonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(6006), string.Empty);
 		menuParts_CommonWindow_.ChangePatten_2Button();
 		menuParts_CommonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
-		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage(1));
-		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage(2));
+		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		StartCoroutine(menuParts_CommonWindow_.AppearCommonWindowPopUp());
 		return true;
 	}
@@ -1588,7 +1588,7 @@ public class MenuScreen_SelectDungeon : MenuScreenBase {
 			//拡張完了を知らせるウィンドウ
 			menuParts_CommonWindow_.ChangePatten_1Button("common_button_02");
 			menuParts_CommonWindow_.SetButtonCB(OnButton_CommonWindowCloceShop);
-			menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage(28));
+			menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 			
 			int			diff			= 0;
 			

@@ -289,8 +289,8 @@ public class MenuScreen_ShopBase : MenuScreenBase
 		commonWindow_.SetWindowMainText(textMsg_.getMessage(6006), string.Empty);
 		commonWindow_.ChangePatten_2Button();
 		commonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage(1));
-		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage(2));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		StartCoroutine( commonWindow_.AppearCommonWindowPopUp() );
 		return true;
 	}

@@ -136,7 +136,7 @@ public class MenuScreen_ShopListSelect : MenuScreen_ShopBase
 			if(buttonName != "02_Stamina_tip" && curr == next){
 				commonWindow_.SetWindowMainText(textMsg_.getMessage(textId+2), string.Empty);
 				commonWindow_.ChangePatten_1Button("common_button_02");
-				commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage(28));
+				commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 				StartCoroutine( commonWindow_.AppearCommonWindowPopUp(true) );
 				
 			}else{
@@ -150,8 +150,8 @@ public class MenuScreen_ShopListSelect : MenuScreen_ShopBase
 				commonWindow_.SetWindowMainText(txt, string.Empty);
 				commonWindow_.ChangePatten_2Button();
 				commonWindow_.SetButtonCB(OnButton_CommonWindow);
-				commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage(1));
-				commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage(2));
+				commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+				commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_no));
 				StartCoroutine( commonWindow_.AppearCommonWindowPopUp() );
 			}
 		}
@@ -243,7 +243,7 @@ public class MenuScreen_ShopListSelect : MenuScreen_ShopBase
 			}
 			
 			commonWindow_.ChangePatten_1Button("common_button_02");
-			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage(28));
+			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_ok));
 			StartCoroutine( commonWindow_.AppearCommonWindowPopUp(true) );
 			//ユーザ情報の反映
 			Param.UserData userData = GetServer_UserDataMng.GetUserData();

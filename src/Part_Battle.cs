@@ -197,8 +197,8 @@ public class Part_Battle : PartBase
 		_continue_window.Set3Button_GachaVersion();
 		_continue_window.ChangePatten_3Button();
 		_continue_window.SetButtonCB(OnButton_ContinueWindow);
-		_continue_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Left, TextMessage.Instance.getMessage(1));
-		_continue_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Right, TextMessage.Instance.getMessage(2));
+		_continue_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Left, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		_continue_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Right, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		_continue_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Center, TextMessage.Instance.getMessage(7));
 		
 		
@@ -585,8 +585,8 @@ public class Part_Battle : PartBase
 
 		TextMessage textMsg = TextMessage.Instance;
 		
-		_common_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage(1));
-		_common_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage(2));
+		_common_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+		_common_window.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_no));
 		
 		if(isContine)
 			_common_window.SetWindowMainText_BattleContinue(text);

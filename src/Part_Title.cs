@@ -953,8 +953,8 @@ public class Part_Title : PartBase
 		{
 			windowParts_.ChangePatten_2Button();
 			windowParts_.SetWindowMainText(TextMessage.Instance.getMessage(1392));
-			windowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage(1));
-			windowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage(2));
+			windowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
+			windowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_No, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no));
 			yield return StartCoroutine(windowParts_.AppearCommonWindowPopUp(true));
 			while (windowParts_.isWindowPopUp_)
 			{

@@ -28,8 +28,8 @@ public class MenuParts_GachaPopup : MenuPartsBase {
         gachaTrans.gameObject.SetActive(true);
         UnityEngine.Transform buttonTrans = transform_.Find("common_window/2Button");
         buttonTrans.gameObject.SetActive(true);
-        buttonTrans.Find("Button1/back_text").GetComponent<UILabel>().text = TextMessage.Instance.getMessage(1);
-        buttonTrans.Find("Button2/back_text").GetComponent<UILabel>().text = TextMessage.Instance.getMessage(2);
+        buttonTrans.Find("Button1/back_text").GetComponent<UILabel>().text = TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes);
+        buttonTrans.Find("Button2/back_text").GetComponent<UILabel>().text = TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_no);
         // One registration on the root routes clicks from both buttons to MyOnClick, which tells
         // them apart by GameObject name.
         Utility.setupButtonWithArgument(base.gameObject, true, eButtonTrigger.Click, this, null);

@@ -651,7 +651,7 @@ public class MenuScreen_ColosseumItemPointExchange : MenuScreenBase
 		if(userCoreStone >= need_num)
 			return false;
 
-			commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage(6006), string.Empty);
+			commWindowParts_.SetWindowMainText(TextMessage.Instance.getMessage((int)TextMessage.eID.exchange_0), string.Empty);
 			commWindowParts_.ChangePatten_2Button();
 			commWindowParts_.SetButtonCB(new MenuParts_CommonWindow.ButtonCB(OnButton_CommonWindow_NotEnoughCoreStone));
 			commWindowParts_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));

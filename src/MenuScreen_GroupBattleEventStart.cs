@@ -983,7 +983,7 @@ public class MenuScreen_GroupBattleEventStart : MenuScreenBase
 		{
 			return false;
 		}
-		commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(6006), string.Empty);
+		commonWindow_.SetWindowMainText(TextMessage.Instance.getMessage((int)TextMessage.eID.exchange_0), string.Empty);
 		commonWindow_.ChangePatten_2Button();
 		commonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
 		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
@@ -1037,7 +1037,7 @@ public class MenuScreen_GroupBattleEventStart : MenuScreenBase
         	commonWindow_.ChangePatten_1Button("common_button_02");
         	commonWindow_.SetButtonCB(OnButton_CommonWindowCloceShop);
 			commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, textMsg.getMessage((int)TextMessage.eID.eID_menu_common_ok));
-        	commonWindow_.SetWindowMainText(textMsg.getMessage(5041), string.Empty);
+        	commonWindow_.SetWindowMainText(textMsg.getMessage((int)TextMessage.eID.exchange_Success), string.Empty);
 			
 			// ステータスを更新
 			Param.UserData userData = GetServer_UserDataMng.GetUserData();

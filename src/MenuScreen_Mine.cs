@@ -660,7 +660,7 @@ public class MenuScreen_Mine : MenuScreenBase
 			return false;
 		}
 		
-		commonWindow_.SetWindowMainText (TextMessage.Instance.getMessage (6006), "");
+		commonWindow_.SetWindowMainText (TextMessage.Instance.getMessage ((int)TextMessage.eID.exchange_0), "");
 		commonWindow_.ChangePatten_2Button ();
 		commonWindow_.SetButtonCB (OnButton_CommonWindow_NotEnoughCoreStone);
 		commonWindow_.SetButtonText (MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage ((int)TextMessage.eID.eID_menu_common_yes));

@@ -528,7 +528,7 @@ public class MenuScreen_SelectArea : MenuScreenBase {
 		}
 		
 		// ウィンドウを表示
-		menuParts_CommonWindow_.SetWindowMainText( TextMessage.Instance.getMessage( 6006 ), string.Empty );
+		menuParts_CommonWindow_.SetWindowMainText( TextMessage.Instance.getMessage( (int)TextMessage.eID.exchange_0 ), string.Empty );
 		menuParts_CommonWindow_.ChangePatten_2Button();
 		menuParts_CommonWindow_.SetButtonCB( OnButton_CommonWindow_NotEnoughCoreStone );
 		menuParts_CommonWindow_.SetButtonText( MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage( (int)TextMessage.eID.eID_menu_common_yes ) );

@@ -1529,7 +1529,7 @@ public class MenuScreen_SelectDungeon : MenuScreenBase {
 		if( corestone >= need_num )
 			return false;
 		
-		menuParts_CommonWindow_.SetWindowMainText(TextMessage.Instance.getMessage(6006), string.Empty);
+		menuParts_CommonWindow_.SetWindowMainText(TextMessage.Instance.getMessage((int)TextMessage.eID.exchange_0), string.Empty);
 		menuParts_CommonWindow_.ChangePatten_2Button();
 		menuParts_CommonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
 		menuParts_CommonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, TextMessage.Instance.getMessage((int)TextMessage.eID.eID_menu_common_yes));
@@ -1610,7 +1610,7 @@ public class MenuScreen_SelectDungeon : MenuScreenBase {
 				break;
 
 			case 2:
-				menuParts_CommonWindow_.SetWindowMainText(textMsg.getMessage(5041), string.Empty);
+				menuParts_CommonWindow_.SetWindowMainText(textMsg.getMessage((int)TextMessage.eID.exchange_Success), string.Empty);
 				break;
 			}
 

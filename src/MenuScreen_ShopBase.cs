@@ -286,7 +286,7 @@ public class MenuScreen_ShopBase : MenuScreenBase
 		commonWindow_.SetWindowText_NormalVertion();
 		commonWindow_.Set3Button_NormalVersion();
 		
-		commonWindow_.SetWindowMainText(textMsg_.getMessage(6006), string.Empty);
+		commonWindow_.SetWindowMainText(textMsg_.getMessage((int)TextMessage.eID.exchange_0), string.Empty);
 		commonWindow_.ChangePatten_2Button();
 		commonWindow_.SetButtonCB(OnButton_CommonWindow_NotEnoughCoreStone);
 		commonWindow_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Yes, textMsg_.getMessage((int)TextMessage.eID.eID_menu_common_yes));

@@ -255,7 +255,7 @@ public class MenuScreen_ShopListSelect : MenuScreen_ShopBase
 			//購入数関わる番はここで表示みたいな感じ (^â^)/
 			switch(lastButtonName_){
 			case "02_Stamina_tip":
-				commonWindow_.SetWindowMainText(textMsg_.getMessage(5041), string.Empty);
+				commonWindow_.SetWindowMainText(textMsg_.getMessage((int)TextMessage.eID.exchange_Success), string.Empty);
 				shopListParts_.updateStaminaButton();
 				break;
 			case "03_MonsBox_tip":

@@ -51,8 +51,8 @@ public class MenuParts_CraneChange : MenuPartsBase
 		
 		transform_		 = transform;
 
-		// The button is registered with this component as its handler, and OnClick_Button2 is the
-		// handler for it.
+		// Each child of 2Button is registered with this component's handler of its name:
+		// OnClick_Button1 goes back, OnClick_Button2 decides.
 		Utility.setupButton( transform_.Find("2Button").gameObject, true, eButtonTrigger.Click, this );
 
 		// 交換前のクレーン

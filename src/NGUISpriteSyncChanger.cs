@@ -42,7 +42,7 @@ public class NGUISpriteSyncChanger : MonoBehaviour
         }
 
         // A positive value comes back only on the frame a new interval starts; isChanged marks it
-        // read, so of several callers in one frame only the first sees it.
+        // read, but the mark takes effect at the next Update, so every caller in that frame sees it.
         int idx = SyncTimeManager.instance.isChanged(SyncTimeManager.eTime.Icon_data_update);
         if (idx <= 0)
         {

@@ -235,14 +235,14 @@ public class MenuScreen_MailList : MenuScreenBase
         menuParts_CommonWindowL_.SetWindowTitleText(choiceMailData_.title);
 
         //プレゼントBOXの場合
-        if (choiceMailData_.mail_type == 1 && choiceMailData_.mail_status == 3)
+        if (choiceMailData_.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Present && choiceMailData_.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve)
         {
             menuParts_CommonWindowL_.ChangePatten_1Button("common_button_02");
             menuParts_CommonWindowL_.SetButtonText(MenuParts_CommonWindow.eCommonWindowButtonType.Button_Ok, TextMessage.Instance.getMessage(1403));
             StartCoroutine(menuParts_CommonWindowL_.AppearCommonWindowPopUp());
         }
         //お知らせの場合
-        else if (choiceMailData_.mail_type == 2)
+        else if (choiceMailData_.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Message)
         {
             menuParts_CommonWindowL_.ChangePatten_3Button();
             menuParts_CommonWindowL_.SetWindowMainText(choiceMailData_.mail_body, string.Empty);
@@ -514,7 +514,7 @@ public class MenuScreen_MailList : MenuScreenBase
         // Example: two mails with 50 and 30 core stone play one animation for 80.
         foreach(Param.UserMail mail in userMailData_)
         {
-            if (mail.mail_type == 1 && mail.mail_status == 3)
+            if (mail.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Present && mail.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve)
             {
                 mIncentive = MasterData.getIncentiveFromId(mail.m_incentive_id);
                 if (mIncentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Core_Stone)
@@ -618,7 +618,7 @@ public class MenuScreen_MailList : MenuScreenBase
         InitOverCalcValue();
         foreach (Param.UserMail mail in userMailData_)
         {
-            if (mail.mail_type == 1 && mail.mail_status == 3)
+            if (mail.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Present && mail.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve)
             {
 
                 Param_m_incentive mIncentive = MasterData.getIncentiveFromId(mail.m_incentive_id);
@@ -925,7 +925,7 @@ public class MenuScreen_MailList : MenuScreenBase
 
         foreach (Param.UserMail mail in mails)
         {
-            if (mail.mail_type == 1 && mail.mail_status == 3)
+            if (mail.mail_type == (int)CommonDefine.Mail_Type.Mail_Type_Present && mail.mail_status == (int)CommonDefine.Mail_Status.Mail_Status_No_Recieve)
             {
                 Param_m_incentive incentive = MasterData.getIncentiveFromId(mail.m_incentive_id);
                 if (incentive != null)

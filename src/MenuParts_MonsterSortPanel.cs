@@ -667,23 +667,23 @@ public class MenuParts_MonsterSortPanel : MenuPartsBase
 
 
 		// element
-		if (m_unit.attribute == 1 && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskFire) > 0)
+		if (m_unit.attribute == (int)CommonDefine.Element.Element_Fire && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskFire) > 0)
 		{
 			bFlagElement = true;
 		}
-        if (m_unit.attribute == 2 && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskWood) > 0)
+        if (m_unit.attribute == (int)CommonDefine.Element.Element_Wood && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskWood) > 0)
 		{
 			bFlagElement = true;
 		}
-        if (m_unit.attribute == 3 && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskWater) > 0)
+        if (m_unit.attribute == (int)CommonDefine.Element.Element_Water && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskWater) > 0)
 		{
 			bFlagElement = true;
 		}
-        if (m_unit.attribute == 4 && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskLight) > 0)
+        if (m_unit.attribute == (int)CommonDefine.Element.Element_Light && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskLight) > 0)
 		{
 			bFlagElement = true;
 		}
-        if (m_unit.attribute == 5 && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskDark) > 0)
+        if (m_unit.attribute == (int)CommonDefine.Element.Element_Darkness && !bFlagElement && ((int)maskElement & (int)eMaskElement.DrawMaskDark) > 0)
 		{
 			bFlagElement = true;
 		}

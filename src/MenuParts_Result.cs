@@ -365,11 +365,11 @@ public class MenuParts_Result : MenuPartsBase
 		lvTrans.gameObject.SetActive(true);
 		// Exactly one element background is shown for attributes 1–5. Any other value leaves all
 		// of them and the plain BG hidden.
-		lvTrans.Find("BG_fire").gameObject.SetActive(unitData.attribute == 1);
-		lvTrans.Find("BG_wood").gameObject.SetActive(unitData.attribute == 2);
-		lvTrans.Find("BG_water").gameObject.SetActive(unitData.attribute == 3);
-		lvTrans.Find("BG_light").gameObject.SetActive(unitData.attribute == 4);
-		lvTrans.Find("BG_dark").gameObject.SetActive(unitData.attribute == 5);
+		lvTrans.Find("BG_fire").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Fire);
+		lvTrans.Find("BG_wood").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Wood);
+		lvTrans.Find("BG_water").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Water);
+		lvTrans.Find("BG_light").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Light);
+		lvTrans.Find("BG_dark").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Darkness);
 		lvTrans.Find("BG").gameObject.SetActive(false);
 
 		TextMessage textMsg = TextMessage.Instance;

@@ -275,11 +275,11 @@ public class MenuParts_GachaResult : MenuPartsBase {
         lvTrans.gameObject.SetActive(true);
         // Only the background matching attribute 1 to 5 is shown. Any other value leaves all five
         // off, and the plain BG is hidden either way.
-        lvTrans.Find("BG_fire").gameObject.SetActive(unitData.attribute == 1);
-        lvTrans.Find("BG_wood").gameObject.SetActive(unitData.attribute == 2);
-        lvTrans.Find("BG_water").gameObject.SetActive(unitData.attribute == 3);
-        lvTrans.Find("BG_light").gameObject.SetActive(unitData.attribute == 4);
-        lvTrans.Find("BG_dark").gameObject.SetActive(unitData.attribute == 5);
+        lvTrans.Find("BG_fire").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Fire);
+        lvTrans.Find("BG_wood").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Wood);
+        lvTrans.Find("BG_water").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Water);
+        lvTrans.Find("BG_light").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Light);
+        lvTrans.Find("BG_dark").gameObject.SetActive(unitData.attribute == (int)CommonDefine.Element.Element_Darkness);
         lvTrans.Find("BG").gameObject.SetActive(false);
         TextMessage textMessage = TextMessage.Instance;
         UILabel labelLv = lvTrans.Find("Label_Lv").GetComponent<UILabel>();

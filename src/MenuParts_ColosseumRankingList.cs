@@ -217,7 +217,7 @@ public class MenuParts_ColosseumRankingList : MenuPartsBase
 				{
 					// Only an event of type 61 that is currently running supplies the group
 					// master. The first match with master data wins.
-					if (ev.event_type == 61 && (GetServer_EventInfoMng.isinEvent (ev)))
+					if (ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking && (GetServer_EventInfoMng.isinEvent (ev)))
 					{
 						mColosseumEv = MasterData.getColosseumEvDataFromId (ev.event_target_id);
 						if(mColosseumEv != null) break;

@@ -344,10 +344,10 @@ public class MenuParts_EventGenreList : MenuPartsBase
                             // Event types 11 to 14 count toward the time-limit display. When the
                             // target quest has no master data, they are matched against dungeon
                             // 10001 instead of the quest's own dungeon.
-                            if (e.event_type == 13
-                                || e.event_type == 12
-                                || e.event_type == 11
-                                || e.event_type == 14)
+                            if (e.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Present
+                                || e.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Spaned
+                                || e.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Guerrilla
+                                || e.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Weekly)
                             {
                                 //イベントクエスト
                                 if ((mQuest != null && genreListData_[i].dungeonId_ == mQuest.m_dungeon_id)
@@ -371,7 +371,7 @@ public class MenuParts_EventGenreList : MenuPartsBase
 
                             // Type 15 is handled separately and needs quest master data. It drives
                             // only the drop-up label, never isEventQuestEnable_.
-                            if (e.event_type == 15
+                            if (e.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Dropup
                                 && mQuest != null 
                                 && genreListData_[i].dungeonId_ == mQuest.m_dungeon_id)
                             {

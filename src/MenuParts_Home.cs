@@ -513,7 +513,7 @@ public class MenuParts_Home : MenuPartsBase
 				{
 					// The guerrilla icon shows only while an event of type 62 is inside its
 					// period.
-					bool bRankingGuerrilla = Array.Exists(eventData, (Param.EventData a)=>{return (a.event_type == 62 && GetServer_EventInfoMng.isinEvent(a));});
+					bool bRankingGuerrilla = Array.Exists(eventData, (Param.EventData a)=>{return (a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking_Guerrilla && GetServer_EventInfoMng.isinEvent(a));});
 
 					if (rankingGuerrillaIconTrans_ != null)
 					{

@@ -319,11 +319,11 @@ public class MenuParts_MainUI : MenuPartsBase
 				if( event_data != null )
 				{
 					// ギルド バトル
-					if( System.Array.Exists( event_data, a => ( a.event_type == 11 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Guerrilla ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Quest, "Guerilla_bg" );
 					}
-					else if( System.Array.Exists( event_data, a => ( a.event_type == 15 || a.event_type == 13 || a.event_type == 12 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					else if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Dropup || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Present || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Spaned ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Quest, "new" );
 					}
@@ -333,7 +333,7 @@ public class MenuParts_MainUI : MenuPartsBase
 					}
 
 					// スペシャルルーム
-					if( System.Array.Exists( event_data, a => ( a.event_type == 21 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Powerup_Greatsccess ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Monster, "new" );
 					}
@@ -343,11 +343,11 @@ public class MenuParts_MainUI : MenuPartsBase
 					}
 
 					// 闘技場バトル
-					if( System.Array.Exists( event_data, a => ( a.event_type == 62 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking_Guerrilla ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Base, "Guerilla_bg" );
 					}
-					else if( System.Array.Exists( event_data, a => ( a.event_type == 32 || a.event_type == 31 || a.event_type == 33 || a.event_type == 41 || a.event_type == 42 || a.event_type == 44 || a.event_type == 43 || a.event_type == 61 || a.event_type == 45 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					else if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Belldown || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Scrapdown || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Cranelab_Mix_Belldown || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Costdown || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Dropup || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Present || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Spaned || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Mine_Daily ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Base, "new" );
 					}
@@ -357,7 +357,7 @@ public class MenuParts_MainUI : MenuPartsBase
 					}
 
 					// コインガシャ
-					if( System.Array.Exists( event_data, a => ( a.event_type == 51 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Shop_Corestone_Bonus ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Shop, "new" );
 					}
@@ -367,7 +367,7 @@ public class MenuParts_MainUI : MenuPartsBase
 					}
 
 					// ガシャ
-					if( System.Array.Exists( event_data, a => ( a.event_type == 2 || a.event_type == 1 ) && GetServer_EventInfoMng.isinEvent( a ) ) )
+					if( System.Array.Exists( event_data, a => ( a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Gacha_Crane_Special || a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Gacha_Unit_Special ) && GetServer_EventInfoMng.isinEvent( a ) ) )
 					{
 						SetEventIconEnable( eButton.Gacha, "new" );
 					}

@@ -429,7 +429,7 @@ public class MenuParts_MonsterSelectList : MenuPartsBase {
 			{
 				Param.EventData[] eventData = homeData.event_data;
 				Param.EventData[] powerupEvs = Array.FindAll(eventData, a => { 
-					return a.event_type == 21 && GetServer_EventInfoMng.isinEvent(a);
+					return a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Powerup_Greatsccess && GetServer_EventInfoMng.isinEvent(a);
 				});
 
 				if(powerupEvs.Length > 0)

@@ -507,7 +507,7 @@ public class MenuParts_QuestList : MenuPartsBase
 						{
 							Param.EventData e = eventData[j];
 
-							if (e.event_type == 15 && e.event_target_id == questListData_[i].questId_)
+							if (e.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Dropup && e.event_target_id == questListData_[i].questId_)
 							{
 								if (questListData_[i].questEventLabel_ != null)
 								{
@@ -854,7 +854,7 @@ public class MenuParts_QuestList : MenuPartsBase
 			{
 				foreach (Param.EventData e in eventData)
 				{
-					if (e.event_type != 15)
+					if (e.event_type != (int)CommonDefine.General_Event_Type.General_Event_Type_Quest_Dropup)
 						continue;
 
 					// The event list is read once when this coroutine starts. Only whether each

@@ -82,7 +82,7 @@ public class MenuParts_ShopList : MenuPartsBase
 		{
 			// The badge shows while any event of type 51 is running.
 			if (System.Array.Exists(eventData, a =>
-			                        a.event_type == 51 &&
+			                        a.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Shop_Corestone_Bonus &&
 			                        GetServer_EventInfoMng.isinEvent(a)))
 			{
 				eventIcon_.SetActive(true);

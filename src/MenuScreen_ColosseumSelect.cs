@@ -56,7 +56,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 						{
 							// Only the first event of type 61 that is in period triggers the
 							// ranking request. The break stops a second fetch.
-							if(ev.event_type == 61 && GetServer_EventInfoMng.isinEvent(ev))
+							if(ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking && GetServer_EventInfoMng.isinEvent(ev))
 							{
 								//ランキング中なのでランキング情報が欲しい
 								Input.enable = false;
@@ -1231,7 +1231,7 @@ public class MenuScreen_ColosseumSelect : MenuScreenBase
 			{
 				foreach(Param.EventData ev in evData)
 				{
-					if(ev.event_type == 61 && GetServer_EventInfoMng.isinEvent(ev))
+					if(ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking && GetServer_EventInfoMng.isinEvent(ev))
 					{
 						rObj = MasterData.getColosseumEvDataFromId(ev.event_target_id);
 						// Returns the first in-period type-61 event that has master data. Events

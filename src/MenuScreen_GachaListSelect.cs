@@ -123,7 +123,7 @@ public class MenuScreen_GachaListSelect : MenuScreen_ShopBase
 				{
 					foreach (Param.EventData ev in evData)
 					{
-						if (ev.event_type == 61 && GetServer_EventInfoMng.isinEvent(ev))
+						if (ev.event_type == (int)CommonDefine.General_Event_Type.General_Event_Type_Colosseum_Ranking && GetServer_EventInfoMng.isinEvent(ev))
 						{
 							yield return StartCoroutine(GetServer_RankingInfoMng.GetServer_RankingInfo(false));
 						}

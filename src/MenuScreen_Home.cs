@@ -940,17 +940,17 @@ public class MenuScreen_Home : MenuScreenBase
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Stepup_Monster:
 			case CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Stepup_Crane:
 				args = new Hashtable();
-				// The raw numbers 1, 2, 13, 16 and 17 must match the gacha cases of the switch;
+				// The banner types 1, 2, 13, 16 and 17 must match the gacha cases of the switch;
 				// any other gacha type goes on with empty args.
-				if( bannerData.banner_type == 1 ){
+				if( bannerData.banner_type == (int)CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Monster ){
 					args.Add("FirstDrawUnitGacha", bannerData.value);
-				} else if( bannerData.banner_type == 2 ){
+				} else if( bannerData.banner_type == (int)CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Crane ){
 					args.Add("FirstDrawCraneGacha", bannerData.value);
-                } else if (bannerData.banner_type == 13) {
+                } else if (bannerData.banner_type == (int)CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Battle_Monster) {
                     args.Add("FirstDrawGroupBattleGacha", bannerData.value);
-                } else if (bannerData.banner_type == 16) {
+                } else if (bannerData.banner_type == (int)CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Stepup_Monster) {
                     args.Add("FirstDrawStepUpUnitGacha", bannerData.value);
-                } else if (bannerData.banner_type == 17) {
+                } else if (bannerData.banner_type == (int)CommonDefine.Home_Banner_Type.Home_Banner_Type_Gacha_Stepup_Crane) {
                     args.Add("FirstDrawStepUpCraneGacha", bannerData.value);
                 }
 				menuManager_.MenuRequestTransition( MenuManager.eMenuType.GachaListSelect, args, FadeMng.eType.AllMask, false );

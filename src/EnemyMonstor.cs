@@ -243,11 +243,11 @@ public class EnemyMonstor : MonoBehaviour
                 {
                     _drop.id = _drop.incentive.num;
                 }
-                else if(_drop.incentive.object_type == 10)
+                else if(_drop.incentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Crane_Capsule)
                 {
                     _drop.id = MasterData.getCraneCapsule(_drop.incentive.object_id).m_crane_id;
                 }
-                else if(_drop.incentive.object_type == 9)
+                else if(_drop.incentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Unit_Egg)
                 {
                     _drop.id = MasterData.getUnitEgg(_drop.incentive.object_id).m_unit_id;
                 }

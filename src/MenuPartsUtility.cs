@@ -302,7 +302,7 @@ public class MenuPartsUtility
 		if(paramIncentive == null)
 			return string.Empty;
 
-		if(paramIncentive.object_type == 3)
+		if(paramIncentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Bell)
 		{
 			// Thresholds are inclusive upper bounds, and anything above 5000 falls through to the
 			// last icon.
@@ -323,7 +323,7 @@ public class MenuPartsUtility
 		if(paramIncentive == null)
 			return string.Empty;
 
-		if(paramIncentive.object_type == 5)
+		if(paramIncentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Scrap)
 		{
 			if(paramIncentive.num <= 500)		return "item_22";
 			if(paramIncentive.num <= 1000)		return "item_23";

@@ -1485,14 +1485,14 @@ public class MenuScreen_Home : MenuScreenBase
 			Param_m_incentive mIncentive = MasterData.getIncentiveFromId( mMissionIncentive.m_incentive_id );
 			// Only the first matching reward of each kind feeds the gain animation; later matches
 			// are not added to the amount.
-			if( mIncentive.object_type == 1 &&
+			if( mIncentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Core_Stone &&
 				!canCoinGetAnim && !missionFullCheck[i] ){
 				tmpAddCoin = mIncentive.num;
 				canCoinGetAnim = true;
 			}
 			// This test reads canCoinGetAnim, not canCCGetAnim, so the second amount is taken only
 			// while no coin amount has been captured yet.
-			if( mIncentive.object_type == 3 &&
+			if( mIncentive.object_type == (int)CommonDefine.Object_Type_Data.Object_Type_Bell &&
 				!canCoinGetAnim && !missionFullCheck[i] ){
 				tmpAddCC = mIncentive.num;
 				canCCGetAnim = true;

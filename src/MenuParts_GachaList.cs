@@ -262,7 +262,7 @@ public class MenuParts_GachaList : MenuPartsBase
 			addData.enumDrawTipsType_ = ConvertGachaTypeToTipType(addData.gachaManageData_.gacha_type);
 			// Gacha types 7 and 8 are treated as step-up here. The label choice and the step arrow
 			// depend on this flag.
-			addData.isStepUp_ = (addData.gachaManageData_.gacha_type == 7 || addData.gachaManageData_.gacha_type == 8);
+			addData.isStepUp_ = (addData.gachaManageData_.gacha_type == (int)CommonDefine.Gacha_Type.Gacha_Type_Step_Up_Unit || addData.gachaManageData_.gacha_type == (int)CommonDefine.Gacha_Type.Gacha_Type_Step_Up_Crane);
 
 			if(addData.uiTweens_ != null)
 			{

@@ -611,10 +611,10 @@ public class MenuParts_GachaScene : UnityEngine.MonoBehaviour {
             // type 3 is picked 70% of the time and type 4 the rest. With a rarity 5, the odds are
             // reversed.
             if (hasHighRarity && !hasTopRarity) {
-                gachaProductionType_ = (CommonDefine.Gacha_Production_Type)(UnityEngine.Random.Range(0, 100) < 70 ? 3 : 4);
+                gachaProductionType_ = UnityEngine.Random.Range(0, 100) < 70 ? CommonDefine.Gacha_Production_Type.Gacha_Production_Type_On_The_Way_Gold : CommonDefine.Gacha_Production_Type.Gacha_Production_Type_Ab_Initio_Gold;
             }
             if (hasTopRarity) {
-                gachaProductionType_ = (CommonDefine.Gacha_Production_Type)(UnityEngine.Random.Range(0, 100) < 70 ? 4 : 3);
+                gachaProductionType_ = UnityEngine.Random.Range(0, 100) < 70 ? CommonDefine.Gacha_Production_Type.Gacha_Production_Type_Ab_Initio_Gold : CommonDefine.Gacha_Production_Type.Gacha_Production_Type_On_The_Way_Gold;
             }
         }
         // The gold presentation recolours the crane and plays its sound right away, before the

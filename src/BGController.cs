@@ -51,13 +51,13 @@ public class BGController : MonoBehaviour
 
 		GameObject prefab = null;
 		yield return Loader.Instance.load<GameObject>(bgModelPath, (GameObject obj) => {
-			prefab = (GameObject)obj;
+			prefab = obj;
 		});
 
 		// Falls back to Area_01 if the chosen background could not be loaded.
 		if (prefab == null) {
 			yield return Loader.Instance.load<GameObject>("_Outside/AssetBundle/Battle_BG/Area_01", (GameObject obj) => {
-				prefab = (GameObject)obj;
+				prefab = obj;
 			});
 		}
 

@@ -13,7 +13,7 @@ public class GetServer_WebViewURLMng : MonoBehaviour
         {
             if (mPartManager_ == null)
             {
-                mPartManager_ = GameObject.FindGameObjectWithTag("PartManager").GetComponent<PartManager>() as PartManager;
+                mPartManager_ = GameObject.FindGameObjectWithTag("PartManager").GetComponent<PartManager>();
             }
             return mPartManager_;
         }

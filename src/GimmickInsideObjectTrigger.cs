@@ -28,7 +28,7 @@ public class GimmickInsideObjectTrigger : MonoBehaviour {
 			}
 			++index;
 		}
-		layerMaskNames_ = (string[])layerNames.ToArray();
+		layerMaskNames_ = layerNames.ToArray();
 		
 		gimmickTriggerActions_ = null;
 		

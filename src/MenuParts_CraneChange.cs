@@ -73,8 +73,8 @@ public class MenuParts_CraneChange : MenuPartsBase
 
 		GameObject iconPrefab_ = Resources.Load("Prefabs/GUI/Menu/hang_item_01") as GameObject;
 		
-		GameObject obj_iconBefore	 = NGUITools.AddChild( obj_craneIconRootBefore, iconPrefab_ ) as GameObject;
-		GameObject obj_iconAfter	 = NGUITools.AddChild( obj_craneIconRootAfter, iconPrefab_ ) as GameObject;
+		GameObject obj_iconBefore	 = NGUITools.AddChild( obj_craneIconRootBefore, iconPrefab_ );
+		GameObject obj_iconAfter	 = NGUITools.AddChild( obj_craneIconRootAfter, iconPrefab_ );
 		beforeIcon_ = obj_iconBefore.AddComponent<MenuParts_IconCrane>();
 		afterIcon_ = obj_iconAfter.AddComponent<MenuParts_IconCrane>();
 

@@ -44,7 +44,7 @@ public class MenuParts_IconUnit : MenuParts_Icon
 		//レアリティ表示用リソースの読み込み
 		if (objRaritySetResource_ == null)
 		{
-			objRaritySetResource_ = Resources.Load<GameObject>(this.raritySetPath_) as GameObject;
+			objRaritySetResource_ = Resources.Load<GameObject>(this.raritySetPath_);
 		}
 		
 		/// 親とか初期化

@@ -146,7 +146,7 @@ public class MenuParts_MonsterDetail : MenuPartsBase {
 
 		//	アイコンパーツ読み込み
 		GameObject objPrefabIconRoot = (GameObject)UnityEngine.Resources.Load(usePartsChildName_[0]);
-		objUnitIconRoot_ = (GameObject)Instantiate( objPrefabIconRoot ) as GameObject;
+		objUnitIconRoot_ = (GameObject)Instantiate( objPrefabIconRoot );
 		Utility.setParent( objUnitIconRoot_, transform_.FindChild("bottom_UI/unit_root"), true );
 		
 		//	ゲージの載ってるオブジェクト

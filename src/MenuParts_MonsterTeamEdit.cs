@@ -568,7 +568,7 @@ public class MenuParts_MonsterTeamEdit : MenuPartsBase
 		// only when a callback is set.
 		if (buttonCB_UnitChoice != null)
 		{
-			Debug.Log((object)("交換対象party番号=" + party.party_num));
+			Debug.Log("交換対象party番号=" + party.party_num);
 			buttonCB_UnitChoice(unit, party, index);
 		}
 	}

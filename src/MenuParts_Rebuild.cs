@@ -66,18 +66,18 @@ public class MenuParts_Rebuild : MenuPartsBase
 		}
 		textMsg_ = TextMessage.Instance;
 		transform_ = base.transform;
-		labelPotential_ = transform_.Find("Caption/Label_Potential").GetComponent<UILabel>() as UILabel;
-		labelCost_ = transform_.Find("Caption/BG_01/BG_03/Label_Cost").GetComponent<UILabel>() as UILabel;
-		levelUpObj_ = transform_.Find("LevelUp_Rebuild").gameObject as GameObject;
-		lvUpAnimater_ = levelUpObj_.GetComponent<Animator>() as Animator;
-		rebuildButton_ = (transform_.Find("Rebuild_Button").gameObject as GameObject).AddComponent<MenuParts_Button>() as MenuParts_Button;
+		labelPotential_ = transform_.Find("Caption/Label_Potential").GetComponent<UILabel>();
+		labelCost_ = transform_.Find("Caption/BG_01/BG_03/Label_Cost").GetComponent<UILabel>();
+		levelUpObj_ = transform_.Find("LevelUp_Rebuild").gameObject;
+		lvUpAnimater_ = levelUpObj_.GetComponent<Animator>();
+		rebuildButton_ = transform_.Find("Rebuild_Button").gameObject.AddComponent<MenuParts_Button>();
 		Utility.setupButton(rebuildButton_.gameObject, true, eButtonTrigger.Click, this);
 
-		Utility.setupButton((transform_.Find("Scroll_Collider/Team_left_Button").gameObject as GameObject), true, eButtonTrigger.Click, this);
-		Utility.setupButton((transform_.Find("Scroll_Collider/Team_right_Button").gameObject as GameObject), true, eButtonTrigger.Click, this);
-		collider_ = (transform_.Find("Scroll_Collider/Collider").gameObject as GameObject);
+		Utility.setupButton(transform_.Find("Scroll_Collider/Team_left_Button").gameObject, true, eButtonTrigger.Click, this);
+		Utility.setupButton(transform_.Find("Scroll_Collider/Team_right_Button").gameObject, true, eButtonTrigger.Click, this);
+		collider_ = transform_.Find("Scroll_Collider/Collider").gameObject;
 		
-		animator_ = GetComponent<Animator>() as Animator;
+		animator_ = GetComponent<Animator>();
 
 		Transform Rotate_List = transform_.Find("Rotate_List");
 		transABCD_[0] = Rotate_List.Find("A");
@@ -93,7 +93,7 @@ public class MenuParts_Rebuild : MenuPartsBase
 		transColiseum_ = createIcon(transABCD_[2], "Rebuild_Coliseum");
 		transMaterial_Labo_ = createIcon(transABCD_[3], "Rebuild_Material_Labo");
 
-		statusParts_ = GameObject.FindGameObjectWithTag("MenuManager").GetComponent<MenuManager>().getMainUI().GetComponent<MenuParts_MainUITopStatus>() as MenuParts_MainUITopStatus;
+		statusParts_ = GameObject.FindGameObjectWithTag("MenuManager").GetComponent<MenuManager>().getMainUI().GetComponent<MenuParts_MainUITopStatus>();
 		isInit_ = true;
 	}
 
@@ -237,7 +237,7 @@ public class MenuParts_Rebuild : MenuPartsBase
 	/// </summary>
 	private IEnumerator levelUpRoutine()
 	{
-		if (null == partManager_) { partManager_ = GameObject.FindGameObjectWithTag("PartManager").GetComponent<PartManager>() as PartManager; }
+		if (null == partManager_) { partManager_ = GameObject.FindGameObjectWithTag("PartManager").GetComponent<PartManager>(); }
 		partManager_.showLoadingIcon(true, true);
 		Input.enable = false;
 		WWWManager wwwMng = WWWManager.Instance;
@@ -337,7 +337,7 @@ public class MenuParts_Rebuild : MenuPartsBase
 
 		for (int i = 0; i < transABCD_.Length; i++)
 		{
-			target[i] = transABCD_[i].GetChild(0).gameObject as GameObject;
+			target[i] = transABCD_[i].GetChild(0).gameObject;
 		}
 		for (int i = 0; i < transABCD_.Length; i++)
 		{

@@ -8,7 +8,7 @@ public class MenuParts_RebuildAnimationEvent : MonoBehaviour
 {
 	private void levelUpAnimationEvent()
 	{
-		MenuParts_Rebuild parts = transform.parent.GetComponent<MenuParts_Rebuild>() as MenuParts_Rebuild;
+		MenuParts_Rebuild parts = transform.parent.GetComponent<MenuParts_Rebuild>();
 		if (null == parts) { return; }
 		parts.levelUpAnimationEvent();
 	}

@@ -38,14 +38,14 @@ public class MenuParts_RenameWindow : MenuPartsBase
 		transform_.FindChild("pos/BG_M").gameObject.SetActive(false);
 		transform_.FindChild("pos/BG_L").gameObject.SetActive(false);
 
-		buttonObject_ = transform_.FindChild("pos/BG_S/Button_01/Button1").gameObject as GameObject;
-		labelButtonText_ = transform_.FindChild("pos/BG_S/Button_01/Button1/back_text").GetComponent<UILabel>() as UILabel;
+		buttonObject_ = transform_.FindChild("pos/BG_S/Button_01/Button1").gameObject;
+		labelButtonText_ = transform_.FindChild("pos/BG_S/Button_01/Button1/back_text").GetComponent<UILabel>();
 
 		tweens_ = NGUITweenUtility.GetTweeners(gameObject, string.Empty);
 
 		// 名前編集.
 		transform_.FindChild("pos/S_Rename").gameObject.SetActive(true);
-		inputNameArea_ = transform_.FindChild("pos/S_Rename/Input").GetComponent<UIInput>() as UIInput;
+		inputNameArea_ = transform_.FindChild("pos/S_Rename/Input").GetComponent<UIInput>();
 
 		// よくわからないけどテキストに直接ユーザーの入力情報を反映するのは任意らしい.
 		// ※放置するとUpdateで入力情報が毎回消されてしまいます.

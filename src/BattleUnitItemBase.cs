@@ -82,7 +82,7 @@ public class BattleUnitItemBase : BattleUnitBase
 				{
 					// Element sounds are consecutive: element 1 maps to b_se11, element 2 to the
 					// next, and so on; skill throws start at b_se16.
-					eSe play_se = (eSe)(eSe.b_se11 + (int)_attack._element - 1);
+					eSe play_se = eSe.b_se11 + (int)_attack._element - 1;
 					
 					// 鳴っていたら一度とめてシームレスに次の音を鳴らす
 					if(sound_mgr.isPlayingSe(play_se))
@@ -92,7 +92,7 @@ public class BattleUnitItemBase : BattleUnitBase
 				}
 				else
 				{
-					eSe play_se = (eSe)(eSe.b_se16 + (int)_attack._element - 1);
+					eSe play_se = eSe.b_se16 + (int)_attack._element - 1;
 					
 					// 鳴っていたら一度とめてシームレスに次の音を鳴らす
 					if(sound_mgr.isPlayingSe(play_se))

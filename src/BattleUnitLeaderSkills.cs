@@ -79,7 +79,7 @@ public class BattleUnitLeaderSkills
 				case 2: // DEFINE.CS−属性/種族/サイズのユニットのクレーンが、Hp50％以上の時、ダメージが倍になる
 					// value_2 is the crane health threshold on the same scale as craneHpRate; the
 					// boundary is inclusive here and in the "at or below" cases.
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)unitElm)
 						|| (data.race_1 != 0 && data.race_1 == (int)unitRace)
@@ -89,7 +89,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 3: // DEFINE.CS−属性/種族/サイズのユニットのクレーンが、Hp50％以下の時、ダメージが倍になる
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)unitElm)
 						|| (data.race_1 != 0 && data.race_1 == (int)unitRace)
@@ -109,7 +109,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 5: // DEFINE.CS−属性/種族/サイズのユニットのフィーバー中で、クレーンがHp50％以上の時ダメージが倍になる
-					if(isFever && craneHpRate >= (float)data.value_2)
+					if(isFever && craneHpRate >= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)unitElm)
 						|| (data.race_1 != 0 && data.race_1 == (int)unitRace)
@@ -119,7 +119,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 6: // DEFINE.CS−属性/種族/サイズのユニットのフィーバー中で、クレーンがHp50％以下の時ダメージが倍になる
-					if(isFever && craneHpRate <= (float)data.value_2)
+					if(isFever && craneHpRate <= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)unitElm)
 						|| (data.race_1 != 0 && data.race_1 == (int)unitRace)
@@ -137,7 +137,7 @@ public class BattleUnitLeaderSkills
 									ret *= data.value_1;
 					break;
 				case 22: // DEFINE.CS−敵の属性/種族/サイズのユニットのクレーンが、Hp50％以上の時、ダメージが倍になる
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)enemyElm)
 						|| (data.race_1 != 0 && data.race_1 == (int)enemyRace)
@@ -146,7 +146,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 23: // DEFINE.CS−敵の属性/種族/サイズのユニットのクレーンが、Hp50％以下の時、ダメージが倍になる
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)enemyElm)
 						|| (data.race_1 != 0 && data.race_1 == (int)enemyRace)
@@ -253,7 +253,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 8: // DEFINE.CS−属性/種族/サイズのユニットから受けるダメージが半分になる。クレーンHpが50%以上
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)enemyElm)
 						   || (data.race_1 != 0 && data.race_1 == (int)enemyRace)
@@ -265,7 +265,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 9: // DEFINE.CS−属性/種族/サイズのユニットから受けるダメージが半分になる。クレーンHpが50%以下
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)enemyElm)
 						   || (data.race_1 != 0 && data.race_1 == (int)enemyRace)
@@ -319,7 +319,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 30:// DEFINE.CS−Hp50％以上の時、属性・種族・サイズフィーバーログが据え置かれる
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)unitElm)
 						 || (data.race_1 != 0 && data.race_1 == (int)unitRace)
@@ -330,7 +330,7 @@ public class BattleUnitLeaderSkills
 					}
 					break;
 				case 31:// DEFINE.CS−Hp50％以下の時、属性・種族・サイズフィーバーログが据え置かれる
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						if((data.element_1 != 0 && data.element_1 == (int)unitElm)
 						 || (data.race_1 != 0 && data.race_1 == (int)unitRace)
@@ -358,13 +358,13 @@ public class BattleUnitLeaderSkills
 					ret *= data.value_1;
 					break;
 				case 26:
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						ret *= data.value_1;
 					}
 					break;
 				case 27:
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						ret *= data.value_1;
 					}
@@ -387,13 +387,13 @@ public class BattleUnitLeaderSkills
 					ret *= data.value_1;
 					break;
 				case 28:
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						ret *= data.value_1;
 					}
 					break;
 				case 29:
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						ret *= data.value_1;
 					}
@@ -449,13 +449,13 @@ public class BattleUnitLeaderSkills
 					ret *= data.value_1;
 					break;
 				case 24:
-					if(craneHpRate >= (float)data.value_2)
+					if(craneHpRate >= data.value_2)
 					{
 						ret *= data.value_1;
 					}
 					break;
 				case 25:
-					if(craneHpRate <= (float)data.value_2)
+					if(craneHpRate <= data.value_2)
 					{
 						ret *= data.value_1;
 					}

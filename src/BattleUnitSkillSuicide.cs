@@ -15,7 +15,7 @@ public class Battleunitskill_Suicideattack : BattleUnitSkillBase
 		_skillAttack._damage_value *= _skilldata.value_1;
 		// Follow effects are laid out in element order starting at the fire entry, so element id 1
 		// maps to Ef_TamaFollowFire itself and each later id steps one entry further.
-		_followEffect = (CommonDefine.Effect)(CommonDefine.Effect.Ef_Mskill_Afire + (int)_data.elementId_ - 1);
+		_followEffect = CommonDefine.Effect.Ef_Mskill_Afire + (int)_data.elementId_ - 1;
 		
 		int elem = _skilldata.element_1;
 		// A skill element, when set, overrides the unit's own element for damage, hit effect and
@@ -23,8 +23,8 @@ public class Battleunitskill_Suicideattack : BattleUnitSkillBase
 		if(elem != (int)CommonDefine.Element.Element_None)
 		{
 			_skillAttack._element = (CommonDefine.Element)elem;
-			_skillAttack._effect[0] = (CommonDefine.Effect)(elem - 1 + CommonDefine.Effect.Ef_Fire);
-			_followEffect = (CommonDefine.Effect)(CommonDefine.Effect.Ef_Mskill_Afire + elem - 1);
+			_skillAttack._effect[0] = elem - 1 + CommonDefine.Effect.Ef_Fire;
+			_followEffect = CommonDefine.Effect.Ef_Mskill_Afire + elem - 1;
 		}
 	}
 	protected override void _Execute(BattleUnitBase bub)

@@ -12,8 +12,8 @@ public class Battleunitskill_Supportelement : BattleUnitSkillBase
 	
 	protected override void _Initialize()
 	{
-		_followEffect = (CommonDefine.Effect)(CommonDefine.Effect.Ef_Mskill_Afire + (int)_data.elementId_ - 1);
-		_skillAttack._effect[0] = (CommonDefine.Effect)((int)_data.elementId_ - 1 + CommonDefine.Effect.Ef_Fire);
+		_followEffect = CommonDefine.Effect.Ef_Mskill_Afire + (int)_data.elementId_ - 1;
+		_skillAttack._effect[0] = (int)_data.elementId_ - 1 + CommonDefine.Effect.Ef_Fire;
 		_attack = new BatlleUnitEnchanceData();
 		_attack.attack = _skilldata.value_1;
 		// A turn of -1 marks the buff as not tied to a turn count here; expiry is driven by
@@ -26,11 +26,11 @@ public class Battleunitskill_Supportelement : BattleUnitSkillBase
 		// icon is chosen, and with neither the icon keeps its default.
 		if(_attack.elm != Element.Element_None)
 		{
-			_icon = (UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_element_l_fire + (int)_attack.elm - 1);
+			_icon = UIBattleSkillIconManager.eSkillIcon.icon_element_l_fire + (int)_attack.elm - 1;
 		}
 		else if(_attack.race != Race_Type.Race_Type_None)
 		{
-			_icon = (UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_tribe01 + (int)_attack.race - 1);
+			_icon = UIBattleSkillIconManager.eSkillIcon.icon_tribe01 + (int)_attack.race - 1;
 		}
 		// A non-negative turn count at initialization registers the buff at once; since _Execute
 		// adds it again, the same entry can be in the list twice.
@@ -92,7 +92,7 @@ public class Battleunitskill_Supporthealing : BattleUnitSkillBase
 		_skillAttack._effect.Clear();
 		// Heal effects follow element order from the fire entry, as with the other element-indexed
 		// effects.
-		_skillAttack._effect.Add((CommonDefine.Effect)(CommonDefine.Effect.Ef_KaifukuFire + (int)_data.elementId_ - 1));
+		_skillAttack._effect.Add(CommonDefine.Effect.Ef_KaifukuFire + (int)_data.elementId_ - 1);
 	}
 	protected override void _Execute(BattleUnitBase bub)
 	{

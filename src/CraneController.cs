@@ -929,7 +929,7 @@ public class CraneController : MonoBehaviour {
 			if ( damage.elem != CommonDefine.Element.Element_None )
 			{
 				// Element hit sounds run in element order from b_se11, as for enemy damage.
-				boom_se = (eSe)(eSe.b_se11 + (int)damage.elem - 1);
+				boom_se = eSe.b_se11 + (int)damage.elem - 1;
 			}
 			if ( Sound.Instance.isPlayingSe( boom_se ) )
 			{

@@ -1391,7 +1391,7 @@ public class EnemyMonstor : MonoBehaviour
         // and element 3 to two entries later.
         if(_absorb_turn <= 0 || _absorb_elm != absorb_elm)
         {
-            _skill_icon.SetIcon(turn_to_disp,Vector3.zero,(UIBattleSkillIconManager.eSkillIcon)(UIBattleSkillIconManager.eSkillIcon.icon_element_d_fire + (absorb_elm - 1)), true, false);
+            _skill_icon.SetIcon(turn_to_disp,Vector3.zero,UIBattleSkillIconManager.eSkillIcon.icon_element_d_fire + (absorb_elm - 1), true, false);
         }
         else
         {

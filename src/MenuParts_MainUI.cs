@@ -206,7 +206,7 @@ public class MenuParts_MainUI : MenuPartsBase
 		uiButtonTweener_ = new UITweener[ButtonName.Length-1][]; //戻るボタン分は-1しとく
 		// ButtonName.Length-1 is 9, so tweeners cover indices 0..8; the Dig back button (9) is
 		// left out.
-		for ( int i=0; i<(int)uiButtonTweener_.Length; ++i )
+		for ( int i=0; i<uiButtonTweener_.Length; ++i )
 		{
 			uiButtonTweener_[i] = NGUITweenUtility.GetTweeners( buttonList_[i].transform, "" );
 		}

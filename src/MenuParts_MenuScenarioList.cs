@@ -335,7 +335,7 @@ public class MenuParts_MenuScenarioList : MenuPartsBase
 		Input.enable = false;
 
 		//最後の要素を一番下に下ろす
-		float cellHeight = (float)gridScrollDraggable_.cellHeight;
+		float cellHeight = gridScrollDraggable_.cellHeight;
 		Vector3 reposition = new Vector3(0.0f, 0.0f, 0.0f);
 		for ( int i = 0; i < tip_data_.Length; i++ )
 		{

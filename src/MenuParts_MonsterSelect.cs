@@ -1042,7 +1042,7 @@ public class MenuParts_MonsterSelect : MenuPartsBase
 			}
 			// Icon height is read once from the first loaded icon and reused for the anchor
 			// calculation.
-			if ((float)0 == iconH && 0 < menuParts_Icons_.Count)
+			if (0 == iconH && 0 < menuParts_Icons_.Count)
 			{
 				iconH = (float)menuParts_Icons_[0].GetComponent<UIWidget>().height;
 			}

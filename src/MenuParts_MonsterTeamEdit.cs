@@ -371,7 +371,7 @@ public class MenuParts_MonsterTeamEdit : MenuPartsBase
 				// Current page from scroll offset: half a cell is added before integer division so
 				// the page flips at the midpoint. Example: cellWidth 600, x = -350 gives
 				// (300+350)/600 = 1, the second team.
-				numCurrentParty_ = (int)((gridListDraggble_.cellWidth * 0.5f - (float)scrollViewList_.transform.localPosition.x) / (int)gridListDraggble_.cellWidth);
+				numCurrentParty_ = (int)((gridListDraggble_.cellWidth * 0.5f - scrollViewList_.transform.localPosition.x) / (int)gridListDraggble_.cellWidth);
 				// The page offset is taken as a magnitude, so a positive scroll position past the
 				// first page still counts as a page rather than a negative index.
 				numCurrentParty_ *= ((numCurrentParty_ < 0) ? (-1) : 1);

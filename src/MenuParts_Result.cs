@@ -533,11 +533,11 @@ public class MenuParts_Result : MenuPartsBase
 			// Each value is truncated to int on every frame, so small per-frame steps lose
 			// fractions. A gain of 3 at 60 fps subtracts 0.05 a frame and the truncation drops it
 			// to 2 on the first frame.
-			resultBell = Mathf.Clamp((int)(resultBell - bell), 0, (int)beforeData_.bell_max);
+			resultBell = Mathf.Clamp((int)(resultBell - bell), 0, beforeData_.bell_max);
 			// The remaining exp shown is capped at the current exp_next. With a threshold of 0 at
 			// the top rank, it reads 0 from the first frame.
-			resultExp = Mathf.Clamp((int)(resultExp - exp), 0, (int)beforeData_.exp_next);
-			resultScrap = Mathf.Clamp((int)(resultScrap - scrap), 0, (int)currentData_.scrap_now);
+			resultExp = Mathf.Clamp((int)(resultExp - exp), 0, beforeData_.exp_next);
+			resultScrap = Mathf.Clamp((int)(resultScrap - scrap), 0, currentData_.scrap_now);
 			bellLabel_.text = Mathf.RoundToInt(resultBell).ToString();
 			expLabel_.text = Mathf.RoundToInt(resultExp).ToString();
 			if (scrap_ > 0)
@@ -545,7 +545,7 @@ public class MenuParts_Result : MenuPartsBase
 				scrapLabel_.text = Mathf.RoundToInt(resultScrap).ToString();
 			}
 
-			int resultStatusBell = Mathf.Clamp((int)(statusBell + bell), 0, (int)beforeData_.bell_max);
+			int resultStatusBell = Mathf.Clamp((int)(statusBell + bell), 0, beforeData_.bell_max);
 			// Rank-up only happens when the per-frame gain pushes the shown exp past the
 			// threshold. The carry-over keeps the remainder, so with exp_next 100, statusExp 95
 			// and a gain of 12, the bar restarts at 7 of the new threshold.
@@ -753,7 +753,7 @@ public class MenuParts_Result : MenuPartsBase
 				data.gauge_over = 0;
 
 				getSceneParts_.gameObject.SetActive(true);
-				yield return StartCoroutine(getSceneParts_.startScene((int)eggdata.m_unit_id, true));
+				yield return StartCoroutine(getSceneParts_.startScene(eggdata.m_unit_id, true));
 				// The menu UI is disabled only after the reveal scene has started, and enabled
 				// again once the detail view is up.
 				mainParts_.SetEnableUI(false, false);
@@ -790,7 +790,7 @@ public class MenuParts_Result : MenuPartsBase
 				u_cData.create_reason_type = 2;
 				
 				getSceneCraneParts_.gameObject.SetActive(true);
-				yield return StartCoroutine(getSceneCraneParts_.startScene((int)craneCapsule.m_crane_id, false));
+				yield return StartCoroutine(getSceneCraneParts_.startScene(craneCapsule.m_crane_id, false));
 				mainParts_.SetEnableUI(false, false);
 				eff.SetActive(false);
 				yield return StartCoroutine(getSceneCraneParts_.executeScene());

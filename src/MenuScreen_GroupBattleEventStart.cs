@@ -484,7 +484,7 @@ public class MenuScreen_GroupBattleEventStart : MenuScreenBase
 
 			// The filter must match the created room's properties exactly, including Step 1, so
 			// closed rooms are never joined.
-			PhotonNetwork.JoinRandomRoom(matchingOption, (byte)3);
+			PhotonNetwork.JoinRandomRoom(matchingOption, 3);
 		}
 		
 		bMatching_ = true;

@@ -536,7 +536,7 @@ public class MenuScreen_MaterialLabCreate : MenuScreenBase
 			if (mTutorial.id == 15)
 			{
 				// チュートリアルを見た記録
-				LocalSaveData.Instance.UpdateTutorialPlayed((int)mTutorial.id);
+				LocalSaveData.Instance.UpdateTutorialPlayed(mTutorial.id);
 
 				// マットラボ画面へ遷移
 				menuManager_.MenuRequestTransition(MenuManager.eMenuType.MaterialLabCreate, null, FadeMng.eType.None);

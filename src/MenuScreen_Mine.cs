@@ -360,12 +360,12 @@ public class MenuScreen_Mine : MenuScreenBase
 		LocalSaveData.Instance.pre_battle_ = preBattleSvData;
 		System.Collections.Hashtable Parameters = new System.Collections.Hashtable () ;
 		// quest_id is always 0 here; the battle is identified by mine_id and the Mine scene state.
-		Parameters.Add("quest_id", (int)0) ;
-		Parameters.Add("crane_id", (int)crane_id) ;
+		Parameters.Add("quest_id", 0) ;
+		Parameters.Add("crane_id", crane_id) ;
 		preBattleSvData.u_crane_id = crane_id;
-		Parameters.Add("mine_id",(int)mineId_) ;
+		Parameters.Add("mine_id",mineId_) ;
 		preBattleSvData.m_mine_id = mineId_;
-		Parameters.Add("Scene",(Part_Battle.eState)Part_Battle.eState.Mine) ;
+		Parameters.Add("Scene",Part_Battle.eState.Mine) ;
 		preBattleSvData.scene = Part_Battle.eState.Mine;
 
 		LocalSaveData.Instance.save ();

@@ -203,7 +203,7 @@ public class TextMessage : MonoBehaviour
 
             // 最初の単語は「番号」、2つ目の単語は文言
             // メッセージID
-            int id = (int)System.Int32.Parse(words[0].Trim());
+            int id = System.Int32.Parse(words[0].Trim());
             // メッセージ
             string message = words[1];
 

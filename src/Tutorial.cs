@@ -1021,7 +1021,7 @@ public class CraneCtrlOption
     public bool enableSideCtrlByButton_ = true; //横移動ボタンコントロールが有効化されているか
     public bool enableDownCtrlByTouch_ = true; //下降ボタンタッチコントロールが有効化されているか
     public bool enableDownCtrlByButton_ = true; //下降ボタンコントロールが有効化されているか
-	public int craneCtrlBtnPlacement_ = (int)eBtnPlace.Normal;					//クレーンコントロールボタンの配置タイプ
+	public int craneCtrlBtnPlacement_ = eBtnPlace.Normal;					//クレーンコントロールボタンの配置タイプ
 
 	public CraneCtrlOption Clone()
 	{

@@ -228,9 +228,9 @@ public abstract class JsonParamBase{
 						object[] param = new object[2]{dat[k],elm};
 						dat[k] = methodInfo.Invoke(null,param);
 					}else{
-						JsonDic sdfds = elm.getJsonDic(memberInfo.Name);
+						JsonDic memberDic = elm.getJsonDic(memberInfo.Name);
 						// Warns only when the key holds an object whose num_results is positive.
-						if(sdfds != null && sdfds.getInt("num_results") > 0)Debug.LogWarning("[json error] unknown member : " + LAST_TABLE_NAME+":"+memberInfo.Name);
+						if(memberDic != null && memberDic.getInt("num_results") > 0)Debug.LogWarning("[json error] unknown member : " + LAST_TABLE_NAME+":"+memberInfo.Name);
 					}
 				}
 			}

@@ -77,10 +77,10 @@ public class MenuParts_ColosseumSelect : MenuPartsBase
 		UILabel label = transform_.FindChild(path).GetComponent<UILabel>();
 		if( null != label )
 		{
-			SimpleMessageDraw smgdw = label.GetComponent<SimpleMessageDraw>();
-			if( null != smgdw )
+			SimpleMessageDraw simpleMessageDraw = label.GetComponent<SimpleMessageDraw>();
+			if( null != simpleMessageDraw )
 			{
-				DestroyImmediate( smgdw );
+				DestroyImmediate( simpleMessageDraw );
 			}
 			label.text = set_text;
 		}

@@ -502,12 +502,12 @@ public class MenuParts_CraneSortPanel : MenuPartsBase
 		if(armtype == CommonDefine.Crane_Arm_Type.Crane_Arm_Type_Wide   && ((int)enumMaskArm_ & (int)eMaskArm.DrawMaskW) > 0)
 			armMask = true;
 		
-		bool todo = false;
+		bool matchesFilter = false;
 		if(typeMask && armMask){
 			sortOrderCraneNum_++;
-			todo = true;
+			matchesFilter = true;
 		}
-		return todo;
+		return matchesFilter;
 	}
 
 	public override void Initialize()

@@ -930,14 +930,14 @@ public class MenuScreen_MailList : MenuScreenBase
                 Param_m_incentive incentive = MasterData.getIncentiveFromId(mail.m_incentive_id);
                 if (incentive != null)
                 {
-                    int test = 0;
+                    int totalAfterAdd = 0;
                     switch ((CommonDefine.Object_Type_Data)incentive.object_type)
                     {
                         case CommonDefine.Object_Type_Data.Object_Type_Bell:
                             // Each check is given only the amount gathered in this pass. Current
                             // holdings are left to the check method.
-                            test = addBell + incentive.num;
-                            if (!GetServer_UserDataMng.checkBellMaxOver(test))
+                            totalAfterAdd = addBell + incentive.num;
+                            if (!GetServer_UserDataMng.checkBellMaxOver(totalAfterAdd))
                             {
                                 receiveMailId.Add(mail.id);
                                 addBell += incentive.num;
@@ -949,8 +949,8 @@ public class MenuScreen_MailList : MenuScreenBase
                             break;
 
                         case CommonDefine.Object_Type_Data.Object_Type_Friend_Point:
-                            test = addFriendPoint + incentive.num;
-                            if (!GetServer_UserDataMng.checkFriendPointMaxOver(test))
+                            totalAfterAdd = addFriendPoint + incentive.num;
+                            if (!GetServer_UserDataMng.checkFriendPointMaxOver(totalAfterAdd))
                             {
                                 receiveMailId.Add(mail.id);
                                 addFriendPoint += incentive.num;
@@ -961,8 +961,8 @@ public class MenuScreen_MailList : MenuScreenBase
                             }
                             break;
                         case CommonDefine.Object_Type_Data.Object_Type_Scrap:
-                            test = addScrap + incentive.num;
-                            if (!GetServer_UserDataMng.checkScrapMaxOver(test))
+                            totalAfterAdd = addScrap + incentive.num;
+                            if (!GetServer_UserDataMng.checkScrapMaxOver(totalAfterAdd))
                             {
                                 receiveMailId.Add(mail.id);
                                 addScrap += incentive.num;
@@ -975,8 +975,8 @@ public class MenuScreen_MailList : MenuScreenBase
                         case CommonDefine.Object_Type_Data.Object_Type_Evolution_Stone:
                             if (addEvoStoneMap.ContainsKey(incentive.object_id))
                             {
-                                test = addEvoStoneMap[incentive.object_id] + incentive.num;
-                                if (!GetServer_UserItemMng.checkEvoItemMaxOver(incentive.object_id, test))
+                                totalAfterAdd = addEvoStoneMap[incentive.object_id] + incentive.num;
+                                if (!GetServer_UserItemMng.checkEvoItemMaxOver(incentive.object_id, totalAfterAdd))
                                 {
                                     receiveMailId.Add(mail.id);
                                     addEvoStoneMap[incentive.object_id] += incentive.num;
@@ -988,8 +988,8 @@ public class MenuScreen_MailList : MenuScreenBase
                             }
                             break;
                         case CommonDefine.Object_Type_Data.Object_Type_Core_Stone:
-                            test = addCoreStone + incentive.num;
-                            if (!GetServer_UserDataMng.checkCoreStoneMaxOver(test))
+                            totalAfterAdd = addCoreStone + incentive.num;
+                            if (!GetServer_UserDataMng.checkCoreStoneMaxOver(totalAfterAdd))
                             {
                                 receiveMailId.Add(mail.id);
                                 addCoreStone += incentive.num;
@@ -1000,10 +1000,10 @@ public class MenuScreen_MailList : MenuScreenBase
                             }
                             break;
                         case CommonDefine.Object_Type_Data.Object_Type_Unit_Egg:
-                            test = addUnitNum + incentive.num;
+                            totalAfterAdd = addUnitNum + incentive.num;
                             // Allows exactly reaching the cap. Example: 98 units held, unit_max
                             // 100, and a pending 2 gives 100, which is accepted.
-                            if (GetServer_UserUnitMng.GetUserUnit().Length + test <= GetServer_UserDataMng.GetUserData().unit_max)
+                            if (GetServer_UserUnitMng.GetUserUnit().Length + totalAfterAdd <= GetServer_UserDataMng.GetUserData().unit_max)
                             {
                                 receiveMailId.Add(mail.id);
                                 addUnitNum += incentive.num;
@@ -1014,10 +1014,10 @@ public class MenuScreen_MailList : MenuScreenBase
                             }
                             break;
                         case CommonDefine.Object_Type_Data.Object_Type_Crane_Capsule:
-                            test = addCranekNum + incentive.num;
+                            totalAfterAdd = addCranekNum + incentive.num;
                             // Counts cranes from the in-schedule list, whereas IsPresentOver
                             // counts cranes from GetUserCrane.
-                            if (GetServer_UserCraneMng.GetUserCraneInSchedule().Length + test <= GetServer_UserDataMng.GetUserData().crane_max)
+                            if (GetServer_UserCraneMng.GetUserCraneInSchedule().Length + totalAfterAdd <= GetServer_UserDataMng.GetUserData().crane_max)
                             {
                                 receiveMailId.Add(mail.id);
                                 addCranekNum += incentive.num;

@@ -105,8 +105,8 @@ public class NetworkSignature {
 	}
 	public static int Str2Unixtime(string tmstr){
 		
-		DateTime nnddtt = DateTime.ParseExact(tmstr, "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-		int unix = datetime2unixtime(nnddtt);
+		DateTime dateTime = DateTime.ParseExact(tmstr, "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+		int unix = datetime2unixtime(dateTime);
 		return unix;
 	}
 	

@@ -14,7 +14,7 @@ public class Battleunitskill_Suicideattack : BattleUnitSkillBase
 		// once per initialization, so calling it again would compound the multiplier.
 		_skillAttack._damage_value *= _skilldata.value_1;
 		// Follow effects are laid out in element order starting at the fire entry, so element id 1
-		// maps to Ef_TamaFollowFire itself and each later id steps one entry further.
+		// maps to Ef_Mskill_Afire itself and each later id steps one entry further.
 		_followEffect = CommonDefine.Effect.Ef_Mskill_Afire + (int)_data.elementId_ - 1;
 		
 		int elem = _skilldata.element_1;

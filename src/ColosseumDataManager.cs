@@ -35,9 +35,8 @@ public class ColosseumDataManager : MonoBehaviour {
 
 	#region MonoBehaviourメソッド
 	void Awake(){
-		// A second manager destroys its own object, but the static instance is still set to it
-		// here.
-		if( instance != null ) Destroy( this.gameObject );
+		// A second manager destroys its own object and leaves the static instance as it is.
+		if( instance != null ){ Destroy( this.gameObject ); return; }
 		instance = this;
 		// 変数生成
 		_thisTraffic = new ColosseumTraffic();
@@ -106,6 +105,7 @@ public class ColosseumDataManager : MonoBehaviour {
 	}
 
 	void OnDestroy(){
+		if( instance != this ) return;
 		instance = null;
 		if(_thisSide != null) PhotonNetwork.Destroy(_thisSide.gameObject);
 		if(_oppositeSide != null) PhotonNetwork.Destroy(_oppositeSide.gameObject);

@@ -59,12 +59,12 @@ public class ColosseumOppositeUnitManager : MonoBehaviour
 			if (!_units.Exists(a => (a.flying_order == data.flying_order)))
 			{
 
-				recieved.Add(data);
-
 				ColosseumOppositeUnit unit = _units.Find(a => a._m_unit_id == data.m_unit_id && a.flying_order < 0);
 
 				if (unit == null)
 					continue;
+
+				recieved.Add(data);
 
 				unit.SetData(data, traffic.crane_pos_x);
 				traffic.used_threw_units.Add(data.flying_order);

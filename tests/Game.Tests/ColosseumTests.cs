@@ -142,6 +142,31 @@ public class ColosseumTests
     }
 
     [Fact]
+    public void AThrowOfMoreCopiesOfAUnitThanAreFlyingWaitsForAFreeCopyAndIsNotLost()
+    {
+        FillFirstParty();
+        ArmourCranes();
+        try
+        {
+            var run = ToRandomBattle();
+            var data = ColosseumDataManager.instance;
+            run.WaitUntil(() => data._thisTraffic.state == (int)ColosseumTraffic.eState.in_battle, 30);
+            // The opponent's unit manager makes UnitNum(size) copies for each party entry of a unit (party[0] once more);
+            // the opponent throws one more of a team unit than there are copies, as its traffic would bring them.
+            var party = data._oppositeStational._party;
+            int id = party[1].m_unit_id;
+            int copies = (party.Count(u => u.m_unit_id == id) + (party[0].m_unit_id == id ? 1 : 0)) * UnitData.UnitNum(MasterData.getUnitData(id).size);
+            var orders = Enumerable.Range(90000, copies + 1).ToArray();
+            foreach (int order in orders)
+                data._oppositeTraffic.threw_units.Add(new Traffic_Unit { m_unit_id = id, flying_order = order, attack = 10 });
+            // The last one flies once a copy has landed (1.5 s a flight).
+            run.WaitUntil(() => orders.All(o => data._oppositeTraffic.used_threw_units.Contains(o)), 10);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PhotonNetwork.Disconnect(); }
+    }
+
+    [Fact]
     public void ARankingBattleSpendsAFreePlayNotStaminaAndEndsInTheEventResult()
     {
         var server = GameRun.Server;

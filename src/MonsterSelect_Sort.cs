@@ -92,14 +92,15 @@ public class MonsterSelect_Sort : MonoBehaviour
 	/// </summary>
 	void SortEvolution( GameObject draggableRoot )
 	{
-		// At most 10 tips are built. Units and sorted icons are paired by index, so the caller
-		// must pass them with matching lengths and order.
+		// At most 10 tips are built. Units and icons are both sorted by unit id and paired by
+		// index, so the caller must pass them with matching lengths and order.
 		int setCount = units_.Length;
 		if( setCount > 10 ){ setCount = 10; }
 
 		//================================================
 		// obj create.
 		icons_ = icons_.OrderBy( n => n.GetUnitId() ).ToArray();
+		units_ = units_.OrderBy( n => n.m_unit_id ).ToArray();
 
 		evoMonster_ = new SortEvoMonsterData[setCount];
 		

@@ -16,8 +16,8 @@ public class Param_m_crane_slayer : JsonParamBase
 	{
 	}
 
-	public Param_m_unit_slayer Clone()
+	public Param_m_crane_slayer Clone()
 	{
-		return (Param_m_unit_slayer)this.MemberwiseClone();
+		return (Param_m_crane_slayer)this.MemberwiseClone();
 	}
 }

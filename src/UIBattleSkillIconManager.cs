@@ -59,8 +59,8 @@ public class UIBattleSkillIconManager : MonoBehaviour {
 
     #region private使用定数
     /// <summary>
-    /// Slot counts; AddState indexes the position arrays by list index, so a seventh enemy icon or
-    /// a fourth crane icon would fall outside them.
+    /// Slot counts; AddState indexes the position arrays by list index, so a seventh enemy icon
+    /// would fall outside them; a fourth or later crane icon takes the last crane slot.
     /// </summary>
     private const int _ENEMY_ICON_MAX = 6;
     private const int _CRANE_ICON_MAX = 3;
@@ -237,7 +237,7 @@ public class UIBattleSkillIconManager : MonoBehaviour {
                         UIBattleSkillIconController tmp = _craneIconList[i];
                         _craneIconList[i] = _craneIconList[posIndex];
                         _craneIconList[posIndex] = tmp;
-                        StartCoroutine(_craneIconList[posIndex].RiseUp(_craneIconPos[posIndex]));
+                        StartCoroutine(_craneIconList[posIndex].RiseUp(_craneIconPos[Mathf.Min(posIndex, _CRANE_ICON_MAX - 1)]));
                         posIndex++;
                     }
 
@@ -332,7 +332,7 @@ public class UIBattleSkillIconManager : MonoBehaviour {
             UIBattleSkillIconController tmp = _craneIconList[i]; 
             _craneIconList[i] = _craneIconList[posIndex]; 
             _craneIconList[posIndex] = tmp;
-            StartCoroutine(_craneIconList[posIndex].RiseUp(_craneIconPos[posIndex]));
+            StartCoroutine(_craneIconList[posIndex].RiseUp(_craneIconPos[Mathf.Min(posIndex, _CRANE_ICON_MAX - 1)]));
             posIndex++;
         }
 
@@ -407,7 +407,7 @@ public class UIBattleSkillIconManager : MonoBehaviour {
 
         if ((int)eIcon >= (int)eSkillIcon.Skill_CraneIcon01)
         {
-            pos = _craneIconPos[index];
+            pos = _craneIconPos[Mathf.Min(index, _CRANE_ICON_MAX - 1)];
         }
         else
         {

@@ -931,8 +931,8 @@ public class GetServer_UserUnitMng : MonoBehaviour
 				else 
 					materialExpUpValue_ = 0.7f;
 				
-				// Each division is integer division, so the result truncates at every step.
-				int getUnitRarityExp = (matUnits [i].level / lvMax_ / 10) * mUnitRarity.base_exp;
+				// The multiplication comes before the integer divisions, so the bonus is not cut to 0.
+				int getUnitRarityExp = matUnits [i].level * mUnitRarity.base_exp / lvMax_ / 10;
 				
 
 				// Only kind 0 materials add exp in this preview. Their exp is scaled to 70 percent

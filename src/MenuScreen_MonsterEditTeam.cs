@@ -509,8 +509,8 @@ public class MenuScreen_MonsterEditTeam : MenuScreenBase
 	}
 
 	/// <summary>
-	/// Applying a sort rebuilds the list in the current mode. It always uses Attack with no masks;
-	/// the saved sortType_ and masks are not applied.
+	/// Applying a sort rebuilds the list in the current mode. StartMonsterSelect sorts and masks by
+	/// what the sort panel holds; the Attack and no-mask arguments are not read.
 	/// </summary>
 	IEnumerator MonsterSortApplyButton()
 	{

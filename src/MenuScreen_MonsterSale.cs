@@ -83,7 +83,7 @@ public class MenuScreen_MonsterSale : MenuScreenBase
 		protected override IEnumerator execute ()
 		{
 				menuParts_MonsterSelect_.SetIsNoSelectIconGrayOut (true);
-				// Selection starts with no preset units, attack sort and no element or size mask;
+				// Selection starts with no preset units, sorted and masked as the sort panel holds;
 				// OK and Reset start disabled because nothing is selected yet.
 				yield return StartCoroutine (menuParts_MonsterSelect_.StartMonsterSelect (SELECT_UNIT_MAX, 0, false, null, null, MenuParts_MonsterSortPanel.eSortType.Attack, MenuParts_MonsterSortPanel.eMaskElement.DrawMaskAll, MenuParts_MonsterSortPanel.eMaskSize.DrawMaskAll));
 				menuParts_MonsterSelect_.SetResetAndOkButtonEnable (false);
